@@ -1,0 +1,119 @@
+using System;
+using System.Collections.Generic;
+using Dorrevia.Toolbox.BusinessLogic;
+using Dorrevia.Toolbox.OutputWindow;
+
+namespace Dorrevia.Toolbox.ExtensionSet1
+{
+    /// <summary>
+    /// Holds a single Extensionset, exposing these Extensions.
+    /// </summary>
+    public class ExtensionFactory : IExtensionFactory
+    {
+        private static readonly ExtensionFactory instance = new ExtensionFactory();
+
+        public readonly FormExtensionType MotorDataBankExtensionType;
+
+        private FormExtensionType[] m_extensionTypes;
+
+        public static IExtensionFactory Instance
+        {
+            get { return instance; }
+        }
+
+        public IEnumerable<FormExtensionType> ExtensionTypes
+        {
+            get { return m_extensionTypes; }
+        }
+
+        public IEnumerable<Interfaces.ICustomArgsLoader> CustomArgumentsLoaders
+        {
+            get { return new Interfaces.ICustomArgsLoader[] { }; }
+        }
+
+        /// <summary>
+        /// Returns null when the firmware is unsupported, when the runtime type matches none of the
+        /// known subtools, or when a subtool's type initializer fails.
+        /// </summary>
+        public ExtensionForm CreateInstance(FormExtensionType extensionType, Device device)
+        {
+            // Checked before any form is constructed, so no window is created for a device whose
+            // firmware the extension cannot handle.
+            if (!extensionType.SupportsFirmware(device.FirmwareVersion))
+            {
+                return null;
+            }
+
+            ExtensionForm result = null;
+
+            // The check for TypeInitializationException is to work around a Beta Shipping issue
+            if (extensionType.RuntimeType == typeof (ParameterList))
+            {
+                // A failing static constructor surfaces here as TypeInitializationException; it is
+                // logged as a warning and null is returned instead of the exception propagating.
+                try
+                {
+                    result = new ParameterList();
+                }
+                catch (TypeInitializationException)
+                {
+                    string operationFailedMessage =
+                        "The subtool {0} could not be loaded. This often indicates a corrupt Toolbox installation.";
+                    StandardOutput.WriteLine(OutputType.Warning, LoggingLevel.Normal, operationFailedMessage,
+                                             extensionType.Name);
+                    return null;
+                }
+            }
+            else if (extensionType.RuntimeType == typeof (ConfigParamEditorUI))
+            {
+                // Same handling as for ParameterList; the other subtools are constructed without
+                // this guard.
+                try
+                {
+                    result = new ConfigParamEditorUI();
+                }
+                catch (TypeInitializationException)
+                {
+                    string operationFailedMessage =
+                        "The subtool {0} could not be loaded. This often indicates a corrupt Toolbox installation.";
+                    StandardOutput.WriteLine(OutputType.Warning, LoggingLevel.Normal, operationFailedMessage,
+                                             extensionType.Name);
+                    return null;
+                }
+            }
+            else if (extensionType.RuntimeType == typeof (MotorDatabaseSubtool))
+            {
+                result = new MotorDatabaseSubtool();
+            }
+            else if (extensionType.RuntimeType == typeof (NMTSubTool))
+            {
+                result = new NMTSubTool();
+            }
+            else if (extensionType.RuntimeType == typeof (SetUnitsSubtool))
+            {
+                result = new SetUnitsSubtool();
+            }
+            else if (extensionType.RuntimeType == typeof (ISDInertiaModeSubtool))
+            {
+                result = new ISDInertiaModeSubtool();
+            }
+            else if (extensionType.RuntimeType == typeof (GetErrorHistory))
+            {
+                result = new GetErrorHistory();
+            }
+            else if (extensionType.RuntimeType == typeof (FirmwareDownloadTool))
+            {
+                result = new FirmwareDownloadTool();
+            }
+
+            // Only a form that was actually created gets its device and help set; SetDevice runs
+            // before InitializeHelp.
+            if (result != null)
+            {
+                result.SetDevice(device);
+                result.InitializeHelp();
+            }
+            return result;
+        }
+    }
+}

@@ -1,0 +1,11 @@
+namespace Dorrevia.Toolbox.BusinessLogic.DriveControl.CAMControl.SpecializedCam
+{
+    /// <summary>
+    /// Tells whether a block's target is absolute or relative.
+    /// </summary>
+    public enum enumBlockMovementType
+    {
+        absolute,
+        relative,
+    }
+}
