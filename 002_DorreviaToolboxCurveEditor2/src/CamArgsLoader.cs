@@ -78,7 +78,7 @@ namespace Dorrevia.Toolbox.CurveEditor2
                     // Types are reread first so the firmware list below reflects current
                     // definitions.
                     DeviceManager.Instance.ReadApplicationAndSoftwareTypes();
-                    var softwareTypes = DeviceManager.Instance.AvailableFirmwareDefinitions(enumDeviceType.Controller, new ushort[] { appTypeFilter });
+                    var softwareTypes = DeviceManager.Instance.AvailableFirmwareDefinitions(enumDeviceType.Drive, new ushort[] { appTypeFilter });
                     CurveEditor2 editor = null;
 
                     if (softwareTypes.Count() > 0)
@@ -217,7 +217,7 @@ namespace Dorrevia.Toolbox.CurveEditor2
                     string ext = Path.GetExtension(argument).ToLower();
                     appTypeFilter = (ushort)(768 + (BusManager.Instance.CurrentBusType == enumBusType.J1939 ? 32 : 16));
                     DeviceManager.Instance.ReadApplicationAndSoftwareTypes();
-                    var softwareTypes = DeviceManager.Instance.AvailableFirmwareDefinitions(enumDeviceType.Controller, new ushort[] { appTypeFilter });
+                    var softwareTypes = DeviceManager.Instance.AvailableFirmwareDefinitions(enumDeviceType.Drive, new ushort[] { appTypeFilter });
                     CurveEditor2 editor = null;
 
                     if (softwareTypes.Count() > 0)
@@ -320,7 +320,7 @@ namespace Dorrevia.Toolbox.CurveEditor2
             // Product family 15 uses the shared generic firmware file; other families use a file
             // named after the lowercased device type.
             string fileName = "firmware_" + (ApplicationTypes.ProductFamily(applicationTypeCode) == 15 ? "generic" : firmwareVersion.DeviceType.ToString().ToLower());
-            Device newDevice = Device.CreateDevice(enumBaudrate.Baudrate_500K, 
+            Device newDevice = Device.CreateDevice(enumBaudrate.Baud500K, 
                 firmwareVersion, 
                 id, 
                 fileName, 

@@ -73,12 +73,12 @@ namespace Dorrevia.Toolbox.CurveEditor2
       // again.
       AddNodeMemento memento = new AddNodeMemento(target.Editor, curveName, containerName, removed);
 
-      if (removed.NodeType == NodeTypes.GuideNode)
+      if (removed.NodeType == enumNodeType.GuideNode)
       {
         ((GuideNode)removed).Add(target.CurveContainer[curveName]);
 
         //reconnect GuidePolies in case of hidden standstill
-        if (removed.RelatedCurve.CurveType == CurveTypes.LabelerCurve && ((GuideNode)removed).SucceedingSegments.Count > 0)
+        if (removed.RelatedCurve.CurveType == BusinessLogic.DriveControl.SynchronizedMotion.IsdCurveType.Isd510LabelingCamProfile && ((GuideNode)removed).SucceedingSegments.Count > 0)
         {
           ((GuideNode)removed).SucceedingSegments[0].Add(false);
         }
@@ -126,7 +126,7 @@ namespace Dorrevia.Toolbox.CurveEditor2
 
       Curve curve = target.CurveContainer[curveName];
 
-      if (node.NodeType == NodeTypes.GuideNode)
+      if (node.NodeType == enumNodeType.GuideNode)
       {
         // The node is looked up again by name in the target curve, so the removal acts on the
         // instance that currently belongs to that curve.

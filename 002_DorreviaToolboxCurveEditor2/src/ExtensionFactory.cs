@@ -60,14 +60,14 @@ namespace Dorrevia.Toolbox.CurveEditor2
         /// </summary>
         private static readonly FormExtensionType[] curveExtensionType = new FormExtensionType[]
         {
-            new FormExtensionType(typeof(CurveEditor2), enumExtensionClass.UserInterface,
+            new FormExtensionType(typeof(CurveEditor2), enumExtensionClass.parametersConfig,
                 "Curve Editor", "Dorrevia ISD Curve Editor", 1, false, true,
-                new[] { enumDeviceType.DRIVE }, new ushort[] { 1, 2, 3, 4, 5, 6 })
+                new[] { enumDeviceType.Drive }, new ushort[] { 1, 2, 3, 4, 5, 6 })
                 {IsExternalTool = true
             },
-            new FormExtensionType(typeof(CurveEditor2), enumExtensionClass.UserInterface,
+            new FormExtensionType(typeof(CurveEditor2), enumExtensionClass.parametersConfig,
                 "CAM Editor", "Dorrevia DDS CAM Editor", 1, false, true,
-                new[] { enumDeviceType.DRIVE }, new ushort[]
+                new[] { enumDeviceType.Drive }, new ushort[]
                 {
                     0x310,0x311,0x314,0x315,0x316,0x320,0x321,0x324,0x325,
                     0x340,0x341,0x344,0x345,0x346,0x347,0x510,0x511,0x518,

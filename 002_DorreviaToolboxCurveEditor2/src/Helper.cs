@@ -298,10 +298,10 @@ namespace Dorrevia.Toolbox.CurveEditor2
       {
          switch (type)
          {
-            case enumTimeSegmentType.AngleSegment:
+            case enumTimeSegmentType.TimePoly:
                return succNode.PositionX > precNode.PositionX;
-            case enumTimeSegmentType.RunSegment:
-            case enumTimeSegmentType.StopSegment:
+            case enumTimeSegmentType.VelocitySegment:
+            case enumTimeSegmentType.SyncSegment:
                double dSpeed = precNode.Speed;
                 if ((dSpeed != 0.0) &&
                     (precNode.Speed == succNode.Speed) &&
@@ -822,7 +822,7 @@ namespace Dorrevia.Toolbox.CurveEditor2
       {
          // Input is rpm, so rpm and None need no work. rps is rpm / 60; rad/s is rpm * 2π / 60 ≈
          // rpm * 0.1047.
-         if (velocityUnit == VelocityDisplay.None || velocityUnit == VelocityDisplay.rpm)
+         if (velocityUnit == VelocityDisplay.none || velocityUnit == VelocityDisplay.rpm)
          {
             return;
          }
@@ -856,7 +856,7 @@ namespace Dorrevia.Toolbox.CurveEditor2
 
       public static void ConvertJerk(ref DataSeries jerkRpsss, JerkDisplay jerkUnit)
       {
-         if (jerkUnit == JerkDisplay.None)
+         if (jerkUnit == JerkDisplay.none)
          {
             return;
          }

@@ -38,7 +38,7 @@ namespace Dorrevia.Toolbox.CurveEditor2
         {
             // Only this curve type is accepted; any other type fails here, before the lists are
             // created.
-            if( c.CurveType != enumCurveType.CType410 )
+            if( c.CurveType != BusinessLogic.DriveControl.SynchronizedMotion.IsdCurveType.Isd410Curve )
             {
                 throw new NotSupportedException( "Only ISD 410 curves are supported" );
             }

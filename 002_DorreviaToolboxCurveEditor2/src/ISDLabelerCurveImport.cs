@@ -9,7 +9,6 @@ using System.ComponentModel;
 
 using Dorrevia.Toolbox.CurveEditor2.Elements;
 using Dorrevia.Toolbox.CurveEditor2.Elements.CurveElements;
-using Dorrevia.Toolbox.Generic;
 
 #endregion Using directives
 
@@ -37,7 +36,7 @@ namespace Dorrevia.Toolbox.CurveEditor2
         /// <param name="c">the curve to fill; only ISD 410 labeler curves are supported</param>
         public ISDLabelerCurveImport(Curve c)
         {
-            if (c.CurveType != CurveTypes.LabelingCurve) throw new NotSupportedException("Only ISD 410 curves are supported.");
+            if (c.CurveType != BusinessLogic.DriveControl.SynchronizedMotion.IsdCurveType.Isd410Curve) throw new NotSupportedException("Only ISD 410 curves are supported.");
             curve = c;
 
             provider = new CultureInfo("en-US");

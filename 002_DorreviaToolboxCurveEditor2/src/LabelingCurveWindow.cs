@@ -7,7 +7,6 @@ using System.Windows.Forms;
 using Dorrevia.Toolbox.BusinessLogic.DriveControl.CAMControl.SpecializedCam;
 using System;
 using Dorrevia.Toolbox.CurveEditor2.Elements;
-using Dorrevia.Toolbox.CurveEditor2.Elements.Block;
 using System.ComponentModel;
 using static Dorrevia.Toolbox.CurveEditor2.StaticManagement;
 using Point = System.Windows.Point;
@@ -122,9 +121,9 @@ namespace Dorrevia.Toolbox.CurveEditor2
         /// With a single block it returns the block itself, so the chain closes on itself and the
         /// links are never null.
         /// </summary>
-        internal Elements.Block.Block GetSucceedingBlock(Elements.Block.Block block)
+        internal Elements.Block GetSucceedingBlock(Elements.Block block)
         {
-            Elements.Block.Block succBlock = null;
+            Elements.Block succBlock = null;
             double curBlockDiff = double.MaxValue;
             double distance;
             double startValue;
@@ -133,7 +132,7 @@ namespace Dorrevia.Toolbox.CurveEditor2
             {
                 return block;
             }
-            foreach (Elements.Block.Block checkSuccBlock in this.labelingCurve.BlockValues)
+            foreach (Elements.Block checkSuccBlock in this.labelingCurve.BlockValues)
             {
                 if (checkSuccBlock.Name != block.Name)
                 {
@@ -156,9 +155,9 @@ namespace Dorrevia.Toolbox.CurveEditor2
         /// Mirror of GetSucceedingBlock: returns the block whose end lies nearest before this
         /// block's start, wrapping past 360. A lone block is its own predecessor.
         /// </summary>
-        internal Elements.Block.Block GetPrecedingBlock(Elements.Block.Block block)
+        internal Elements.Block GetPrecedingBlock(Elements.Block block)
         {
-            Elements.Block.Block precBlock = null;
+            Elements.Block precBlock = null;
             double curBlockDiff = double.MaxValue;
             double distance;
             double endValue;
@@ -167,7 +166,7 @@ namespace Dorrevia.Toolbox.CurveEditor2
             {
                 return block;
             }
-            foreach (Elements.Block.Block checkPrecBlock in this.labelingCurve.BlockValues)
+            foreach (Elements.Block checkPrecBlock in this.labelingCurve.BlockValues)
             {
                 if (checkPrecBlock.Name != block.Name)
                 {
@@ -198,9 +197,9 @@ namespace Dorrevia.Toolbox.CurveEditor2
             return this.SortedBlockList()[0].StartGuideValue.Value;
         }
 
-        private List<Elements.Block.Block> SortedBlockList()
+        private List<Elements.Block> SortedBlockList()
         {
-            List<Elements.Block.Block> sortedBlockList = this.labelingCurve.BlockValues.ToList<Elements.Block.Block>();
+            List<Elements.Block> sortedBlockList = this.labelingCurve.BlockValues.ToList<Elements.Block>();
             sortedBlockList.Sort(new BlockComparer());
             return sortedBlockList;
         }
@@ -211,7 +210,7 @@ namespace Dorrevia.Toolbox.CurveEditor2
         /// </summary>
         public void UpdateCurve()
         {
-            foreach (Elements.Block.Block block in this.labelingCurve.BlockValues)
+            foreach (Elements.Block block in this.labelingCurve.BlockValues)
             {
                 this.AddBlock(block);
             }
@@ -222,7 +221,7 @@ namespace Dorrevia.Toolbox.CurveEditor2
         /// first, so their IDs are free again before new ones are allocated. Segment IDs are taken
         /// from Global.MinSegmentID upward.
         /// </summary>
-        private void BuildBlockData(Elements.Block.Block block)
+        private void BuildBlockData(Elements.Block block)
         {
             block.Remove(curve);
             BlockBuilder blockBuilder = BlockBuilder.getInstance(block.ToolboxBlock.BlockType);
@@ -241,7 +240,7 @@ namespace Dorrevia.Toolbox.CurveEditor2
         /// The predecessor and successor links are set in both directions. Without the back links,
         /// a neighbour would still point past this block.
         /// </summary>
-        public void AddBlock(Elements.Block.Block block)
+        public void AddBlock(Elements.Block block)
         {
             BuildBlockData(block);
             block.PrecedingBlock = GetPrecedingBlock(block);
@@ -255,10 +254,10 @@ namespace Dorrevia.Toolbox.CurveEditor2
         /// block. The selection then moves to the first curve in the project, or to nothing when
         /// the project has no curves.
         /// </summary>
-        public void RemoveBlocks(List<Elements.Block.Block> blockList)
+        public void RemoveBlocks(List<Elements.Block> blockList)
         {
             StaticManagement.GetManager(this.editor).history.BeginCompoundDo();
-            foreach (Elements.Block.Block block in blockList)
+            foreach (Elements.Block block in blockList)
             {
                 block.Remove(curve);
                 labelingCurve.RemoveBlock(block.Name);
@@ -284,7 +283,7 @@ namespace Dorrevia.Toolbox.CurveEditor2
         {
             base.StartDragging(chartLocation);
             originalBlockParameters.Clear();
-            foreach (Elements.Block.Block block in SelectedBlocks())
+            foreach (Elements.Block block in SelectedBlocks())
             {
                 originalBlockParameters.Add(block.Name, block.GetParameters());
             }
@@ -344,7 +343,7 @@ namespace Dorrevia.Toolbox.CurveEditor2
                     doDragging = false;
                     if (hitElement.Count == 0)
                     {
-                        Elements.Block.Block hitBlock = GetHitBlock(scrPt);
+                        Elements.Block hitBlock = GetHitBlock(scrPt);
                         if (hitBlock != null)
                         {
                             hitElement.Add(hitBlock);
@@ -393,7 +392,7 @@ namespace Dorrevia.Toolbox.CurveEditor2
                     {
                         // A valid move can change the order of blocks around the cycle, so every
                         // link is recomputed.
-                        foreach (Elements.Block.Block block in labelingCurve.BlockValues)
+                        foreach (Elements.Block block in labelingCurve.BlockValues)
                         {
                             block.PrecedingBlock = GetPrecedingBlock(block);
                             block.SucceedingBlock = GetSucceedingBlock(block);
@@ -557,9 +556,9 @@ namespace Dorrevia.Toolbox.CurveEditor2
         /// The test is strict, so a point exactly on a block boundary hits no block. Where ranges
         /// overlap, the first block in BlockValues wins.
         /// </summary>
-        private Elements.Block.Block GetHitBlock(Point pt)
+        private Elements.Block GetHitBlock(Point pt)
         {
-            foreach (Elements.Block.Block block in labelingCurve.BlockValues)
+            foreach (Elements.Block block in labelingCurve.BlockValues)
             {
                 if (pt.X > block.StartGuideValue && pt.X < block.EndGuideValue)
                 {
@@ -650,9 +649,9 @@ namespace Dorrevia.Toolbox.CurveEditor2
         /// only partly selected are not frozen, which lets their shape change rather than shift as
         /// a whole.
         /// </summary>
-        private bool TryUpdateBlocks(List<Elements.Block.Block> blockList)
+        private bool TryUpdateBlocks(List<Elements.Block> blockList)
         {
-            foreach (Elements.Block.Block block in blockList)
+            foreach (Elements.Block block in blockList)
             {
                 block.FreezeDelta = IsWholeBlockSelected(block);
                 // Constant gear segments are taken out of the selection during the update.
@@ -673,7 +672,7 @@ namespace Dorrevia.Toolbox.CurveEditor2
         /// True only when every guide node and guide segment of the block is selected. Time nodes
         /// and time segments are not checked. A block with no guide elements counts as whole.
         /// </summary>
-        private bool IsWholeBlockSelected(Elements.Block.Block blk)
+        private bool IsWholeBlockSelected(Elements.Block blk)
         {
             bool contained = false;
             foreach (GuideNode node in blk.GuideNodes.Values)
@@ -714,9 +713,9 @@ namespace Dorrevia.Toolbox.CurveEditor2
         /// <summary>
         /// Returns null when no block owns the element.
         /// </summary>
-        private Elements.Block.Block GetOwningBlock(Element elem)
+        private Elements.Block GetOwningBlock(Element elem)
         {
-            foreach (Elements.Block.Block block in this.labelingCurve.BlockValues)
+            foreach (Elements.Block block in this.labelingCurve.BlockValues)
             {
                 if (block.ContainsGuideNode(elem.Name) || block.ContainsTimeNode(elem.Name) || block.ContainsGuideSegment(elem.Name) || block.ContainsTimeSegment(elem.Name))
                 {
@@ -726,12 +725,12 @@ namespace Dorrevia.Toolbox.CurveEditor2
             return null;
         }
 
-        private List<Elements.Block.Block> SelectedBlocks()
+        private List<Elements.Block> SelectedBlocks()
         {
-            List<Elements.Block.Block> blockList = new List<Elements.Block.Block>();
+            List<Elements.Block> blockList = new List<Elements.Block>();
             foreach (Element elem in this.Selection.SelectedElements)
             {
-                Elements.Block.Block block = GetOwningBlock(elem);
+                Elements.Block block = GetOwningBlock(elem);
                 if (block != null && !blockList.Contains(block))
                 {
                     blockList.Add(block);
@@ -744,9 +743,9 @@ namespace Dorrevia.Toolbox.CurveEditor2
         /// This overload returns true on overlap. The list overload below returns the opposite:
         /// true when there is no overlap.
         /// </summary>
-        internal bool CheckOverlaps(Elements.Block.Block block)
+        internal bool CheckOverlaps(Elements.Block block)
         {
-            foreach (Elements.Block.Block checkBlock in labelingCurve.BlockValues)
+            foreach (Elements.Block checkBlock in labelingCurve.BlockValues)
             {
                 if (checkBlock.Name != block.Name && block.OverlapsWith(checkBlock))
                 {
@@ -760,11 +759,11 @@ namespace Dorrevia.Toolbox.CurveEditor2
         /// Returns true when none of the given blocks overlaps any other block. Blocks are compared
         /// by name, so a block never counts as overlapping itself.
         /// </summary>
-        private bool CheckOverlaps(List<Elements.Block.Block> blockList)
+        private bool CheckOverlaps(List<Elements.Block> blockList)
         {
-            foreach (Elements.Block.Block block in blockList)
+            foreach (Elements.Block block in blockList)
             {
-                foreach (Elements.Block.Block checkBlock in labelingCurve.BlockValues)
+                foreach (Elements.Block checkBlock in labelingCurve.BlockValues)
                 {
                     if (checkBlock.Name != block.Name && block.OverlapsWith(checkBlock))
                     {
@@ -793,14 +792,14 @@ namespace Dorrevia.Toolbox.CurveEditor2
                 return;
             }
             base.RelocateElements(draggedX, markerMoveY, mousePt);
-            List<Elements.Block.Block> EditedBlocks = SelectedBlocks();
+            List<Elements.Block> EditedBlocks = SelectedBlocks();
             // On failure, each edited block goes back to its own data, and later drags are flagged
             // as not allowed.
             if (!TryUpdateBlocks(EditedBlocks))
             {
                 Cursor = Cursors.No;
                 draggingAllowed = false;
-                foreach (Elements.Block.Block block in EditedBlocks)
+                foreach (Elements.Block block in EditedBlocks)
                 {
                     block.UpdateData();
                 }
@@ -844,7 +843,7 @@ namespace Dorrevia.Toolbox.CurveEditor2
             }
         }
 
-        private void RemoveBlockFromSelection(Elements.Block.Block block)
+        private void RemoveBlockFromSelection(Elements.Block block)
         {
             foreach (Node n in block.GuideNodes.Values)
             {
@@ -889,7 +888,7 @@ namespace Dorrevia.Toolbox.CurveEditor2
                 return false;
             }
 
-            foreach (Elements.Block.Block block in this.labelingCurve.BlockValues)
+            foreach (Elements.Block block in this.labelingCurve.BlockValues)
             {
                 if (block.StartGuideValue.Value <= guideValue && guideValue <= block.EndGuideValue)
                 {
@@ -982,7 +981,7 @@ namespace Dorrevia.Toolbox.CurveEditor2
 
         private bool WholeBlocksSelected()
         {
-            foreach (Elements.Block.Block block in this.SelectedBlocks())
+            foreach (Elements.Block block in this.SelectedBlocks())
             {
                 if (!IsWholeBlockSelected(block))
                 {
@@ -1083,7 +1082,7 @@ namespace Dorrevia.Toolbox.CurveEditor2
         private void UpdateHistory()
         {
             GetManager(this.editor).history.BeginCompoundDo();
-            foreach (Elements.Block.Block block in SelectedBlocks())
+            foreach (Elements.Block block in SelectedBlocks())
             {
                 GetManager(this.editor).history.Do(new RelocateBlockMemento(this.editor, block, originalBlockParameters[block.Name]));
             }
@@ -1099,14 +1098,14 @@ namespace Dorrevia.Toolbox.CurveEditor2
         private void ContextMenuStrip1_LinkToPrecedingBlock(object sender, EventArgs e)
         {
             GetManager(this.editor).history.BeginCompoundDo();
-            List<Elements.Block.Block> blockList = SelectedBlocks();
+            List<Elements.Block> blockList = SelectedBlocks();
             blockList.Sort(new BlockComparer());
-            foreach (Elements.Block.Block block in blockList)
+            foreach (Elements.Block block in blockList)
             {
                 GetManager(this.editor).history.Do(new RelocateBlockMemento(this.editor, block, block.GetParameters()));
             }
             GetManager(this.editor).history.EndCompoundDo();
-            foreach (Elements.Block.Block block in blockList)
+            foreach (Elements.Block block in blockList)
             {
                 if (Helper.GuideValueDiff(block.PrecedingBlock.EndGuideValue, block.StartGuideValue.Value) < 0.0)
                 {
@@ -1186,15 +1185,15 @@ namespace Dorrevia.Toolbox.CurveEditor2
         /// </summary>
         public override void OnElementSelected(Element elem, Keys modifier)
         {
-            Elements.Block.Block block;
-            if(!(elem is Elements.Block.Block))
+            Elements.Block block;
+            if(!(elem is Elements.Block))
             {
                 block = GetOwningBlock(elem);
 
             }
             else
             {
-                block = elem as Elements.Block.Block;
+                block = elem as Elements.Block;
             }
             List<Element> elems = new List<Element>();
             if (!(elem is GuideNode))
@@ -1295,7 +1294,7 @@ namespace Dorrevia.Toolbox.CurveEditor2
         protected override void SetCurrentUnit(Enum value)
         {
             base.SetCurrentUnit(value);
-            foreach (Elements.Block.Block block in labelingCurve.BlockValues)
+            foreach (Elements.Block block in labelingCurve.BlockValues)
             {
                 if (value.GetType() == typeof(PositionDisplay))
                 {

@@ -363,9 +363,9 @@ namespace Dorrevia.Toolbox.CurveEditor2
                 string description = "";
                 switch (curve.CurveType)
                 {
-                    case IsdCurveType.DataPointsCurve : description = "Data Points"; break;
-                    case IsdCurveType.AdvancedCamCurve: description = "Nodes"; break;
-                    case IsdCurveType.FastCamCurve    : description = "Blocks"; break;
+                    case IsdCurveType.Isd510BasicCamProfile : description = "Data Points"; break;
+                    case IsdCurveType.Isd510AdvancedCamProfile: description = "Nodes"; break;
+                    case IsdCurveType.Isd510LabelingCamProfile    : description = "Blocks"; break;
                 }
                 // With a sorter set, Add inserts in sorted text order. Nodes[i] is therefore the
                 // curve just added only while the container's order matches the tree's text order.
@@ -373,7 +373,7 @@ namespace Dorrevia.Toolbox.CurveEditor2
                 tV_PropWin.Nodes[i].ImageIndex = this.icon_c;
                 tV_PropWin.Nodes[i].SelectedImageIndex = this.icon_c;
 
-                if (curve.CurveType == IsdCurveType.DataPointsCurve || curve.CurveType == IsdCurveType.AdvancedCamCurve)
+                if (curve.CurveType == IsdCurveType.Isd510BasicCamProfile || curve.CurveType == IsdCurveType.Isd510AdvancedCamProfile)
                 {
                     TreeNode nGuideNode = new TreeNode(description);
                     nGuideNode.NodeFont = italic;
@@ -404,7 +404,7 @@ namespace Dorrevia.Toolbox.CurveEditor2
                         tV_PropWin.Nodes[i].Nodes[0].Nodes.Add(t);
                     }
 
-                    if (curve.CurveType == IsdCurveType.AdvancedCamCurve)
+                    if (curve.CurveType == IsdCurveType.Isd510AdvancedCamProfile)
                     {
                         TreeNode nSegments = new TreeNode("Segments");
                         nSegments.NodeFont = italic;
@@ -488,7 +488,7 @@ namespace Dorrevia.Toolbox.CurveEditor2
                         }
                     }
 
-                if (curve.CurveType == IsdCurveType.AdvancedCamCurve)
+                if (curve.CurveType == IsdCurveType.Isd510AdvancedCamProfile)
                 {
                     var isd510 = curve.CurveData as Isd510AdvancedCamSpecificData;
 
@@ -607,7 +607,7 @@ namespace Dorrevia.Toolbox.CurveEditor2
                             if (curve.ContainsTimeSegment(fullname[2]))
                                 return curve.GetTimeSegment(fullname[2]);
                         }
-                        if (curve.CurveType == IsdCurveType.AdvancedCamCurve)
+                        if (curve.CurveType == IsdCurveType.Isd510AdvancedCamProfile)
                         {
                             AdvancedCamAction action;
                             if (fullname[1] == "Actions" && (curve.CurveData as Isd510AdvancedCamSpecificData).ContainsAction(fullname[2], out action))

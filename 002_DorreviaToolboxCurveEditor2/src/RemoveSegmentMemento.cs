@@ -34,7 +34,7 @@ namespace Dorrevia.Toolbox.CurveEditor2
             }
         }
 
-        public override bool IsSupported => !(removed.RelatedCurve.CurveType == CurveType.FOREIGN);
+        public override bool IsSupported => !(removed.RelatedCurve.CurveType == BusinessLogic.DriveControl.SynchronizedMotion.IsdCurveType.Unknown);
 
         public override GenericUndoRedo.IMemento<CurveEditorProject> Restore(CurveEditorProject target)
         {

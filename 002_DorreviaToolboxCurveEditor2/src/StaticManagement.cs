@@ -7,7 +7,6 @@ using Dorrevia.Toolbox.CurveEditor2.Elements;
 using GenericUndoRedo;
 using WeifenLuo.WinFormsUI.Docking;
 using Dorrevia.Toolbox.BusinessLogic.DeviceImplementation;
-using Dorrevia.Toolbox.ControlLibrary.MdiManager;
 using Dorrevia.Toolbox.BusinessLogic;
 
 
@@ -45,14 +44,14 @@ namespace Dorrevia.Toolbox.CurveEditor2
             // editor.
             switch (m_editor.Device.GetCurveType())
             {
-                case Dorrevia.Toolbox.BusinessLogic.DriveControl.SynchronizedMotion.IsdCurveType.Curve:
+                case Dorrevia.Toolbox.BusinessLogic.DriveControl.SynchronizedMotion.IsdCurveType.Isd410Curve:
                 default:
                     throw new NotSupportedException();
-                case Dorrevia.Toolbox.BusinessLogic.DriveControl.SynchronizedMotion.IsdCurveType.CAM:
-                case Dorrevia.Toolbox.BusinessLogic.DriveControl.SynchronizedMotion.IsdCurveType.CAM_Temp:
+                case Dorrevia.Toolbox.BusinessLogic.DriveControl.SynchronizedMotion.IsdCurveType.Isd510AdvancedCamProfile:
+                case Dorrevia.Toolbox.BusinessLogic.DriveControl.SynchronizedMotion.IsdCurveType.Isd510BasicCamProfile:
                     project = new Isd510CamProject(m_editor);
                     break;
-                case Dorrevia.Toolbox.BusinessLogic.DriveControl.SynchronizedMotion.IsdCurveType.Learn:
+                case Dorrevia.Toolbox.BusinessLogic.DriveControl.SynchronizedMotion.IsdCurveType.Unknown:
                     throw new NotSupportedException();
             }
             // The history is built over the project just created, so it must follow the switch; a

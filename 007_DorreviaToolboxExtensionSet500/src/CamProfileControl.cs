@@ -509,9 +509,8 @@ namespace Dorrevia.Toolbox.ExtensionSet500
                 return;
             }
 
-            // This depends on the second registered extension type being the CAM editor. Otherwise
-            // the cast below yields null.
-            var widgetCurveEditor = ExtensionEnvironment.Instance.LoadAndShowExtension((ExtensionFactory.Instance as ExtensionFactory).ExtensionTypes.ElementAt(1), this.Device);
+            // The CAM editor is the second extension type of the curve editor's factory.
+            var widgetCurveEditor = ExtensionEnvironment.Instance.LoadAndShowExtension(Dorrevia.Toolbox.CurveEditor2.ExtensionFactory.Instance.ExtensionTypes.ElementAt(1), this.Device);
             (widgetCurveEditor as CurveEditor2).ImportCam(filePath);
         }
 

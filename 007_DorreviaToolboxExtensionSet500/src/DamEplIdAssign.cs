@@ -5,7 +5,6 @@ using Dorrevia.Toolbox.ToolboxHelp;
 using Dorrevia.Toolbox.BusinessLogic.EPL;
 using Dorrevia.Toolbox.BusinessLogic;
 using Dorrevia.Toolbox.Dialogs;
-using Dorrevia.Toolbox.BusinessLogic.Device;
 using Dorrevia.Toolbox.BusinessLogic.DeviceImplementation;
 using Dorrevia.Toolbox.BusinessLogic.DamControl;
 using System.Drawing;

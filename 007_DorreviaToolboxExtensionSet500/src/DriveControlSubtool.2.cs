@@ -2,7 +2,6 @@ using System;
 using System.Windows.Forms;
 using Dorrevia.Toolbox;
 using Dorrevia.Toolbox.BusinessLogic;
-using Dorrevia.Toolbox.BusinessLogic.DI;
 using Dorrevia.Toolbox.BusinessLogic.DriveControl;
 using Dorrevia.Toolbox.BusinessLogic.DriveControl.CAMControl;
 using Dorrevia.Toolbox.Util;
@@ -10,7 +9,6 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Text;
 using System.Threading;
-using CurveEditor2;
 
 namespace Dorrevia.Toolbox.ExtensionSet500
 {

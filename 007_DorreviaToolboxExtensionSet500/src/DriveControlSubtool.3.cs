@@ -329,7 +329,7 @@ namespace Dorrevia.Toolbox.ExtensionSet500
         {
             if (InvokeRequired)
             {
-                BeginInvoke((MethodInvoker)(() => UpdateVelocityUI()));
+                BeginInvoke((MethodInvoker)(() => UpdateTorqueUI()));
                 return;
             }
             double newTorque = (double)NuTgtTorqueValue;
@@ -354,8 +354,6 @@ namespace Dorrevia.Toolbox.ExtensionSet500
                 {
                     factor = newTorque / (double)m_maxTorque;
                 }
-
-                factor = newTorque / (double)m_maxTorque;
             }
             TbTgtTorqueValue = (int)(factor * TbMaxProfileTorque);
 

@@ -11,8 +11,7 @@ namespace Dorrevia.Toolbox.ExtensionSet500
 		private static readonly ExtensionFactory instance = new ExtensionFactory();
 
 		/// <summary>
-		/// Never assigned in the shown code, so ExtensionTypes yields null unless it is set
-		/// elsewhere.
+		/// All tools of this set, filled in the constructor.
 		/// </summary>
 		private FormExtensionType[] m_extensionTypes;
 
@@ -21,6 +20,54 @@ namespace Dorrevia.Toolbox.ExtensionSet500
 		/// </summary>
 		private ExtensionFactory()
 		{
+			enumDeviceType[] drive = { enumDeviceType.Drive };
+			ushort[] allApplicationTypes = new ushort[0];
+
+			PositioningOptionsExtensionType = new FormExtensionType(typeof(PositioningOptionTool), enumExtensionClass.run,
+				"Positioning Options", "Positioning option code of the drive", 1, false, false, drive, allApplicationTypes);
+			CamManagementExtensionType = new FormExtensionType(typeof(CamProfileManagement), enumExtensionClass.run,
+				"CAM Profile Management", "CAM profiles stored on the drive", 1, false, false, drive, allApplicationTypes);
+			EncoderControlExtensionType = new FormExtensionType(typeof(EncoderControlSubtool), enumExtensionClass.parametersConfig,
+				"Encoder Control", "Encoder interface of the device",
+				1, false, true, new[] { enumDeviceType.Drive, enumDeviceType.Sab, enumDeviceType.Psm, enumDeviceType.Dam }, allApplicationTypes);
+			PsmEplIdAssignExtensionType = new FormExtensionType(typeof(PsmEplIdAssign), enumExtensionClass.parametersConfig,
+				"PSM ID Assignment", "POWERLINK ID assignment of the devices behind the PSM", 1, false, true, new[] { enumDeviceType.Psm }, allApplicationTypes);
+			DamEplIdAssignExtensionType = new FormExtensionType(typeof(DamEplIdAssign), enumExtensionClass.parametersConfig,
+				"DAM ID Assignment", "POWERLINK ID assignment of the devices behind the DAM", 1, false, true, new[] { enumDeviceType.Dam }, allApplicationTypes);
+			TouchProbeWindowInfoExtensionType = new FormExtensionType(typeof(TouchProbeInfo), enumExtensionClass.run,
+				"Touch Probe Window Info", "How the touch probe window works", 1, false, false, drive, allApplicationTypes);
+			DriveCommissioningExtensionType = new FormExtensionType(typeof(DriveCommissioningSubtool), enumExtensionClass.test,
+				"Drive Commissioning", "Commissioning functions of the drive", 1, false, true, drive, allApplicationTypes);
+
+			m_extensionTypes = new FormExtensionType[]
+			{
+				new FormExtensionType(typeof(DriveControlSubtool), enumExtensionClass.run,
+					"Drive Control", "State machine, set points and parameters of the drive", 1, false, true, drive, allApplicationTypes),
+				PositioningOptionsExtensionType,
+				CamManagementExtensionType,
+				new FormExtensionType(typeof(SabStateMachineSubtool), enumExtensionClass.run,
+					"SAB State Machine", "State machine of the SAB", 1, false, true, new[] { enumDeviceType.Sab }, allApplicationTypes),
+				new FormExtensionType(typeof(PsmStateMachineSubtool), enumExtensionClass.run,
+					"PSM State Machine", "State machine of the PSM", 1, false, true, new[] { enumDeviceType.Psm }, allApplicationTypes),
+				new FormExtensionType(typeof(DamStateMachineSubtool), enumExtensionClass.run,
+					"DAM State Machine", "State machine of the DAM", 1, false, true, new[] { enumDeviceType.Dam }, allApplicationTypes),
+				new FormExtensionType(typeof(AcmStateMachineSubtool), enumExtensionClass.run,
+					"ACM State Machine", "State machine of the ACM", 1, false, true, new[] { enumDeviceType.Acm }, allApplicationTypes),
+				new FormExtensionType(typeof(ProfiDriveStateMachineSubtool), enumExtensionClass.run,
+					"PROFIdrive State Machine", "PROFIdrive state machine of the drive", 1, false, true, drive, allApplicationTypes),
+				EncoderControlExtensionType,
+				new FormExtensionType(typeof(SabEplIdAssign), enumExtensionClass.parametersConfig,
+					"SAB ID Assignment", "POWERLINK ID assignment of the drives behind the SAB", 1, false, true, new[] { enumDeviceType.Sab }, allApplicationTypes),
+				PsmEplIdAssignExtensionType,
+				DamEplIdAssignExtensionType,
+				new FormExtensionType(typeof(TouchProbeSubtool), enumExtensionClass.run,
+					"Touch Probe", "Touch probe configuration and status", 1, false, true, drive, allApplicationTypes),
+				TouchProbeWindowInfoExtensionType,
+				DriveCommissioningExtensionType,
+				new FormExtensionType(typeof(NmtSubtool), enumExtensionClass.run,
+					"NMT State Machine", "Network management state of the device", 1, false, true,
+					new[] { enumDeviceType.Drive, enumDeviceType.Psm, enumDeviceType.Dam, enumDeviceType.Sab, enumDeviceType.Acm }, allApplicationTypes)
+			};
 		}
 
 		public static IExtensionFactory Instance { get => instance; }
@@ -127,6 +174,10 @@ namespace Dorrevia.Toolbox.ExtensionSet500
 			else if (extensionType.RuntimeType == typeof(DriveCommissioningSubtool))
 			{
 				extensionForm = new DriveCommissioningSubtool();
+			}
+			else if (extensionType.RuntimeType == typeof(NmtSubtool))
+			{
+				extensionForm = new NmtSubtool();
 			}
 
 			// SetDevice runs before InitializeHelp on every created form, so help setup can rely

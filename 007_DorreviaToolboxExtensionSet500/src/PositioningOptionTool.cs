@@ -7,6 +7,7 @@ using Dorrevia.Toolbox.BusinessLogic;
 using Dorrevia.Toolbox.BusinessLogic.DriveControl;
 using Dorrevia.Toolbox.BusinessLogic.DeviceImplementation;
 using Dorrevia.Toolbox.BusinessLogic.StateMachine;
+using Message = Dorrevia.Toolbox.BusinessLogic.Message;
 
 using Dorrevia.Toolbox.ToolboxHelp;
 

@@ -160,6 +160,8 @@ namespace Dorrevia.Toolbox
             EncoderSimulationFactory encoderSimulationFactory = EncoderSimulationFactory.Instance;
             m_extensions.Add(encoderSimulationFactory.GuideValueManagementExtensionType, encoderSimulationFactory) ;
             m_extensionsActivation.Add(encoderSimulationFactory.GuideValueManagementExtensionType, new Dictionary<uint, int>());
+            m_extensions.Add(encoderSimulationFactory.EncoderSimulationExtensionType, encoderSimulationFactory);
+            m_extensionsActivation.Add(encoderSimulationFactory.EncoderSimulationExtensionType, new Dictionary<uint, int>());
 
             FirmwareUpdateBroadcastFactory firmwareUpdateBroadcastFactory = FirmwareUpdateBroadcastFactory.Instance;
             m_extensions.Add(firmwareUpdateBroadcastFactory.FirmwareDownloadBroadcastExtensionType, firmwareUpdateBroadcastFactory);
@@ -168,6 +170,10 @@ namespace Dorrevia.Toolbox
             OperatingHoursBroadcastFactory operatingHoursBroadcastFactory = OperatingHoursBroadcastFactory.Instance;
             m_extensions.Add(operatingHoursBroadcastFactory.OperatingHoursBroadcastExtensionType, operatingHoursBroadcastFactory);
             m_extensionsActivation.Add(operatingHoursBroadcastFactory.OperatingHoursBroadcastExtensionType, new Dictionary<uint, int>());
+
+            CurveDownloadBroadcastFactory curveDownloadBroadcastFactory = CurveDownloadBroadcastFactory.Instance;
+            m_extensions.Add(curveDownloadBroadcastFactory.ISDCurveDownloadBroadcastExtensionType, curveDownloadBroadcastFactory);
+            m_extensionsActivation.Add(curveDownloadBroadcastFactory.ISDCurveDownloadBroadcastExtensionType, new Dictionary<uint, int>());
         }
 
         #endregion
@@ -317,9 +323,9 @@ namespace Dorrevia.Toolbox
             foreach (var KV in m_openInstances)
             {
                 // Don't close device environment windows...
-                if (KV.Key.RuntimeType == typeof(DeviceEnvironment)
+                if (KV.Key.RuntimeType == typeof(DeviceEnvironment.DeviceEnvironment)
                     || KV.Key.RuntimeType == typeof(Watchlist)
-                    || KV.Key.RuntimeType == typeof(OutputWindow))
+                    || KV.Key.RuntimeType == typeof(OutputWindow.OutputWindow))
                     { continue; }
 
                 foreach (var extGroup in KV.Value)
@@ -352,9 +358,9 @@ namespace Dorrevia.Toolbox
             foreach (var KV in m_openInstances)
             {
                 // Don't list device environment windows...
-                if (KV.Key.RuntimeType == typeof(DeviceEnvironment)
+                if (KV.Key.RuntimeType == typeof(DeviceEnvironment.DeviceEnvironment)
                     || KV.Key.RuntimeType == typeof(Watchlist)
-                    || KV.Key.RuntimeType == typeof(OutputWindow))
+                    || KV.Key.RuntimeType == typeof(OutputWindow.OutputWindow))
                 { continue; }
 
                 foreach (var extGroup in KV.Value)
@@ -384,7 +390,7 @@ namespace Dorrevia.Toolbox
             foreach (var KV in m_openInstances)
             {
                 // Don't close device environment windows...
-                if (KV.Key.RuntimeType == typeof(DeviceEnvironment))
+                if (KV.Key.RuntimeType == typeof(DeviceEnvironment.DeviceEnvironment))
                     { continue; }
 
                 foreach (var extGroup in KV.Value)

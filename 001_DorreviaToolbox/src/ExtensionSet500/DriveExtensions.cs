@@ -50,7 +50,7 @@ namespace Dorrevia.Toolbox.ExtensionSet500
         public static bool DoAutoStartupDS402(this DriveDevice device)
         {
             // Make sure that we are in DS402 mode (also for ProfiDrive devices)
-            if (!device.SetProfileSync(enumDriveProfile.DS402Profile)) // FAILED
+            if (!device.SetProfileSync(enumDriveProfile.Ds402)) // FAILED
                 return false;
 
             return DoAutoStartup(device);
@@ -151,7 +151,7 @@ namespace Dorrevia.Toolbox.ExtensionSet500
                 else
                     autoStartupState.Add(device, true);
             }
-            if (device.DriveProfile == enumDriveProfile.DS402Profile)
+            if (device.DriveProfile == enumDriveProfile.Ds402)
                 return DoAutoStartupAcyclicDs402(device);
             else
                 return DoAutoStartupAcyclicProfiDrive(device);
@@ -276,7 +276,7 @@ namespace Dorrevia.Toolbox.ExtensionSet500
 
         public static bool ResetError(this DriveDevice device)
         {
-            if (device.DriveProfile == enumDriveProfile.DS402Profile)
+            if (device.DriveProfile == enumDriveProfile.Ds402)
                 return ResetErrorDs402(device);
             else
                 return ResetErrorProfiDrive(device);
@@ -331,7 +331,7 @@ namespace Dorrevia.Toolbox.ExtensionSet500
 
         public static bool SwitchOff(this DriveDevice device)
         {
-            if (device.DriveProfile == enumDriveProfile.DS402Profile)
+            if (device.DriveProfile == enumDriveProfile.Ds402)
                 return DoSwitchOffDs402(device);
             else
                 return DoSwitchOffProfiDrive(device);

@@ -27,23 +27,23 @@ namespace Dorrevia.Toolbox.CurveEditor2.Elements
         {
             //Check we have the correct ID
             if (data.Curve.CurveType == isdCurveType ||
-                (data.Curve.CurveType == IsdCurveType.eIsdCurveCamAdvanced_MultiBlock && isdCurveType == IsdCurveType.eIsdCurveCamAdvanced_SingleBlock) ||
-                (data.Curve.CurveType == IsdCurveType.eIsdCurveCamAdvanced_LinePlanner && isdCurveType == IsdCurveType.eIsdCurveCamAdvanced_SingleBlock))
+                (data.Curve.CurveType == IsdCurveType.Isd510AdvancedCamProfile && isdCurveType == IsdCurveType.Isd510AdvancedCamProfile) ||
+                (data.Curve.CurveType == IsdCurveType.Isd510AdvancedCamProfile && isdCurveType == IsdCurveType.Isd510AdvancedCamProfile))
             {
                 return true;
             }
             //Incompatible elements
-            if ((data.Curve.CurveType == IsdCurveType.eIsdCurveCamAdvanced_MultiBlock && isdCurveType == IsdCurveType.eIsdCurveCamAdvanced_LinePlanner) ||
-                (data.Curve.CurveType == IsdCurveType.eIsdCurveCamAdvanced_LinePlanner && isdCurveType == IsdCurveType.eIsdCurveCamAdvanced_MultiBlock))
+            if ((data.Curve.CurveType == IsdCurveType.Isd510AdvancedCamProfile && isdCurveType == IsdCurveType.Isd510AdvancedCamProfile) ||
+                (data.Curve.CurveType == IsdCurveType.Isd510AdvancedCamProfile && isdCurveType == IsdCurveType.Isd510AdvancedCamProfile))
             {
                 return false;
             }
 
 
             //Check if we want to convert from a single block cam to a multi block cam
-            if (data.Curve.CurveType == IsdCurveType.eIsdCurveCamAdvanced_SingleBlock)
+            if (data.Curve.CurveType == IsdCurveType.Isd510AdvancedCamProfile)
             {
-                if (isdCurveType == IsdCurveType.eIsdCurveCamAdvanced_MultiBlock)
+                if (isdCurveType == IsdCurveType.Isd510AdvancedCamProfile)
                 {
                     //Check every segment
                     Isd510AdvancedCamSpecificData camData = data as Isd510AdvancedCamSpecificData;
@@ -79,7 +79,7 @@ namespace Dorrevia.Toolbox.CurveEditor2.Elements
         /// </summary>
         public static Isd510AdvancedCamSpecificData Convert(CurveEditor2 editor, Isd510BasicCamSpecificData data, bool keepGuidePolys)
         {
-            AdvancedCamProfile profile = new AdvancedCamProfile(data.Curve.Filename, IsdCurveSubType.eIsdCurveSubType_None);
+            AdvancedCamProfile profile = new AdvancedCamProfile(data.Curve.Filename, IsdCurveSubType.Standard);
             profile.Name = data.Name;
 
             Isd510AdvancedCamSpecificData result = new Isd510AdvancedCamSpecificData(editor, data.RelatedCurve, profile);
@@ -151,7 +151,7 @@ namespace Dorrevia.Toolbox.CurveEditor2.Elements
         {
 
             AdvancedCamProfile curve;
-            AdvancedCamProfile profile = new AdvancedCamProfile(string.Empty, IsdCurveSubType.eIsdCurveSubType_None);
+            AdvancedCamProfile profile = new AdvancedCamProfile(string.Empty, IsdCurveSubType.Standard);
             LabelingCamProfile oldProfile = data.CamProfile;
 
             profile.Version = oldProfile.Version;
@@ -233,7 +233,7 @@ namespace Dorrevia.Toolbox.CurveEditor2.Elements
         /// </summary>
         public static Isd510BasicCamSpecificData Convert(CurveEditor2 editor, Isd510AdvancedCamSpecificData data)
         {
-            BasicCamProfile baseProfile = new BasicCamProfile(data.Curve.Filename, IsdCurveSubType.eIsdCurveSubType_None);
+            BasicCamProfile baseProfile = new BasicCamProfile(data.Curve.Filename, IsdCurveSubType.Standard);
             baseProfile.Name = data.Name;
 
             BasicCamProfile profile = baseProfile;

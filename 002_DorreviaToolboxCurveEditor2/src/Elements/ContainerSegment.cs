@@ -7,7 +7,6 @@ using System.Linq;
 using Chart2DLib;
 
 using Dorrevia.Toolbox.CurveEditor2.Elements.CamElements;
-using Dorrevia.Toolbox.CurveEditor2.UserControls;
 using Dorrevia.Toolbox.BusinessLogic.DriveControl.CAMControl.Segments;
 using Dorrevia.Toolbox.BusinessLogic.DriveControl.CAMControl;
 using Dorrevia.Toolbox.Util.ComponentModel;
@@ -170,7 +169,7 @@ namespace Dorrevia.Toolbox.CurveEditor2.Elements
                 // Only on an ICurve is a missing editor segment created from the drive segment;
                 // the node ids are read via Isd510EventSegment, so seg must be of that type here.
                 // Any other case leaves cSeg null and cSeg.Add throws.
-                if (cSeg == null && relatedCurve.CurveType == enumCurveType.ICurve)
+                if (cSeg == null && relatedCurve.CurveType == IsdCurveType.Isd510AdvancedCamProfile)
                 {
                     ushort precId = (seg as Isd510EventSegment).PrecedingNodeId;
                     ushort succId = (seg as Isd510EventSegment).SucceedingNodeId;

@@ -266,7 +266,7 @@ namespace Dorrevia.Toolbox.CurveEditor2.Elements
             // and most members will fail when they use it.
             switch (curve.CurveType)
             {
-                case IsdCurveType.CurveDds:
+                case IsdCurveType.Isd510AdvancedCamProfile:
                 {
                     m_curveData = new Isd510AdvancedCamSpecificData(editor, this, curve as AdvancedCamProfile);
                     (m_curveData as Isd510AdvancedCamSpecificData).Initialize();
@@ -275,7 +275,7 @@ namespace Dorrevia.Toolbox.CurveEditor2.Elements
                     this.Add(StaticManagement.GetManager(editor).project);
                     break;
                 }
-                case IsdCurveType.CurveBasic:
+                case IsdCurveType.Isd510BasicCamProfile:
                 {
                     m_curveData = new Isd510BasicCamSpecificData(editor, this, curve as BasicCamProfile);
                     (m_curveData as Isd510BasicCamSpecificData).Initialize();
@@ -295,7 +295,7 @@ namespace Dorrevia.Toolbox.CurveEditor2.Elements
 
                     break;
                 }
-                case IsdCurveType.CurveLabeling:
+                case IsdCurveType.Isd510LabelingCamProfile:
                 {
                     m_curveData = new Isd510LabelingCamSpecificData(editor, this, curve as LabelingCamProfile);
                     (m_curveData as Isd510LabelingCamSpecificData).Initialize();
@@ -321,14 +321,14 @@ namespace Dorrevia.Toolbox.CurveEditor2.Elements
 
             switch (curve.CurveType)
             {
-                case IsdCurveType.CurveDds:
+                case IsdCurveType.Isd510AdvancedCamProfile:
                 
                         m_curveData = new Isd510AdvancedCamSpecificData(null, this, curve as AdvancedCamProfile);
                         (m_curveData as Isd510AdvancedCamSpecificData).Initialize();
                         break;
                 
                 
-                case IsdCurveType.CurveBasic:
+                case IsdCurveType.Isd510BasicCamProfile:
                 
                         m_curveData = new Isd510BasicCamSpecificData(null, this, curve as BasicCamProfile);
                         (m_curveData as Isd510BasicCamSpecificData).Initialize();
@@ -341,7 +341,7 @@ namespace Dorrevia.Toolbox.CurveEditor2.Elements
                         break;
                 
                 
-                case IsdCurveType.CurveLabeling:
+                case IsdCurveType.Isd510LabelingCamProfile:
                 
                         m_curveData = new Isd510LabelingCamSpecificData(null, this, curve as LabelingCamProfile);
                         (m_curveData as Isd510LabelingCamSpecificData).Initialize();
@@ -361,7 +361,7 @@ namespace Dorrevia.Toolbox.CurveEditor2.Elements
             IsdCurveType curveType = editor.Device.GetCurveType();
             switch (curveType)
             {
-                case IsdCurveType.CurveDds:
+                case IsdCurveType.Isd510AdvancedCamProfile:
                     {
                         AdvancedCamProfile profile = new AdvancedCamProfile(string.Empty, IsdCurveSubType.Standard);
                         m_curveData = new Isd510AdvancedCamSpecificData(this.Editor, this, profile);
@@ -371,7 +371,7 @@ namespace Dorrevia.Toolbox.CurveEditor2.Elements
                         Name = "CAM_000";
                         break;
                     }
-                case IsdCurveType.CurveBasic:
+                case IsdCurveType.Isd510BasicCamProfile:
                     {
                         BasicCamProfile profile = new BasicCamProfile(string.Empty, IsdCurveSubType.Standard);
                         m_curveData = new Isd510BasicCamSpecificData(this.Editor, this, profile);
@@ -431,7 +431,7 @@ namespace Dorrevia.Toolbox.CurveEditor2.Elements
 
                     switch (value)
                     {
-                        case IsdCurveType.CurveDds:
+                        case IsdCurveType.Isd510AdvancedCamProfile:
                             // When the sanity check passes, the existing data is converted into
                             // the target type. Otherwise the curve is reset to an empty profile of
                             // that type, and its nodes and segments are discarded.
@@ -462,7 +462,7 @@ namespace Dorrevia.Toolbox.CurveEditor2.Elements
                                 (m_curveData as Isd510AdvancedCamSpecificData).Initialize();
                                 break;
                             }
-                        case IsdCurveType.CurveBasic:
+                        case IsdCurveType.Isd510BasicCamProfile:
                             if ((m_curveData != null) && (CamDataConverter.ConversionSanityCheck(m_curveData, value)))
                             {
                                 if (m_curveData is Isd510AdvancedCamSpecificData)
@@ -485,7 +485,7 @@ namespace Dorrevia.Toolbox.CurveEditor2.Elements
                                 (m_curveData as Isd510BasicCamSpecificData).Initialize();
                                 break;
                             }
-                        case IsdCurveType.CurveLabeling:
+                        case IsdCurveType.Isd510LabelingCamProfile:
                             if ((m_curveData != null) && (CamDataConverter.ConversionSanityCheck(m_curveData, value)))
                             {
                                 if (m_curveData is Isd510AdvancedCamSpecificData)
@@ -545,11 +545,11 @@ namespace Dorrevia.Toolbox.CurveEditor2.Elements
             {
                 switch (this.CurveType)
                 {
-                    case IsdCurveType.CurveDds:
+                    case IsdCurveType.Isd510AdvancedCamProfile:
                         return Isd510CamProfileType.Advanced;
-                    case IsdCurveType.CurveBasic:
+                    case IsdCurveType.Isd510BasicCamProfile:
                         return Isd510CamProfileType.Basic;
-                    case IsdCurveType.CurveLabeling:
+                    case IsdCurveType.Isd510LabelingCamProfile:
                         return Isd510CamProfileType.Labeling;
                     default:
                         return Isd510CamProfileType.None;
@@ -869,12 +869,11 @@ namespace Dorrevia.Toolbox.CurveEditor2.Elements
         {
             switch (CurveType)
             {
-                case IsdCurveType.CurveDds:
-                case IsdCurveType.CurveDdsUdu:
+                case IsdCurveType.Isd510AdvancedCamProfile:
                     CurveData.AddGuideNode(nodeName, nodeValue);
                     break;
 
-                case IsdCurveType.CurveBasic:
+                case IsdCurveType.Isd510BasicCamProfile:
                     {
                         // For basic curves, only data point elements are accepted. Any other
                         // GuideNode is dropped without an error.
@@ -1055,8 +1054,7 @@ namespace Dorrevia.Toolbox.CurveEditor2.Elements
         {
             switch (CurveType)
             {
-                case IsdCurveType.CurveDds:
-                case IsdCurveType.CurveDdsUdu:
+                case IsdCurveType.Isd510AdvancedCamProfile:
                     (CurveData as AdvancedCurveSpecificData).AddEventNode(nodeName, nodeValue);
                     break;
 
@@ -1073,8 +1071,7 @@ namespace Dorrevia.Toolbox.CurveEditor2.Elements
         {
             switch (CurveType)
             {
-                case IsdCurveType.CurveDds:
-                case IsdCurveType.CurveDdsUdu:
+                case IsdCurveType.Isd510AdvancedCamProfile:
                     {
                         AdvancedCurveSpecificData acsData = CurveData as AdvancedCurveSpecificData;
                         // An unknown name is ignored, and so is any curve type other than
@@ -1291,7 +1288,7 @@ namespace Dorrevia.Toolbox.CurveEditor2.Elements
         {
             switch (CurveType)
             {
-                case IsdCurveType.CurveDds:
+                case IsdCurveType.Isd510AdvancedCamProfile:
                     return (CurveData.Curve as AdvancedCamProfile).GetFreeExitId();
                 default:
                     throw new NotSupportedException();
@@ -1336,15 +1333,11 @@ namespace Dorrevia.Toolbox.CurveEditor2.Elements
         {
             switch (CurveType)
             {
-                case IsdCurveType.CurveDds:
+                case IsdCurveType.Isd510AdvancedCamProfile:
                     (CurveData as AdvancedCurveSpecificData).AddGuideSegment(segmentName, segmentValue);
                     break;
 
-                case IsdCurveType.CurveDdsUdu:
-                    (CurveData as AdvancedCurveSpecificData).AddGuideSegment(segmentName, segmentValue);
-                    break;
-
-                case IsdCurveType.CurveBasic:
+                case IsdCurveType.Isd510BasicCamProfile:
                     // For basic curves the segment is added straight to the data's list. A
                     // duplicate name throws from SortedList.
                     GuideSegmentList.Add(segmentName, segmentValue);
@@ -1505,11 +1498,7 @@ namespace Dorrevia.Toolbox.CurveEditor2.Elements
         {
             switch (CurveType)
             {
-                case IsdCurveType.CurveDds:
-                    (CurveData as AdvancedCurveSpecificData).AddTimeSegment(segmentName, segmentValue);
-                    break;
-
-                case IsdCurveType.CurveDdsUdu:
+                case IsdCurveType.Isd510AdvancedCamProfile:
                     (CurveData as AdvancedCurveSpecificData).AddTimeSegment(segmentName, segmentValue);
                     break;
 
@@ -1526,11 +1515,7 @@ namespace Dorrevia.Toolbox.CurveEditor2.Elements
         {
             switch (CurveType)
             {
-                case IsdCurveType.CurveDds:
-                    (CurveData as AdvancedCurveSpecificData).RemoveTimeSegment(segmentName);
-                    break;
-
-                case IsdCurveType.CurveDdsUdu:
+                case IsdCurveType.Isd510AdvancedCamProfile:
                     (CurveData as AdvancedCurveSpecificData).RemoveTimeSegment(segmentName);
                     break;
 
@@ -1691,7 +1676,7 @@ namespace Dorrevia.Toolbox.CurveEditor2.Elements
         {
             switch (CurveType)
             {
-                case IsdCurveType.CurveLabeling:
+                case IsdCurveType.Isd510LabelingCamProfile:
                     (CurveData as Isd510LabelingCamSpecificData).AddBlock(blockName, block);
                     break;
 
@@ -1922,7 +1907,7 @@ namespace Dorrevia.Toolbox.CurveEditor2.Elements
         {
             // Advanced curves return the name unchanged, without trimming, truncation or any
             // uniqueness check. Only empty input falls back to the default.
-            if (CurveType == IsdCurveType.CurveDds)
+            if (CurveType == IsdCurveType.Isd510AdvancedCamProfile)
             {
                 if (string.IsNullOrEmpty(name))
                 {

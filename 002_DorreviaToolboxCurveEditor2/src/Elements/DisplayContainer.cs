@@ -26,7 +26,7 @@ namespace Dorrevia.Toolbox.CurveEditor2.Elements
             
                 // The profile must be an IsdCurve, or the cast throws. The cached UDU speed is
                 // filled only for UDU curves. Otherwise it stays 0 until EncoderSpeedUdus is set.
-                if (((IsdCurve)profile).CurveSubType == IsdCurveSubType.UDU)
+                if (((IsdCurve)profile).CurveSubType == IsdCurveSubType.Udu)
                 {
                     this.m_EncoderSpeedUdu = Helper.ConvertRpmToUdus(this.EncoderSpeedRpm, this.m_CamProfile.UduMasterFactor.GMin, this.m_CamProfile.UduMasterFactor.GMax);
                 }           
@@ -59,9 +59,9 @@ namespace Dorrevia.Toolbox.CurveEditor2.Elements
                 // Any subtype other than UDU is shown in rpm.
                 switch (((IsdCurve)m_CamProfile).CurveSubType)
                 {
-                    case IsdCurveSubType.RPM:
+                    case IsdCurveSubType.Standard:
                         return EncoderSpeedRpm;
-                    case IsdCurveSubType.UDU:
+                    case IsdCurveSubType.Udu:
                         return EncoderSpeedUdus;
                     default:
                         return EncoderSpeedRpm;
@@ -71,10 +71,10 @@ namespace Dorrevia.Toolbox.CurveEditor2.Elements
             {
                 switch (((IsdCurve)m_CamProfile).CurveSubType)
                 {
-                    case IsdCurveSubType.RPM:
+                    case IsdCurveSubType.Standard:
                         EncoderSpeedRpm = value;
                         break;
-                    case IsdCurveSubType.UDU:
+                    case IsdCurveSubType.Udu:
                         EncoderSpeedUdus = value;
                         break;
                     default:
@@ -98,9 +98,9 @@ namespace Dorrevia.Toolbox.CurveEditor2.Elements
             {
                 switch (((IsdCurve)m_CamProfile).CurveSubType)
                 {
-                    case IsdCurveSubType.RPM:
+                    case IsdCurveSubType.Standard:
                         return MaxEncoderSpeedRpm;
-                    case IsdCurveSubType.UDU:
+                    case IsdCurveSubType.Udu:
                         return MaxEncoderSpeedUdus;
                     default:
                         return MaxEncoderSpeedRpm;
@@ -110,10 +110,10 @@ namespace Dorrevia.Toolbox.CurveEditor2.Elements
             {
                 switch (((IsdCurve)m_CamProfile).CurveSubType)
                 {
-                    case IsdCurveSubType.RPM:
+                    case IsdCurveSubType.Standard:
                         MaxEncoderSpeedRpm = value;
                         break;
-                    case IsdCurveSubType.UDU:
+                    case IsdCurveSubType.Udu:
                         MaxEncoderSpeedUdus =  value;
                         break;
                     default:

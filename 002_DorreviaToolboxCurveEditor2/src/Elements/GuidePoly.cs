@@ -111,7 +111,7 @@ namespace Dorrevia.Toolbox.CurveEditor2.Elements
         [Category("\u200B\u200B\u200BParameters")]
         [DisplayName("Type")]
         [Description("Defines if the segment is executed at an absolute slave position or if the segment is executed relative to the previous position.")]
-        [DefaultValue(PolyType.Relative)]
+        [DefaultValue(PolyType.relative)]
         [Browsable(true)]
         [PropertyOrderAttribute(4)]
         public PolyType Type
@@ -123,7 +123,7 @@ namespace Dorrevia.Toolbox.CurveEditor2.Elements
                 // A relative segment takes its start from the previous position, so any explicit
                 // start is cleared. In revolution units that clearing also turns off
                 // StartPosSpecified.
-                if (value == PolyType.Relative)
+                if (value == PolyType.relative)
                     StartPos = null;
             }
         }
@@ -163,7 +163,7 @@ namespace Dorrevia.Toolbox.CurveEditor2.Elements
                     if (value != null)
                     {
                         (ToolboxGuidePoly as Dorrevia.Toolbox.BusinessLogic.DriveControl.CAMControl.Segments.GuidePoly).StartPositionRev = (double)value;
-                        if (Type == PolyType.Relative)
+                        if (Type == PolyType.relative)
                             (ToolboxGuidePoly as Dorrevia.Toolbox.BusinessLogic.DriveControl.CAMControl.Segments.GuidePoly).StartPosSpecified = true;
                     }
                     else
@@ -171,7 +171,7 @@ namespace Dorrevia.Toolbox.CurveEditor2.Elements
                         // Clearing the start resets the stored value to 0. Only a relative segment
                         // also drops the specified flag, so an absolute segment keeps its start
                         // and it becomes 0.
-                        if (Type == PolyType.Relative)
+                        if (Type == PolyType.relative)
                         {
                             (ToolboxGuidePoly as Dorrevia.Toolbox.BusinessLogic.DriveControl.CAMControl.Segments.GuidePoly).StartPositionRev = 0.0;
                             (ToolboxGuidePoly as Dorrevia.Toolbox.BusinessLogic.DriveControl.CAMControl.Segments.GuidePoly).StartPosSpecified = false;
@@ -215,12 +215,12 @@ namespace Dorrevia.Toolbox.CurveEditor2.Elements
                     if (value != null)
                     {
                         (ToolboxGuidePoly as Dorrevia.Toolbox.BusinessLogic.DriveControl.CAMControl.Segments.GuidePoly).StartPositionUdu = (int)value;
-                        if (Type == PolyType.Relative)
+                        if (Type == PolyType.relative)
                             (ToolboxGuidePoly as Dorrevia.Toolbox.BusinessLogic.DriveControl.CAMControl.Segments.GuidePoly).StartPosSpecified = true;
                     }
                     else
                     {
-                        if (Type == PolyType.Relative)
+                        if (Type == PolyType.relative)
                         {
                             (ToolboxGuidePoly as Dorrevia.Toolbox.BusinessLogic.DriveControl.CAMControl.Segments.GuidePoly).StartPositionUdu = (int)0;
                             (ToolboxGuidePoly as Dorrevia.Toolbox.BusinessLogic.DriveControl.CAMControl.Segments.GuidePoly).StartPosSpecified = false;
@@ -395,13 +395,13 @@ namespace Dorrevia.Toolbox.CurveEditor2.Elements
             {
                 // Only ISD510 stores acceleration in the drive segment. Other curve types keep it
                 // in the local fields, which are kept only in this object.
-                if (RelatedCurve.CurveType == IsdCurveType.ISD510)
+                if (RelatedCurve.CurveType == IsdCurveType.Isd510AdvancedCamProfile)
                     return (ToolboxGuidePoly as Dorrevia.Toolbox.BusinessLogic.DriveControl.CAMControl.Segments.GuidePoly).StartAcc;
                 return this.startAcceleration;
             }
             set
             {
-                if (RelatedCurve.CurveType == IsdCurveType.ISD510)
+                if (RelatedCurve.CurveType == IsdCurveType.Isd510AdvancedCamProfile)
                     (ToolboxGuidePoly as Dorrevia.Toolbox.BusinessLogic.DriveControl.CAMControl.Segments.GuidePoly).StartAcc = (double)value;
                 else
                     this.startAcceleration = value;
@@ -419,13 +419,13 @@ namespace Dorrevia.Toolbox.CurveEditor2.Elements
         {
             get
             {
-                if (RelatedCurve.CurveType == IsdCurveType.ISD510)
+                if (RelatedCurve.CurveType == IsdCurveType.Isd510AdvancedCamProfile)
                     return (ToolboxGuidePoly as Dorrevia.Toolbox.BusinessLogic.DriveControl.CAMControl.Segments.GuidePoly).EndAcc;
                 return this.endAcceleration;
             }
             set
             {
-                if (RelatedCurve.CurveType == IsdCurveType.ISD510)
+                if (RelatedCurve.CurveType == IsdCurveType.Isd510AdvancedCamProfile)
                     (ToolboxGuidePoly as Dorrevia.Toolbox.BusinessLogic.DriveControl.CAMControl.Segments.GuidePoly).EndAcc = (double)value;
                 else
                     this.endAcceleration = value;
@@ -447,7 +447,7 @@ namespace Dorrevia.Toolbox.CurveEditor2.Elements
             {
                 // On curves other than ISD510, velocity belongs to the neighbouring node. This is
                 // how connected segments share one value at the node they have in common.
-                if (RelatedCurve.CurveType == IsdCurveType.ISD510)
+                if (RelatedCurve.CurveType == IsdCurveType.Isd510AdvancedCamProfile)
                     return (ToolboxGuidePoly as Dorrevia.Toolbox.BusinessLogic.DriveControl.CAMControl.Segments.GuidePoly).StartVel;
                 return PrecedingNode.Speed;
             }
@@ -456,10 +456,10 @@ namespace Dorrevia.Toolbox.CurveEditor2.Elements
 
                 switch (RelatedCurve.CurveType)
                 {
-                    case IsdCurveType.ISD510:
+                    case IsdCurveType.Isd510AdvancedCamProfile:
                         (ToolboxGuidePoly as Dorrevia.Toolbox.BusinessLogic.DriveControl.CAMControl.Segments.GuidePoly).StartVel = (double)value;
                         break;
-                    case IsdCurveType.ISD511:
+                    case IsdCurveType.Isd510BasicCamProfile:
                         // On ISD511 curves, setting the velocity has no effect.
                         break;
                     default:
@@ -481,7 +481,7 @@ namespace Dorrevia.Toolbox.CurveEditor2.Elements
         {
             get
             {
-                if (RelatedCurve.CurveType == IsdCurveType.ISD510)
+                if (RelatedCurve.CurveType == IsdCurveType.Isd510AdvancedCamProfile)
                     return (ToolboxGuidePoly as Dorrevia.Toolbox.BusinessLogic.DriveControl.CAMControl.Segments.GuidePoly).EndVel;
                 return SucceedingNode.Speed;
             }
@@ -489,10 +489,10 @@ namespace Dorrevia.Toolbox.CurveEditor2.Elements
             {
                 switch (RelatedCurve.CurveType)
                 {
-                    case IsdCurveType.ISD510:
+                    case IsdCurveType.Isd510AdvancedCamProfile:
                         (ToolboxGuidePoly as Dorrevia.Toolbox.BusinessLogic.DriveControl.CAMControl.Segments.GuidePoly).EndVel = (double)value;
                         break;
-                    case IsdCurveType.ISD511:
+                    case IsdCurveType.Isd510BasicCamProfile:
                         break;
                     default:
                         SucceedingNode.Speed = (double)value;
@@ -578,7 +578,7 @@ namespace Dorrevia.Toolbox.CurveEditor2.Elements
             }
 
             // set guidePoly coefficients
-            if (RelatedCurve.CurveType == IsdCurveType.ISD410)
+            if (RelatedCurve.CurveType == IsdCurveType.Isd410Curve)
             {
                 ToolboxGuidePoly.SetCoefficients(this.coefficients);
             }

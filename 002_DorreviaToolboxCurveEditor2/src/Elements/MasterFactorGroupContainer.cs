@@ -69,11 +69,11 @@ namespace Dorrevia.Toolbox.CurveEditor2.Elements
             {
                 // The flag only has meaning for basic CAM profiles. Other subtypes always read
                 // false, and setting it on them is ignored.
-                return (((IsdCurve)m_CamProfile).CurveSubType == IsdCurveSubType.BasicCAMProfile ? m_EnableUDUModuloRange : false);
+                return (((IsdCurve)m_CamProfile).CurveSubType == IsdCurveSubType.Udu ? m_EnableUDUModuloRange : false);
             }
             set
             {
-                if (((IsdCurve)m_CamProfile).CurveSubType == IsdCurveSubType.BasicCAMProfile)
+                if (((IsdCurve)m_CamProfile).CurveSubType == IsdCurveSubType.Udu)
                 {
                     // The flag is held in this container, not in the profile, so its starting
                     // value is false whatever MMin and MMax are already stored.
@@ -131,7 +131,7 @@ namespace Dorrevia.Toolbox.CurveEditor2.Elements
 
         public override string ToString()
         {
-            return (((IsdCurve)m_CamProfile).CurveSubType == IsdCurveSubType.BasicCAMProfile ? string.Empty : "[will not be exported]");
+            return (((IsdCurve)m_CamProfile).CurveSubType == IsdCurveSubType.Udu ? string.Empty : "[will not be exported]");
         }
 
 
@@ -174,11 +174,11 @@ namespace Dorrevia.Toolbox.CurveEditor2.Elements
             {
                 get
                 {
-                    return ((IsdCurve)m_CamProfile).CurveSubType == IsdCurveSubType.BasicCAMProfile ? m_CamProfile.UduMasterFactor.GMin : null;
+                    return ((IsdCurve)m_CamProfile).CurveSubType == IsdCurveSubType.Udu ? m_CamProfile.UduMasterFactor.GMin : null;
                 }
                 set
                 {
-                    if (value != null && ((IsdCurve)m_CamProfile).CurveSubType == IsdCurveSubType.BasicCAMProfile)
+                    if (value != null && ((IsdCurve)m_CamProfile).CurveSubType == IsdCurveSubType.Udu)
                     {
                         // While the modulo range is active, Gmin may not rise above MMin.
                         // Otherwise the modulo range would leave the guide range.
@@ -207,11 +207,11 @@ namespace Dorrevia.Toolbox.CurveEditor2.Elements
             {
                 get
                 {
-                    return ((IsdCurve)m_CamProfile).CurveSubType == IsdCurveSubType.BasicCAMProfile ? m_CamProfile.UduMasterFactor.GMax : null;
+                    return ((IsdCurve)m_CamProfile).CurveSubType == IsdCurveSubType.Udu ? m_CamProfile.UduMasterFactor.GMax : null;
                 }
                 set
                 {
-                    if (value != null && ((IsdCurve)m_CamProfile).CurveSubType == IsdCurveSubType.BasicCAMProfile)
+                    if (value != null && ((IsdCurve)m_CamProfile).CurveSubType == IsdCurveSubType.Udu)
                     {
                         // While the modulo range is active, Gmax may not fall below MMax.
                         if (m_Data.RelatedCurve.IsUDUModActive && value! < m_CamProfile.UduMasterFactor.MMax) return;
@@ -280,11 +280,11 @@ namespace Dorrevia.Toolbox.CurveEditor2.Elements
             {
                 get
                 {
-                    return ((IsdCurve)m_CamProfile).CurveSubType == IsdCurveSubType.BasicCAMProfile ? m_CamProfile.UduMasterFactor.MMin : null;
+                    return ((IsdCurve)m_CamProfile).CurveSubType == IsdCurveSubType.Udu ? m_CamProfile.UduMasterFactor.MMin : null;
                 }
                 set
                 {
-                    if (value != null && ((IsdCurve)m_CamProfile).CurveSubType == IsdCurveSubType.BasicCAMProfile)
+                    if (value != null && ((IsdCurve)m_CamProfile).CurveSubType == IsdCurveSubType.Udu)
                     {
                         // Mmin must lie within the guide range and may not be above Mmax. Rejected
                         // values return without any change or event.
@@ -311,11 +311,11 @@ namespace Dorrevia.Toolbox.CurveEditor2.Elements
             {
                 get 
                 {
-                    return ((IsdCurve)m_CamProfile).CurveSubType == IsdCurveSubType.BasicCAMProfile ? m_CamProfile.UduMasterFactor.MMax : null;
+                    return ((IsdCurve)m_CamProfile).CurveSubType == IsdCurveSubType.Udu ? m_CamProfile.UduMasterFactor.MMax : null;
                 }
                 set
                 {
-                    if (value != null && ((IsdCurve)m_CamProfile).CurveSubType == IsdCurveSubType.BasicCAMProfile)
+                    if (value != null && ((IsdCurve)m_CamProfile).CurveSubType == IsdCurveSubType.Udu)
                     {
                         // Mmax must lie within the guide range and may not be below Mmin.
                         if (value! < m_CamProfile.UduMasterFactor.GMin || (value! > m_CamProfile.UduMasterFactor.GMax) || (value! < Mmin)) return;

@@ -5,7 +5,6 @@ using System.Windows;
 using Chart2DLib;
 using Dorrevia.Toolbox.BusinessLogic.DriveControl.CAMControl.Segments;
 using Dorrevia.Toolbox.BusinessLogic.DriveControl.SynchronizedMotion;
-using Dorrevia.Toolbox.Unit.Converter;
 using Dorrevia.Toolbox.Util.ComponentModel;
 using ToolboxMoveDistanceSegment = Dorrevia.Toolbox.BusinessLogic.DriveControl.CAMControl.Segments.MoveDistanceSegment;
 

@@ -6,7 +6,6 @@ using Chart2DLib;
 using Dorrevia.Toolbox.BusinessLogic.DriveControl.CAMControl;
 using Dorrevia.Toolbox.BusinessLogic.DriveControl.CAMControl.Segments;
 using Dorrevia.Toolbox.BusinessLogic.DriveControl.SynchronizedMotion;
-using Dorrevia.Toolbox.Unit.Converter;
 using Dorrevia.Toolbox.Util.ComponentModel;
 
 namespace Dorrevia.Toolbox.CurveEditor2.Elements

@@ -6,15 +6,12 @@ using System.Windows.Forms;
 using System.Windows.Forms.DataVisualization.Charting;
 using Dorrevia.Toolbox.BusinessLogic;
 using Dorrevia.Toolbox.BusinessLogic.TraceControl;
-using Dorrevia.Toolbox.LanguageSupport;
 using Dorrevia.Toolbox.ScopePrototype;
 
 namespace Dorrevia.Toolbox.MultiDeviceScope
 {
     public partial class MultiDeviceScope : ScopeSubtoolBase, IOdeValueChangedEventListener
     {
-        private bool m_timeSync;
-
         private void LoadTraceSettings(TraceData data, TraceSettings traceSettings)
         {
             if (data == null || traceSettings == null)
@@ -141,6 +138,8 @@ namespace Dorrevia.Toolbox.MultiDeviceScope
                 m_slopeSeparate = TriggerSlope.Rising;
                 btn_slopeSeparate.Image = ScopePrototype.Properties.Resources.slope_rising;
             }
+            // The saved settings read the slope from the button's Tag.
+            btn_slopeSeparate.Tag = m_slopeSeparate == TriggerSlope.Rising;
         }
 
         /// <summary>
@@ -158,6 +157,7 @@ namespace Dorrevia.Toolbox.MultiDeviceScope
                 m_slopeSingle = TriggerSlope.Rising;
                 btn_slopeSingleEvent.Image = ScopePrototype.Properties.Resources.slope_rising;
             }
+            btn_slopeSingleEvent.Tag = m_slopeSingle == TriggerSlope.Rising;
         }
 
         #region Event Handler
@@ -414,7 +414,7 @@ namespace Dorrevia.Toolbox.MultiDeviceScope
             this.toolTip1.SetToolTip(this.tb_resolution, this.Frequency.ToString() + " Hz");
         }
 
-        protected override bool ProcessCmdKey(ref Message msg, Keys keyData)
+        protected override bool ProcessCmdKey(ref System.Windows.Forms.Message msg, Keys keyData)
         {
             // The data is aggregated on every command key, not only on the shortcuts handled
             // below.

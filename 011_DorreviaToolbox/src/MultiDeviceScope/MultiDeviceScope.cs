@@ -6,7 +6,6 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Windows.Forms;
 using System.Windows.Forms.DataVisualization.Charting;
-using Dorrevia.Toolbox.BusinessLogic.Extensions;
 using Dorrevia.Toolbox;
 using System.Threading;
 

@@ -76,40 +76,15 @@ namespace Dorrevia.Toolbox.ScopePrototype
 
 
 		/// <summary>
-		/// Scope allows up to 16 windows, while Multi-Device Scope allows only one even though it
-		/// is marked as allowing multiple instances.
+		/// Scope allows up to 16 windows, while Multi-Device Scope allows only one.
 		/// </summary>
 		private static readonly FormExtensionType[] scopeExtensionTypes = new FormExtensionType[]
 		{	
-			new FormExtensionType
-			{
-				Name = "Scope",
-				DisplayName = "Scope",
-				DefaultShortcutKeys = Keys.Shift | Keys.Control | Keys.S,
-				Image = ScopeSubtoolResources.scope.ToBitmap(),
-				RuntimeType = typeof(ScopePrototypeSubtool),
-				AllowMultipleInstances = true,
-				InstantiationMaximum = 16,
-				InstantiationPriority = FormExtensionType.ExtensionPriority.Default,
-				UseToolStrip = true,
-				ShownByDefault = false,
-				CanIgnorePanel = false
-			},
+			new FormExtensionType(typeof(ScopePrototypeSubtool), enumExtensionClass.trace, "Scope", "Scope",
+				16, true, true, (enumDeviceType[])Enum.GetValues(typeof(enumDeviceType)), new ushort[0]),
 			
-			new FormExtensionType
-			{
-				Name = "MultiDeviceScope",
-				DisplayName = "Multi-Device Scope",
-				DefaultShortcutKeys = Keys.Control | Keys.F9,
-				Image = ScopeSubtoolResources.MultiDeviceScope.ToBitmap(),
-				RuntimeType = typeof(Dorrevia.Toolbox.MultiDeviceScope.MultiDeviceScope),
-				AllowMultipleInstances = true,
-				InstantiationMaximum = 1,
-				InstantiationPriority = FormExtensionType.ExtensionPriority.Default,
-				UseToolStrip = true,
-				ShownByDefault = false,
-				CanIgnorePanel = false
-			}
+			new FormExtensionType(typeof(Dorrevia.Toolbox.MultiDeviceScope.MultiDeviceScope), enumExtensionClass.trace, "MultiDeviceScope", "Multi-Device Scope",
+				1, true, true, (enumDeviceType[])Enum.GetValues(typeof(enumDeviceType)), new ushort[0])
 
 		};
 

@@ -196,7 +196,7 @@ namespace Dorrevia.Toolbox.ScopePrototype {
         /// <param name="applicationTypeCode">The application type code.</param>
         /// <returns></returns>
         private Device AddDevice(byte id, ushort majorFirmwareVersion, ushort minorFirmwareVersion, ushort applicationTypeCode) {
-            FirmwareVersion firmware = new FirmwareVersion(majorFirmwareVersion, minorFirmwareVersion, patchVersion: 0) {
+            FirmwareVersion firmware = new FirmwareVersion(majorFirmwareVersion, minorFirmwareVersion, 0) {
                 ApplicationTypeCode = applicationTypeCode
             };
             // Product family 15 uses the generic firmware file. Other families use a file named

@@ -2345,7 +2345,7 @@ namespace Dorrevia.Toolbox.ScopePrototype
 
             if (e.Index != -1 && (e.State & DrawItemState.Focus) == DrawItemState.Focus && cb_triggerSignal.DroppedDown)
             {
-                var pos = cb_triggerSignal.PointToClient(Cursor.Position);
+                var pos = cb_triggerSignal.PointToClient(System.Windows.Forms.Cursor.Position);
                 toolTip1.Show(visLongName, cb_triggerSignal, e.Bounds.Right, pos.Y);
             }
 
@@ -3807,7 +3807,7 @@ namespace Dorrevia.Toolbox.ScopePrototype
         /// zero and aligns signals, Right only centres zero, and both buttons do a plain rescale.
         /// The key is still passed on to the base class.
         /// </summary>
-        protected override bool ProcessCmdKey(ref Message msg, Keys keyData)
+        protected override bool ProcessCmdKey(ref System.Windows.Forms.Message msg, Keys keyData)
         {
             if (m_lastData != null)
             {

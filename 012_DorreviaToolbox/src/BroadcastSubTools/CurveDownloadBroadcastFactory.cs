@@ -1,11 +1,6 @@
 using System.Collections.Generic;
 using System;
-using Dorrevia.Toolbox.MarathonTool.PIDWindups;
 using Dorrevia.Toolbox.BusinessLogic;
-using Dorrevia.Toolbox.Automations;
-using Dorrevia.Toolbox.Automations.CmdHandlers;
-using Dorrevia.Toolbox.MarathonTool.PIDControllers;
-using Dorrevia.Toolbox.MarathonTool.PIDDiagnostics;
 
 namespace Dorrevia.Toolbox.BroadcastSubTools
 {

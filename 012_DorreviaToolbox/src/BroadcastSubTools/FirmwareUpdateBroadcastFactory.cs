@@ -1,6 +1,4 @@
 using Dorrevia.Toolbox.BusinessLogic;
-using Dorrevia.Toolbox.IO;
-using Dorrevia.Toolbox.SubTool;
 using System;
 using System.Runtime.Remoting.Contexts;
 

@@ -6,16 +6,9 @@ using System.Drawing;
 using System.Windows.Forms;
 using Dorrevia.Toolbox.BusinessLogic;
 using Dorrevia.Toolbox.BusinessLogic.DeviceImplementation;
-using Dorrevia.Toolbox.BusinessLogic.PacketTypes;
-using Dorrevia.Toolbox.Configuration;
-using Dorrevia.Toolbox.CurveWork;
-using Dorrevia.Toolbox.CurveWork.TemplateCurves;
 using Dorrevia.Toolbox.Util;
 using Dorrevia.Toolbox.ExtensionSet1;
-using Dorrevia.Toolbox.ExtensionSet2;
-using ParamID = Dorrevia.Toolbox.ApplicationParameter.ParamID;
 using Dorrevia.Toolbox.ToolboxHelp;
-using Dorrevia.Toolbox.Interface;
 using Dorrevia.Toolbox.BusinessLogic.GuideValueProviders;
 #pragma warning disable 0108
 

@@ -129,6 +129,13 @@ namespace Dorrevia.Toolbox.BusinessLogic
                                 successfullyConnected = false;
                             }
                             break;
+                        case enumBusType.CanBus:
+                            if (CanBusManagerWorker.Instance != null)
+                            {
+                                m_currentBusWorker = CanBusManagerWorker.Instance;
+                                successfullyConnected = true;
+                            }
+                            break;
                         case enumBusType.ProfiNetBus:
                             try
                             {
@@ -480,6 +487,17 @@ namespace Dorrevia.Toolbox.BusinessLogic
                 StandardOutput.WriteLine(OutputWindow.OutputType.Warning, LoggingLevel.MediumLevel, "Please make sure that WinPCAP is installed on the system.");
             }
 
+            try
+            {
+                CanBusManagerWorker.Instance = new CanBusManagerWorker();
+            }
+            catch (Exception ex)
+            {
+                StandardOutput.WriteLine(OutputWindow.OutputType.Error, LoggingLevel.MediumLevel, "Could not load the CAN bus interface drivers.");
+                Thread.Sleep(5);
+                StandardOutput.WriteLine(OutputWindow.OutputType.Error, LoggingLevel.MediumLevel, "Error message: {0}", ex.Message);
+            }
+
             bool connectionState = false;
 
             try
@@ -490,7 +508,7 @@ namespace Dorrevia.Toolbox.BusinessLogic
                 // Dispose writes the same layout back.
                 enumBusType busType = (enumBusType)(Toolbox.Properties.Settings.Default.DefaultFieldbus & 0x7fff);
 
-                if (busType == enumBusType.Unknown)
+                if (busType == enumBusType.None)
                 {
                     connectionState = false;
                 }
@@ -1668,7 +1686,7 @@ namespace Dorrevia.Toolbox.BusinessLogic
                     if (networkId.IndexOf("{") > 0)
                     {
                         networkId = networkId.Substring(networkId.IndexOf("{"));
-                        var results = NetworkInterface.GetAllNetworkInterfaces().Where(n => n.Id.Equals(networkId));
+                        var results = NetworkInterface.GetAllNetworkInterfaces().Where(n => n.Id.Equals(networkId) || ("{" + n.Id + "}").Equals(networkId));
                         // Exactly one match is required, so zero or duplicate matches give null.
                         if (results.Count() == 1)
                         {
@@ -1724,7 +1742,7 @@ namespace Dorrevia.Toolbox.BusinessLogic
                 /// <param name="nodeId"> The device node id to start.</param>
                 public override void StartRemoteNode(byte nodeId)
                 {
-                    DDEtherCatInterface.EnterNmtState(nodeId, NmtState.OPERATIONAL);
+                    DDEtherCatInterface.EnterNmtState(nodeId, NmtState.Operational);
                 }
 
                 /// <summary>
@@ -1733,7 +1751,7 @@ namespace Dorrevia.Toolbox.BusinessLogic
                 /// <param name="nodeId"> The device node id to enter into the Pre Operational state.</param>
                 public override void EnterPreOperational(byte nodeId)
                 {
-                    DDEtherCatInterface.EnterNmtState(nodeId, NmtState.PREOPERATIONAL);
+                    DDEtherCatInterface.EnterNmtState(nodeId, NmtState.PreOperational);
                 }
 
                 /// <summary>
@@ -1742,7 +1760,7 @@ namespace Dorrevia.Toolbox.BusinessLogic
                 /// <param name="nodeId"> The device node id to enter into the Safe Operational state.</param>
                 public void EnterSafeOperational(byte nodeId)
                 {
-                    DDEtherCatInterface.EnterNmtState(nodeId, NmtState.SAFEOPERATIONAL);
+                    DDEtherCatInterface.EnterNmtState(nodeId, NmtState.SafeOperational);
                 }
 
                 /// <summary>
@@ -1755,9 +1773,9 @@ namespace Dorrevia.Toolbox.BusinessLogic
                     // INIT → PREOP → SAFEOP → OP. A slow first step leaves less time for the later
                     // ones. Each step is only attempted if time remains after the previous one.
                     int timeout = 1500;
-                    DDEtherCatInterface.EnterNmtState(nodeId, NmtState.INIT);
+                    DDEtherCatInterface.EnterNmtState(nodeId, NmtState.Initialisation);
                     
-                    while (DDEtherCatInterface.GetNmtState(nodeId) != NmtState.INIT && timeout >= 0)
+                    while (DDEtherCatInterface.GetNmtState(nodeId) != NmtState.Initialisation && timeout >= 0)
                     {
                         System.Threading.Thread.Sleep(1);
                         timeout--;
@@ -1765,9 +1783,9 @@ namespace Dorrevia.Toolbox.BusinessLogic
 
                     if (timeout > 0)
                     {
-                        DDEtherCatInterface.EnterNmtState(nodeId, NmtState.PREOPERATIONAL);
+                        DDEtherCatInterface.EnterNmtState(nodeId, NmtState.PreOperational);
 
-                        while (DDEtherCatInterface.GetNmtState(nodeId) != NmtState.PREOPERATIONAL && timeout >= 0)
+                        while (DDEtherCatInterface.GetNmtState(nodeId) != NmtState.PreOperational && timeout >= 0)
                         {
                             System.Threading.Thread.Sleep(1);
                             timeout--;
@@ -1776,9 +1794,9 @@ namespace Dorrevia.Toolbox.BusinessLogic
                         if (timeout > 0)
                         {
 
-                            DDEtherCatInterface.EnterNmtState(nodeId, NmtState.SAFEOPERATIONAL);
+                            DDEtherCatInterface.EnterNmtState(nodeId, NmtState.SafeOperational);
 
-                            while (DDEtherCatInterface.GetNmtState(nodeId) != NmtState.SAFEOPERATIONAL && timeout >= 0)
+                            while (DDEtherCatInterface.GetNmtState(nodeId) != NmtState.SafeOperational && timeout >= 0)
                             {
                                 System.Threading.Thread.Sleep(1);
                                 timeout--;
@@ -1786,9 +1804,9 @@ namespace Dorrevia.Toolbox.BusinessLogic
 
                             if (timeout > 0)
                             {
-                                DDEtherCatInterface.EnterNmtState(nodeId, NmtState.OPERATIONAL);
+                                DDEtherCatInterface.EnterNmtState(nodeId, NmtState.Operational);
 
-                                while (DDEtherCatInterface.GetNmtState(nodeId) != NmtState.OPERATIONAL && timeout >= 0)
+                                while (DDEtherCatInterface.GetNmtState(nodeId) != NmtState.Operational && timeout >= 0)
                                 {
                                     System.Threading.Thread.Sleep(1);
                                     timeout--;
@@ -1879,7 +1897,7 @@ namespace Dorrevia.Toolbox.BusinessLogic
                     {
                         if (m_createdBuses.ContainsKey(key))
                         {
-                            if (m_createdBuses[key].IsDisposed)
+                            if (m_createdBuses[key].Disposed)
                             {
                                 m_createdBuses.Remove(key);
                             }
@@ -3400,7 +3418,7 @@ namespace Dorrevia.Toolbox.BusinessLogic
                     if (networkId.IndexOf("{") > 0)
                     {
                         networkId = networkId.Substring(networkId.IndexOf("{"));
-                        var results = System.Net.NetworkInformation.NetworkInterface.GetAllNetworkInterfaces().Where(n => n.Id.Equals(networkId));
+                        var results = System.Net.NetworkInformation.NetworkInterface.GetAllNetworkInterfaces().Where(n => n.Id.Equals(networkId) || ("{" + n.Id + "}").Equals(networkId));
                         if (results.Count() == 1)
                         {
                             //Check, if the not-null interface is returned.
@@ -3836,11 +3854,11 @@ namespace Dorrevia.Toolbox.BusinessLogic
                                 return false;
                             }
                         }
-                        ipAddressBytes = ipAddressBytes.Reverse().ToArray();
+                        ipAddressBytes = ipAddressBytes.AsEnumerable().Reverse().ToArray();
                         uint nodeIPAddress = BitConverter.ToUInt32(ipAddressBytes, 0);
-                        ipPLCAddressBytes = ipPLCAddressBytes.Reverse().ToArray();
+                        ipPLCAddressBytes = ipPLCAddressBytes.AsEnumerable().Reverse().ToArray();
                         uint devIPSubnet = BitConverter.ToUInt32(ipPLCAddressBytes, 0);
-                        subnetMaskBytes = subnetMaskBytes.Reverse().ToArray();
+                        subnetMaskBytes = subnetMaskBytes.AsEnumerable().Reverse().ToArray();
                         uint subNetMask = BitConverter.ToUInt32(subnetMaskBytes, 0);
                         stackInstance.NodeIpAddress = nodeIPAddress;
                         stackInstance.DeviceIpSubnet = devIPSubnet;
@@ -4093,6 +4111,12 @@ namespace Dorrevia.Toolbox.BusinessLogic
                 internal static bool CheckForWPcap()
                 {
                     // Search for WPcap.dll from System32 and from System32/Npcap (Npcap backwards compatibility mode)
+                    // Off Windows there is no System32 and no WinPcap: the stack's own packet access counts,
+                    // that is whether it offers any network adapter.
+                    if (Environment.OSVersion.Platform == PlatformID.Unix)
+                    {
+                        return openPOWERLINK_V2.NetworkInterface.GetAvailableInterfaces().Count > 0;
+                    }
                     string system32Path = Environment.GetFolderPath(System.Environment.SpecialFolder.System);
                     string system32NpcapPath = system32Path + Path.DirectorySeparatorChar + "Npcap";
 
@@ -4484,6 +4508,274 @@ namespace Dorrevia.Toolbox.BusinessLogic
 
         #endregion //Manager worker Classes
 
+
+        /// <summary>
+        /// Worker for CANopen on a CAN adapter: the CANopen master connection (CanOpenInterface), the
+        /// receiver of the frames the devices send (CanOpenAsync), SDO identification of the nodes and the
+        /// NMT commands.
+        /// </summary>
+        internal sealed class CanBusManagerWorker : BusManagerWorker
+        {
+            #region Singleton Pattern
+
+            public static BusManager.CanBusManagerWorker Instance;
+
+            #endregion
+
+            private readonly CANopen.CCANopen m_canOpenInterface = new CANopen.CCANopen();
+
+            public CanBusManagerWorker()
+            {
+                GuideValueProvider = GuideValueProviders.EncoderSimulatorIsd410.Instance;
+            }
+
+            /// <summary>
+            /// The CANopen master connection all CAN buses share.
+            /// </summary>
+            public CANopen.CCANopen CanOpenInterface
+            {
+                get { return m_canOpenInterface; }
+            }
+
+            /// <summary>
+            /// Hands the frames the devices send (PDOs, heartbeats, emergencies) to the listeners of their identifier.
+            /// </summary>
+            public CANopen.CAsyncMsgDispatcher CanOpenAsync
+            {
+                get { return m_canOpenInterface.Dispatcher; }
+            }
+
+            public override bool SupportsBaudRates
+            {
+                get { return true; }
+            }
+
+            public override GuideValueProviders.IGuideValueProvider GuideValueProvider { get; set; }
+
+            /// <summary>
+            /// A CAN adapter is no network interface of the operating system.
+            /// </summary>
+            public override NetworkInterface ActiveWindowsNetInterface
+            {
+                get { return null; }
+            }
+
+            #region BusManagerWorker
+
+            public override List<Device> SearchForConnectedDevices(AsyncCallback statusUpdate, bool promptDownloadFromDevice)
+            {
+                // CANopen node IDs run from 1 to 127.
+                return SearchForConnectedDevices(1, 127, statusUpdate, promptDownloadFromDevice);
+            }
+
+            public override List<Device> SearchForConnectedDevices(uint rangeFromId, uint rangeToId, AsyncCallback statusUpdate, bool promptDownloadFromDevice)
+            {
+                if (String.IsNullOrEmpty(MainForm.ApplicationFolder))
+                    MainForm.LoadApplicationFolder(String.Empty);
+
+                DeviceConnectionState state = new DeviceConnectionState() { Progress = 0, State = enumDeviceConnectionState.Running };
+                DeviceManager.Instance.ReadApplicationAndSoftwareTypes();
+
+                List<Device> result = new List<Device>();
+                uint fromId = Math.Max(1u, rangeFromId);
+                uint toId = Math.Min(127u, rangeToId);
+                for (uint id = fromId; id <= toId && !state.Cancel; id++)
+                {
+                    FirmwareVersion firmwareVersion;
+                    GetDeviceType((ushort)id, out firmwareVersion);
+                    state.Progress = (int)(100 * (id - fromId + 1) / (toId - fromId + 1));
+                    // A node that does not answer the application type read is not there.
+                    if (firmwareVersion.ApplicationTypeCode == 0)
+                    {
+                        continue;
+                    }
+                    state.AddSuccessfulId((byte)id);
+                    InvokeUpdate(statusUpdate, state);
+
+                    Device device;
+                    if (firmwareVersion.DeviceType != enumDeviceType.Unknown)
+                    {
+                        device = Device.CreateDevice(BusManager.Instance.CurrentBaudRate, firmwareVersion, (byte)id, "firmware_" + firmwareVersion.DeviceType.ToString().ToLower(), Path.Combine(MainForm.ApplicationFolder, "Config"), promptDownloadFromDevice);
+                    }
+                    else
+                    {
+                        device = new UnknownDevice((byte)id, firmwareVersion);
+                    }
+                    result.Add(device);
+                }
+
+                state.Progress = 100;
+                state.State = enumDeviceConnectionState.Success;
+                InvokeUpdate(statusUpdate, state);
+                return result;
+            }
+
+            /// <summary>
+            /// Reads the identification 0x4000 (application type, version major, minor, patch, ident) over SDO.
+            /// </summary>
+            public override void GetDeviceType(ushort deviceNode, out FirmwareVersion firmwareVer)
+            {
+                CANopen.CSDO sdo = new CANopen.CSDO(deviceNode, m_canOpenInterface);
+                ushort applicationTypeCode;
+                ushort major;
+                ushort minor;
+                ushort patch;
+                bool result = sdo.Read(out applicationTypeCode, 0x4000, 0x01) == CiA301CommunicationErrorCode.Success;
+                result &= sdo.Read(out major, 0x4000, 0x02) == CiA301CommunicationErrorCode.Success;
+
+                // Same alternate layout as on the other buses: minor and patch one sub-index later, no ident.
+                byte addition = 0;
+                if (major == 0x1f || applicationTypeCode == 0x420)
+                {
+                    major = 0x2;
+                    addition = 0x1;
+                }
+                result &= sdo.Read(out minor, 0x4000, (byte)(0x3 + addition)) == CiA301CommunicationErrorCode.Success;
+                result &= sdo.Read(out patch, 0x4000, (byte)(0x4 + addition)) == CiA301CommunicationErrorCode.Success;
+
+                string ident = string.Empty;
+                if (addition == 0)
+                {
+                    byte[] identData;
+                    uint identSize;
+                    if (sdo.Read(out identData, out identSize, 0x4000, 0x05) == CiA301CommunicationErrorCode.Success)
+                    {
+                        ident = Encoding.UTF8.GetString(identData, 0, (int)identSize);
+                    }
+                    else
+                    {
+                        result = false;
+                    }
+                }
+
+                firmwareVer = new FirmwareVersion(major, minor, patch, ident) { ApplicationTypeCode = applicationTypeCode, IsFullValid = result };
+            }
+
+            public override List<INetworkDescriptor> GetNetworkDescriptors()
+            {
+                return CANopen.CCANBus.GetNets().Select(net => (INetworkDescriptor)new CanNetworkDescriptor(net)).ToList();
+            }
+
+            public override bool ConnectToNetwork(INetworkDescriptor network)
+            {
+                CanNetworkDescriptor canNetwork = network as CanNetworkDescriptor;
+                if (canNetwork == null)
+                {
+                    return false;
+                }
+                return m_canOpenInterface.Init(canNetwork.NetName, Application.ProductName, canNetwork.BaudRate, canNetwork.HardWare, true, CANopen.EnumMessageRange.All);
+            }
+
+            /// <summary>
+            /// Sends an NMT command (CAN-ID 0, command specifier and node ID; node 0 addresses all nodes).
+            /// </summary>
+            private void SendNmt(byte commandSpecifier, byte nodeId)
+            {
+                CanApi2.TCANMsg msg = new CanApi2.TCANMsg() { ID = 0x000, Len = 2, Data = new byte[] { commandSpecifier, nodeId, 0, 0, 0, 0, 0, 0 } };
+                m_canOpenInterface.sendMessage(msg);
+            }
+
+            public override void StartRemoteNode(byte nodeId)
+            {
+                SendNmt(0x01, nodeId);
+            }
+
+            public override void StopRemoteNode(byte nodeId)
+            {
+                SendNmt(0x02, nodeId);
+            }
+
+            public override void EnterPreOperational(byte nodeId)
+            {
+                SendNmt(0x80, nodeId);
+            }
+
+            public override void ResetRemoteNode(byte nodeId)
+            {
+                SendNmt(0x81, nodeId);
+            }
+
+            public override void ResetSoftware(byte nodeId)
+            {
+                SendNmt(0x81, nodeId);
+            }
+
+            public override void ResetCommunication(byte nodeId)
+            {
+                SendNmt(0x82, nodeId);
+            }
+
+            public override void ResetHardware()
+            {
+                SendNmt(0x81, 0);
+            }
+
+            #endregion //BusManagerWorker
+
+            #region Override functions
+
+            public override DeviceBus CreateDeviceBus(byte nodeId, enumBaudrate baudRate, ContextSensitivePdo.CsOdMap contextSensitivePdoMap, object tag)
+            {
+                return new CanBus(m_canOpenInterface, nodeId, baudRate);
+            }
+
+            public override bool SendDownloadCmd(FirmwareCommandCode commandCode, ushort cmdInfo, uint ptr)
+            {
+                return m_canOpenInterface.SendDownloadCmd(commandCode, cmdInfo, ptr);
+            }
+
+            public override bool SendDataMessage(byte[] data, byte len)
+            {
+                return m_canOpenInterface.SendDataMessage(data, len);
+            }
+
+            /// <summary>
+            /// Guide values on CAN are sent by the CAN encoder simulation itself, not as messages of this worker.
+            /// </summary>
+            public override bool CreatePdoMessage(ODMultiplexer mux, object value, out Message msg)
+            {
+                msg = new Message();
+                return false;
+            }
+
+            public override bool SendMessage(byte nodeId, Message message)
+            {
+                if (!(message.data is CanApi2.TCANMsg))
+                {
+                    return false;
+                }
+                return m_canOpenInterface.sendMessage((CanApi2.TCANMsg)message.data) == 0;
+            }
+
+            internal override void GoOnlineBatch(IEnumerable<Device> devices, out List<Device> failedDevices, DeviceConnectionState state)
+            {
+                failedDevices = new List<Device>();
+                foreach (Device d in devices)
+                {
+                    if (!d.GoOnline())
+                    {
+                        failedDevices.Add(d);
+                    }
+                    else
+                    {
+                        d.InitializedOnline = true;
+                    }
+                }
+            }
+
+            public override bool CurrentStateSupportsFirmwareDownload(out string errorMessage)
+            {
+                errorMessage = string.Empty;
+                return true;
+            }
+
+            #endregion //Override functions
+
+            public override void Dispose()
+            {
+                m_canOpenInterface.Close();
+            }
+        }
 
         /// <summary>
         /// Placeholder worker for the DDCom abstraction. Every operation is a no-op, returns null

@@ -56,7 +56,15 @@ namespace Dorrevia.Toolbox.BusinessLogic
             this.m_txPdoHandler = new TxPdoHandler(device);
         }
 
-        public override uint ReadApiCall<T>(ObjectDictionaryEntry<T> ode, out T output)
+        public override uint ReadApiCall<T>(ObjectDictionaryEntry<T> ode, out T[] output, int timeout = 0)
+        {
+            T value;
+            uint result = ReadValueApiCall(ode, out value);
+            output = new T[] { value };
+            return result;
+        }
+
+        private uint ReadValueApiCall<T>(ObjectDictionaryEntry<T> ode, out T output)
         {
             if (StandardOutput.VerboseMode) StandardOutput.WriteLine(OutputType.Information, LoggingLevel.Verbose, ":: [ID={0}] READ       {1}       <<{2}>>", CanId, ode.Multiplexer.ToString(), ode.Description);
 
@@ -275,6 +283,9 @@ namespace Dorrevia.Toolbox.BusinessLogic
             if (device.PerformDeviceChecks())
             {
                 m_state = OnlineState.online;
+                // Heartbeats and emergencies of the device reach it from now on.
+                RegisterForHeartBeat();
+                RegisterForEmergency();
                 return true;
             }
             else
@@ -293,7 +304,12 @@ namespace Dorrevia.Toolbox.BusinessLogic
 
             // The handler is closed but kept, so DisposeSpecific can close it once more and then
             // release it.
-            if (m_txPdoHandler != null) m_txPdoHandler.Close();
+            if (m_txPdoHandler != null)
+            {
+                m_txPdoHandler.UnregisterHeartBeat();
+                m_txPdoHandler.UnregisterEmergency();
+                m_txPdoHandler.Close();
+            }
 
             m_state = OnlineState.offline;
 

@@ -1,5 +1,4 @@
 using Dorrevia.Toolbox.OutputWindow;
-using Dorrevia.Toolbox.ProgressBar;
 using System;
 
 

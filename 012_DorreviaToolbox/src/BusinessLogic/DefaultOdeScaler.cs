@@ -2,7 +2,7 @@ using Dorrevia.Toolbox.Util;
 using System;
 using System.Collections.Generic;
 using Dorrevia.Toolbox.OutputWindow;
-using Dorrevia.Toolbox.BusinessLogic.Calc;
+using NCalc;
 using System.Text.RegularExpressions;
 
 namespace Dorrevia.Toolbox.BusinessLogic
@@ -70,12 +70,12 @@ namespace Dorrevia.Toolbox.BusinessLogic
             }
         }
 
-        private Calc.Expression m_scalingExpression;
+        private Expression m_scalingExpression;
         private Dictionary<string, ODEBasic> m_scalingEntries;
 
         public string ScalingExpression(ODEBasic ode)
         {
-            return m_scalingExpression.OriginalExpression;
+            return m_scalingExpression.ExpressionString;
         }
 
         public IEnumerable<ODEBasic> ScalingParameters
@@ -133,7 +133,7 @@ namespace Dorrevia.Toolbox.BusinessLogic
         public DefaultOdeScaler(string scalingExpression)
         {
             m_scalingEntries = new Dictionary<string, ODEBasic>();
-            m_scalingExpression = new Calc.Expression(scalingExpression);
+            m_scalingExpression = new Expression(scalingExpression);
         }
 
         public double Scale<T>(ObjectDictionaryEntry<T> ode)

@@ -2,17 +2,12 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using Dorrevia.Toolbox.OutputWindow;
-using Dorrevia.Toolbox.Advanced_Elements;
 using WeifenLuo.WinFormsUI.Docking;
-using Dorrevia.Toolbox.ToolboxSettings;
 using System.Xml.Linq;
 using System.Collections;
 using System.IO;
 using System.Threading;
 using System.ComponentModel;
-using Dorrevia.Toolbox.LogWriter;
-using Dorrevia.Toolbox.HelperTools;
-using Dorrevia.Toolbox.Python;
 
 namespace Dorrevia.Toolbox.BusinessLogic
 {

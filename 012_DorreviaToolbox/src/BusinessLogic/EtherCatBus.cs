@@ -2,12 +2,9 @@ using System;
 using System.Windows.Forms;
 
 using Dorrevia.Toolbox.Util;
-using DDEI.DecodeEpl;
 using Dorrevia.Toolbox.BusinessLogic.EC;
-using Dorrevia.Toolbox.FileTransfer.DataSetFactories;
-using Dorrevia.Toolbox.BusinessLogic.ObjectDictionary;
 using Dorrevia.Toolbox.BusinessLogic.ContextSensitivePdo;
-using Dorrevia.Toolbox.BusinessLogic.BusManager;
+using static Dorrevia.Toolbox.BusinessLogic.BusManager;
 
 namespace Dorrevia.Toolbox.BusinessLogic
 {

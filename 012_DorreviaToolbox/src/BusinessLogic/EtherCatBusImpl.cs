@@ -83,8 +83,8 @@ namespace Dorrevia.Toolbox.BusinessLogic
             // the device's CheckNmtState.
             enumNMTState oldNmtState = this.NmtState;
 
-            if(this.State == Dorrevia.Toolbox.OnlineState.online || 
-               this.State == Dorrevia.Toolbox.OnlineState.goingOnline)
+            if(this.State == OnlineState.online || 
+               this.State == OnlineState.goingOnline)
             {
                 // Precondition: m_ddeiSlave is non-null whenever State is online or goingOnline,
                 // because GoOnline assigns it before calling this.
@@ -93,7 +93,7 @@ namespace Dorrevia.Toolbox.BusinessLogic
                 if(m_ddeiSlave.NmtState == Dorrevia.Toolbox.DDEI.NmtState.NoContact)
                 {
                     // Do not let Toolbox go automatically offline when during firmware updates.
-                    if( this.m_device.State == Dorrevia.Toolbox.OnlineState.online && !m_autoGoOfflineStarted)
+                    if( this.m_device.State == OnlineState.online && !m_autoGoOfflineStarted)
                     {
                         // When communication is initially lost then write a warning about the incident,
                         // but do not automatically place the device offline.

@@ -7,7 +7,6 @@ using System.Xml.Linq;
 using Dorrevia.Toolbox.BusinessLogic.EPL;
 using Dorrevia.Toolbox.BusinessLogic.EC;
 
-using openCONFIG.Utility;
 using Dorrevia.Toolbox.OutputWindow;
 
 namespace Dorrevia.Toolbox.BusinessLogic

@@ -3,9 +3,7 @@ using System.Linq;
 using System.Xml.Linq;
 
 using Dorrevia.Toolbox.BusinessLogic.EPL;
-using Dorrevia.Toolbox.BusinessLogic.EC;
 
-using openCONFIG.Utility;
 
 namespace Dorrevia.Toolbox.BusinessLogic
 {

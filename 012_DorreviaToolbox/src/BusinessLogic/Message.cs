@@ -22,7 +22,8 @@ namespace Dorrevia.Toolbox.BusinessLogic
         goingOnline,
         online,
         goingOffline,
-        downloadingFirmware
+        downloadingFirmware,
+        undefined
     }
 
     public struct Message

@@ -1,12 +1,10 @@
 using System;
 using System.Collections.Generic;
 
-using Dorrevia.Toolbox.Contract;
 using Dorrevia.Toolbox.Util;
 using Dorrevia.Toolbox.OutputWindow;
 using System.Linq;
 using System.Threading;
-using Dorrevia.Toolbox.GUI;
 using System.Windows.Forms;
 using System.ComponentModel;
 

@@ -3,8 +3,6 @@ using System.Collections.Generic;
 using System.Text;
 using System.Runtime.InteropServices;
 using System.Threading;
-using CANOpenShell;
-using DeviceEditor;
 using Dorrevia.Toolbox.Util;
 using System.Linq;
 using Dorrevia.Toolbox.BusinessLogic.ContextSensitivePdo;
@@ -43,7 +41,7 @@ namespace Dorrevia.Toolbox.BusinessLogic
         /// <summary>
         /// Only set externally. It is neither read nor written in this class.
         /// </summary>
-        public ushort EplAbsoluteIndex { get; set; }
+        public uint EplAbsoluteIndex { get; set; }
 
         /// <summary>
         /// The amount of errors until we will generate a "merc_e_idle" message while device is online
@@ -791,7 +789,7 @@ namespace Dorrevia.Toolbox.BusinessLogic
                 status = ReadApiCallImpl(ode, out output, timeout);
                 retries++;
                 Thread.Sleep(30);
-            } while (status != 0 && (retries <= CANOpenShell.BusManager.BusManagerWorker.EplBusManagerWorker.Instance.SdoRetryCount));
+            } while (status != 0 && (retries <= BusManager.BusManagerWorker.EplBusManagerWorker.Instance.SdoRetryCount));
 
             // Success resets the error count. Only the two timeout statuses increment it; aborts
             // and other failures leave it unchanged.
@@ -1097,7 +1095,17 @@ namespace Dorrevia.Toolbox.BusinessLogic
                 this.NmtState = enumNMTState.Undefined;
                 // -1 is the Win32 pseudo-handle for the current process, so the whole tool runs in
                 // the realtime priority class from here on. Nothing here lowers it again.
-                SetPriorityClass(new IntPtr(-1), REALTIME_PRIORITY_CLASS);
+                // Without kernel32 (Mono off Windows) the priority class stays as it is.
+                try
+                {
+                    SetPriorityClass(new IntPtr(-1), REALTIME_PRIORITY_CLASS);
+                }
+                catch (DllNotFoundException)
+                {
+                }
+                catch (EntryPointNotFoundException)
+                {
+                }
 
                 this.m_state = OnlineState.goingOnline;
 

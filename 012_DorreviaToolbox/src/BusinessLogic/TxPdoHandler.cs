@@ -6,8 +6,6 @@ using System.Threading;
 
 using CANopen;
 
-using Dorrevia.Toolbox.BusinessLogic.Devices400;
-using Dorrevia.Toolbox.BusinessLogic.Exceptions;
 using Dorrevia.Toolbox.OutputWindow;
 
 namespace Dorrevia.Toolbox.BusinessLogic

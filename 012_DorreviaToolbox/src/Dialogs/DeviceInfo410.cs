@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using System.Windows.Forms;
 using Dorrevia.Toolbox.BusinessLogic;
-using Dorrevia.Toolbox.BusinessLogic.Devices400;
 using Dorrevia.Toolbox.Properties;
 
 namespace Dorrevia.Toolbox.Dialogs

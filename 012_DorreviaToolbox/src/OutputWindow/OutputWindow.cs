@@ -69,10 +69,13 @@ namespace Dorrevia.Toolbox.OutputWindow
         {
             // This uses a margin of 20 where the constructor uses 10, so the message column is
             // narrower after the first resize.
-            dataGridView1.Columns[2].Width = dataGridView1.Width -
+            // A grid narrower than the other columns (while the dock panel lays out) keeps the
+            // message column at its minimum width, which a smaller value would make throw.
+            dataGridView1.Columns[2].Width = Math.Max(dataGridView1.Columns[2].MinimumWidth,
+                                            dataGridView1.Width -
                                             dataGridView1.Columns[0].Width -
                                             dataGridView1.Columns[1].Width -
-                                            dataGridView1.Columns[3].Width - 20;
+                                            dataGridView1.Columns[3].Width - 20);
         }
 
 

@@ -65,12 +65,12 @@ namespace Dorrevia.Toolbox.Util
             advCam.AppendChild(advExits);
             labelDoc.DocumentElement.AppendChild(advCam);
 
-            // Only AbsPolynomial gets its own name; any other PolyType value is written as
-            // RelPolynomial.
-            segType_string = (segType == PolyType.AbsPolynomial) ? System.Enum.GetName(typeof(PolyType), PolyType.AbsPolynomial) : System.Enum.GetName(typeof(PolyType), PolyType.RelPolynomial);
+            // Only absolute gets its own name; any other PolyType value is written as
+            // relative.
+            segType_string = (segType == PolyType.absolute) ? System.Enum.GetName(typeof(PolyType), PolyType.absolute) : System.Enum.GetName(typeof(PolyType), PolyType.relative);
             // An empty string makes the builders omit the startPos or a0 attribute, so relative
             // segments carry no start position while absolute segments start at 0.
-            def = (segType == PolyType.AbsPolynomial) ? "0" : ""; // Only add "default" attribute if the segments are ABS.
+            def = (segType == PolyType.absolute) ? "0" : ""; // Only add "default" attribute if the segments are ABS.
 
             // Each labeling child is read as one event, and every child must carry StartGuideValue
             // and DeltaGuideValue as invariant-culture numbers or parsing throws.
@@ -324,7 +324,7 @@ namespace Dorrevia.Toolbox.Util
             }
             // Inserts the suffix before the last four characters, assuming a three-letter
             // extension such as ".xml"; a name shorter than four characters throws.
-            filename = segType == PolyType.AbsPolynomial ? filename.Insert(filename.Length - 4, "_Absolute") : filename.Insert(filename.Length - 4, "_Relative");
+            filename = segType == PolyType.absolute ? filename.Insert(filename.Length - 4, "_Absolute") : filename.Insert(filename.Length - 4, "_Relative");
 
             // Save overwrites any existing file of the suffixed name.
             labelDoc.Save(filename);

@@ -282,7 +282,7 @@ namespace Dorrevia.Toolbox.CurveEditor2.Elements.BasicCam
 		}
 
 		[System.ComponentModel.Browsable(false)]
-		public override BusinessLogic.DriveControl.SynchronizedMotion.enumNodeType NodeType
+		public override enumNodeType NodeType
 		{
 			get
 			{

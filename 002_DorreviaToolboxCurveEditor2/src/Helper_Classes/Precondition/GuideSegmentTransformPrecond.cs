@@ -31,12 +31,12 @@ namespace Dorrevia.Toolbox.CurveEditor2.Helper_Classes.Precondition
             // constructor forms.
             switch (PrecedingNode.RelatedCurve.CurveType)
             {
-                case IsdCurveType.Motion:
+                case IsdCurveType.Isd510AdvancedCamProfile:
                     // Motion curves need both neighbouring nodes at rest; exact comparison with
                     // 0.0, so a tiny nonzero speed fails.
                     return (PrecedingNode.Speed == 0.0 && SucceedingNode.Speed == 0.0);
 
-                case IsdCurveType.PhaseCorrection:
+                case IsdCurveType.Isd410Curve:
                     // Phase correction curves allow the change whatever the node speeds.
                     return true;
 
@@ -59,13 +59,13 @@ namespace Dorrevia.Toolbox.CurveEditor2.Helper_Classes.Precondition
         /// The message mentions speeds only for motion curves, since other curve types cannot fail
         /// the check.
         /// </summary>
-        protected override string FalseMessagePayload => ((Segment == null ? PrecedingNode.RelatedCurve.CurveType : Segment.RelatedCurve.CurveType) == IsdCurveType.Motion) ? "The preceding and succeeding node speeds must be zero." : "N/A";
+        protected override string FalseMessagePayload => ((Segment == null ? PrecedingNode.RelatedCurve.CurveType : Segment.RelatedCurve.CurveType) == IsdCurveType.Isd510AdvancedCamProfile) ? "The preceding and succeeding node speeds must be zero." : "N/A";
 
         protected override bool Evaluate()
         {
             // The segment's curve type is preferred when a segment is given; node speeds are
             // checked only for motion curves.
-            return ((Segment == null ? PrecedingNode.RelatedCurve.CurveType : Segment.RelatedCurve.CurveType) != IsdCurveType.Motion || (PrecedingNode.Speed == 0.0 && SucceedingNode.Speed == 0.0));
+            return ((Segment == null ? PrecedingNode.RelatedCurve.CurveType : Segment.RelatedCurve.CurveType) != IsdCurveType.Isd510AdvancedCamProfile || (PrecedingNode.Speed == 0.0 && SucceedingNode.Speed == 0.0));
         }
     }
 }

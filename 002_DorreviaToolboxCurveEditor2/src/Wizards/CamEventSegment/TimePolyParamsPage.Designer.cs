@@ -29,10 +29,10 @@ namespace Dorrevia.Toolbox.CurveEditor2.Wizards.CamEventSegment
         private void InitializeComponent()
         {
             this.groupBox1 = new System.Windows.Forms.GroupBox();
-            this.nu_EndAcc = new Dorrevia.Toolbox.CurveEditor2.Wizards.CamEventSegment.CustomFormatNumericUpDown();
-            this.nu_StartAcc = new Dorrevia.Toolbox.CurveEditor2.Wizards.CamEventSegment.CustomFormatNumericUpDown();
-            this.nu_DeltaRotorAngle = new Dorrevia.Toolbox.CurveEditor2.Wizards.CamEventSegment.CustomFormatNumericUpDown();
-            this.nu_Duration = new Dorrevia.Toolbox.CurveEditor2.Wizards.CamEventSegment.CustomFormatNumericUpDown();
+            this.nu_EndAcc = new Dorrevia.Toolbox.CurveEditor2.Wizards.CamProfile.CustomFormatNumericUpDown();
+            this.nu_StartAcc = new Dorrevia.Toolbox.CurveEditor2.Wizards.CamProfile.CustomFormatNumericUpDown();
+            this.nu_DeltaRotorAngle = new Dorrevia.Toolbox.CurveEditor2.Wizards.CamProfile.CustomFormatNumericUpDown();
+            this.nu_Duration = new Dorrevia.Toolbox.CurveEditor2.Wizards.CamProfile.CustomFormatNumericUpDown();
             this.label24 = new System.Windows.Forms.Label();
             this.label25 = new System.Windows.Forms.Label();
             this.label3 = new System.Windows.Forms.Label();
@@ -177,9 +177,9 @@ namespace Dorrevia.Toolbox.CurveEditor2.Wizards.CamEventSegment
         private System.Windows.Forms.Label label25;
         private System.Windows.Forms.Label label3;
         private System.Windows.Forms.Label label18;
-        private CustomFormatNumericUpDown nu_EndAcc;
-        private CustomFormatNumericUpDown nu_StartAcc;
-        private CustomFormatNumericUpDown nu_DeltaRotorAngle;
-        private CustomFormatNumericUpDown nu_Duration;
+        private Dorrevia.Toolbox.CurveEditor2.Wizards.CamProfile.CustomFormatNumericUpDown nu_EndAcc;
+        private Dorrevia.Toolbox.CurveEditor2.Wizards.CamProfile.CustomFormatNumericUpDown nu_StartAcc;
+        private Dorrevia.Toolbox.CurveEditor2.Wizards.CamProfile.CustomFormatNumericUpDown nu_DeltaRotorAngle;
+        private Dorrevia.Toolbox.CurveEditor2.Wizards.CamProfile.CustomFormatNumericUpDown nu_Duration;
     }
 }

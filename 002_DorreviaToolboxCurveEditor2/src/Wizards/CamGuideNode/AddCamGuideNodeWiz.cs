@@ -28,7 +28,7 @@ namespace Dorrevia.Toolbox.CurveEditor2.Wizards.CamGuideNode
 
             // Only logs error 1281 for a missing or non-advanced curve; construction still
             // continues.
-            if (c == null || c.CurveType != IsdCurveType.CAM_ADVANCED)
+            if (c == null || c.CurveType != IsdCurveType.Isd510AdvancedCamProfile)
             {
                 StandardOutput.WriteLine(OutputType.Error, LoggingLevel.Error, "Internal CAM Editor error {0}.",
                     1281u);
@@ -44,16 +44,16 @@ namespace Dorrevia.Toolbox.CurveEditor2.Wizards.CamGuideNode
             // are hidden in InitializeComponent, so Finish is the only navigation button.
             switch (StaticManagement.GetManager(m_Editor).SelectedCurve.CurveType)
             {
-                case IsdCurveType.CAM_ADVANCED:
+                case IsdCurveType.Isd510AdvancedCamProfile:
                     lbl_Title.Text = "Create a GuideNode";
                     CenterHorizontally(lbl_Title);
                     this.Text = "GuideNode Wizard";
 
                     WizardPages.Add(1, new AdvCamGuideNodePage(m_Editor));
                     break;
-                case IsdCurveType.CAM_EVENT:
+                case IsdCurveType.Isd510LabelingCamProfile:
                     break;
-                case IsdCurveType.CAM_BASIC:
+                case IsdCurveType.Isd510BasicCamProfile:
                     lbl_Title.Text = "Create a Data Point";
                     CenterHorizontally(lbl_Title);
                     this.Text = "Data Point Wizard";

@@ -2,7 +2,6 @@ using System;
 using System.Windows.Forms;
 
 using Dorrevia.Toolbox.CurveEditor2.Elements;
-using Dorrevia.Toolbox.CurveEditor2.Memento;
 
 namespace Dorrevia.Toolbox.CurveEditor2.Wizards.CamGuideSegment {
     internal partial class AddCamGuideSegmentWiz : WizardDialog {

@@ -2,12 +2,10 @@ using System;
 using System.ComponentModel;
 using System.Drawing;
 using System.Windows.Forms;
-using Dorrevia.Toolbox.Wizard;
 using Dorrevia.Toolbox.CurveEditor2;
 using Dorrevia.Toolbox.CurveEditor2.Elements;
 using Dorrevia.Toolbox.CurveEditor2.Wizards.CamGuideSegment;
-using Dorrevia.Toolbox.UserControls;
-using Dorrevia.Toolbox.Event;
+using Dorrevia.Toolbox.CurveEditor2.Wizards.CamProfile;
 using Dorrevia.Toolbox.BusinessLogic.DriveControl.CAMControl.Segments;
 
 namespace Dorrevia.Toolbox.CurveEditor2.Wizards.CamGuideSegment
@@ -108,7 +106,7 @@ namespace Dorrevia.Toolbox.CurveEditor2.Wizards.CamGuideSegment
                 #region Check if null or incorrect format
                 if (string.IsNullOrEmpty(this.nu_StartPos.Text.Trim()))
                 {
-                    if ((this.m_SegmentWrapper.Segment as GuidePoly).Type == PolyType.Absolute)
+                    if ((this.m_SegmentWrapper.Segment as GuidePoly).Type == PolyType.absolute)
                     {
                         this.nu_StartPos.BackColor = COLOR_RED;
                         this.m_ValidationMessage = "Insert a value for start position.";
@@ -237,7 +235,7 @@ namespace Dorrevia.Toolbox.CurveEditor2.Wizards.CamGuideSegment
         /// </summary>
         private void UpdateGUI(PolyType type)
         {
-            if (type == PolyType.Absolute)
+            if (type == PolyType.absolute)
             {
                 this.cB_StartPos.Visible = false;
                 this.lbl_StartPos.Enabled = true;
@@ -296,7 +294,7 @@ namespace Dorrevia.Toolbox.CurveEditor2.Wizards.CamGuideSegment
         {
             float temp;
             GuidePoly guidePoly = (this.m_SegmentWrapper.Segment as GuidePoly);
-            if (guidePoly.Type == PolyType.Absolute || this.cB_StartPos.Checked)
+            if (guidePoly.Type == PolyType.absolute || this.cB_StartPos.Checked)
             {
                 if (float.TryParse(this.nu_StartPos.Text, out temp))
                 {

@@ -2,12 +2,10 @@ using System;
 using System.ComponentModel;
 using System.Drawing;
 using System.Windows.Forms;
-using Dorrevia.Toolbox.Wizard;
 using Dorrevia.Toolbox.CurveEditor2;
 using Dorrevia.Toolbox.CurveEditor2.Elements;
 using Dorrevia.Toolbox.CurveEditor2.Wizards.CamGuideSegment;
-using Dorrevia.Toolbox.UserControls;
-using Dorrevia.Toolbox.Event;
+using Dorrevia.Toolbox.CurveEditor2.Wizards.CamProfile;
 using Dorrevia.Toolbox.BusinessLogic.DriveControl.CAMControl.Segments;
 
 namespace Dorrevia.Toolbox.CurveEditor2.Wizards.CamGuideSegment

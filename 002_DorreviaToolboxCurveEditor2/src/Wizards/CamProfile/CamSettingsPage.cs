@@ -47,13 +47,13 @@ namespace Dorrevia.Toolbox.CurveEditor2.Wizards.CamProfile
 
             // Any curve type other than CamBasic or CamAdvanced is treated as labeling data. If
             // CurveData is of a different type, the cast throws InvalidCastException.
-            if (m_Curve.CurveType == Dorrevia.Toolbox.Plugin.LoadProfiles.Profile.CamBasic)
+            if (m_Curve.CurveType == Dorrevia.Toolbox.BusinessLogic.DriveControl.SynchronizedMotion.IsdCurveType.Isd510BasicCamProfile)
             {
                 masterScaling = ((Elements.Isd510BasicCamSpecificData)m_Curve.CurveData).Scaling.MasterScaling;
                 slaveScaling = ((Elements.Isd510BasicCamSpecificData)m_Curve.CurveData).Scaling.SlaveScaling;
                 followingError = ((Elements.Isd510BasicCamSpecificData)m_Curve.CurveData).FollowingError;
             }
-            else if (m_Curve.CurveType == Dorrevia.Toolbox.Plugin.LoadProfiles.Profile.CamAdvanced)
+            else if (m_Curve.CurveType == Dorrevia.Toolbox.BusinessLogic.DriveControl.SynchronizedMotion.IsdCurveType.Isd510AdvancedCamProfile)
             {
                 masterScaling = ((Elements.Isd510AdvancedCamSpecificData)m_Curve.CurveData).Scaling.MasterScaling;
                 slaveScaling = ((Elements.Isd510AdvancedCamSpecificData)m_Curve.CurveData).Scaling.SlaveScaling;
@@ -140,12 +140,12 @@ namespace Dorrevia.Toolbox.CurveEditor2.Wizards.CamProfile
             Elements.IControlParametersGuiWrapper controlparams ;
          
             #region Get Parameter sets
-            if (m_Curve.CurveType == Dorrevia.Toolbox.Plugin.LoadProfiles.Profile.CamBasic)
+            if (m_Curve.CurveType == Dorrevia.Toolbox.BusinessLogic.DriveControl.SynchronizedMotion.IsdCurveType.Isd510BasicCamProfile)
             {
                 scale = ((Elements.Isd510BasicCamSpecificData)m_Curve.CurveData).Scaling;
                 controlparams = ((Elements.Isd510BasicCamSpecificData)m_Curve.CurveData).ControlParameters.ControlParameterSet1;
             }
-            else if (m_Curve.CurveType == Dorrevia.Toolbox.Plugin.LoadProfiles.Profile.CamAdvanced)
+            else if (m_Curve.CurveType == Dorrevia.Toolbox.BusinessLogic.DriveControl.SynchronizedMotion.IsdCurveType.Isd510AdvancedCamProfile)
             {
                 scale = ((Elements.Isd510AdvancedCamSpecificData)m_Curve.CurveData).Scaling;
                 controlparams = ((Elements.Isd510AdvancedCamSpecificData)m_Curve.CurveData).ControlParameters.ControlParameterSet1;

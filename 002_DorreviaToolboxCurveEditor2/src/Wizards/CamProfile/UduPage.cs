@@ -182,7 +182,7 @@ namespace Dorrevia.Toolbox.CurveEditor2.Wizards.CamProfile
             if (cB_Udu.Checked)
             {
                 // change curve subtype
-                m_Curve.CurveSubType = IsdCurveSubType.LINEAR;
+                m_Curve.CurveSubType = IsdCurveSubType.Udu;
 
                 // Save UDU master factors Guide value range
                 m_Curve.UduMasterFactor.GMin = (int)nu_Gmin.Value;
@@ -209,7 +209,7 @@ namespace Dorrevia.Toolbox.CurveEditor2.Wizards.CamProfile
             {
                 // Only the subtype is reset. UduMasterFactor keeps whatever values it already
                 // held.
-                m_Curve.CurveSubType = IsdCurveSubType.DEFAULT;
+                m_Curve.CurveSubType = IsdCurveSubType.Standard;
             }
             return true;
         }

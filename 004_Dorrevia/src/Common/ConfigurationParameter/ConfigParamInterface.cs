@@ -1,7 +1,6 @@
 using Dorrevia.Common.ConfigurationParameter.ConfigParam;
 using Dorrevia.Toolbox;
 using Dorrevia.Toolbox.BusinessLogic;
-using Dorrevia.Toolbox.CommunicationFilters.MFDBaseFilter;
 using Dorrevia.Toolbox.Util.Option;
 using Dorrevia.Toolbox.Util;
 using System;
@@ -338,7 +337,7 @@ namespace Dorrevia.Common.ConfigurationParameter
             string path = Path.Combine(LOCAL_STORAGE_PATH, LOCAL_OPTIONS_FILENAME);
             string tempDevicePath = DEVICE_STORAGE_PATH + DEVICE_OPTIONS_FILENAME;
 
-            if (DeviceManager.Instance.DeviceOnlineState(m_Device) == OnlineState.Online)
+            if (DeviceManager.Instance.DeviceOnlineState(m_Device) == OnlineState.online)
             {
                 if (FileService.Instance.Get(m_Device, tempDevicePath, path))
                 {
@@ -373,7 +372,7 @@ namespace Dorrevia.Common.ConfigurationParameter
             string path = Path.Combine(LOCAL_STORAGE_PATH, LOCAL_CONFIG_FILENAME);
             string tempDevicePath = DEVICE_STORAGE_PATH + DEVICE_CONFIG_FILENAME;
 
-            if (DeviceManager.Instance.DeviceOnlineState(m_Device) == OnlineState.Online)
+            if (DeviceManager.Instance.DeviceOnlineState(m_Device) == OnlineState.online)
             {
                 if (FileService.Instance.Get(m_Device, tempDevicePath, path))
                 {

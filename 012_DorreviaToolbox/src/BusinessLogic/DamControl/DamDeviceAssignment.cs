@@ -1,5 +1,4 @@
 using Dorrevia.Toolbox.BusinessLogic.DeviceImplementation;
-using Dorrevia.Toolbox.Dialogs;
 using System;
 using System.Collections.Generic;
 using System.Threading;
@@ -53,7 +52,7 @@ namespace Dorrevia.Toolbox.BusinessLogic.DamControl
                     // Each attempt may block for up to 60 s, so five failed attempts can hold the
                     // caller for about five minutes.
                     readResult = m_device.ReadSync<uint>(EplIdAssignmentStateMux, 60000, out state, 100); //will block until the we are done reading or timeout (60s) reached
-                } while (readResult != (uint)enumOdErrorCode.SUCCESS && ++i < attempts);
+                } while (readResult != (uint)DeviceReadWriteCodes.DeviceReadCodes.NOERROR && ++i < attempts);
 
                 return (DamDeviceAssignmentState)state;
             }
@@ -156,9 +155,9 @@ namespace Dorrevia.Toolbox.BusinessLogic.DamControl
         /// </summary>
         private bool SetCommand(EplIdAssignmentCommand cmd)
         {
-            ODErrorCode odErrorCode;
+            uint odErrorCode;
             odErrorCode = m_device.WriteSync<uint>(EplIdAssignmentCommandMux, (uint)cmd);
-            return odErrorCode == ODErrorCode.SUCCESS;
+            return odErrorCode == (uint)DeviceReadWriteCodes.DeviceReadCodes.NOERROR;
         }
 
         /// <summary>

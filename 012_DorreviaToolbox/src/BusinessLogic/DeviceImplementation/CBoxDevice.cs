@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Text;
-using Dorrevia.Toolbox.BusinessLogic.CANOpenUtils;
 using System.Collections;
 
 namespace Dorrevia.Toolbox.BusinessLogic.DeviceImplementation

@@ -55,7 +55,7 @@ namespace Dorrevia.Toolbox.BusinessLogic.DeviceImplementation
                 switch (this.Bus.BusType)
                 {
                     case enumBusType.EplBus:
-                    case enumBusType.CanOpenBus:
+                    case enumBusType.CanBus:
                         return enumDriveProfile.Ds402;
                 }
 
@@ -97,7 +97,7 @@ namespace Dorrevia.Toolbox.BusinessLogic.DeviceImplementation
             switch (e.NewState)
             {
                 case enumNMTState.Stopped:
-                case enumNMTState.Initialising:
+                case enumNMTState.Initialisation:
                 case enumNMTState.Undefined:
                     AbortOperations();
                     InvalidatePdos();
@@ -131,8 +131,29 @@ namespace Dorrevia.Toolbox.BusinessLogic.DeviceImplementation
         }
 
         //arguments ignored
+        /// <summary>
+        /// Takes the COB-IDs of RPDO 1 to 4 (0x1400 to 0x1403, subindex 1) from the device, so
+        /// GetCobIdFromRpdoIndex can address them. The reads run on the thread pool, so the NMT
+        /// event that calls this is not held up by them.
+        /// </summary>
         public uint EnablePdos(bool enableOnDevice, bool nmtStartIfNecessary)
         {
+            System.Threading.ThreadPool.QueueUserWorkItem((o) =>
+            {
+                ushort rpdoIndex = 1;
+                foreach (ushort cob in RPdoCobIds)
+                {
+                    uint cobId;
+                    if (ReadSync(new ODMultiplexer(cob, 1), out cobId) == (uint)enumErrors.NoError)
+                    {
+                        lock (m_rpdoCobIdMap)
+                        {
+                            m_rpdoCobIdMap[rpdoIndex] = cobId;
+                        }
+                    }
+                    rpdoIndex++;
+                }
+            });
             return (uint)enumErrors.NoError;
         }
 
@@ -172,7 +193,10 @@ namespace Dorrevia.Toolbox.BusinessLogic.DeviceImplementation
         /// </summary>
         internal bool GetCobIdFromRpdoIndex(ushort rpdoIndex, out uint cobId)
         {
-            return m_rpdoCobIdMap.TryGetValue(rpdoIndex, out cobId);
+            lock (m_rpdoCobIdMap)
+            {
+                return m_rpdoCobIdMap.TryGetValue(rpdoIndex, out cobId);
+            }
         }
 
         protected override void DisposeImpl()

@@ -1,6 +1,6 @@
 using Dorrevia.Toolbox.BusinessLogic.DriveControl.SynchronizedMotion;
 using Dorrevia.Toolbox.OutputWindow;
-using CANOpen;
+using CANopen;
 
 namespace Dorrevia.Toolbox.BusinessLogic.DeviceImplementation
 {

@@ -141,5 +141,24 @@ namespace Dorrevia.Toolbox.BusinessLogic.DriveControl
         /// it.
         /// </summary>
         public bool IsLagErrorDefined { get; set; }
+
+        /// <summary>
+        /// Curve download layout (SD-410): identifier 0x8000 (CONTROLPARAMETERS), length in words
+        /// including these two header words, then the six values of the curve header as
+        /// little-endian floats in header order: SpeedP, SpeedI, Inertia, PositionP, PositionD,
+        /// LagError.
+        /// </summary>
+        public byte[] GetBytes()
+        {
+            float[] values = { SpeedP, SpeedI, Inertia, PositionP, PositionD, LagError };
+            byte[] result = new byte[4 + values.Length * 4];
+            BitConverter.GetBytes((ushort)0x8000).CopyTo(result, 0);
+            BitConverter.GetBytes((ushort)(result.Length / 2)).CopyTo(result, 2);
+            for (int i = 0; i < values.Length; i++)
+            {
+                BitConverter.GetBytes(values[i]).CopyTo(result, 4 + i * 4);
+            }
+            return result;
+        }
     }
 }

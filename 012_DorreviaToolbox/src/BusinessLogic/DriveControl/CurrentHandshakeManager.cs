@@ -319,9 +319,9 @@ namespace Dorrevia.Toolbox.BusinessLogic.DriveControl
                 /// An empty buffer reports 0, which is also a valid rolling ID after the first
                 /// wrap. A 0 here therefore does not always mean nothing was sent.
                 /// </summary>
-                public override uint TxTransactionId { get { return m_txTransactionBuffer.Size == 0 ? 0 : m_txTransactionBuffer.Peek(); } }
+                public override uint TxTransactionId { get { return m_txTransactionBuffer.Size == 0 ? 0u : m_txTransactionBuffer.Peek(); } }
 
-                public override uint RxTransactionId { get { return m_rxTransactionBuffer.Size == 0 ? 0 : m_rxTransactionBuffer.Peek(); } }
+                public override uint RxTransactionId { get { return m_rxTransactionBuffer.Size == 0 ? 0u : m_rxTransactionBuffer.Peek(); } }
 
                 /// <summary>
                 /// This is the byte range, not the cycle limit. IDs actually sent only take the

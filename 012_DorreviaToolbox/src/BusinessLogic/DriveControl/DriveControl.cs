@@ -164,7 +164,8 @@ namespace Dorrevia.Toolbox.BusinessLogic.DriveControl
                     // Create a control based on the fimware version on the drive
                     if (ApplicationTypes.ProductFamily(device) >= 3)
                     {
-                        currentControls.Add(device, new DriveControlImpl.DriveControlIsd500(device));
+                        // Family 3 and up is run by DriveControlDs402 (DriveControlIsd500), not by this class.
+                        return null;
                     }
                     else
                     {
@@ -628,9 +629,8 @@ namespace Dorrevia.Toolbox.BusinessLogic.DriveControl
 
             AddEventListeners();
 
-            // The handshake handler is created last, after the listeners are registered, and every
-            // PDO send notifies it.
-            m_handshakeHandler = DriveControlHandshakeHandler.GetHandler(this);
+            // The PDO handshake belongs to the DS402 drive control (DriveControlDs402); drives run by
+            // this class have none, so m_handshakeHandler stays null and PDO sends skip it.
 
             // A device that is already online or going online raises no online event, so the
             // handler is called directly. The status word is read only once the state is online.
@@ -1465,13 +1465,13 @@ namespace Dorrevia.Toolbox.BusinessLogic.DriveControl
 
         public bool UpdateViaPdo(params KeyValuePair<ODMultiplexer, object>[] values)
         {
-            m_handshakeHandler.OnSendPdo();
+            m_handshakeHandler?.OnSendPdo();
             return Device.UpdateViaPdo(values);
         }
 
         public bool UpdateViaPdo(Dictionary<ODMultiplexer, object> values)
         {
-            m_handshakeHandler.OnSendPdo();
+            m_handshakeHandler?.OnSendPdo();
             return Device.UpdateViaPdo(values);
         }
 
@@ -1485,7 +1485,7 @@ namespace Dorrevia.Toolbox.BusinessLogic.DriveControl
 
             // The handshake handler is notified before every PDO send, including sends that are
             // later rejected.
-            m_handshakeHandler.OnSendPdo();
+            m_handshakeHandler?.OnSendPdo();
 
             // Only raw CAN messages on a CAN bus get their identifier set from the RPDO's COB-ID.
             // Every other message is passed to the device unchanged and always reports success.

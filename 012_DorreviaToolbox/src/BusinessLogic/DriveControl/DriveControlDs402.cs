@@ -8,7 +8,6 @@ using Dorrevia.Toolbox.BusinessLogic.StateMachine;
 using Dorrevia.Toolbox.BusinessLogic.DriveControl.TouchProbeControl;
 using Dorrevia.Toolbox.BusinessLogic.DriveControl.SynchronizedMotion;
 using Dorrevia.Toolbox.BusinessLogic.DriveControl.CAMControl;
-using Dorrevia.Toolbox.Communication;
 
 namespace Dorrevia.Toolbox.BusinessLogic.DriveControl
 {
@@ -344,9 +343,9 @@ namespace Dorrevia.Toolbox.BusinessLogic.DriveControl
 				}
 
               
-				// Only the first transition from Undefined or Boot to PreOperational reads the
+				// Only the first transition from Undefined or boot-up (Initialisation) to PreOperational reads the
 				// mode and controlword, after the same six-second online wait.
-				if (e.OldState == enumNMTState.Undefined || e.OldState == enumNMTState.Boot)
+				if (e.OldState == enumNMTState.Undefined || e.OldState == enumNMTState.Initialisation)
 				{
 					if (e.NewState == enumNMTState.PreOperational)
 					{
@@ -1079,6 +1078,11 @@ namespace Dorrevia.Toolbox.BusinessLogic.DriveControl
 			get;
 			private set;
 		}
+
+        /// <summary>
+		/// The warning bit of the last processed statusword
+		/// </summary>
+		public bool CurrentWarningState { get; private set; }
 
         /// <summary>
 		/// The Mode of Operation of the Drive

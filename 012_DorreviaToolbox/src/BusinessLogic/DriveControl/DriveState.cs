@@ -191,7 +191,7 @@ namespace Dorrevia.Toolbox.BusinessLogic.DriveControl
 
 
                 (SwitchOnDisabled as DriveState).AvailableCommands = new ICommand[] {
-                    Command.Commands.Command(StateMachine.Action.GoReadyToSwitchOn)
+                    Command.Commands.Command((int)DriveCommand.Shutdown)
                 };
 
                 (SwitchOnDisabled as DriveState).m_statusWordMask.Add(6, true);
@@ -201,8 +201,8 @@ namespace Dorrevia.Toolbox.BusinessLogic.DriveControl
                 (SwitchOnDisabled as DriveState).m_statusWordMask.Add(0, false);
 
                 (ReadyToSwitchOn as DriveState).AvailableCommands = new ICommand[] {
-                    Command.Commands.Command(StateMachine.Action.GoSwitchedOn),
-                    Command.Commands.Command(StateMachine.Action.DisableVoltage)
+                    Command.Commands.Command((int)DriveCommand.SwitchOn),
+                    Command.Commands.Command((int)DriveCommand.DisableVoltage)
                 };
 
                 (ReadyToSwitchOn as DriveState).m_statusWordMask.Add(6, false);
@@ -214,9 +214,9 @@ namespace Dorrevia.Toolbox.BusinessLogic.DriveControl
 
 
                 (SwitchedOn as DriveState).AvailableCommands = new ICommand[] {
-                    Command.Commands.Command(StateMachine.Action.GoOperationEnabled),
-                    Command.Commands.Command(StateMachine.Action.ShutdownFromSwitchedOn),
-                    Command.Commands.Command(StateMachine.Action.DisableVoltageFromSwitchedOn)
+                    Command.Commands.Command((int)DriveCommand.EnableOperation),
+                    Command.Commands.Command((int)DriveCommand.Shutdown_Alt),
+                    Command.Commands.Command((int)DriveCommand.DisableVoltage_Alt2)
                 };
 
                 (SwitchedOn as DriveState).m_statusWordMask.Add(6, false);
@@ -228,10 +228,10 @@ namespace Dorrevia.Toolbox.BusinessLogic.DriveControl
 
 
                 (OperationEnabled as DriveState).AvailableCommands = new ICommand[] {
-                    Command.Commands.Command(StateMachine.Action.DisableOperation),
-                    Command.Commands.Command(StateMachine.Action.ShutdownFromOperationEnabled),
-                    Command.Commands.Command(StateMachine.Action.DisableVoltageFromOperationEnabled),
-                    Command.Commands.Command(StateMachine.Action.QuickStop)
+                    Command.Commands.Command((int)DriveCommand.DisableOperation),
+                    Command.Commands.Command((int)DriveCommand.Shutdown_Alt2),
+                    Command.Commands.Command((int)DriveCommand.DisableVoltage_Alt),
+                    Command.Commands.Command((int)DriveCommand.QuickStop)
                 };
 
                 (OperationEnabled as DriveState).m_statusWordMask.Add(6, false);
@@ -243,7 +243,7 @@ namespace Dorrevia.Toolbox.BusinessLogic.DriveControl
 
 
                 (QuickStopActive as DriveState).AvailableCommands = new ICommand[] {
-                    Command.Commands.Command(StateMachine.Action.DisableVoltageFromQuickStop)
+                    Command.Commands.Command((int)DriveCommand.DisableVoltage_Alt3)
                 };
 
                 (QuickStopActive as DriveState).m_statusWordMask.Add(6, false);
@@ -255,7 +255,7 @@ namespace Dorrevia.Toolbox.BusinessLogic.DriveControl
 
 
                 (Fault as DriveState).AvailableCommands = new ICommand[] {
-                    Command.Commands.Command(StateMachine.Action.FaultReset)
+                    Command.Commands.Command((int)DriveCommand.FaultReset)
                 };
 
                 (Fault as DriveState).m_statusWordMask.Add(6, false);
@@ -265,7 +265,7 @@ namespace Dorrevia.Toolbox.BusinessLogic.DriveControl
                 (Fault as DriveState).m_statusWordMask.Add(0, false);
 
                 (FaultReactionActive as DriveState).AvailableCommands = new ICommand[] {
-                    Command.Commands.Command(StateMachine.Action.FaultResetInstantaneous)
+                    Command.Commands.Command((int)DriveCommand.FaultReset_Alt)
                 };
 
                 (FaultReactionActive as DriveState).m_statusWordMask.Add(6, false);

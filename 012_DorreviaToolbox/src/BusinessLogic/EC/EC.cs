@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Threading;
 using Dorrevia.Toolbox.OutputWindow;
-using Dorrevia.Toolbox.DDEI.EesyScript.Layer;
+
 
 namespace Dorrevia.Toolbox.BusinessLogic.EC
 {

@@ -1,7 +1,7 @@
 using System;
 using System.Linq;
 using Dorrevia.Toolbox.OutputWindow;
-using DDEI;
+using Dorrevia.Toolbox.DDEI;
 
 namespace Dorrevia.Toolbox.BusinessLogic.EC
 {

@@ -4,7 +4,7 @@ using System.Linq;
 using System.Collections.ObjectModel;
 using System.Runtime.CompilerServices;
 using Dorrevia.Toolbox.OutputWindow;
-using Dorrevia.Toolbox.DDEI.EesyScript.Layer;
+
 
 
 namespace Dorrevia.Toolbox.BusinessLogic.EC

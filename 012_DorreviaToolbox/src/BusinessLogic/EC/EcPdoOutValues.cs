@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
 using Dorrevia.Toolbox.BusinessLogic.ContextSensitivePdo;
-using Dorrevia.Toolbox.DDEI.EesyScript.Layer;
+
 using System.Text;
 using System.Threading;
 

@@ -3,9 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Text;
 using System.Threading;
-using Dorrevia.Toolbox.Min.UserAPI;
 using Dorrevia.Toolbox.OutputWindow;
-using Dorrevia.Toolbox.Services;
 using Dorrevia.Toolbox.BusinessLogic;
 using Dorrevia.Toolbox.Properties;
 using openPOWERLINK_V2;
@@ -251,7 +249,7 @@ namespace Dorrevia.Toolbox.BusinessLogic.EPL
 
             foreach (Device dev in devices)
             {
-                if (dev.DeviceType != enumDeviceType.unknown)
+                if (dev.DeviceType != enumDeviceType.Unknown)
                 {
                     if (dev.DeviceType == enumDeviceType.Drive) {
                         if (!distinctEnts.Contains(dev, new DeviceFirmwareComparer())) {

@@ -4,7 +4,6 @@ using System.Linq;
 using System.Text;
 using openPOWERLINK_V2;
 using System.Threading;
-using Dorrevia.Toolbox.Min.UserAPI;
 using Dorrevia.Toolbox.BusinessLogic;
 using Dorrevia.Toolbox.BusinessLogic.EPL;
 

@@ -4,7 +4,6 @@ using System.Linq;
 using System.Text;
 using System.Threading;
 using System.Windows.Forms;
-using Dorrevia.Toolbox.Main;
 using Dorrevia.Toolbox.OutputWindow;
 
 namespace Dorrevia.Toolbox.BusinessLogic.EPL
@@ -54,7 +53,7 @@ namespace Dorrevia.Toolbox.BusinessLogic.EPL
                     }
                     return builder.ToString();
                 }
-                return "192.168.100.";
+                return Properties.Settings.Default.EplIpSubnet;
             }
         }
 
@@ -69,7 +68,7 @@ namespace Dorrevia.Toolbox.BusinessLogic.EPL
                 {
                     return string.Empty;
                 }
-                return "192.168.100.240";
+                return IpSubnet + "240";
             }
         }
 

@@ -39,6 +39,16 @@ namespace Dorrevia.Toolbox.BusinessLogic.FirmwareDownload
 
         public uint LengthInBytes { get; protected set; }
 
+        public ushort ApplicationType { get; protected set; }
+
+        public SoftwareType SoftwareType { get; protected set; }
+
+        public ushort VersionLow { get; protected set; }
+
+        public ushort VersionHigh { get; protected set; }
+
+        public ushort VersionBeta { get; protected set; }
+
         public FirmwareImage(string filename, ushort applicationType, FirmwareState state, ushort versionLow, ushort versionHigh, ushort patch, string identifier, uint lengthInBytes)
         {
             Filename = filename;
@@ -51,6 +61,19 @@ namespace Dorrevia.Toolbox.BusinessLogic.FirmwareDownload
             State = state;
             IsValid = true;
             LengthInBytes = lengthInBytes;
+            ApplicationType = applicationType;
+            VersionLow = versionLow;
+            VersionHigh = versionHigh;
+            VersionBeta = patch;
+        }
+
+        /// <summary>
+        /// For images that carry a software type (COFF): the type code and whether it is a basic image.
+        /// </summary>
+        protected FirmwareImage(string filename, ushort applicationType, ushort softwareType, bool basic, FirmwareState state, ushort versionLow, ushort versionHigh, ushort beta, uint lengthInBytes)
+            : this(filename, applicationType, state, versionLow, versionHigh, beta, string.Empty, lengthInBytes)
+        {
+            SoftwareType = new SoftwareType(state == FirmwareState.ciIsIntRamApp || state == FirmwareState.ciIsExtRamApp, basic, softwareType);
         }
     }
 }

@@ -1,4 +1,3 @@
-using Ddei.Plc.Types;
 using Dorrevia.Toolbox.BusinessLogic.DeviceImplementation;
 using Dorrevia.Toolbox.Util;
 using System.Collections.Generic;
@@ -114,7 +113,7 @@ namespace Dorrevia.Toolbox.BusinessLogic.GuideValueProviders
         /// </summary>
         void GuideValueReferencePolling(object sender)
         {
-            if (DeviceManager.Instance.DeviceOnlineState(Device) == Dorrevia.Toolbox.Application.OnlineState.online)
+            if (DeviceManager.Instance.DeviceOnlineState(Device) == Dorrevia.Toolbox.BusinessLogic.OnlineState.online)
             {
                 Device.Read(guideValuePositionReferenceMux);
                 Device.Read(guideValueVelocityReferenceMux);

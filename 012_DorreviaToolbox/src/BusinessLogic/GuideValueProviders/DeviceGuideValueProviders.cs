@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using Dorrevia.Toolbox.BusinessLogic.BusManagement;
 using Dorrevia.Toolbox.BusinessLogic.DeviceImplementation;
 
 

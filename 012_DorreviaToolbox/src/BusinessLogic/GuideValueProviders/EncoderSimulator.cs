@@ -89,15 +89,13 @@ namespace Dorrevia.Toolbox.BusinessLogic.GuideValueProviders
         {
             get
             {
-                // RPS and MHz are shown with three decimals; RPM, increments and unknown units are
-                // shown as whole numbers.
+                // RPS is shown with three decimals; RPM and the other units are shown as whole
+                // numbers.
                 switch (Unit)
                 {
-                    case VelocityUnits.RPS:
-                    case VelocityUnits.MHz:
+                    case VelocityUnits.Rps:
                         return 3;
-                    case VelocityUnits.RPM:
-                    case VelocityUnits.Inc_per_25us:
+                    case VelocityUnits.Rpm:
                     default:
                         return 0;
                 }
@@ -390,7 +388,7 @@ namespace Dorrevia.Toolbox.BusinessLogic.GuideValueProviders
         public bool Start()
         {
             // Starting is refused unless the bus is online, and then no thread is started.
-            if (BusManager.Instance.OnlineState != Dorrevia.Toolbox.Application.OnlineState.online)
+            if (BusManager.Instance.OnlineState != Dorrevia.Toolbox.BusinessLogic.OnlineState.online)
                 return false;
 
             lock (m_syncLock)
@@ -495,7 +493,7 @@ namespace Dorrevia.Toolbox.BusinessLogic.GuideValueProviders
         }
 
         /// <inheritdoc/>
-        public bool SupportsBus(Dorrevia.Toolbox.Application.IDeviceBus bus)
+        public bool SupportsBus(Dorrevia.Toolbox.BusinessLogic.IDeviceBus bus)
         {
             if (bus == null)
             {

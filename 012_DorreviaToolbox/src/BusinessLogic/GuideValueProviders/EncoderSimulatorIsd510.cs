@@ -3,7 +3,6 @@ using Dorrevia.Toolbox.Util;
 using System;
 using System.Collections.Generic;
 using System.Linq.Expressions;
-using Dorrevia.Toolbox.Resources;
 using System.Threading;
 
 namespace Dorrevia.Toolbox.BusinessLogic.GuideValueProviders
@@ -111,10 +110,10 @@ namespace Dorrevia.Toolbox.BusinessLogic.GuideValueProviders
         {
         }
 
-        public override bool SupportsBusType(Dorrevia.Toolbox.Application.enumBusType busType)
+        public override bool SupportsBusType(Dorrevia.Toolbox.BusinessLogic.enumBusType busType)
         {
-            return busType == Dorrevia.Toolbox.Application.enumBusType.EplBus
-                  || busType == Dorrevia.Toolbox.Application.enumBusType.EtherCATBus;
+            return busType == Dorrevia.Toolbox.BusinessLogic.enumBusType.EplBus
+                  || busType == Dorrevia.Toolbox.BusinessLogic.enumBusType.EtherCATBus;
         }
 
         public override IEnumerable<DriveDevice> TargetDrives

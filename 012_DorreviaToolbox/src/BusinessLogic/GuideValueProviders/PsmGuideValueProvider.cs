@@ -1,4 +1,3 @@
-using Ddei.Plc.Types;
 using Dorrevia.Toolbox.BusinessLogic.DeviceImplementation;
 using Dorrevia.Toolbox.Util;
 using System;

@@ -1,5 +1,4 @@
 using System;
-using Dorrevia.Toolbox.BusinessLogic.BusManagement;
 using Dorrevia.Toolbox.BusinessLogic.DeviceImplementation;
 using System.Threading;
 using System.Collections.Generic;

@@ -1,6 +1,4 @@
 using System;
-using Dorrevia.Toolbox.BusinessLogic.BusManagement;
-using Dorrevia.Toolbox.BusinessLogic.FileFunctions;
 using System.Collections.Generic;
 using System.Xml.Linq;
 using System.Collections.ObjectModel;

@@ -111,6 +111,11 @@ namespace Dorrevia.Toolbox.BusinessLogic.ProfiDriveControl
 
 		public bool HasWarning => CurrentStatusWord[7];
 
+		/// <summary>
+		/// The warning bit of the last processed status word.
+		/// </summary>
+		public bool CurrentWarningState { get; private set; }
+
 		public override Color StatusColor
 		{
 			get
@@ -670,13 +675,13 @@ namespace Dorrevia.Toolbox.BusinessLogic.ProfiDriveControl
 						return;
 					}
 					// The control word is read only for a first transition from an Undefined or
-					// Invalid state into PreOperational; any other old state ends here.
+					// Initialisation state into PreOperational; any other old state ends here.
 					switch (e.OldState)
 					{
 					default:
 						return;
 					case enumNMTState.Undefined:
-					case enumNMTState.Invalid:
+					case enumNMTState.Initialisation:
 						break;
 					}
 					if (e.NewState == enumNMTState.PreOperational)

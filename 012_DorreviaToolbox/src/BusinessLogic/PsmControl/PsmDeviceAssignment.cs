@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using Dorrevia.Toolbox.BusinessLogic;
-using Dorrevia.Toolbox.Dialogs;
 using System.Windows.Forms;
 using Dorrevia.Toolbox.BusinessLogic.DeviceImplementation;
 using System.Threading;

@@ -108,7 +108,7 @@ namespace Dorrevia.Toolbox.BusinessLogic.SabControl
                 return ToMessage(BusManager.Instance.CurrentBusType);
             }
 
-            public Message ToMessage(Communication.enumBusType busType)
+            public Message ToMessage(enumBusType busType)
             {
                 Message returnValue = new Message();
 
@@ -118,10 +118,10 @@ namespace Dorrevia.Toolbox.BusinessLogic.SabControl
                 // returned without data.
                 switch (busType)
                 {
-                    case Communication.enumBusType.EplBus:
+                    case enumBusType.EplBus:
                         pdoValues = new EPL.EplPdoOutValues();
                         break;
-                    case Communication.enumBusType.EtherCATBus:
+                    case enumBusType.EtherCATBus:
                         pdoValues = new EC.EcPdoOutValues(false);
                         break;
                 }
@@ -207,7 +207,7 @@ namespace Dorrevia.Toolbox.BusinessLogic.SabControl
                 return ToMessage(BusManager.Instance.CurrentBusType);
             }
 
-            public Message ToMessage(Communication.enumBusType busType)
+            public Message ToMessage(enumBusType busType)
             {
                 return new Message();
             }

@@ -71,7 +71,7 @@ namespace Dorrevia.Toolbox.BusinessLogic.SabControl
         /// True only if every bit in the mask has its required value. With an empty mask this is
         /// always true.
         /// </summary>
-        public bool MatchesStatusWord(StatusWord word)
+        public bool MatchesStatusWord(SabControl.StatusWord word)
         {
             foreach (KeyValuePair<int, bool> kvp in m_statusWordMask)
             {

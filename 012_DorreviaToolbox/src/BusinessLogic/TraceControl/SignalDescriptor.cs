@@ -1,5 +1,4 @@
-using Dorrevia.Toolbox.BusinessLogic.Calc;
-using Dorrevia.Toolbox.BusinessLogic.Trace;
+using NCalc;
 using System;
 using System.Collections.Generic;
 using System.Text.RegularExpressions;

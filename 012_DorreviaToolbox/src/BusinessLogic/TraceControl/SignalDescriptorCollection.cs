@@ -1,4 +1,3 @@
-using Dorrevia.Toolbox.BusinessLogic.Trace;
 using System;
 using System.Collections.ObjectModel;
 using System.IO;

@@ -14,6 +14,7 @@ namespace Dorrevia.Common.ConfigurationParameter.ConfigParam
     {
         internal enum ConfigurationState
         {
+            Invalid = 0,
             ConfigValid = 1,
             OptionsValid = 2
         }
@@ -373,7 +374,7 @@ namespace Dorrevia.Common.ConfigurationParameter.ConfigParam
                         // accept.
                         prop2UpdateLoadedGoal.Value = optionsPair.Value.DefaultValue;
                         prop2UpdateLoadedGoal.ValueState = ParamConfigurationValueState.Invalid;
-                        StandardOutput.WriteLine(OutputType.Warning, LoggingLevel.Normal, "Invalid value for configuration parameter \"{0}\": {1}. Value field not updated. Please review and update manually.",
+                        StandardOutput.WriteLine(OutputType.Warning, LoggingLevel.MediumLevel, "Invalid value for configuration parameter \"{0}\": {1}. Value field not updated. Please review and update manually.",
                                                     optionsPair.Key, prop2UpdateLoadedFrom.Value);
                     }
                     prop2UpdateLoadedGoal.State = ParamConfigurationState.InConfig;
@@ -383,7 +384,7 @@ namespace Dorrevia.Common.ConfigurationParameter.ConfigParam
                     prop2UpdateLoadedGoal.State = ParamConfigurationState.MissingFromConfig;
                     prop2UpdateLoadedGoal.ValueState = ParamConfigurationValueState.DefaultValue;
                     prop2UpdateLoadedGoal.Value = optionsPair.Value.DefaultValue;
-                    StandardOutput.WriteLine(OutputType.Warning, LoggingLevel.Normal, "Missing configuration parameter: \"{0}\". Review and update the parameter value manually.",
+                    StandardOutput.WriteLine(OutputType.Warning, LoggingLevel.MediumLevel, "Missing configuration parameter: \"{0}\". Review and update the parameter value manually.",
                                                 optionsPair.Key);
                     warningMessage += (optionsPair.Key + "\n");
                 }

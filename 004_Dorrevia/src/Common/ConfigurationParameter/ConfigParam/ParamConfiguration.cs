@@ -1,7 +1,6 @@
 using System;
 using System.Windows.Forms;
 using System.Xml.Serialization;
-using Dorrevia.Common.DeviceConfigurationManager;
 
 namespace Dorrevia.Common.ConfigurationParameter.ConfigParam
 {

@@ -10,7 +10,6 @@ using Dorrevia.Toolbox.BusinessLogic.DriveControl.CAMControl.Actions;
 using Dorrevia.Toolbox.BusinessLogic.DriveControl.CAMControl.ExitConditions;
 using Dorrevia.Toolbox.BusinessLogic.DriveControl.CAMControl.Segments;
 using System.Globalization;
-using Dorrevia.Toolbox.BusinessLogic.DriveControl.CAMControl.Actions.ActionParameters;
 
 namespace Dorrevia.Toolbox.BusinessLogic.DriveControl.CAMControl {
 	/// <summary>

@@ -197,7 +197,7 @@ namespace Dorrevia.Toolbox.BusinessLogic.DriveControl.CAMControl
             {
                 if (string.IsNullOrEmpty(profile.Filename))
                 {
-                    fileToUpload = Dorrevia.Toolbox.BusinessLogic.FileService.FileService.Instance.NextTempFilepath;
+                    fileToUpload = Dorrevia.Toolbox.BusinessLogic.FileService.Instance.NextTempFilepath;
                     createdTempfile = true;
 
                     XmlDocument doc = profile.Serialize();
@@ -208,13 +208,13 @@ namespace Dorrevia.Toolbox.BusinessLogic.DriveControl.CAMControl
                     fileToUpload = profile.Filename;
                 }
 
-                upload = Dorrevia.Toolbox.BusinessLogic.FileService.FileService.Instance.Put(device: Device, localFilePath: fileToUpload, remoteFilePath: destinationFilename, progressCallback: uploadProgressCallback);
+                upload = Dorrevia.Toolbox.BusinessLogic.FileService.Instance.Put(device: Device, localFile: fileToUpload, remoteFile: destinationFilename, progressFunc: uploadProgressCallback);
             }
             finally
             {
                 if (createdTempfile)
                 {
-                    Dorrevia.Toolbox.BusinessLogic.FileService.FileService.Instance.FreeTempFilepath(fileToUpload);
+                    Dorrevia.Toolbox.BusinessLogic.FileService.Instance.FreeTempFilepath(fileToUpload);
                 }
             }
 
@@ -236,7 +236,7 @@ namespace Dorrevia.Toolbox.BusinessLogic.DriveControl.CAMControl
 
             // The file service puts the downloaded profile in a local temporary file and returns
             // its path.
-            downloadSuccessful = Dorrevia.Toolbox.BusinessLogic.FileService.FileService.Instance.Get(Device, sourceFilenameOnDevice, out tempLocalFilename);
+            downloadSuccessful = Dorrevia.Toolbox.BusinessLogic.FileService.Instance.Get(Device, sourceFilenameOnDevice, out tempLocalFilename);
 
             if (downloadSuccessful)
             {

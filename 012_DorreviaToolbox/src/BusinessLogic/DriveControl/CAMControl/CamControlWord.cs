@@ -2,16 +2,6 @@ using System;
 
 namespace Dorrevia.Toolbox.BusinessLogic.DriveControl.CAMControl
 {
-    public enum CamControlWordAction
-    {
-        None = 0x0000,
-        RotationStop = 0x0001,
-        SegmentParamDuringRuntime = 0x0002,
-        SetFollowSegment = 0x0004,
-        GoToSetPoint = 0x0008,
-        NodeSignalingStatus = 0x0010
-    }
-
     /// <summary>
     /// Packs four 16-bit words into one 64-bit value, low word first: the control code, then
     /// parameters 1 to 3. Parameters 2 and 3 can also be read together as one float.

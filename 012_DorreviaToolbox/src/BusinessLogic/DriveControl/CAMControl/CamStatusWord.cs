@@ -184,7 +184,7 @@ namespace Dorrevia.Toolbox.BusinessLogic.DriveControl.CAMControl
         {
             // Relies on the GetDescription helper for the code text. The code text is followed by
             // ": " even when the parameter part is empty.
-            return this.StatusCode.GetDescription() + ": " + this.StatusParametersDescription;
+            return EnumHelper.GetDescription(this.StatusCode) + ": " + this.StatusParametersDescription;
         }
 
         private String StatusParametersDescription

@@ -35,7 +35,7 @@ namespace Dorrevia.Toolbox.BusinessLogic.DriveControl.CAMControl
         /// </summary>
         public Int32 MasterPosUdu { get; set; }
 
-        public GuideNode(UInt16 nodeId, IEnumerable<UInt16> actions)
+        public GuideNode(UInt16 nodeId, IEnumerable<UInt16> actions = null)
             : base(nodeId, actions)
         {
         }

@@ -10,7 +10,7 @@ namespace Dorrevia.Toolbox.BusinessLogic.DriveControl.CAMControl
     /// Every block consist of a guide offset and a delta guide.
     /// </summary>
     [SuppressMessage("StyleCop.CSharp.NamingRules", "SA1306:FieldNamesMustBeginWithLowerCaseLetter", Justification = "Existing name kept.")]
-    public abstract class Isd510Block : IBlock
+    public abstract class Isd510Block : IBlock, IComparable<IBlock>
     {
         /// <summary>
         /// Value is expected to be between 0 and 1 (not included).

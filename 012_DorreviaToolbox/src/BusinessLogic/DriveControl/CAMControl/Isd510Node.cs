@@ -1,9 +1,7 @@
 #region
 
 using System.Collections.Generic;
-using Dorrevia.Toolbox.BusinessLogic.DriveControl.CAMControl.Writer;
 using Dorrevia.Toolbox.BusinessLogic.DriveControl.SynchronizedMotion;
-using DDEIWrapper;
 
 #endregion
 

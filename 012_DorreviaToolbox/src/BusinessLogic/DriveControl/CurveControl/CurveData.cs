@@ -22,6 +22,10 @@ namespace Dorrevia.Toolbox.BusinessLogic.DriveControl.CurveControl
         /// headers.
         /// </summary>
         public SegmentListHeader SegmentListHeader { get; internal set; }
+        /// <summary>
+        /// Controller settings from the curve header; GetBytes writes them first.
+        /// </summary>
+        public ControlParameters ControlParameters { get; set; }
         public NodeListHeader NodeListHeader { get; internal set; }
 
         public ReadOnlyCollection<Isd410Node> NodeList

@@ -47,7 +47,7 @@ namespace Dorrevia.Toolbox.BusinessLogic.DriveControl.CurveControl
             get { return m_timestamp; }
         }
 
-        public int Timeout
+        public int TimeDelay
         {
             get { return 0; }
         }

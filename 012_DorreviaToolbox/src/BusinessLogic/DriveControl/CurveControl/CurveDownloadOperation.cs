@@ -2,7 +2,6 @@ namespace Dorrevia.Toolbox.BusinessLogic.DriveControl.CurveControl
 {
     using System;
     using CanApi2;
-    using OdEntities;
     using Toolbox.BusinessLogic.DeviceImplementation;
 
     /// <summary>
@@ -76,7 +75,7 @@ namespace Dorrevia.Toolbox.BusinessLogic.DriveControl.CurveControl
         public static CurveDownloadOperation SetTalkingOperation(DriveDevice device, ushort nodeId, bool talking)
         {
             // The flag goes on the wire as the second argument, 1 or 0.
-            CurveControlWord cw = new CurveControlWord(CurveControlWordAction.SetTalking, nodeId, talking ? (ushort)1 : (ushort)0);
+            CurveControlWord cw = new CurveControlWord(CurveControlWordAction.setTalking, nodeId, talking ? (ushort)1 : (ushort)0);
             return new CurveDownloadOperation(cw, GetPerformAction(device, cw));
         }
 
@@ -100,7 +99,7 @@ namespace Dorrevia.Toolbox.BusinessLogic.DriveControl.CurveControl
 
         public static CurveDownloadOperation PresetModeOperation(DriveDevice device, bool value)
         {
-            CurveControlWord cw = new CurveControlWord(CurveControlWordAction.PresetMode, value ? (ushort)1 : (ushort)0, 0);
+            CurveControlWord cw = new CurveControlWord(CurveControlWordAction.presetMode, value ? (ushort)1 : (ushort)0, 0);
             return new CurveDownloadOperation(cw, GetPerformAction(device, cw));
         }
 
@@ -135,7 +134,7 @@ namespace Dorrevia.Toolbox.BusinessLogic.DriveControl.CurveControl
 
         public DateTime Timestamp { get; private set; }
 
-        public int Timeout { get { return 0; } }
+        public int TimeDelay { get { return 0; } }
 
         public void Perform(DeviceBus bus)
         {

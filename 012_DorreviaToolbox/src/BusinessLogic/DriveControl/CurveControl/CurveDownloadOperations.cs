@@ -1,6 +1,4 @@
 using Dorrevia.Toolbox.BusinessLogic.DeviceImplementation;
-using nOpenPowerlink;
-using CANOpen;
 
 namespace Dorrevia.Toolbox.BusinessLogic.DriveControl.CurveControl
 {

@@ -65,6 +65,13 @@ namespace Dorrevia.Toolbox.BusinessLogic.DriveControl.CurveControl
 
         public override float SlavePosDeg { get; set;}
 
+        /// <summary>
+        /// SD-410 curves are not scaled in Udu; the value is kept apart from the degree position.
+        /// </summary>
+        public int MasterPosUdu { get; set; }
+        double SynchronizedMotion.IGuideNode.MasterPosDeg { get { return MasterPosDeg; } set { MasterPosDeg = (float)value; } }
+        double SynchronizedMotion.IGuideNode.MasterPosRev { get { return MasterPosRev; } set { MasterPosRev = (float)value; } }
+
         public GuideNode(bool isSilent, string nodeName, ushort nodeId)
             : base(isSilent ? SegmentType.NODETYPE_GUIDENODE_SILENT : SegmentType.NODETYPE_GUIDENODE, isSilent, nodeName, nodeId)
         {
@@ -111,6 +118,7 @@ namespace Dorrevia.Toolbox.BusinessLogic.DriveControl.CurveControl
         /// 65535 do not survive the ushort cast.
         /// </summary>
         public float Time { get { return (float)RunTimePrecedingSegmentMs; } set { RunTimePrecedingSegmentMs = (ushort)value; } }
+        double SynchronizedMotion.ITimeNode.Time { get { return Time; } set { Time = (float)value; } }
 
         public override float SlavePosDeg { get; set; }
         

@@ -46,6 +46,17 @@ namespace Dorrevia.Toolbox.BusinessLogic.DriveControl.CurveControl
         #endregion
 
         public System.Collections.ObjectModel.ReadOnlyCollection<float> Coefficients { get { return m_coefficients.AsReadOnly(); } internal set { m_coefficients = new List<float>(value); } }
+
+        #region IGuidePoly
+        // An SD-410 guide poly starts at its preceding node and is not scaled in Udu: only the
+        // delta angle has a counterpart here.
+        double IGuidePoly.DeltaAngleRev { get { return DeltaAngle / 360.0; } set { DeltaAngle = (float)(value * 360.0); } }
+        int IGuidePoly.DeltaAngleUdu { get { throw new System.NotSupportedException(); } set { throw new System.NotSupportedException(); } }
+        double IGuidePoly.StartPositionDeg { get { throw new System.NotSupportedException(); } set { throw new System.NotSupportedException(); } }
+        double IGuidePoly.StartPositionRev { get { throw new System.NotSupportedException(); } set { throw new System.NotSupportedException(); } }
+        int IGuidePoly.StartPositionUdu { get { throw new System.NotSupportedException(); } set { throw new System.NotSupportedException(); } }
+        bool IGuidePoly.StartPosSpecified { get { return false; } set { throw new System.NotSupportedException(); } }
+        #endregion
         /// <summary>
         /// Seven header words plus two words per float coefficient, e.g. a 5th-order polynomial
         /// with 6 coefficients gives 19 words (38 bytes).
@@ -128,6 +139,10 @@ namespace Dorrevia.Toolbox.BusinessLogic.DriveControl.CurveControl
             get { return 0; }
             set { }
         }
+        double IAngleSegment.StartAcceleration { get { return StartAcceleration; } set { StartAcceleration = (float)value; } }
+        double IAngleSegment.EndAcceleration { get { return EndAcceleration; } set { EndAcceleration = (float)value; } }
+        double IAngleSegment.StartVelocity { get { return StartVelocity; } set { StartVelocity = (float)value; } }
+        double IAngleSegment.EndVelocity { get { return EndVelocity; } set { EndVelocity = (float)value; } }
         /// <summary>
         /// Header of four words plus one float is 6 words, matching the 12 bytes GetBytes writes.
         /// </summary>
@@ -161,6 +176,7 @@ namespace Dorrevia.Toolbox.BusinessLogic.DriveControl.CurveControl
         public float DeltaEpsilonOnExit { get; internal set; }
         public float EndRotorAngle { get; set; }
         public ushort Partition { get; set; }
+        double IReturnSegment.EndRotorAngle { get { return EndRotorAngle; } set { EndRotorAngle = (float)value; } }
         #endregion
 
         /// <summary>
@@ -237,6 +253,20 @@ namespace Dorrevia.Toolbox.BusinessLogic.DriveControl.CurveControl
             m_timeNodes.Remove(node);
         }
 
+        void IContainerSegment.RemoveTimeNode(ITimeNode node, IEqualityComparer<ITimeNode> comparer)
+        {
+            if (comparer == null)
+            {
+                RemoveTimeNode(node);
+                return;
+            }
+            int index = m_timeNodes.FindIndex(n => comparer.Equals(n, node));
+            if (index != -1)
+            {
+                m_timeNodes.RemoveAt(index);
+            }
+        }
+
         public void ClearTimeNodes()
         {
             m_timeNodes.Clear();
@@ -250,6 +280,20 @@ namespace Dorrevia.Toolbox.BusinessLogic.DriveControl.CurveControl
         public void RemoveTimeSegment(ITimeSegment segment)
         {
             m_timeSegments.Remove(segment);
+        }
+
+        void IContainerSegment.RemoveTimeSegment(ITimeSegment segment, IEqualityComparer<ITimeSegment> comparer)
+        {
+            if (comparer == null)
+            {
+                RemoveTimeSegment(segment);
+                return;
+            }
+            int index = m_timeSegments.FindIndex(s => comparer.Equals(s, segment));
+            if (index != -1)
+            {
+                m_timeSegments.RemoveAt(index);
+            }
         }
 
         public void ClearTimeSegments()
@@ -293,6 +337,7 @@ namespace Dorrevia.Toolbox.BusinessLogic.DriveControl.CurveControl
             get { return m_coefficients.AsReadOnly(); }
             internal set { m_coefficients = new List<float>(value); }
         }
+        System.Collections.ObjectModel.ReadOnlyCollection<double> ITimePoly.Coefficients { get { return m_coefficients.Select(c => (double)c).ToList().AsReadOnly(); } }
 
         /// <summary>
         /// Exactly six coefficients are required, so the order is always 5 and the length 19 words
@@ -400,6 +445,10 @@ namespace Dorrevia.Toolbox.BusinessLogic.DriveControl.CurveControl
         public float DeltaEpsilonOnExit { get; internal set; }
         public float BrakeLength { get; set; }
         public float MaxConstDistance { get; set; }
+        double IFlyingStopSegment.BrakeLength { get { return BrakeLength; } set { BrakeLength = (float)value; } }
+        // MaxConstDistance is kept in degrees; the brake distance has no counterpart in an SD-410 curve.
+        double IFlyingStopSegment.MaxConstDistanceRev { get { return MaxConstDistance / 360.0; } set { MaxConstDistance = (float)(value * 360.0); } }
+        double IFlyingStopSegment.BrakeDist { get { throw new System.NotSupportedException(); } set { throw new System.NotSupportedException(); } }
         public ushort OrderOfPolynomial { get { return (ushort)(m_coefficients.Count - 1); } }
         public System.Collections.ObjectModel.ReadOnlyCollection<float> Coefficients
         {

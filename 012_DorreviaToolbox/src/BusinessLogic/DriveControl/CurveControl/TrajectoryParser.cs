@@ -1,5 +1,4 @@
 using Dorrevia.Toolbox.BusinessLogic.DriveControl.SynchronizedMotion;
-using Dorrevia.Toolbox.BusinessLogic.General;
 using Dorrevia.Toolbox.OutputWindow;
 using System;
 using System.Collections.Generic;
@@ -186,6 +185,21 @@ namespace Dorrevia.Toolbox.BusinessLogic.DriveControl.CurveControl
         internal IdleSegment(string segmentName, ushort segmentId, ushort succeedingNodeId) : base(SegmentType.EDGETYPE_IDLE, segmentName, segmentId, succeedingNodeId)
 		{
          }
+
+        /// <summary>
+        /// An idle edge carries no data: only the four header words.
+        /// </summary>
+        public override ushort LengthInWords { get { return 4; } }
+
+        public override byte[] GetBytes()
+        {
+            List<byte> resultList = new List<byte>();
+            resultList.AddRange(BitConverter.GetBytes((ushort)SegmentIdentifier));
+            resultList.AddRange(BitConverter.GetBytes(LengthInWords));
+            resultList.AddRange(BitConverter.GetBytes(Id));
+            resultList.AddRange(BitConverter.GetBytes(SucceedingNodeId));
+            return resultList.ToArray();
+        }
     }
 
     public class TrjParser

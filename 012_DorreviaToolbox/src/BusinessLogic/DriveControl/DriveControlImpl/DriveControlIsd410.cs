@@ -30,7 +30,7 @@ namespace Dorrevia.Toolbox.BusinessLogic.DriveControl.DriveControlImpl
         /// Value updates are ignored here; no object dictionary entry gets device-specific
         /// handling.
         /// </summary>
-        protected override void OnValueUpdatedSpecific<T>(object sender, DDEI.ODEventArgs<T> e)
+        protected override void OnValueUpdatedSpecific<T>(object sender, ODEventArgs<T> e)
         {
         }
 

@@ -51,7 +51,7 @@ namespace Dorrevia.Toolbox.BusinessLogic.DriveControl.DriveControlImpl
                     ODEventArgs<ushort> warningCodeargs = e as ODEventArgs<ushort>;
                     if (warningCodeargs.Value > 0 && m_ProfileDS402_Active)
                     {
-                        StandardOutput.WriteLine(OutputType.WARNING, LoggingLevel.BASIC, "Warning on {1}: 0x{0} - {2}.",
+                        StandardOutput.WriteLine(OutputType.Warning, LoggingLevel.HighLevel, "Warning on {1}: 0x{0} - {2}.",
                             warningCodeargs.Value.ToString("X4"), Device.ToString(), Device.GetEmergencyCodeDefinition(warningCodeargs.Value));
                     }
                     break;
@@ -65,7 +65,7 @@ namespace Dorrevia.Toolbox.BusinessLogic.DriveControl.DriveControlImpl
                         ODEventArgs<ushort> errorCodeArgs = e as ODEventArgs<ushort>;
                         if (errorCodeArgs.Value > 0 && m_ProfileDS402_Active)
                         {
-                            StandardOutput.WriteLine(OutputType.ERROR, LoggingLevel.BASIC, "Alarm on {1}: 0x{0} - {2}.",
+                            StandardOutput.WriteLine(OutputType.Error, LoggingLevel.HighLevel, "Alarm on {1}: 0x{0} - {2}.",
                                 errorCodeArgs.Value.ToString("X4"), Device.ToString(), Device.GetEmergencyCodeDefinition(errorCodeArgs.Value));
                         }
                     }

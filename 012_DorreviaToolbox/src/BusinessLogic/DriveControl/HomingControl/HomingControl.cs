@@ -1,7 +1,5 @@
 using Dorrevia.Toolbox.BusinessLogic.DeviceImplementation;
 using Dorrevia.Toolbox.BusinessLogic.StateMachine;
-using Dorrevia.Toolbox.BusinessLogic.TransportLayer.openPOWERLINK.messages.process;
-using Dorrevia.Toolbox.BusinessLogic.messages;
 using System;
 using System.Collections.Generic;
 

@@ -1,6 +1,5 @@
 using Dorrevia.Toolbox.BusinessLogic.DriveControl.CAMControl;
 using Dorrevia.Toolbox.OutputWindow;
-using DDEI.Components;
 using System;
 using System.Collections.Generic;
 using System.Globalization;

@@ -3,13 +3,10 @@ using System.Collections.Generic;
 using System.Linq;
 using Dorrevia.Toolbox.BusinessLogic.DriveControl.CAMControl.Segments;
 using Dorrevia.Toolbox.BusinessLogic.DriveControl.SynchronizedMotion;
-using Dorrevia.Toolbox.BusinessLogic.DriveControl.CAMControl.Miscellaneous;
-using Dorrevia.Toolbox.BusinessLogic.DriveControl.CAMControl.Nodes;
 using Dorrevia.Toolbox.BusinessLogic.DriveControl.CAMControl.ExitConditions;
 
 namespace Dorrevia.Toolbox.BusinessLogic.DriveControl.CAMControl.SpecializedCam
 {
-    using Nodes;
     using Segments;
     using SynchronizedMotion;
     /// <summary>

@@ -2,14 +2,11 @@ using System;
 using System.Text;
 using Dorrevia.Toolbox.BusinessLogic.DriveControl.CAMControl.Segments;
 using Dorrevia.Toolbox.BusinessLogic.DriveControl.SynchronizedMotion;
-using Dorrevia.Toolbox.BusinessLogic.DriveControl.CAMControl.Miscellaneous;
-using Dorrevia.Toolbox.BusinessLogic.DriveControl.CAMControl.Nodes;
 using Dorrevia.Toolbox.BusinessLogic.DriveControl.CAMControl.ExitConditions;
 
 namespace Dorrevia.Toolbox.BusinessLogic.DriveControl.CAMControl.SpecializedCam
 {
     using ExitConditions;
-    using Nodes;
     using Segments;
     using SynchronizedMotion;
     /// <summary>

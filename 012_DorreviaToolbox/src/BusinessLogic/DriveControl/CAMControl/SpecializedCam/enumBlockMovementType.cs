@@ -5,7 +5,7 @@ namespace Dorrevia.Toolbox.BusinessLogic.DriveControl.CAMControl.SpecializedCam
     /// </summary>
     public enum enumBlockMovementType
     {
-        absolute,
-        relative,
+        Absolute,
+        Relative,
     }
 }

@@ -1,8 +1,5 @@
 using Dorrevia.Toolbox.BusinessLogic.DriveControl.CAMControl;
-using Dorrevia.Toolbox.BusinessLogic.DriveControl.ModuleControl;
 using Dorrevia.Toolbox.BusinessLogic.DriveControl.SynchronizedMotion.SanityCheck;
-using DDEI;
-using DDEI.Interfaces;
 using System;
 using System.Collections.Generic;
 using System.Linq;

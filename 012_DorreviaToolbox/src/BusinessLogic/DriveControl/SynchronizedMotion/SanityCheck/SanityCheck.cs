@@ -3,8 +3,6 @@ using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Linq;
 using Dorrevia.Toolbox.BusinessLogic.DriveControl.CAMControl;
-using Dorrevia.Toolbox.FileHandling.DriveControl.CAMControl;
-using Dorrevia.Toolbox.FileHandling.DriveControl.CAMControl.Parameters;
 
 namespace Dorrevia.Toolbox.BusinessLogic.DriveControl.SynchronizedMotion.SanityCheck
 {

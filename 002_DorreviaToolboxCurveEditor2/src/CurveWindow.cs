@@ -1,0 +1,412 @@
+using System;
+using System.Collections.Generic;
+using System.Drawing;
+using System.Linq;
+using System.Windows.Forms;
+using Chart2DLib;
+using Dorrevia.Toolbox.CurveEditor2.Elements;
+using Point = System.Windows.Point;
+
+namespace Dorrevia.Toolbox.CurveEditor2
+{
+    /// <summary>
+    /// Chart window of one curve, shown inside the editor: the rotor angle over the guide value
+    /// on top and the velocity below, with the curve's nodes as symbols. A click selects the
+    /// element under the mouse; the track bar sets the guide value velocity the charts use.
+    /// </summary>
+    public class CurveWindow : Form
+    {
+        /// <summary>
+        /// Number of drawing steps over the guide value range.
+        /// </summary>
+        private const double RESOLUTION = 360.0;
+
+        private static readonly Color[] SegmentColors = { Color.Blue, Color.DarkGreen, Color.DarkRed, Color.DarkOrange, Color.Purple };
+
+        protected CurveEditor2 editor;
+        protected Curve curve;
+        protected enumCurrentCurveWindowAction currentAction = enumCurrentCurveWindowAction.None;
+
+        protected Chart2D chart_RotorAngle;
+        protected Chart2D chart_Speed;
+        protected SplitContainer splitContainer;
+        protected ToolStrip toolStrip;
+        protected ToolStripButton zoomMarqueeToolStripButton;
+        protected ToolStripTrackBar encoderSpeedToolStripTrackBar;
+        protected ToolStripLabel encoderSpeedToolStripLabel;
+        protected ContextMenuStrip contextMenuStrip;
+
+        /// <summary>
+        /// The corners of the zoom rectangle being drawn (data coordinates).
+        /// </summary>
+        protected DataSeries marqueeAction = new DataSeries();
+
+        private DataSeries m_gridPoints;
+
+        /// <summary>
+        /// Only for derived windows that call Initialize themselves.
+        /// </summary>
+        protected CurveWindow()
+        {
+        }
+
+        public CurveWindow(CurveEditor2 editor, Curve curve)
+        {
+            Initialize(editor, curve);
+            UpdateCurve();
+        }
+
+        /// <summary>
+        /// The elements selected in this window.
+        /// </summary>
+        public ElementSelections Selection { get; private set; }
+
+        public virtual string CurveName
+        {
+            get { return curve.Name; }
+        }
+
+        public virtual Isd510CamProfileType CurveType
+        {
+            get { return curve.ProfileType; }
+        }
+
+        /// <summary>
+        /// The tool the mouse works with; zooming draws a rectangle with the cross cursor.
+        /// </summary>
+        public virtual enumCurrentCurveWindowAction CurrentAction
+        {
+            get { return currentAction; }
+            set
+            {
+                currentAction = value;
+                Cursor = value == enumCurrentCurveWindowAction.None ? Cursors.Default : Cursors.Cross;
+                zoomMarqueeToolStripButton.Checked = value == enumCurrentCurveWindowAction.MarqueeZoom;
+                if (value == enumCurrentCurveWindowAction.None)
+                {
+                    marqueeAction.Clear();
+                }
+            }
+        }
+
+        /// <summary>
+        /// Points read from a grid point file, drawn over the rotor angle; null for none.
+        /// </summary>
+        public DataSeries GridPoints
+        {
+            get { return m_gridPoints; }
+            set
+            {
+                m_gridPoints = value;
+                UpdateCurve();
+            }
+        }
+
+        /// <summary>
+        /// Half the width and height, in data units, of the area a click hits.
+        /// </summary>
+        protected double MagnetRadiusX
+        {
+            get { return (chart_RotorAngle.C2XAxis.UpperBound - chart_RotorAngle.C2XAxis.LowerBound) / 100.0; }
+        }
+
+        protected double MagnetRadiusY
+        {
+            get { return (chart_RotorAngle.C2YAxis.UpperBound - chart_RotorAngle.C2YAxis.LowerBound) / 50.0; }
+        }
+
+        protected void Initialize(CurveEditor2 editor, Curve curve)
+        {
+            this.editor = editor;
+            this.curve = curve;
+            Selection = new ElementSelections(editor);
+            InitializeComponent();
+            Text = curve.Name;
+        }
+
+        private void InitializeComponent()
+        {
+            this.chart_RotorAngle = new Chart2D();
+            this.chart_Speed = new Chart2D();
+            this.splitContainer = new SplitContainer();
+            this.toolStrip = new ToolStrip();
+            this.zoomMarqueeToolStripButton = new ToolStripButton();
+            this.encoderSpeedToolStripLabel = new ToolStripLabel();
+            this.encoderSpeedToolStripTrackBar = new ToolStripTrackBar();
+            this.contextMenuStrip = new ContextMenuStrip();
+            ((System.ComponentModel.ISupportInitialize)(this.splitContainer)).BeginInit();
+            this.splitContainer.Panel1.SuspendLayout();
+            this.splitContainer.Panel2.SuspendLayout();
+            this.splitContainer.SuspendLayout();
+            this.SuspendLayout();
+            // 
+            // chart_RotorAngle
+            // 
+            this.chart_RotorAngle.Dock = DockStyle.Fill;
+            this.chart_RotorAngle.Name = "chart_RotorAngle";
+            this.chart_RotorAngle.C2Title.Title = "Rotor angle";
+            this.chart_RotorAngle.MouseDown += new MouseEventHandler(this.Chart_MouseDown);
+            this.chart_RotorAngle.MouseUp += new MouseEventHandler(this.Chart_MouseUp);
+            // 
+            // chart_Speed
+            // 
+            this.chart_Speed.Dock = DockStyle.Fill;
+            this.chart_Speed.Name = "chart_Speed";
+            this.chart_Speed.C2Title.Title = "Velocity";
+            // 
+            // splitContainer
+            // 
+            this.splitContainer.Dock = DockStyle.Fill;
+            this.splitContainer.Orientation = Orientation.Horizontal;
+            this.splitContainer.Panel1.Controls.Add(this.chart_RotorAngle);
+            this.splitContainer.Panel2.Controls.Add(this.chart_Speed);
+            this.splitContainer.SplitterDistance = 260;
+            // 
+            // zoomMarqueeToolStripButton
+            // 
+            this.zoomMarqueeToolStripButton.Text = "Zoom";
+            this.zoomMarqueeToolStripButton.CheckOnClick = true;
+            this.zoomMarqueeToolStripButton.Click += new EventHandler(this.zoomMarqueeToolStripButton_Click);
+            // 
+            // encoderSpeedToolStripLabel
+            // 
+            this.encoderSpeedToolStripLabel.Text = "Guide value velocity [rpm]:";
+            // 
+            // encoderSpeedToolStripTrackBar
+            // 
+            this.encoderSpeedToolStripTrackBar.Maximum = Math.Max(1.0, curve.MaxEncoderSpeedRpm);
+            this.encoderSpeedToolStripTrackBar.Value = Math.Min(curve.EncoderSpeedRpm, curve.MaxEncoderSpeedRpm);
+            this.encoderSpeedToolStripTrackBar.ValueChanged += new EventHandler(this.encoderSpeedToolStripTrackBar_ValueChanged);
+            // 
+            // toolStrip
+            // 
+            this.toolStrip.Items.AddRange(new ToolStripItem[] {
+                this.zoomMarqueeToolStripButton,
+                new ToolStripButton("Fit", null, (s, e) => SetValueRange()),
+                new ToolStripSeparator(),
+                this.encoderSpeedToolStripLabel,
+                this.encoderSpeedToolStripTrackBar });
+            // 
+            // contextMenuStrip
+            // 
+            this.contextMenuStrip.Items.Add("Select all", null, (s, e) => SelectAll());
+            this.contextMenuStrip.Items.Add("Fit to window", null, (s, e) => SetValueRange());
+            this.chart_RotorAngle.ContextMenuStrip = this.contextMenuStrip;
+            // 
+            // CurveWindow
+            // 
+            this.ClientSize = new Size(700, 500);
+            this.Controls.Add(this.splitContainer);
+            this.Controls.Add(this.toolStrip);
+            this.Name = "CurveWindow";
+            this.splitContainer.Panel1.ResumeLayout(false);
+            this.splitContainer.Panel2.ResumeLayout(false);
+            ((System.ComponentModel.ISupportInitialize)(this.splitContainer)).EndInit();
+            this.splitContainer.ResumeLayout(false);
+            this.ResumeLayout(false);
+            this.PerformLayout();
+        }
+
+        /// <summary>
+        /// Rebuilds the chart series from the curve.
+        /// </summary>
+        public virtual void UpdateCurve()
+        {
+            if (curve == null || curve.CurveData == null)
+            {
+                return;
+            }
+            Text = curve.Name;
+            double xMin = curve.ProfileSubType == Isd510CamProfileSubType.Udu ? curve.UDUMinRange : 0.0;
+            double xMax = curve.ProfileSubType == Isd510CamProfileSubType.Udu ? curve.UDUMaxRange : 360.0;
+            double xDiff = Math.Max((xMax - xMin) / RESOLUTION, 1e-3);
+            double encoderSpeed = curve.EncoderSpeedRpm;
+
+            List<DataSeries> angles = chart_RotorAngle.C2DataCollection.DataSeries;
+            List<DataSeries> speeds = chart_Speed.C2DataCollection.DataSeries;
+            angles.Clear();
+            speeds.Clear();
+
+            int colorIndex = 0;
+            foreach (Segment segment in curve.GuideSegmentValues.Cast<Segment>().Concat(curve.TimeSegmentValues.Cast<Segment>()))
+            {
+                Color color = SegmentColors[colorIndex++ % SegmentColors.Length];
+                DataSeries angle = new DataSeries();
+                DataSeries speed = new DataSeries();
+                try
+                {
+                    if (segment.dsNeedsUpdate)
+                    {
+                        segment.UpdateDataSeries();
+                    }
+                    segment.GetRotorAngleData(ref angle, xDiff, encoderSpeed);
+                    segment.GetSpeedData(ref speed, xDiff, encoderSpeed);
+                }
+                catch (Exception ex)
+                {
+                    editor.outputWin.OutputText = string.Format("ERROR: segment {0} cannot be drawn: {1}\n", segment.Name, ex.Message);
+                    continue;
+                }
+                angle.LineStyle.LineColor = color;
+                speed.LineStyle.LineColor = color;
+                if (Selection.Contains(segment))
+                {
+                    angle.LineStyle.Thickness = 3f;
+                }
+                angles.Add(angle);
+                speeds.Add(speed);
+            }
+
+            foreach (GuideNode node in curve.GuideNodeValues)
+            {
+                angles.Add(NodeSeries(node, enumSymbolStyle.SymbolTypeEnum.GuideNode));
+            }
+            foreach (TimeNode node in curve.TimeNodeValues)
+            {
+                angles.Add(NodeSeries(node, enumSymbolStyle.SymbolTypeEnum.TimeNode));
+            }
+            if (m_gridPoints != null)
+            {
+                angles.Add(m_gridPoints);
+            }
+
+            SetValueRange();
+        }
+
+        private DataSeries NodeSeries(Node node, enumSymbolStyle.SymbolTypeEnum symbol)
+        {
+            DataSeries ds = new DataSeries();
+            ds.SeriesName = node.Name;
+            ds.LineStyle.IsVisible = false;
+            ds.SymbolStyle.SymbolType = symbol;
+            ds.SymbolStyle.FillColor = Selection.Contains(node) ? Color.Red : Color.White;
+            ds.AddPoint(new Point(node.PositionX, node.PositionY));
+            return ds;
+        }
+
+        /// <summary>
+        /// Scales both charts to the guide value range and to the drawn values.
+        /// </summary>
+        public void SetValueRange()
+        {
+            double xMin = curve.ProfileSubType == Isd510CamProfileSubType.Udu ? curve.UDUMinRange : 0.0;
+            double xMax = curve.ProfileSubType == Isd510CamProfileSubType.Udu ? curve.UDUMaxRange : 360.0;
+            FitChart(chart_RotorAngle, xMin, xMax);
+            FitChart(chart_Speed, xMin, xMax);
+        }
+
+        private static void FitChart(Chart2D chart, double xMin, double xMax)
+        {
+            double yMin = 0.0;
+            double yMax = 0.0;
+            foreach (DataSeries ds in chart.C2DataCollection.DataSeries.Where(d => d.PointList.Count > 0))
+            {
+                yMin = Math.Min(yMin, ds.MinY);
+                yMax = Math.Max(yMax, ds.MaxY);
+            }
+            if (yMax - yMin < 1.0)
+            {
+                yMax = yMin + 1.0;
+            }
+            double margin = (yMax - yMin) * 0.05;
+            chart.C2XAxis.SetRange(xMin, xMax);
+            chart.C2YAxis.SetRange(yMin - margin, yMax + margin);
+            chart.Invalidate();
+        }
+
+        /// <summary>
+        /// Selects every element of the curve.
+        /// </summary>
+        public void SelectAll()
+        {
+            Selection.Clear();
+            foreach (GuideNode node in curve.GuideNodeValues)
+            {
+                Selection.Add(node);
+            }
+            foreach (GuideSegment segment in curve.GuideSegmentValues)
+            {
+                Selection.Add(segment);
+            }
+            UpdateCurve();
+        }
+
+        /// <summary>
+        /// Tells the editor which element was selected, so the tree and the property grid follow.
+        /// </summary>
+        protected virtual void OnElementSelected(Element element)
+        {
+            StaticManagement.GetManager(editor).ToBeSelected = element;
+        }
+
+        /// <summary>
+        /// A zoom rectangle starts where the mouse is pressed.
+        /// </summary>
+        protected virtual void Chart_MouseDown(object sender, MouseEventArgs e)
+        {
+            if (e.Button == MouseButtons.Left && CurrentAction == enumCurrentCurveWindowAction.MarqueeZoom)
+            {
+                marqueeAction.Clear();
+                marqueeAction.AddPoint(chart_RotorAngle.Point2DBack(e.Location, chart_RotorAngle.C2XAxis, chart_RotorAngle.C2YAxis));
+            }
+        }
+
+        /// <summary>
+        /// Ends a zoom rectangle, or selects the element under the mouse (Ctrl adds to the
+        /// selection).
+        /// </summary>
+        protected virtual void Chart_MouseUp(object sender, MouseEventArgs e)
+        {
+            if (e.Button != MouseButtons.Left)
+            {
+                return;
+            }
+            Point scrPt = chart_RotorAngle.Point2DBack(e.Location, chart_RotorAngle.C2XAxis, chart_RotorAngle.C2YAxis);
+            if (CurrentAction == enumCurrentCurveWindowAction.MarqueeZoom && marqueeAction.PointList.Count == 1)
+            {
+                Point start = marqueeAction.PointList[0];
+                if (Math.Abs(start.X - scrPt.X) > 1e-6 && Math.Abs(start.Y - scrPt.Y) > 1e-6)
+                {
+                    chart_RotorAngle.C2XAxis.Scale(Math.Min(start.X, scrPt.X), Math.Max(start.X, scrPt.X));
+                    chart_RotorAngle.C2YAxis.Scale(Math.Min(start.Y, scrPt.Y), Math.Max(start.Y, scrPt.Y));
+                }
+                CurrentAction = enumCurrentCurveWindowAction.None;
+                return;
+            }
+
+            List<Element> hits = Helper.GetHitElements(curve, chart_RotorAngle.C2DataCollection.DataSeries, scrPt, MagnetRadiusX * 2, MagnetRadiusY * 2);
+            if ((ModifierKeys & Keys.Control) == 0)
+            {
+                Selection.Clear();
+            }
+            Element hit = hits.FirstOrDefault();
+            if (hit != null)
+            {
+                Selection.Add(hit);
+                OnElementSelected(hit);
+            }
+            UpdateCurve();
+        }
+
+        private void zoomMarqueeToolStripButton_Click(object sender, EventArgs e)
+        {
+            CurrentAction = zoomMarqueeToolStripButton.Checked ? enumCurrentCurveWindowAction.MarqueeZoom : enumCurrentCurveWindowAction.None;
+        }
+
+        private void encoderSpeedToolStripTrackBar_ValueChanged(object sender, EventArgs e)
+        {
+            curve.EncoderSpeedRpm = encoderSpeedToolStripTrackBar.Value;
+            UpdateCurve();
+        }
+
+        /// <summary>
+        /// The rotor angle chart as an image, for printing.
+        /// </summary>
+        public Image GetChartImage()
+        {
+            Bitmap bitmap = new Bitmap(Math.Max(1, chart_RotorAngle.Width), Math.Max(1, chart_RotorAngle.Height));
+            chart_RotorAngle.DrawToBitmap(bitmap, new Rectangle(0, 0, bitmap.Width, bitmap.Height));
+            return bitmap;
+        }
+    }
+}

@@ -1,0 +1,25 @@
+namespace Dorrevia.Toolbox.BusinessLogic.TraceControl
+{
+    /// <summary>
+    /// Task the trace samples in; the value is the two task-level bits (4-5) of the trace control
+    /// word and the TaskLevel number of a signal description.
+    /// </summary>
+    public enum TaskLevel
+    {
+        TableAngle = 0,
+        RealTime = 1,
+        Fast = 2,
+        SlowTask = 3,
+
+        // Other spellings of the same levels used by the scope forms.
+        Slow = SlowTask,
+        Tl125Us = RealTime,
+        Tl1Ms = Fast,
+        Tl10Ms = SlowTask,
+        Task_125us = RealTime,
+        Task_1000us = Fast,
+        Task_10ms = SlowTask,
+        Five = RealTime,
+        Ten = Fast
+    }
+}

@@ -1,0 +1,16 @@
+namespace Dorrevia.Toolbox.BusinessLogic.TraceControl
+{
+    /// <summary>
+    /// Trigger edge; the value is bit 6 of the trace control word.
+    /// </summary>
+    public enum TriggerSlope
+    {
+        Falling = 0,
+        Rising = 1,
+
+        // Other spellings of the same edges used by the automation library and the scope forms.
+        FALLING = Falling,
+        RISING = Rising,
+        NEGATIVE = Falling
+    }
+}

@@ -1,0 +1,351 @@
+// Stand-in for the TFTP service of the POWERLINK/PROFINET devices (files of DSP/fs/..., firmware images, the
+// service-mode commands /EPL/ServiceMode, /EPL/GetInfo and /EPL/NodeIdSet of the ID assignment), which the
+// Toolbox's TftpHelper/TftpClient reach at <subnet>.<node id>, port 69. The stand-in serves it on the loopback
+// addresses 127.0.0.<node id> of the simulated POWERLINK nodes (and 127.0.0.255 for the broadcast requests);
+// the Toolbox's setting EplIpSubnet points its subnet there. Written from the TFTP client of the Toolbox.
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Net;
+using System.Net.Sockets;
+using System.Text;
+using System.Threading;
+using Dorrevia.Stubs.Simulation;
+
+namespace openPOWERLINK_V2
+{
+    internal sealed class TftpServer
+    {
+        public const string Subnet = "127.0.0.";
+        private const int Port = 69;
+        private const byte Broadcast = 255;
+        private const int BlockSize = 512;
+
+        private readonly object m_lock = new object();
+        private readonly List<Socket> m_sockets = new List<Socket>();
+        private readonly Func<SimNetwork> m_network;
+        /// <summary>Node that holds the service mode (the one the broadcast commands address), 0 for none.</summary>
+        private byte m_serviceNode;
+
+        public TftpServer(Func<SimNetwork> network)
+        {
+            m_network = network;
+        }
+
+        public void Start()
+        {
+            lock (m_lock)
+            {
+                Stop();
+                foreach (SimNode node in m_network().Nodes)
+                {
+                    Listen(node.NodeId);
+                }
+                Listen(Broadcast);
+            }
+        }
+
+        public void Stop()
+        {
+            lock (m_lock)
+            {
+                foreach (Socket socket in m_sockets)
+                {
+                    socket.Close();
+                }
+                m_sockets.Clear();
+            }
+        }
+
+        private void Listen(byte last)
+        {
+            Socket socket = new Socket(AddressFamily.InterNetwork, SocketType.Dgram, ProtocolType.Udp);
+            try
+            {
+                socket.Bind(new IPEndPoint(IPAddress.Parse(Subnet + last), Port));
+            }
+            catch (SocketException)
+            {
+                socket.Close();
+                return;
+            }
+            m_sockets.Add(socket);
+            Thread thread = new Thread(() => Serve(socket, last)) { IsBackground = true, Name = "TFTP " + Subnet + last };
+            thread.Start();
+        }
+
+        private void Serve(Socket socket, byte last)
+        {
+            byte[] buffer = new byte[1024];
+            while (true)
+            {
+                EndPoint remote = new IPEndPoint(IPAddress.Any, 0);
+                int length;
+                try
+                {
+                    length = socket.ReceiveFrom(buffer, ref remote);
+                }
+                catch (ObjectDisposedException)
+                {
+                    return;
+                }
+                catch (SocketException)
+                {
+                    if (!m_sockets.Contains(socket))
+                    {
+                        return;
+                    }
+                    continue;
+                }
+                byte[] request = buffer.Take(length).ToArray();
+                IPEndPoint client = (IPEndPoint)remote;
+                // A thread of its own per transfer: a transfer waits for its client, which must not hold up others.
+                new Thread(() => Handle(last, request, client)) { IsBackground = true }.Start();
+            }
+        }
+
+        private void Handle(byte last, byte[] request, IPEndPoint client)
+        {
+            if (request.Length < 4)
+            {
+                return;
+            }
+            int opcode = (request[0] << 8) | request[1];
+            string[] fields = Encoding.ASCII.GetString(request, 2, request.Length - 2).Split('\0');
+            string name = fields[0];
+            using (Socket socket = new Socket(AddressFamily.InterNetwork, SocketType.Dgram, ProtocolType.Udp))
+            {
+                // Each transfer gets its own port (transfer ID), as TFTP specifies.
+                socket.Bind(new IPEndPoint(IPAddress.Parse(Subnet + last), 0));
+                socket.ReceiveTimeout = 3000;
+                try
+                {
+                    if (opcode == 1)
+                    {
+                        HandleRead(socket, last, name, client);
+                    }
+                    else if (opcode == 2)
+                    {
+                        HandleWrite(socket, last, name, client);
+                    }
+                }
+                catch (SocketException)
+                {
+                }
+            }
+        }
+
+        private SimNode Target(byte last)
+        {
+            return last == Broadcast ? m_network().GetNode(m_serviceNode) : m_network().GetNode(last);
+        }
+
+        private void HandleRead(Socket socket, byte last, string name, IPEndPoint client)
+        {
+            SimNode node = Target(last);
+            if (node == null)
+            {
+                // No device at this address: nothing answers.
+                return;
+            }
+            byte[] data;
+            if (name == "/EPL/GetInfo")
+            {
+                data = DeviceInfo(node);
+            }
+            else if (!node.GetFile(name, out data))
+            {
+                SendError(socket, client, 1, "File not found");
+                return;
+            }
+            int blocks = data.Length / BlockSize + 1;
+            for (int block = 1; block <= blocks; block++)
+            {
+                byte[] chunk = data.Skip((block - 1) * BlockSize).Take(BlockSize).ToArray();
+                byte[] packet = new byte[4 + chunk.Length];
+                packet[1] = 3;
+                packet[2] = (byte)(block >> 8);
+                packet[3] = (byte)block;
+                chunk.CopyTo(packet, 4);
+                if (!SendAndWaitAck(socket, client, packet, block))
+                {
+                    return;
+                }
+            }
+        }
+
+        private static bool SendAndWaitAck(Socket socket, IPEndPoint client, byte[] packet, int block)
+        {
+            byte[] buffer = new byte[516];
+            for (int attempt = 0; attempt < 3; attempt++)
+            {
+                socket.SendTo(packet, client);
+                try
+                {
+                    EndPoint remote = new IPEndPoint(IPAddress.Any, 0);
+                    int length = socket.ReceiveFrom(buffer, ref remote);
+                    if (length >= 4 && buffer[1] == 4 && ((buffer[2] << 8) | buffer[3]) == (block & 0xFFFF))
+                    {
+                        return true;
+                    }
+                }
+                catch (SocketException)
+                {
+                }
+            }
+            return false;
+        }
+
+        private void HandleWrite(Socket socket, byte last, string name, IPEndPoint client)
+        {
+            if (name.StartsWith("/EPL/NodeIdSet "))
+            {
+                // Only the node in service mode takes the ID; it confirms with error code 0.
+                SimNode node = m_network().GetNode(m_serviceNode);
+                byte newId;
+                if (node != null && Byte.TryParse(name.Substring("/EPL/NodeIdSet ".Length).Trim(), out newId)
+                    && (newId == node.NodeId || m_network().ChangeNodeId(node.NodeId, newId)))
+                {
+                    m_serviceNode = newId;
+                    SendError(socket, client, 0, "Node ID set");
+                    ThreadPool.QueueUserWorkItem(o => Start());
+                }
+                return;
+            }
+            bool command = name.StartsWith("/EPL/ServiceMode");
+            SimNode target = command ? null : Target(last);
+            if (!command && target == null)
+            {
+                return;
+            }
+            if (command && !ServiceMode(last, name))
+            {
+                return;
+            }
+            // Receive the data (the payload of a command is ignored).
+            List<byte> data = new List<byte>();
+            byte[] buffer = new byte[516];
+            int expected = 1;
+            socket.SendTo(new byte[] { 0, 4, 0, 0 }, client);
+            while (true)
+            {
+                EndPoint remote = new IPEndPoint(IPAddress.Any, 0);
+                int length = socket.ReceiveFrom(buffer, ref remote);
+                if (length < 4 || buffer[1] != 3)
+                {
+                    return;
+                }
+                int block = (buffer[2] << 8) | buffer[3];
+                bool last512 = length < 4 + BlockSize;
+                if (block == (expected & 0xFFFF))
+                {
+                    data.AddRange(buffer.Skip(4).Take(length - 4));
+                    expected++;
+                    if (last512 && !command && !target.PutFile(name, data.ToArray()))
+                    {
+                        SendError(socket, client, 2, "Access violation");
+                        return;
+                    }
+                }
+                socket.SendTo(new byte[] { 0, 4, (byte)(block >> 8), (byte)block }, client);
+                if (last512)
+                {
+                    return;
+                }
+            }
+        }
+
+        /// <summary>
+        /// Service mode: ON passes the mode to the first node of the line (or to the node with the given
+        /// MAC address), OFF passes it on to the next node (or takes it from the node with that MAC).
+        /// Returns false when no node takes part, so nothing answers.
+        /// </summary>
+        private bool ServiceMode(byte last, string name)
+        {
+            string[] parts = name.Split(' ');
+            bool on = parts.Length > 1 && parts[1].EndsWith("ON");
+            byte[] mac = parts.Length > 2 ? parts[2].Split(':').Select(b => Convert.ToByte(b, 16)).ToArray() : null;
+            List<SimNode> nodes = m_network().Nodes.ToList();
+            if (nodes.Count == 0)
+            {
+                return false;
+            }
+            if (parts.Length > 1 && (parts[1].StartsWith("Central") || parts[1].StartsWith("Decentral")))
+            {
+                // All simulated nodes sit on the central line; the line switches change nothing here.
+                return true;
+            }
+            lock (m_lock)
+            {
+                if (mac != null)
+                {
+                    SimNode node = nodes.FirstOrDefault(n => n.MacAddress.SequenceEqual(mac));
+                    if (node == null)
+                    {
+                        return false;
+                    }
+                    if (on)
+                    {
+                        m_serviceNode = node.NodeId;
+                    }
+                    else if (m_serviceNode == node.NodeId)
+                    {
+                        m_serviceNode = 0;
+                    }
+                }
+                else if (on)
+                {
+                    m_serviceNode = nodes[0].NodeId;
+                }
+                else
+                {
+                    SimNode next = nodes.FirstOrDefault(n => n.NodeId > m_serviceNode);
+                    m_serviceNode = m_serviceNode == 0 || next == null ? (byte)0 : next.NodeId;
+                }
+            }
+            return true;
+        }
+
+        /// <summary>
+        /// The 156-byte device info record: device type, name, hardware and software version (the software
+        /// version "major.minor.patch 0x<application type>"), vendor, product code, revision, serial number,
+        /// node ID, host name and MAC address.
+        /// </summary>
+        private static byte[] DeviceInfo(SimNode node)
+        {
+            byte[] info = new byte[156];
+            BitConverter.GetBytes((uint)node.ApplicationTypeCode).CopyTo(info, 0);
+            Ascii(node.DeviceType, 40).CopyTo(info, 4);
+            Ascii("1", 32).CopyTo(info, 44);
+            Ascii(String.Format("{0}.{1}.{2} 0x{3:X3}", node.VersionMajor, node.VersionMinor, node.VersionPatch, node.ApplicationTypeCode), 32).CopyTo(info, 76);
+            BitConverter.GetBytes(0xD5u).CopyTo(info, 108);
+            BitConverter.GetBytes((uint)((node.ApplicationTypeCode >> 8) & 0xF)).CopyTo(info, 112);
+            BitConverter.GetBytes(1u).CopyTo(info, 116);
+            BitConverter.GetBytes(1000u + node.NodeId).CopyTo(info, 120);
+            BitConverter.GetBytes((uint)node.NodeId).CopyTo(info, 124);
+            Ascii(node.DeviceType + node.NodeId, 20).CopyTo(info, 128);
+            node.MacAddress.CopyTo(info, 148);
+            return info;
+        }
+
+        private static byte[] Ascii(string text, int length)
+        {
+            byte[] bytes = new byte[length];
+            byte[] source = Encoding.ASCII.GetBytes(text);
+            Array.Copy(source, bytes, Math.Min(length, source.Length));
+            return bytes;
+        }
+
+        private static void SendError(Socket socket, IPEndPoint client, int code, string message)
+        {
+            byte[] text = Encoding.ASCII.GetBytes(message);
+            byte[] packet = new byte[5 + text.Length];
+            packet[1] = 5;
+            packet[2] = (byte)(code >> 8);
+            packet[3] = (byte)code;
+            text.CopyTo(packet, 4);
+            socket.SendTo(packet, client);
+        }
+    }
+}

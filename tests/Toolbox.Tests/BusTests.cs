@@ -1,0 +1,166 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Threading;
+using Dorrevia.Stubs.Simulation;
+using Dorrevia.Toolbox.BusinessLogic;
+using Dorrevia.Toolbox.BusinessLogic.FirmwareDownload;
+using Ionic.Zip;
+using Xunit;
+
+namespace Dorrevia.Toolbox.Tests
+{
+    /// <summary>
+    /// The three fieldbuses joined through BusManager and DeviceManager, each on its stand-in
+    /// (nSOEM, the POWERLINK API with its TFTP service, CanApi2/CANopen) in front of the simulated
+    /// drive at node 1 and PSM at node 2 (setting DORREVIA_SIMNET).
+    /// </summary>
+    [Collection("BusManager")]
+    public class BusTests
+    {
+        static BusTests()
+        {
+            Environment.SetEnvironmentVariable(SimNetwork.SettingName, "drive:1,psm:2");
+            SimNetwork.Reload();
+            MainForm.LoadApplicationFolder(Path.GetDirectoryName(new Uri(typeof(BusTests).Assembly.CodeBase).LocalPath));
+            DeviceManager.Instance.ReadApplicationAndSoftwareTypes();
+        }
+
+        private static void WaitFor(Func<bool> condition)
+        {
+            for (int i = 0; i < 200 && !condition(); i++)
+            {
+                Thread.Sleep(25);
+            }
+        }
+
+        /// <summary>
+        /// Connects to the bus's only network, searches IDs 1 to 3 and takes the drive online.
+        /// </summary>
+        private static Device ConnectSearchAndGoOnline(enumBusType busType)
+        {
+            BusManager.Instance.DisconnectFromNet();
+            BusManager.Instance.CurrentBusType = busType;
+            Assert.Equal(busType, BusManager.Instance.CurrentBusType);
+            Assert.True(BusManager.Instance.ConnectToNet(BusManager.Instance.Networks.Single()));
+
+            List<Device> found = BusManager.Instance.SearchForConnectedDevices(1, 3, false);
+
+            Assert.Equal(new[] { "1 Drive", "2 Psm" }, found.Select(d => d.ID + " " + d.DeviceType));
+            Device drive = found[0];
+            DeviceManager.Instance.Add(drive);
+            Assert.True(DeviceManager.Instance.TryGoOnline(drive, false));
+            Assert.Equal(OnlineState.online, drive.State);
+            return drive;
+        }
+
+        /// <summary>
+        /// The control word written through the Toolbox lands in the simulated drive, whose DS402
+        /// status word follows it; unknown and read-only objects come back as the drive's aborts.
+        /// </summary>
+        private static void TransfersObjectsAndAborts(Device drive, SimNode node)
+        {
+            Assert.Equal(0u, drive.WriteSync(new ODMultiplexer(0x6040), (ushort)0x0006));
+            Assert.Equal(6, BitConverter.ToUInt16(node.GetObject(0x6040, 0).Value, 0));
+            ushort status;
+            Assert.Equal(0u, drive.ReadSync(new ODMultiplexer(0x6041), out status));
+            Assert.Equal(0x21, status & 0x6F);
+
+            uint[] none;
+            Assert.Equal(0x06020000u, drive.Bus.ReadApiCall(new ObjectDictionaryEntry<uint>(0x2FFF, 0), out none));
+            Assert.Equal(0x06010002u, drive.WriteSync(new ODMultiplexer(0x6041), (ushort)0x0027));
+        }
+
+        private static void PutsAndGetsFile(Device drive, SimNode node)
+        {
+            string local = Path.GetTempFileName();
+            string back = Path.GetTempFileName();
+            byte[] content = Enumerable.Range(0, 1300).Select(i => (byte)i).ToArray();
+            File.WriteAllBytes(local, content);
+
+            Assert.True(FileService.Instance.Put(drive, local, "DSP/fs/Switches.dcs", e => true));
+            byte[] stored;
+            Assert.True(node.GetFile("DSP/fs/Switches.dcs", out stored));
+            Assert.Equal(content, stored);
+            Assert.True(FileService.Instance.Get(drive, "DSP/fs/Switches.dcs", back));
+            Assert.Equal(content, File.ReadAllBytes(back));
+        }
+
+        [Fact]
+        public void EtherCatFindsDevicesTransfersObjectsFilesFirmwareAndNmtStates()
+        {
+            Device drive = ConnectSearchAndGoOnline(enumBusType.EtherCATBus);
+            SimNode node = SimNetwork.ForBus("ethercat").GetNode(1);
+
+            TransfersObjectsAndAborts(drive, node);
+            PutsAndGetsFile(drive, node);
+
+            string zip = Path.Combine(Path.GetTempPath(), "BusTestsFirmware.zip");
+            using (ZipFile file = new ZipFile())
+            {
+                file.AddEntry("DSP/fs/version.xml", "<Version><Package><AppType>0x320</AppType><Major>1</Major><Minor>2</Minor><Patch>0</Patch></Package></Version>");
+                file.AddEntry("!targetid", "0x320");
+                file.Save(zip);
+            }
+            ZipImage image;
+            Assert.True(ZipImage.ParseZipImage(zip, out image));
+            Assert.Equal(FirmwareDownloadResult.FirmwareDownloadResultCode.Success, FirmwareDownload.DownloadFirmware(image, drive).ResultCode);
+            byte[] flashed;
+            Assert.True(node.GetFile("ISD500.bin", out flashed));
+            Assert.Equal(File.ReadAllBytes(zip), flashed);
+
+            BusManager.Instance.StopRemoteNode(1);
+            Assert.Equal(SimNmtState.SafeOperational, node.State);
+            Assert.Equal(Dorrevia.Toolbox.DDEI.NmtState.SafeOperational, BusManager.Instance.BusConfig.EtherCatConfig.EtherCatInterface.GetNmtState(1));
+
+            DeviceManager.Instance.TryGoOffline(drive);
+            BusManager.Instance.DisconnectFromNet();
+        }
+
+        [Fact]
+        public void PowerlinkFindsDevicesTransfersObjectsFilesOverTftpAndNmtStates()
+        {
+            Device drive = ConnectSearchAndGoOnline(enumBusType.EplBus);
+            SimNode node = SimNetwork.ForBus("powerlink").GetNode(1);
+            WaitFor(() => drive.NmtState == enumNMTState.Operational);
+
+            TransfersObjectsAndAborts(drive, node);
+            PutsAndGetsFile(drive, node);
+
+            BusManager.Instance.StopRemoteNode(1);
+            Assert.Equal(SimNmtState.Stopped, node.State);
+            WaitFor(() => drive.NmtState == enumNMTState.Stopped);
+            Assert.Equal(enumNMTState.Stopped, drive.NmtState);
+
+            DeviceManager.Instance.TryGoOffline(drive);
+            BusManager.Instance.DisconnectFromNet();
+        }
+
+        [Fact]
+        public void CanFindsDevicesTransfersObjectsFollowsNmtByHeartbeatAndReportsEmergencies()
+        {
+            Device drive = ConnectSearchAndGoOnline(enumBusType.CanBus);
+            SimNode node = SimNetwork.ForBus("can").GetNode(1);
+
+            TransfersObjectsAndAborts(drive, node);
+            // CAN offers no file transfer.
+            Assert.False(FileService.Instance.SupportsFileTransfer(drive));
+
+            Assert.Equal(0u, drive.WriteSync(new ODMultiplexer(0x1017), (ushort)50));
+            BusManager.Instance.StartRemoteNode(1);
+            Assert.Equal(SimNmtState.Operational, node.State);
+            WaitFor(() => drive.NmtState == enumNMTState.Operational);
+            Assert.Equal(enumNMTState.Operational, drive.NmtState);
+
+            string emergency = null;
+            drive.EmergencyReceived += (sender, e) => emergency = e.ErrorCode.ToString("X4") + " " + e.ErrorMessage;
+            node.RaiseEmergency(0x8611, 0x01);
+            WaitFor(() => emergency != null);
+            Assert.Equal("8611 Following error", emergency);
+
+            DeviceManager.Instance.TryGoOffline(drive);
+            BusManager.Instance.DisconnectFromNet();
+        }
+    }
+}

@@ -1,0 +1,168 @@
+using System;
+using System.Collections.ObjectModel;
+using System.IO;
+using System.Linq;
+using System.Runtime.CompilerServices;
+using System.Xml;
+using Dorrevia.Toolbox.BusinessLogic.DriveControl.CAMControl;
+using Dorrevia.Toolbox.BusinessLogic.DriveControl.CAMControl.SpecializedCam;
+using Dorrevia.Toolbox.BusinessLogic.DriveControl.CurveControl;
+using Dorrevia.Toolbox.BusinessLogic.DriveControl.SynchronizedMotion;
+using Xunit;
+using SanityChecks = Dorrevia.Toolbox.BusinessLogic.DriveControl.SynchronizedMotion.SanityCheck.SanityCheck;
+
+namespace Dorrevia.Toolbox.Tests
+{
+    public class DriveControlTests
+    {
+        static string DataFile(string name, [CallerFilePath] string sourceFile = "")
+        {
+            return Path.Combine(Path.GetDirectoryName(sourceFile), "Data", "DriveControl", name);
+        }
+
+        static CamProfile ParseFile(string name, bool strict, out ReadOnlyCollection<string> messages)
+        {
+            XmlDocument doc = new XmlDocument();
+            doc.Load(DataFile(name));
+            return CamProfile.Parse(doc, strict, out messages);
+        }
+
+        /// <summary>
+        /// Serializes the profile, parses the result and serializes that again: both documents
+        /// must be the same.
+        /// </summary>
+        static CamProfile AssertRoundTrip(CamProfile profile)
+        {
+            string first = profile.Serialize().OuterXml;
+            ReadOnlyCollection<string> messages;
+            XmlDocument doc = new XmlDocument();
+            doc.LoadXml(first);
+            CamProfile reparsed = CamProfile.Parse(doc, true, out messages);
+            Assert.NotNull(reparsed);
+            Assert.Empty(messages);
+            Assert.Equal(first, reparsed.Serialize().OuterXml);
+            return reparsed;
+        }
+
+        [Fact]
+        public void BasicProfileParsesSerializesToTheSameProfileAndPassesSanityCheck()
+        {
+            ReadOnlyCollection<string> messages;
+            BasicCamProfile profile = ParseFile("basic.cam", true, out messages) as BasicCamProfile;
+
+            Assert.NotNull(profile);
+            Assert.Empty(messages);
+            Assert.Equal(IsdCurveType.Isd510BasicCamProfile, profile.CurveType);
+            Assert.Equal(7u, profile.ProfileId);
+            Assert.Equal(3, profile.dataPoints.Count);
+            Assert.Equal(180.0, profile.dataPoints[1].MasterPosDeg, 6);
+            Assert.Equal(2.0, profile.dataPoints[1].Acceleration, 6);
+
+            BasicCamProfile reparsed = (BasicCamProfile)AssertRoundTrip(profile);
+            Assert.Equal(profile.dataPoints.Select(p => p.SlavePosRev), reparsed.dataPoints.Select(p => p.SlavePosRev));
+            Assert.True(reparsed.DefineMasterScaling);
+            Assert.Equal(2, reparsed.MasterScalingDenominator);
+            Assert.Equal(5f, reparsed.ControlParameterSet1.LagError);
+
+            ReadOnlyCollection<SanityCheckEntry> entries;
+            Assert.True(SanityChecks.PerformSanityCheck(profile, true, out entries));
+            Assert.Contains(entries, e => e.EntryType == SanityCheckEntryType.SanityCheckSuccessful);
+        }
+
+        [Fact]
+        public void LabelingProfileParsesSerializesToTheSameProfileAndConvertsToAdvancedCam()
+        {
+            ReadOnlyCollection<string> messages;
+            LabelingCamProfile profile = ParseFile("labeling.cam", true, out messages) as LabelingCamProfile;
+
+            Assert.NotNull(profile);
+            Assert.Equal(new[] { Isd510BlockType.InitBlock, Isd510BlockType.RelativePositioningBlock, Isd510BlockType.StandstillBlock },
+                         profile.BlockList.Select(b => b.BlockType).ToArray());
+            AssertRoundTrip(profile);
+
+            ReadOnlyCollection<SanityCheckEntry> entries;
+            Assert.True(SanityChecks.PerformSanityCheck(profile, true, out entries));
+
+            // The relative positioning block becomes two guide nodes joined by one guide poly.
+            IBlock relPos = profile.BlockList[1];
+            BlockBuilder builder = BlockBuilder.getInstance(relPos.BlockType);
+            builder.setParameters(new ushort[] { 10, 11 }, new ushort[] { 20 }, 0);
+            AdvancedCamProfile advanced = builder.Convert(relPos, enumBlockMovementType.Relative);
+
+            Assert.Equal(new ushort[] { 10, 11 }, advanced.nodeList.Select(n => n.Id));
+            var poly = Assert.IsType<Dorrevia.Toolbox.BusinessLogic.DriveControl.CAMControl.Segments.GuidePoly>(Assert.Single(advanced.segmentList));
+            Assert.Equal(11, poly.SucceedingNodeId);
+            Assert.Equal(0.5, poly.DeltaAngleRev, 6);
+
+            // The advanced profile built from the block goes through serialize and parse as well;
+            // its first save carries the block's float sums, so the comparison starts from there.
+            ReadOnlyCollection<string> advancedMessages;
+            XmlDocument advancedDoc = advanced.Serialize();
+            AdvancedCamProfile reparsedAdvanced = (AdvancedCamProfile)AssertRoundTrip(CamProfile.Parse(advancedDoc, true, out advancedMessages));
+            Assert.Equal(new ushort[] { 10, 11 }, reparsedAdvanced.nodeList.Select(n => n.Id).ToArray());
+            Assert.True(SanityChecks.PerformSanityCheck(reparsedAdvanced, false).IsSuccessful);
+        }
+
+        [Fact]
+        public void BlockBeyondOneGuideRevolutionIsRemovedWithAWarningOrFailsStrictCheck()
+        {
+            ReadOnlyCollection<string> messages;
+            LabelingCamProfile profile = (LabelingCamProfile)ParseFile("labeling.cam", true, out messages);
+            profile.AddBlock(new StandstillBlock(0.9f, 0.5f));
+
+            ISanityCheck lenient = SanityChecks.PerformSanityCheck(profile, false);
+            Assert.True(lenient.IsSuccessful);
+            Assert.Single(lenient.WarningEntries);
+            Assert.Equal(3, profile.BlockList.Count);
+
+            profile.AddBlock(new StandstillBlock(0.9f, 0.5f));
+            ISanityCheck strict = SanityChecks.PerformSanityCheck(profile, true);
+            Assert.False(strict.IsSuccessful);
+            Assert.Single(strict.ErrorEntries);
+        }
+
+        [Fact]
+        public void MalformedProfileReportsItsFaults()
+        {
+            ReadOnlyCollection<string> messages;
+            CamProfile lenient = ParseFile("malformed.cam", false, out messages);
+
+            Assert.NotNull(lenient);
+            Assert.Equal(0u, lenient.ProfileId);
+            Assert.False(lenient.DefineMasterScaling);
+            Assert.Contains(messages, m => m.StartsWith("Profile Id is missing"));
+            Assert.Contains(messages, m => m.Contains("masterScaling"));
+            Assert.Contains(messages, m => m.Contains("controlParam1") && m.EndsWith("Missing parameters: SpeedD, Inertia, PositionP, PositionI, PositionD, SpeedFFW. Using default values..."));
+
+            CamProfile strict = ParseFile("malformed.cam", true, out messages);
+            Assert.Null(strict);
+            Assert.Equal(2, messages.Count);
+        }
+
+        [Fact]
+        public void TrjCurveParsesAndBuildsItsDownloadImage()
+        {
+            CurveData curve = TrjParser.Parse(DataFile("updown.trj"));
+
+            Assert.NotNull(curve);
+            Assert.Equal(IsdCurveType.Isd410Curve, curve.CurveType);
+            Assert.Equal(0.1f, curve.ControlParameters.Inertia);
+            // Node ids follow the order of the node list; segment successors follow the renumbering.
+            Assert.Equal(new ushort[] { 0, 1 }, curve.NodeList.Select(n => n.Id));
+            Assert.Equal(new ushort[] { 1, 0 }, curve.SegmentList.Select(s => s.SucceedingNodeId));
+
+            byte[] bytes = curve.GetBytes();
+            Func<int, ushort> word = offset => BitConverter.ToUInt16(bytes, offset);
+            int control = word(2) * 2;
+
+            Assert.Equal(0x8000, word(0));
+            Assert.Equal(5f, BitConverter.ToSingle(bytes, control - 4));
+            Assert.Equal(0x4000, word(control));
+            // The star header counts every word that follows the controller parameters.
+            Assert.Equal(bytes.Length - control, word(control + 2) * 2);
+            Assert.Equal(0x4100, word(control + 4));
+            Assert.Equal(2, word(control + 8));
+            Assert.Equal(32768, BitConverter.ToUInt16(bytes, bytes.Length - 12 + 6));
+        }
+    }
+}
