@@ -74,7 +74,7 @@ namespace Dorrevia.Toolbox.CurveEditor2
                     string ext = Path.GetExtension(argument).ToLower();
                     // Application type is 768 plus 32 on a J1939 bus, else plus 16, so 800 on
                     // J1939 and 784 otherwise.
-                    appTypeFilter = (ushort)(768 + (BusManager.Instance.CurrentBusType == enumBusType.J1939 ? 32 : 16));
+                    appTypeFilter = (ushort)(768 + (BusManager.Instance.CurrentBusType == enumBusType.CanBus ? 32 : 16));
                     // Types are reread first so the firmware list below reflects current
                     // definitions.
                     DeviceManager.Instance.ReadApplicationAndSoftwareTypes();
@@ -215,7 +215,7 @@ namespace Dorrevia.Toolbox.CurveEditor2
                 {
                     // Lowercased so file extensions match in any case.
                     string ext = Path.GetExtension(argument).ToLower();
-                    appTypeFilter = (ushort)(768 + (BusManager.Instance.CurrentBusType == enumBusType.J1939 ? 32 : 16));
+                    appTypeFilter = (ushort)(768 + (BusManager.Instance.CurrentBusType == enumBusType.CanBus ? 32 : 16));
                     DeviceManager.Instance.ReadApplicationAndSoftwareTypes();
                     var softwareTypes = DeviceManager.Instance.AvailableFirmwareDefinitions(enumDeviceType.Drive, new ushort[] { appTypeFilter });
                     CurveEditor2 editor = null;

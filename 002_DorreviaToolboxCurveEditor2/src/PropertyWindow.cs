@@ -4,6 +4,8 @@ using System.Drawing;
 using Dorrevia.Toolbox.BusinessLogic.DriveControl.CAMControl;
 using Dorrevia.Toolbox.CurveEditor2.Elements;
 using Dorrevia.Toolbox.CurveEditor2.Elements.CamElements;
+using Node = Dorrevia.Toolbox.CurveEditor2.Elements.Node;
+using Segment = Dorrevia.Toolbox.CurveEditor2.Elements.Segment;
 using Dorrevia.Toolbox.BusinessLogic.DriveControl.SynchronizedMotion;
 using System.Collections.Generic;
 using System.Collections;

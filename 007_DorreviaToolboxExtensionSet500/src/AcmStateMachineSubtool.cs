@@ -124,7 +124,7 @@ namespace Dorrevia.Toolbox.ExtensionSet500 {
 			// change.
 			m_acmControl_StateChanged(null, new StateChangedEventArgs(this.Device, m_acmControl.CurrentState, m_acmControl.CurrentState));
 
-			if (DeviceManager.Instance.DeviceOnlineState(Device) == OnlineState.Online && Device.NmtState == enumNMTState.Operational) {
+			if (DeviceManager.Instance.DeviceOnlineState(Device) == OnlineState.online && Device.NmtState == enumNMTState.Operational) {
 				SetAcmControlState(true);
 			} else
 				SetAcmControlState(false);
@@ -225,7 +225,7 @@ namespace Dorrevia.Toolbox.ExtensionSet500 {
 				// colour is used instead.
 				m_buttonMap[state].BackColor = state.StateColor == Color.Transparent ? SystemColors.Control : state.StateColor;
 				//x20 + ethernet has another http-subtool for controlling the device state
-				if (((BusManager.Instance.CurrentBusType == enumBusType.ETHERNET) && BusManager.Instance.BusConfig.PowerlinkConfig.CommunicationOverX20 == true) || (BusManager.Instance.CurrentBusType == enumBusType.ETHERCAT)) {
+				if (((BusManager.Instance.CurrentBusType == enumBusType.EplBus) && BusManager.Instance.BusConfig.PowerlinkConfig.CommunicationOverX20 == true) || (BusManager.Instance.CurrentBusType == enumBusType.EtherCATBus)) {
 					SetAcmControlState(false);
 				} else
 					foreach (IDeviceState s in state.AdjacentStates)
@@ -238,7 +238,7 @@ namespace Dorrevia.Toolbox.ExtensionSet500 {
 			// over X20 via Ethernet.
 			if (e.NewState == enumNMTState.Operational) {
 				//x20 + ethernet has another http-subtool for controlling the device state
-				if ((BusManager.Instance.CurrentBusType == enumBusType.ETHERNET) && BusManager.Instance.BusConfig.PowerlinkConfig.CommunicationOverX20 == true) {
+				if ((BusManager.Instance.CurrentBusType == enumBusType.EplBus) && BusManager.Instance.BusConfig.PowerlinkConfig.CommunicationOverX20 == true) {
 					SetAcmControlState(false);
 				}else
 					SetAcmControlState(true);
@@ -276,10 +276,10 @@ namespace Dorrevia.Toolbox.ExtensionSet500 {
             bool ready = true;
             string warning = string.Empty;
 
-            if (BusManager.Instance.OnlineState != OnlineState.Online) {
+            if (BusManager.Instance.OnlineState != OnlineState.online) {
                 warning = "You are currently not connected to a network. You will not be able to control this ACM.";
                 ready = false;
-			} else if (BusManager.Instance.CurrentBusType == enumBusType.ETHERNET) {
+			} else if (BusManager.Instance.CurrentBusType == enumBusType.EplBus) {
 				if (BusManager.Instance.BusConfig.PowerlinkConfig.CommunicationOverX20) {
 					warning = "The ACM Control functionalities are not available when communicating using Ethernet via PLC. This tool requires that the VLT Servo Toolbox is directly connected to the ACM and operates as fieldbus master.";
 					ready = false;
@@ -287,7 +287,7 @@ namespace Dorrevia.Toolbox.ExtensionSet500 {
 					warning = "The VLT Servo Toolbox is currently not operating as a fieldbus master. The ACM Control functionalities will be unavailable until you connect in cyclic mode.";
 					ready = false;
 				}
-			} else if (BusManager.Instance.CurrentBusType == enumBusType.CANOPEN) {
+			} else if (BusManager.Instance.CurrentBusType == enumBusType.CanBus) {
 				if (!BusManager.Instance.BusConfig.EtherCatConfig.CyclicCommunication) {
 					warning = "The VLT Servo Toolbox is currently not operating as a fieldbus master. The ACM Control functionalities will be unavailable until you connect in cyclic mode.";
 					ready = false;

@@ -33,10 +33,10 @@ namespace Dorrevia.Toolbox.ExtensionSet500
             // X20, the bus state supports firmware download and the gateway is in PreOperational2.
             // Because of short-circuiting, CheckFieldbusType shows its message only when the first
             // two hold.
-            if (DeviceManager.Instance.DeviceOnlineState(Device) == OnlineState.Online &&
+            if (DeviceManager.Instance.DeviceOnlineState(Device) == OnlineState.online &&
                 !BusManager.Instance.BusConfig.PowerlinkConfig.CommunicationOverX20 &&
                 CheckFieldbusType (true) &&
-                Device.NmtState == enumNMTState.NmtPreOperational2)
+                Device.NmtState == enumNMTState.NMT_CS_PRE_OPERATIONAL2)
             {
                 SetDamControlState(true);
             }
@@ -511,7 +511,7 @@ namespace Dorrevia.Toolbox.ExtensionSet500
                     }));
                 return;
             }
-            if (e.NewState != enumNMTState.NmtOperational && e.NewState != enumNMTState.NmtPreOperational2)
+            if (e.NewState != enumNMTState.Operational && e.NewState != enumNMTState.NMT_CS_PRE_OPERATIONAL2)
             {
                 SetDamControlState(false);
             }

@@ -176,7 +176,7 @@ namespace Dorrevia.Toolbox.ExtensionSet500
 			this.m_damControl_StateChanged(null, new StateChangedEventArgs(Device, this.m_damControl.CurrentState, this.m_damControl.CurrentState));
 
 			// Control starts enabled only when the device is online and in NMT Operational.
-			if (DeviceManager.Instance.DeviceOnlineState(Device) == OnlineState.Online && Device.NmtState == enumNMTState.Operational)
+			if (DeviceManager.Instance.DeviceOnlineState(Device) == OnlineState.online && Device.NmtState == enumNMTState.Operational)
 			{
 				this.SetDamControlState(true);
 			}
@@ -312,7 +312,7 @@ namespace Dorrevia.Toolbox.ExtensionSet500
 			   
 				// On Powerlink over X20, or on SLC, the state is still shown but the tab pages are
 				// disabled.
-				if ((BusManager.Instance.CurrentBusType == enumBusType.Powerlink && BusManager.Instance.BusConfig.PowerlinkConfig.CommunicationOverX20) || BusManager.Instance.CurrentBusType == enumBusType.SLC)
+				if ((BusManager.Instance.CurrentBusType == enumBusType.EplBus && BusManager.Instance.BusConfig.PowerlinkConfig.CommunicationOverX20) || BusManager.Instance.CurrentBusType == enumBusType.SLC)
 				{
 					this.SetDamControlState(false);
 				}
@@ -331,7 +331,7 @@ namespace Dorrevia.Toolbox.ExtensionSet500
 			// Only Operational enables control, and even then not for Powerlink over X20.
 			if (e.NewState == enumNMTState.Operational)
 			{
-				if (BusManager.Instance.CurrentBusType == enumBusType.Powerlink && BusManager.Instance.BusConfig.PowerlinkConfig.CommunicationOverX20)
+				if (BusManager.Instance.CurrentBusType == enumBusType.EplBus && BusManager.Instance.BusConfig.PowerlinkConfig.CommunicationOverX20)
 				{
 					this.SetDamControlState(false);
 				}
@@ -388,12 +388,12 @@ namespace Dorrevia.Toolbox.ExtensionSet500
 			bool connectedToDeviceNetwork = true;
 			string connectionInfo = string.Empty;
 			
-			if (BusManager.Instance.OnlineState != OnlineState.Online)
+			if (BusManager.Instance.OnlineState != OnlineState.online)
 			{
 				connectionInfo = "You are currently not connected to a network. You will not be able to control this DAM.";
 				connectedToDeviceNetwork = false;
 			}
-			else if (BusManager.Instance.CurrentBusType == enumBusType.Powerlink)
+			else if (BusManager.Instance.CurrentBusType == enumBusType.EplBus)
 			{
 				if (BusManager.Instance.BusConfig.PowerlinkConfig.CommunicationOverX20)
 				{
@@ -408,7 +408,7 @@ namespace Dorrevia.Toolbox.ExtensionSet500
 					connectedToDeviceNetwork = false;
 				}
 			}
-			else if (BusManager.Instance.CurrentBusType == enumBusType.EtherCAT)
+			else if (BusManager.Instance.CurrentBusType == enumBusType.EtherCATBus)
 			{
 				if (!BusManager.Instance.BusConfig.EtherCatConfig.CyclicCommunication)
 				{

@@ -153,7 +153,7 @@ namespace Dorrevia.Toolbox.ExtensionSet500
             SetCamBlendingFields(cb_camBlending.Checked);
             UpdateGearRatio();
 
-            if (DeviceManager.Instance.DeviceOnlineState(Device) != OnlineState.Online)
+            if (DeviceManager.Instance.DeviceOnlineState(Device) != OnlineState.online)
             {
                 return;
             }

@@ -125,9 +125,9 @@ namespace Dorrevia.Toolbox.ExtensionSet500
 
 			Device.NmtStateChanged += new Dorrevia.Toolbox.BusinessLogic.Device.NmtStateChangedEventhandler(Device_NmtStateChanged);
 
-			if (DeviceManager.Instance.DeviceOnlineState(Device) == OnlineState.Online)
+			if (DeviceManager.Instance.DeviceOnlineState(Device) == OnlineState.online)
 			{
-				if (BusManager.Instance.CurrentBusType == enumBusType.POWERLINK && BusManager.Instance.BusConfig.PowerlinkConfig.CommunicationOverX20)
+				if (BusManager.Instance.CurrentBusType == enumBusType.EplBus && BusManager.Instance.BusConfig.PowerlinkConfig.CommunicationOverX20)
 				{
 					// We cannot read the settings over X20
 					DisableEncoderControl();
@@ -153,10 +153,10 @@ namespace Dorrevia.Toolbox.ExtensionSet500
 				return;
 			}
 
-			// Only GuardState enables the controls; every other NMT state disables them.
-			if (e.NewState == enumNMTState.GuardState)
+			// Only Operational enables the controls; every other NMT state disables them.
+			if (e.NewState == enumNMTState.Operational)
 			{
-				if (BusManager.Instance.CurrentBusType == enumBusType.POWERLINK && BusManager.Instance.BusConfig.PowerlinkConfig.CommunicationOverX20)
+				if (BusManager.Instance.CurrentBusType == enumBusType.EplBus && BusManager.Instance.BusConfig.PowerlinkConfig.CommunicationOverX20)
 				{
 					// We cannot read the settings over X20
 					DisableEncoderControl();

@@ -31,7 +31,7 @@ namespace Dorrevia.Toolbox.ExtensionSet500
         private void InitializeComponent()
         {
             this.gb_nmtStateMachine = new System.Windows.Forms.GroupBox();
-            if (BusManager.Instance.CurrentBusType == enumBusType.Powerlink)
+            if (BusManager.Instance.CurrentBusType == enumBusType.EplBus)
             {
                 this.nmtControl1 = new NmtControlEPL();
             }

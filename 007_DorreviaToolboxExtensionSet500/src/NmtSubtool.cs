@@ -31,35 +31,35 @@ namespace Dorrevia.Toolbox.ExtensionSet500
             m_buttonMap = new Dictionary<enumNMTState, Button>();
             switch (BusManager.Instance.CurrentBusType)
             {
-                case enumBusType.Powerlink:
+                case enumBusType.EplBus:
                     {
                         NmtControlEPL epl = nmtControl1 as NmtControlEPL;
 
-                        m_buttonMap.Add(enumNMTState.Initialising, epl.btn_initialization);
-                        m_buttonMap.Add(enumNMTState.BasicEthernet, epl.btn_basicEthernet);
-                        m_buttonMap.Add(enumNMTState.NotActive, epl.btn_notActive);
-                        m_buttonMap.Add(enumNMTState.PreOperational1, epl.btn_preoperational1);
-                        m_buttonMap.Add(enumNMTState.PreOperational2, epl.btn_preoperational2);
+                        m_buttonMap.Add(enumNMTState.Initialisation, epl.btn_initialization);
+                        m_buttonMap.Add(enumNMTState.NMT_CS_BASIC_ETHERNET, epl.btn_basicEthernet);
+                        m_buttonMap.Add(enumNMTState.NMT_CS_NOT_ACTIVE, epl.btn_notActive);
+                        m_buttonMap.Add(enumNMTState.NMT_CS_PRE_OPERATIONAL1, epl.btn_preoperational1);
+                        m_buttonMap.Add(enumNMTState.NMT_CS_PRE_OPERATIONAL2, epl.btn_preoperational2);
                         // The generic PreOperational state shares the PreOperational1 button, so
                         // either state highlights the same button.
                         m_buttonMap.Add(enumNMTState.PreOperational, epl.btn_preoperational1);
-                        m_buttonMap.Add(enumNMTState.ReadyToOperate, epl.btn_readyToOperate);
+                        m_buttonMap.Add(enumNMTState.NMT_CS_READY_TO_OPERATE, epl.btn_readyToOperate);
                         m_buttonMap.Add(enumNMTState.Operational, epl.btn_operational);
                         m_buttonMap.Add(enumNMTState.Stopped, epl.btn_stopped);
                     }
                     break;
 
-                case enumBusType.EtherCAT:
+                case enumBusType.EtherCATBus:
                     {
                         NmtControlEtherCAT die = nmtControl1 as NmtControlEtherCAT;
 
-                        m_buttonMap.Add(enumNMTState.Initialising, die.btn_initialization);
+                        m_buttonMap.Add(enumNMTState.Initialisation, die.btn_initialization);
                         m_buttonMap.Add(enumNMTState.PreOperational, die.btn_preoperational);
                         // EtherCAT has no separate Stopped button, so Stopped is shown on the
                         // safe-operational button, which sends the stop command.
                         m_buttonMap.Add(enumNMTState.Stopped, die.btn_safeoperational);
                         m_buttonMap.Add(enumNMTState.Operational, die.btn_operational);
-                        m_buttonMap.Add(enumNMTState.BasicEthernet, die.btn_bootStrap);
+                        m_buttonMap.Add(enumNMTState.NMT_CS_BASIC_ETHERNET, die.btn_bootStrap);
 
                         // Device.ID is read when the button is clicked, not when the handler is
                         // attached.
@@ -126,7 +126,7 @@ namespace Dorrevia.Toolbox.ExtensionSet500
             nmtControl1.ResetButtons();
 
             // Unknown or unmapped states leave all buttons cleared.
-            if (e.NewState != enumNMTState.Unknown && m_buttonMap.ContainsKey(e.NewState))
+            if (e.NewState != enumNMTState.Undefined && m_buttonMap.ContainsKey(e.NewState))
             {
                 m_buttonMap[e.NewState].BackColor = System.Drawing.Color.LightGreen;
             }
@@ -150,10 +150,10 @@ namespace Dorrevia.Toolbox.ExtensionSet500
         /// <summary>
         /// Last state decoded from polled reads, passed as the old state of the next change.
         /// </summary>
-        private enumNMTState m_sdoNmtState = enumNMTState.Unknown;
+        private enumNMTState m_sdoNmtState = enumNMTState.Undefined;
         private void NmtSubtool_Load(object sender, EventArgs e)
         {
-            if (BusManager.Instance.CurrentBusType == enumBusType.Powerlink && !BusManager.Instance.BusConfig.PowerlinkConfig.CyclicCommunication)
+            if (BusManager.Instance.CurrentBusType == enumBusType.EplBus && !BusManager.Instance.BusConfig.PowerlinkConfig.CyclicCommunication)
             {
                 string msg = "Cyclic communication is not activated. Do you want to cyclically poll the NMT state every 1000ms via SDO reads?\n\nNote: when cyclic communication is started, the polling is stopped.";
                 string title = "NMT Control";
@@ -185,7 +185,7 @@ namespace Dorrevia.Toolbox.ExtensionSet500
 
         public void OnValueUpdated<T>(object sender, ODEventArgs<T> e)
         {
-            enumNMTState newState = enumNMTState.Unknown;
+            enumNMTState newState = enumNMTState.Undefined;
             if (e.Multiplexer.Index == 0x1F8C)
             {
                 // The value of this index is treated as a byte; any value not listed yields
@@ -195,14 +195,14 @@ namespace Dorrevia.Toolbox.ExtensionSet500
                     case 25:
                     case 41:
                     case 57:
-                    case 121: newState = enumNMTState.Initialising; break;
-                    case 28: newState = enumNMTState.NotActive; break;
-                    case 29: newState = enumNMTState.PreOperational1; break;
-                    case 93: newState = enumNMTState.PreOperational2; break;
-                    case 109: newState = enumNMTState.ReadyToOperate; break;
+                    case 121: newState = enumNMTState.Initialisation; break;
+                    case 28: newState = enumNMTState.NMT_CS_NOT_ACTIVE; break;
+                    case 29: newState = enumNMTState.NMT_CS_PRE_OPERATIONAL1; break;
+                    case 93: newState = enumNMTState.NMT_CS_PRE_OPERATIONAL2; break;
+                    case 109: newState = enumNMTState.NMT_CS_READY_TO_OPERATE; break;
                     case 253: newState = enumNMTState.Operational; break;
                     case 77: newState = enumNMTState.Stopped; break;
-                    case 30: newState = enumNMTState.BasicEthernet; break;
+                    case 30: newState = enumNMTState.NMT_CS_BASIC_ETHERNET; break;
                 }
 
                 Device_NmtStateChanged(sender, new NmtStateChangedEventArgs(m_sdoNmtState, newState, false));

@@ -184,7 +184,7 @@ namespace Dorrevia.Toolbox.ExtensionSet500
             // Draw all buttons for the current state
             m_ProfiDriveControl_StateChanged(null, new StateChangedEventArgs(Device, DriveControl.CurrentState, DriveControl.CurrentState));
 
-            if (DeviceManager.Instance.DeviceOnlineState(Device) == OnlineState.Online)
+            if (DeviceManager.Instance.DeviceOnlineState(Device) == OnlineState.online)
             {
                 SetProfiDriveControlState(true);
             }
@@ -203,7 +203,7 @@ namespace Dorrevia.Toolbox.ExtensionSet500
                     // one more sleep (at most 4 s).
                     while (m_IsPollingActive)
                     {
-                        if (DeviceManager.Instance.DeviceOnlineState(Device) == OnlineState.Online)
+                        if (DeviceManager.Instance.DeviceOnlineState(Device) == OnlineState.online)
                         {
                             if (DriveControl.ProfiDriveActive)
                             {
@@ -667,7 +667,7 @@ namespace Dorrevia.Toolbox.ExtensionSet500
             string message = string.Empty;
             // Checks the bus-level state, not the device's. It only warns, and the form still
             // opens.
-            if (!(BusManager.Instance.OnlineState == OnlineState.Online))
+            if (!(BusManager.Instance.OnlineState == OnlineState.online))
             {
                 message = "You are currently not connected to a network. You will not be able to control this PROFIdrive.";
                 connected = false;

@@ -56,10 +56,10 @@ namespace Dorrevia.Toolbox.ExtensionSet500
             // Assignment needs the device online, no communication over X20, a fieldbus state that
             // allows it, and NMT PreOperational2. Otherwise the method returns before subscribing,
             // so no state handler is attached.
-            if ((DeviceManager.Instance.DeviceOnlineState(Device) == OnlineState.Online)
+            if ((DeviceManager.Instance.DeviceOnlineState(Device) == OnlineState.online)
                 && !BusManager.Instance.BusConfig.PowerlinkConfig.CommunicationOverX20
                 && CheckFieldbusType(displayMessageOnError: true)
-                && Device.NmtState == enumNMTState.NmtPreOperational2)
+                && Device.NmtState == enumNMTState.NMT_CS_PRE_OPERATIONAL2)
             {
                 SetPsmControlState(true);
             }
@@ -735,10 +735,10 @@ namespace Dorrevia.Toolbox.ExtensionSet500
 
             switch (e.NewState)
             {
-                case enumNMTState.NmtPreOperational1:
+                case enumNMTState.NMT_CS_PRE_OPERATIONAL1:
                 // PreOperational1 also re-enables the panels, although OnSetDevice requires
                 // PreOperational2. Auto-assign stays off until a rescan.
-                case enumNMTState.NmtPreOperational2:
+                case enumNMTState.NMT_CS_PRE_OPERATIONAL2:
                     // Make sure all controls are enabled in these states
                     SetPsmControlState(true);
                     btn_autoAssign1.Enabled = false;

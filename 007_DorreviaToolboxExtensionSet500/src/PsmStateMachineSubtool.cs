@@ -175,7 +175,7 @@ namespace Dorrevia.Toolbox.ExtensionSet500
             this.m_psmControl_StateChanged( null, new StateChangedEventArgs( this.Device, this.m_psmControl.CurrentState, this.m_psmControl.CurrentState ) );
 
             // The tab pages are usable only while the device is online and in NMT Operational.
-            if( DeviceManager.Instance.DeviceOnlineState( this.Device ) == OnlineState.Online && this.Device.NmtState == enumNMTState.Operational )
+            if( DeviceManager.Instance.DeviceOnlineState( this.Device ) == OnlineState.online && this.Device.NmtState == enumNMTState.Operational )
             {
                 this.SetPsmControlState( true );
             }
@@ -423,7 +423,7 @@ namespace Dorrevia.Toolbox.ExtensionSet500
             string text = String.Empty;
             // Control needs an online network and either Powerlink directly (not through X20) in
             // cyclic mode, or EtherCAT in cyclic mode. Any other bus type is refused.
-            if( BusManager.Instance.OnlineState != OnlineState.Online )
+            if( BusManager.Instance.OnlineState != OnlineState.online )
             {
                 text = "You are currently not connected to a network. You will not be able to control this PSM.";
                 enabled = false;

@@ -38,7 +38,7 @@ namespace Dorrevia.Toolbox.ExtensionSet500
         {
             Text = string.Format("ID Assignment - {0}", Device.ToString());
 
-            bool enabled = DeviceManager.Instance.DeviceOnlineState(Device) == OnlineState.Online
+            bool enabled = DeviceManager.Instance.DeviceOnlineState(Device) == OnlineState.online
                            && SabControl.GetSabControl(Sab).SupportsIdAssignment;
             SetControlState(enabled);
             lbl_status.Text = enabled ? string.Empty : "ID assignment is not available for this device.";

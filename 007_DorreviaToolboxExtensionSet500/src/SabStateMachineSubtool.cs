@@ -218,9 +218,9 @@ namespace Dorrevia.Toolbox.ExtensionSet500
 
             // Control is enabled only when the device is online and in the operational NMT state.
             // Every other case falls through to disabling.
-            if (BusinessLogic.DeviceManager.Instance.DeviceOnlineState(Device) == BusinessLogic.OnlineState.Online)
+            if (BusinessLogic.DeviceManager.Instance.DeviceOnlineState(Device) == BusinessLogic.OnlineState.online)
             {
-                if (Device.NmtState == BusinessLogic.enumNMTState.NMT_MasterDrive_MS_OPERATIONAL)
+                if (Device.NmtState == BusinessLogic.enumNMTState.Operational)
                 {
                     SetSabControlState(true);
                     return;
@@ -303,7 +303,7 @@ namespace Dorrevia.Toolbox.ExtensionSet500
                 m_buttonMap[newState].BackColor = (newState.StateColor == Color.Transparent) ? SystemColors.Control : newState.StateColor;
 
                 // CANopen over X20
-                if (BusManager.Instance.CurrentBusType == BusinessLogic.enumBusType.POWERLINK)
+                if (BusManager.Instance.CurrentBusType == BusinessLogic.enumBusType.EplBus)
                 {
                     if (BusManager.Instance.BusConfig.PowerlinkConfig.CommunicationOverX20)
                     {
@@ -332,10 +332,10 @@ namespace Dorrevia.Toolbox.ExtensionSet500
         {
             // Any NMT state other than operational disables the tab pages. Over X20 they are
             // disabled even when operational.
-            if (e.NewState == BusinessLogic.enumNMTState.NMT_MasterDrive_MS_OPERATIONAL)
+            if (e.NewState == BusinessLogic.enumNMTState.Operational)
             {
                 // CANopen over X20
-                if (BusManager.Instance.CurrentBusType == BusinessLogic.enumBusType.POWERLINK)
+                if (BusManager.Instance.CurrentBusType == BusinessLogic.enumBusType.EplBus)
                 {
                     if (BusManager.Instance.BusConfig.PowerlinkConfig.CommunicationOverX20)
                     {
@@ -404,13 +404,13 @@ namespace Dorrevia.Toolbox.ExtensionSet500
             // Checks go from general to specific, so being offline is reported before any bus-type
             // check. Only the first matching message is shown and the form stays open. Enabling
             // the controls is left to SetSabControlState.
-            if (BusManager.Instance.OnlineState != BusinessLogic.OnlineState.Online)
+            if (BusManager.Instance.OnlineState != BusinessLogic.OnlineState.online)
             {
                 errorString = "You are currently not connected to a network. You will not be able to control this SAB.";
                 allGood = false;
             }
             // CANopen over X20
-            else if (BusManager.Instance.CurrentBusType == BusinessLogic.enumBusType.POWERLINK)
+            else if (BusManager.Instance.CurrentBusType == BusinessLogic.enumBusType.EplBus)
             {
                 if (BusManager.Instance.BusConfig.PowerlinkConfig.CommunicationOverX20)
                 {
@@ -424,7 +424,7 @@ namespace Dorrevia.Toolbox.ExtensionSet500
                 }
             }
             // EtherCAT
-            else if (BusManager.Instance.CurrentBusType == BusinessLogic.enumBusType.ETHERCAT)
+            else if (BusManager.Instance.CurrentBusType == BusinessLogic.enumBusType.EtherCATBus)
             {
                 if (!BusManager.Instance.BusConfig.EtherCatConfig.CyclicCommunication)
                 {

@@ -66,7 +66,7 @@ namespace Dorrevia.Toolbox.ExtensionSet500
 
             // Offline devices are not read, so the label keeps its blank designer text. Source
             // values other than 1 or 2 also leave it unchanged.
-            if (DeviceManager.Instance.DeviceOnlineState(device) == OnlineState.Online)
+            if (DeviceManager.Instance.DeviceOnlineState(device) == OnlineState.online)
             {
                 short src;
                 m_device.ReadSync(new ODMultiplexer(c_TouchProbeSrc_Index, (byte)m_touchProbeIndex), out src);
@@ -187,7 +187,7 @@ namespace Dorrevia.Toolbox.ExtensionSet500
         private bool Configure()
         {
             // Offline returns false before m_config or the drive is touched.
-            if (DeviceManager.Instance.DeviceOnlineState(m_device) != OnlineState.Online)
+            if (DeviceManager.Instance.DeviceOnlineState(m_device) != OnlineState.online)
             {
                 return false;
             }

@@ -168,7 +168,7 @@ namespace Dorrevia.Toolbox.ExtensionSet500
 
             // The online state is checked on the UI thread, so an update that was queued before a
             // disconnect is discarded when it finally runs.
-            if (DeviceManager.Instance.DeviceOnlineState(m_device) != Dorrevia.Toolbox.BusinessLogic.OnlineState.Connected)
+            if (DeviceManager.Instance.DeviceOnlineState(m_device) != Dorrevia.Toolbox.BusinessLogic.OnlineState.online)
                 return;
 
             // Outside continuous mode only the lowest bit of the counter is shown, so the box
@@ -193,7 +193,7 @@ namespace Dorrevia.Toolbox.ExtensionSet500
                 return;
             }
 
-            if (DeviceManager.Instance.DeviceOnlineState(m_device) != Dorrevia.Toolbox.BusinessLogic.OnlineState.Connected)
+            if (DeviceManager.Instance.DeviceOnlineState(m_device) != Dorrevia.Toolbox.BusinessLogic.OnlineState.online)
                 return;
 
             // Same display rule as the negative counter: the full value in continuous mode,
@@ -217,7 +217,7 @@ namespace Dorrevia.Toolbox.ExtensionSet500
                 return;
             }
 
-            if (DeviceManager.Instance.DeviceOnlineState(m_device) != Dorrevia.Toolbox.BusinessLogic.OnlineState.Connected)
+            if (DeviceManager.Instance.DeviceOnlineState(m_device) != Dorrevia.Toolbox.BusinessLogic.OnlineState.online)
                 return;
 
             tB_NegativeTime.Text = timestamp.ToString();
@@ -239,7 +239,7 @@ namespace Dorrevia.Toolbox.ExtensionSet500
                 return;
             }
 
-            if (DeviceManager.Instance.DeviceOnlineState(m_device) != Dorrevia.Toolbox.BusinessLogic.OnlineState.Connected)
+            if (DeviceManager.Instance.DeviceOnlineState(m_device) != Dorrevia.Toolbox.BusinessLogic.OnlineState.online)
                 return;
 
             tB_PositiveTime.Text = timestamp.ToString();
@@ -261,7 +261,7 @@ namespace Dorrevia.Toolbox.ExtensionSet500
                 return;
             }
 
-            if (DeviceManager.Instance.DeviceOnlineState(m_device) != Dorrevia.Toolbox.BusinessLogic.OnlineState.Connected)
+            if (DeviceManager.Instance.DeviceOnlineState(m_device) != Dorrevia.Toolbox.BusinessLogic.OnlineState.online)
                 return;
 
             tB_NegativeValue.Text = position.ToString();
@@ -283,7 +283,7 @@ namespace Dorrevia.Toolbox.ExtensionSet500
                 return;
             }
 
-            if (DeviceManager.Instance.DeviceOnlineState(m_device) != Dorrevia.Toolbox.BusinessLogic.OnlineState.Connected)
+            if (DeviceManager.Instance.DeviceOnlineState(m_device) != Dorrevia.Toolbox.BusinessLogic.OnlineState.online)
                 return;
 
             tB_PositiveValue.Text = position.ToString();

@@ -232,6 +232,18 @@ namespace Dorrevia.Toolbox
             ProcessArguments(m_arguments);
         }
 
+        /// <summary>
+        /// The tool windows close with the main window, so the extension environment counts them
+        /// as closed and StandardOutput no longer writes to the Output window.
+        /// </summary>
+        private void MainForm_FormClosed(object sender, FormClosedEventArgs e)
+        {
+            foreach (IDockContent content in dockPanel.Contents.ToArray())
+                { content.DockHandler.Close(); }
+
+            StandardOutput.Window = null;
+        }
+
         private void exitToolStripMenuItem_Click(object sender, EventArgs e)
         {
             Close();
@@ -302,6 +314,7 @@ namespace Dorrevia.Toolbox
             this.Name = "MainForm";
             this.StartPosition = System.Windows.Forms.FormStartPosition.CenterScreen;
             this.Load += new System.EventHandler(this.MainForm_Load);
+            this.FormClosed += new System.Windows.Forms.FormClosedEventHandler(this.MainForm_FormClosed);
             this.menuStrip.ResumeLayout(false);
             this.menuStrip.PerformLayout();
             this.ResumeLayout(false);

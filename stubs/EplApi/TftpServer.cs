@@ -75,8 +75,26 @@ namespace openPOWERLINK_V2
             thread.Start();
         }
 
+        /// <summary>
+        /// A transfer in progress with one client: the data written so far (WRQ) or still to send (RRQ).
+        /// </summary>
+        private sealed class Transfer
+        {
+            public bool Write;
+            public string Name;
+            public SimNode Target;
+            public List<byte> Data = new List<byte>();
+            public byte[] ReadData;
+            public int Block;
+        }
+
+        /// <summary>
+        /// Serves one address. Like the devices' TFTP service, it answers from port 69 itself, so every packet
+        /// of a transfer arrives here; the transfers are told apart by the client's end point.
+        /// </summary>
         private void Serve(Socket socket, byte last)
         {
+            Dictionary<string, Transfer> transfers = new Dictionary<string, Transfer>();
             byte[] buffer = new byte[1024];
             while (true)
             {
@@ -92,48 +110,101 @@ namespace openPOWERLINK_V2
                 }
                 catch (SocketException)
                 {
-                    if (!m_sockets.Contains(socket))
+                    lock (m_lock)
                     {
-                        return;
+                        if (!m_sockets.Contains(socket))
+                        {
+                            return;
+                        }
                     }
                     continue;
                 }
-                byte[] request = buffer.Take(length).ToArray();
-                IPEndPoint client = (IPEndPoint)remote;
-                // A thread of its own per transfer: a transfer waits for its client, which must not hold up others.
-                new Thread(() => Handle(last, request, client)) { IsBackground = true }.Start();
-            }
-        }
-
-        private void Handle(byte last, byte[] request, IPEndPoint client)
-        {
-            if (request.Length < 4)
-            {
-                return;
-            }
-            int opcode = (request[0] << 8) | request[1];
-            string[] fields = Encoding.ASCII.GetString(request, 2, request.Length - 2).Split('\0');
-            string name = fields[0];
-            using (Socket socket = new Socket(AddressFamily.InterNetwork, SocketType.Dgram, ProtocolType.Udp))
-            {
-                // Each transfer gets its own port (transfer ID), as TFTP specifies.
-                socket.Bind(new IPEndPoint(IPAddress.Parse(Subnet + last), 0));
-                socket.ReceiveTimeout = 3000;
                 try
                 {
-                    if (opcode == 1)
-                    {
-                        HandleRead(socket, last, name, client);
-                    }
-                    else if (opcode == 2)
-                    {
-                        HandleWrite(socket, last, name, client);
-                    }
+                    Handle(socket, last, buffer.Take(length).ToArray(), (IPEndPoint)remote, transfers);
                 }
                 catch (SocketException)
                 {
                 }
+                catch (ObjectDisposedException)
+                {
+                    return;
+                }
             }
+        }
+
+        private void Handle(Socket socket, byte last, byte[] packet, IPEndPoint client, Dictionary<string, Transfer> transfers)
+        {
+            if (packet.Length < 4)
+            {
+                return;
+            }
+            int opcode = (packet[0] << 8) | packet[1];
+            int block = (packet[2] << 8) | packet[3];
+            string key = client.ToString();
+            Transfer transfer;
+            transfers.TryGetValue(key, out transfer);
+            switch (opcode)
+            {
+                case 1:
+                    transfers.Remove(key);
+                    transfer = StartRead(socket, last, RequestName(packet), client);
+                    if (transfer != null)
+                    {
+                        transfers[key] = transfer;
+                        SendBlock(socket, client, transfer);
+                    }
+                    break;
+                case 2:
+                    transfers.Remove(key);
+                    transfer = StartWrite(socket, last, RequestName(packet), client);
+                    if (transfer != null)
+                    {
+                        transfers[key] = transfer;
+                        socket.SendTo(new byte[] { 0, 4, 0, 0 }, client);
+                    }
+                    break;
+                case 3:
+                    if (transfer == null || !transfer.Write)
+                    {
+                        return;
+                    }
+                    bool lastBlock = packet.Length < 4 + BlockSize;
+                    if (block == ((transfer.Block + 1) & 0xFFFF))
+                    {
+                        transfer.Data.AddRange(packet.Skip(4));
+                        transfer.Block++;
+                        if (lastBlock)
+                        {
+                            transfers.Remove(key);
+                            if (transfer.Target != null && !transfer.Target.PutFile(transfer.Name, transfer.Data.ToArray()))
+                            {
+                                SendError(socket, client, 2, "Access violation");
+                                return;
+                            }
+                        }
+                    }
+                    socket.SendTo(new byte[] { 0, 4, packet[2], packet[3] }, client);
+                    break;
+                case 4:
+                    if (transfer == null || transfer.Write || block != (transfer.Block & 0xFFFF))
+                    {
+                        return;
+                    }
+                    if (transfer.Block * BlockSize > transfer.ReadData.Length)
+                    {
+                        transfers.Remove(key);
+                        return;
+                    }
+                    transfer.Block++;
+                    SendBlock(socket, client, transfer);
+                    break;
+            }
+        }
+
+        private static string RequestName(byte[] packet)
+        {
+            return Encoding.ASCII.GetString(packet, 2, packet.Length - 2).Split('\0')[0];
         }
 
         private SimNode Target(byte last)
@@ -141,13 +212,13 @@ namespace openPOWERLINK_V2
             return last == Broadcast ? m_network().GetNode(m_serviceNode) : m_network().GetNode(last);
         }
 
-        private void HandleRead(Socket socket, byte last, string name, IPEndPoint client)
+        private Transfer StartRead(Socket socket, byte last, string name, IPEndPoint client)
         {
             SimNode node = Target(last);
             if (node == null)
             {
                 // No device at this address: nothing answers.
-                return;
+                return null;
             }
             byte[] data;
             if (name == "/EPL/GetInfo")
@@ -157,47 +228,23 @@ namespace openPOWERLINK_V2
             else if (!node.GetFile(name, out data))
             {
                 SendError(socket, client, 1, "File not found");
-                return;
+                return null;
             }
-            int blocks = data.Length / BlockSize + 1;
-            for (int block = 1; block <= blocks; block++)
-            {
-                byte[] chunk = data.Skip((block - 1) * BlockSize).Take(BlockSize).ToArray();
-                byte[] packet = new byte[4 + chunk.Length];
-                packet[1] = 3;
-                packet[2] = (byte)(block >> 8);
-                packet[3] = (byte)block;
-                chunk.CopyTo(packet, 4);
-                if (!SendAndWaitAck(socket, client, packet, block))
-                {
-                    return;
-                }
-            }
+            return new Transfer() { Write = false, Name = name, Target = node, ReadData = data, Block = 1 };
         }
 
-        private static bool SendAndWaitAck(Socket socket, IPEndPoint client, byte[] packet, int block)
+        private static void SendBlock(Socket socket, IPEndPoint client, Transfer transfer)
         {
-            byte[] buffer = new byte[516];
-            for (int attempt = 0; attempt < 3; attempt++)
-            {
-                socket.SendTo(packet, client);
-                try
-                {
-                    EndPoint remote = new IPEndPoint(IPAddress.Any, 0);
-                    int length = socket.ReceiveFrom(buffer, ref remote);
-                    if (length >= 4 && buffer[1] == 4 && ((buffer[2] << 8) | buffer[3]) == (block & 0xFFFF))
-                    {
-                        return true;
-                    }
-                }
-                catch (SocketException)
-                {
-                }
-            }
-            return false;
+            byte[] chunk = transfer.ReadData.Skip((transfer.Block - 1) * BlockSize).Take(BlockSize).ToArray();
+            byte[] packet = new byte[4 + chunk.Length];
+            packet[1] = 3;
+            packet[2] = (byte)(transfer.Block >> 8);
+            packet[3] = (byte)transfer.Block;
+            chunk.CopyTo(packet, 4);
+            socket.SendTo(packet, client);
         }
 
-        private void HandleWrite(Socket socket, byte last, string name, IPEndPoint client)
+        private Transfer StartWrite(Socket socket, byte last, string name, IPEndPoint client)
         {
             if (name.StartsWith("/EPL/NodeIdSet "))
             {
@@ -209,51 +256,18 @@ namespace openPOWERLINK_V2
                 {
                     m_serviceNode = newId;
                     SendError(socket, client, 0, "Node ID set");
+                    // The node answers at its new address from now on.
                     ThreadPool.QueueUserWorkItem(o => Start());
                 }
-                return;
+                return null;
             }
-            bool command = name.StartsWith("/EPL/ServiceMode");
-            SimNode target = command ? null : Target(last);
-            if (!command && target == null)
+            if (name.StartsWith("/EPL/ServiceMode"))
             {
-                return;
+                // The payload of a command carries nothing.
+                return ServiceMode(last, name) ? new Transfer() { Write = true, Name = name } : null;
             }
-            if (command && !ServiceMode(last, name))
-            {
-                return;
-            }
-            // Receive the data (the payload of a command is ignored).
-            List<byte> data = new List<byte>();
-            byte[] buffer = new byte[516];
-            int expected = 1;
-            socket.SendTo(new byte[] { 0, 4, 0, 0 }, client);
-            while (true)
-            {
-                EndPoint remote = new IPEndPoint(IPAddress.Any, 0);
-                int length = socket.ReceiveFrom(buffer, ref remote);
-                if (length < 4 || buffer[1] != 3)
-                {
-                    return;
-                }
-                int block = (buffer[2] << 8) | buffer[3];
-                bool last512 = length < 4 + BlockSize;
-                if (block == (expected & 0xFFFF))
-                {
-                    data.AddRange(buffer.Skip(4).Take(length - 4));
-                    expected++;
-                    if (last512 && !command && !target.PutFile(name, data.ToArray()))
-                    {
-                        SendError(socket, client, 2, "Access violation");
-                        return;
-                    }
-                }
-                socket.SendTo(new byte[] { 0, 4, (byte)(block >> 8), (byte)block }, client);
-                if (last512)
-                {
-                    return;
-                }
-            }
+            SimNode target = Target(last);
+            return target == null ? null : new Transfer() { Write = true, Name = name, Target = target };
         }
 
         /// <summary>

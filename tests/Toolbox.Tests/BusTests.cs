@@ -5,6 +5,7 @@ using System.Linq;
 using System.Threading;
 using Dorrevia.Stubs.Simulation;
 using Dorrevia.Toolbox.BusinessLogic;
+using Dorrevia.Toolbox.BusinessLogic.EPL;
 using Dorrevia.Toolbox.BusinessLogic.FirmwareDownload;
 using Ionic.Zip;
 using Xunit;
@@ -135,6 +136,32 @@ namespace Dorrevia.Toolbox.Tests
 
             DeviceManager.Instance.TryGoOffline(drive);
             BusManager.Instance.DisconnectFromNet();
+        }
+
+        [Fact]
+        public void PowerlinkWithoutX20ScansTheTopologyOverTftpAndAssignsIds()
+        {
+            BusManager.Instance.DisconnectFromNet();
+            BusManager.Instance.CurrentBusType = enumBusType.EplBus;
+            BusManager.Instance.BusConfig.PowerlinkConfig.CommunicationOverX20 = false;
+            try
+            {
+                Assert.True(BusManager.Instance.ConnectToNet(BusManager.Instance.Networks.Single()));
+
+                List<Device> found = BusManager.Instance.SearchForConnectedDevices(1, 239, false);
+
+                Assert.Equal(new[] { "1 Drive", "2 Psm" }, found.Select(d => d.ID + " " + d.DeviceType));
+                byte nextId = 5;
+                Assert.Equal(EplNetworkTopology.enumErrorCode.NoError, EplNetworkTopology.instance.AutoAssignId(r => { }, ref nextId, enumOrder.ASCENDING));
+                Assert.Equal(7, nextId);
+                Assert.Equal(new byte[] { 5, 6 }, SimNetwork.ForBus("powerlink").Nodes.Select(n => n.NodeId));
+            }
+            finally
+            {
+                BusManager.Instance.BusConfig.PowerlinkConfig.CommunicationOverX20 = true;
+                BusManager.Instance.DisconnectFromNet();
+                SimNetwork.Reload();
+            }
         }
 
         [Fact]

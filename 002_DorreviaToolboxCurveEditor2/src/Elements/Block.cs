@@ -39,7 +39,7 @@ namespace Dorrevia.Toolbox.CurveEditor2.Elements
             : base(enumElementType.Block, editor, relatedCurve)
         {
             ToolboxBlock = toolboxBlock;
-            m_name = string.IsNullOrEmpty(blockName) ? toolboxBlock.BlockType.ToString() : blockName;
+            m_name = string.IsNullOrEmpty(blockName) ? ((enumBlockType)toolboxBlock.BlockType).ToString() : blockName;
         }
 
         [Category("\u200B\u200B\u200BParameters")]
@@ -78,9 +78,9 @@ namespace Dorrevia.Toolbox.CurveEditor2.Elements
         [DisplayName("Type")]
         [ReadOnly(true)]
         [PropertyOrder(2)]
-        public Isd510BlockType BlockType
+        public enumBlockType BlockType
         {
-            get { return ToolboxBlock.BlockType; }
+            get { return (enumBlockType)ToolboxBlock.BlockType; }
         }
 
         [Category("\u200B\u200B\u200BParameters")]

@@ -218,8 +218,14 @@ namespace Dorrevia.Toolbox.CurveEditor2.Elements
             }
         }
 
+        /// <summary>
+        /// Adds segment under segmentName, renumbered while another segment holds that name (the
+        /// curve leaves names of advanced profiles as given); the segment takes the key as name.
+        /// </summary>
         public void AddGuideSegment(string segmentName, GuideSegment segment)
         {
+            segmentName = FreeSegmentKey(segmentName);
+            segment.Name = segmentName;
             m_guideSegments.Add(segmentName, segment);
             m_curve.AddSegment(segment.ToolboxSegment);
         }
@@ -236,8 +242,19 @@ namespace Dorrevia.Toolbox.CurveEditor2.Elements
 
         public void AddTimeSegment(string segmentName, TimeSegment segment)
         {
+            segmentName = FreeSegmentKey(segmentName);
+            segment.Name = segmentName;
             m_timeSegments.Add(segmentName, segment);
             m_curve.AddSegment(segment.ToolboxSegment);
+        }
+
+        private string FreeSegmentKey(string segmentName)
+        {
+            while (m_guideSegments.ContainsKey(segmentName) || m_timeSegments.ContainsKey(segmentName))
+            {
+                Helper.Rename(ref segmentName);
+            }
+            return segmentName;
         }
 
         public void RemoveTimeSegment(string segmentName)

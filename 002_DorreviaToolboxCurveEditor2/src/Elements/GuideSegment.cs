@@ -54,6 +54,12 @@ namespace Dorrevia.Toolbox.CurveEditor2.Elements
             get { return m_guideSegmentType; }
         }
 
+        [Browsable(false)]
+        public override enumSegmentType SegmentType
+        {
+            get { return enumSegmentType.GuideSegment; }
+        }
+
         protected GuideNode PrecNode
         {
             get { return m_precNode; }

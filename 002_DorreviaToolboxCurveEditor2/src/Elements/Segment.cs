@@ -123,6 +123,18 @@ namespace Dorrevia.Toolbox.CurveEditor2.Elements
             get { return (m_toolboxSegment as Isd510Segment).endActionIds; }
         }
 
+        /// <summary>
+        /// Guide or time (event) segment.
+        /// </summary>
+        [Browsable(false)]
+        public abstract enumSegmentType SegmentType { get; }
+
+        /// <summary>
+        /// False hides the segment in the chart windows.
+        /// </summary>
+        [Browsable(false)]
+        public bool IsVisible { get; set; } = true;
+
         [Browsable(false)]
         public PositionDisplay PositionUnit { get; set; }
 

@@ -17,6 +17,8 @@ namespace Dorrevia.Toolbox.CurveEditor2.Elements
         private ITimeNode m_toolboxTimeNode;
         private double m_positionX;
         private ContainerSegment m_relatedContainer;
+        private readonly TimeSegmentList m_precedingSegments = new TimeSegmentList();
+        private readonly TimeSegmentList m_succeedingSegments = new TimeSegmentList();
 
         public TimeNode(CurveEditor2 editor, Curve relatedCurve, string nodeName, ITimeNode toolboxTimeNode)
             : base(editor, relatedCurve, nodeName)
@@ -70,6 +72,24 @@ namespace Dorrevia.Toolbox.CurveEditor2.Elements
 
         [Browsable(false)]
         public enumStartingNodeState IsStartingNode { get; set; }
+
+        /// <summary>
+        /// The event segments that end at this node.
+        /// </summary>
+        [Browsable(false)]
+        public TimeSegmentList PrecedingSegments
+        {
+            get { return m_precedingSegments; }
+        }
+
+        /// <summary>
+        /// The event segments that start at this node.
+        /// </summary>
+        [Browsable(false)]
+        public TimeSegmentList SucceedingSegments
+        {
+            get { return m_succeedingSegments; }
+        }
 
         /// <summary>
         /// Position on the guide axis; setting it also sets the node's time, counted from the

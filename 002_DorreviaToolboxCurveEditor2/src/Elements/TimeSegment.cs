@@ -30,6 +30,22 @@ namespace Dorrevia.Toolbox.CurveEditor2.Elements
             else
             {
                 m_toolboxSegment = toolboxSegment;
+                Connect();
+            }
+        }
+
+        /// <summary>
+        /// Links the segment into the segment lists of its nodes.
+        /// </summary>
+        private void Connect()
+        {
+            if (m_precNode != null && !((System.Collections.IList)m_precNode.SucceedingSegments).Contains(this))
+            {
+                m_precNode.SucceedingSegments.Add(this);
+            }
+            if (m_succNode != null && !((System.Collections.IList)m_succNode.PrecedingSegments).Contains(this))
+            {
+                m_succNode.PrecedingSegments.Add(this);
             }
         }
 
@@ -41,6 +57,12 @@ namespace Dorrevia.Toolbox.CurveEditor2.Elements
         public enumTimeSegmentType TimeSegmentType
         {
             get { return m_timeSegmentType; }
+        }
+
+        [Browsable(false)]
+        public override enumSegmentType SegmentType
+        {
+            get { return enumSegmentType.TimeSegment; }
         }
 
         [Browsable(false)]
@@ -142,6 +164,7 @@ namespace Dorrevia.Toolbox.CurveEditor2.Elements
         public override void Add(bool updateTreeView)
         {
             Name = RelatedCurve.GetFreeSegmentName(Name);
+            Connect();
             RelatedCurve.AddTimeSegment(Name, this);
             ContainerSegment container = RelatedContainer;
             if (container != null && !container.ContainsTimeSegment(this))
@@ -167,6 +190,14 @@ namespace Dorrevia.Toolbox.CurveEditor2.Elements
                 container.RemoveTimeSegment(this);
             }
             RelatedCurve.RemoveTimeSegment(Name);
+            if (m_precNode != null)
+            {
+                m_precNode.SucceedingSegments.Remove(this);
+            }
+            if (m_succNode != null)
+            {
+                m_succNode.PrecedingSegments.Remove(this);
+            }
             if (Editor != null)
             {
                 StaticManagement.GetManager(Editor).TreeViewNeedsUpdate = true;

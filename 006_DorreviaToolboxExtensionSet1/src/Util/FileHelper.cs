@@ -7,9 +7,9 @@ using System.IO.Compression;
 using System.Text;
 using System.Xml;
 
-namespace Dorrevia.Toolbox.ExtensionSet1.Util
+namespace Dorrevia.Toolbox.Util
 {
-    public static class FileHelper
+    public static partial class FileHelper
     {
         // Placeholder key material; the real values must be supplied.
         private static readonly byte[] mainKey = { 0x00, 0x00, 0x00, 0x00, 0x00, 0x00, 0x00, 0x00, 0x00, 0x00, 0x00, 0x00, 0x00, 0x00, 0x00, 0x00 };
@@ -21,7 +21,9 @@ namespace Dorrevia.Toolbox.ExtensionSet1.Util
         public enum KeyEnum
         {
             MAIN_KEY,
-            ALTERNATE_KEY
+            ALTERNATE_KEY,
+            Secret = MAIN_KEY,
+            Basic = ALTERNATE_KEY
         }
 
         internal static bool SaveFilesToZipArchive(string path, Dictionary<string, string> files)

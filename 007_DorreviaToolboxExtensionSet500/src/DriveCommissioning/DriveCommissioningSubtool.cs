@@ -288,7 +288,7 @@ namespace Dorrevia.Toolbox.ExtensionSet500.DriveCommissioning
             {
                 // Check if device online
                 OnlineState state = DeviceManager.Instance.DeviceOnlineState(this.Device);
-                if (state != OnlineState.Online)
+                if (state != OnlineState.online)
                 {
                     m_statePollingActive = false;
                     break;
@@ -325,8 +325,8 @@ namespace Dorrevia.Toolbox.ExtensionSet500.DriveCommissioning
                 bool communicationState = false;
                 // Treated as online if the device manager reports Online or the new NMT state is
                 // OPERATE.
-                if (DeviceManager.Instance.DeviceOnlineState(this.Device) == OnlineState.Online ||
-                    (e as NmtStateChangedEventArgs).NewState == enumNMTState.OPERATE)
+                if (DeviceManager.Instance.DeviceOnlineState(this.Device) == OnlineState.online ||
+                    (e as NmtStateChangedEventArgs).NewState == enumNMTState.Operational)
                 {
                     communicationState = true;
                 }
@@ -357,16 +357,16 @@ namespace Dorrevia.Toolbox.ExtensionSet500.DriveCommissioning
         {
             get
             {
-                if (BusManager.Instance.OnlineState != OnlineState.Online)
+                if (BusManager.Instance.OnlineState != OnlineState.online)
                     return false;
                 bool enabled = false;
                 //master specific funkction
                 switch (BusManager.Instance.CurrentBusType)
                 {
-                    case enumBusType.POWERLINK:
+                    case enumBusType.EplBus:
                         enabled = BusManager.Instance.BusConfig.PowerlinkConfig.CyclicCommunication;
                         break;
-                    case enumBusType.ETHERCAT:
+                    case enumBusType.EtherCATBus:
                         enabled = BusManager.Instance.BusConfig.EtherCatConfig.CyclicCommunication;
                         break;
                     default:
@@ -392,7 +392,7 @@ namespace Dorrevia.Toolbox.ExtensionSet500.DriveCommissioning
         void EnableStatusUpdate()
         {
             // Check if device online
-            if (BusManager.Instance.OnlineState != OnlineState.Online)
+            if (BusManager.Instance.OnlineState != OnlineState.online)
             {
                 m_statePollingActive = false;
                 return;
@@ -512,7 +512,7 @@ namespace Dorrevia.Toolbox.ExtensionSet500.DriveCommissioning
         void DriveCommissioningSubtool_Load(object sender, EventArgs e)
         {
             // Bring the control in the initial state.
-            NmtStateChangedEventArgs args = new NmtStateChangedEventArgs(enumNMTState.PREOPERATIONAL, Device.NmtState, false);
+            NmtStateChangedEventArgs args = new NmtStateChangedEventArgs(enumNMTState.PreOperational, Device.NmtState, false);
             // Runs before the mode refresh so that the group boxes are enabled and polling is
             // started first.
             Device_NmtStateChanged(sender, args);
@@ -572,7 +572,7 @@ namespace Dorrevia.Toolbox.ExtensionSet500.DriveCommissioning
         {
             // Checks run in this order: online, DS402 profile, drive control present, mode already
             // active, drive not enabled. Only after all of them is the mode written.
-            if (DeviceManager.Instance.DeviceOnlineState(this.Device) != OnlineState.Online)
+            if (DeviceManager.Instance.DeviceOnlineState(this.Device) != OnlineState.online)
             {
                 MessageBox.Show(this,
                     String.Format("Cannot switch to the commissioning mode {0} while the drive is offline.", mode.GetDescription()),

@@ -9,6 +9,9 @@ namespace Dorrevia.Toolbox.BusinessLogic
 		private static Dictionary<ushort, string> 		 	m_applicationTypeShortNames = new Dictionary<ushort, string>();
 		private static Dictionary<ushort, enumDeviceType> 	m_applicationTypeDevType	= new Dictionary<ushort, enumDeviceType>();
 		private static Dictionary<ushort, string>		 	m_productFamilyNames 		= new Dictionary<ushort, string>();
+		// Product codes are loaded from several threads at once (device scans), so the tables
+		// are changed and read under this lock.
+		private static readonly object							m_syncLock					= new object();
 		
 		
 		public static IEnumerable<ushort> ApplicationTypeCodes
@@ -34,6 +37,7 @@ namespace Dorrevia.Toolbox.BusinessLogic
 		#region Public Static Methods
 		internal static Boolean AddApplicationType(UInt16 typeCode, String typeName, String typeShortName, enumDeviceType deviceType)
 		{
+			lock (m_syncLock)
 			if (!m_applicationTypeNames.ContainsKey(typeCode) && !m_applicationTypeShortNames.ContainsKey(typeCode))
 			{
 				m_applicationTypeNames.Add(typeCode, typeName);
@@ -46,6 +50,7 @@ namespace Dorrevia.Toolbox.BusinessLogic
 		
 		internal static Boolean AddProductFamilyName(UInt16 famCode, String famName)
 		{
+			lock (m_syncLock)
 			if (!m_productFamilyNames.ContainsKey(famCode))
 			{
 				m_productFamilyNames.Add(famCode, famName);
@@ -56,6 +61,7 @@ namespace Dorrevia.Toolbox.BusinessLogic
 		
 		public static Boolean TryGetApplicationType(UInt16 appTypeCode, out String typeName, out String typeShortName, out enumDeviceType deviceType)
 		{
+			lock (m_syncLock)
 			if (m_applicationTypeNames.TryGetValue(appTypeCode, out typeName) && m_applicationTypeShortNames.TryGetValue(appTypeCode, out typeShortName))
 			{
 				return m_applicationTypeDevType.TryGetValue(appTypeCode, out deviceType);
@@ -68,6 +74,7 @@ namespace Dorrevia.Toolbox.BusinessLogic
 
 		public static enumDeviceType GetDeviceType(UInt16 appTypeCode)
 		{
+			lock (m_syncLock)
 			if(m_applicationTypeDevType.ContainsKey(appTypeCode))
 			{
 				return m_applicationTypeDevType[appTypeCode];

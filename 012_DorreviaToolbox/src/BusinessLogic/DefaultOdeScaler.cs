@@ -18,6 +18,14 @@ namespace Dorrevia.Toolbox.BusinessLogic
         /// </summary>
         private static List<IOdeScaler> registeredScalerPrototypes = new List<IOdeScaler>();
 
+        /// <summary>
+        /// The default scaler matches every expression without "[" and so comes last.
+        /// </summary>
+        static ScalingManager()
+        {
+            RegisterScaler(DefaultOdeScaler.Prototype);
+        }
+
         public static bool RegisterScaler(IOdeScaler prototype)
         {
             try

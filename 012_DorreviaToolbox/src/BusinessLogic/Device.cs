@@ -145,6 +145,15 @@ namespace Dorrevia.Toolbox.BusinessLogic
                 device.ParameterDatabaseView.Configure(Path.Combine(configDirectory, versionElement.GetAttribute("ParameterGroups")), device);
             }
 
+            DeviceBus bus = null;
+            if (isRealDevice || BusManager.Instance.OnlineState == OnlineState.online)
+            {
+                bus = BusManager.Instance.CreateDeviceBus(id, baudRate, device.CreateCsOdMap(), device.ConfigData(BusManager.Instance.CurrentBusType));
+            }
+            device.Bus = bus ?? new OfflineBus(baudRate, ApplicationTypes.FieldBusType(firmwareVersion.ApplicationTypeCode));
+            device.Bus.EndInitialization(device);
+
+            // Scalers look at the bus type, so they are evaluated once the bus exists.
             foreach (var item in scaledEntries)
             {
                 IOdeScaler scaler = ScalingManager.GetScaler(item.Value);
@@ -154,14 +163,6 @@ namespace Dorrevia.Toolbox.BusinessLogic
                     scaler.EvaluateEntry(item.Key, device, item.Value);
                 }
             }
-
-            DeviceBus bus = null;
-            if (isRealDevice || BusManager.Instance.OnlineState == OnlineState.online)
-            {
-                bus = BusManager.Instance.CreateDeviceBus(id, baudRate, device.CreateCsOdMap(), device.ConfigData(BusManager.Instance.CurrentBusType));
-            }
-            device.Bus = bus ?? new OfflineBus(baudRate, ApplicationTypes.FieldBusType(firmwareVersion.ApplicationTypeCode));
-            device.Bus.EndInitialization(device);
 
             return device;
         }

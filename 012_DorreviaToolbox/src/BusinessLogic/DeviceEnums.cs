@@ -29,7 +29,11 @@ namespace Dorrevia.Toolbox.BusinessLogic
         Acm,
         CBox,
         EBox,
-        Encoder
+        Encoder,
+        // Device types the Scope traces at one fixed rate.
+        X1_Master,
+        X1_Elave,
+        X2_APU
     }
 
     /// <summary>

@@ -23,7 +23,11 @@ namespace Dorrevia.Toolbox.BusinessLogic
         online,
         goingOffline,
         downloadingFirmware,
-        undefined
+        undefined,
+
+        // Other spellings used by the tools.
+        Online = online,
+        Offline = offline
     }
 
     public struct Message

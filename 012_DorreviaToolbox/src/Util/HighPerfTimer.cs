@@ -1,5 +1,5 @@
 using System.ComponentModel;
-using System.Runtime.InteropServices;
+using System.Diagnostics;
 
 namespace Dorrevia.Toolbox.Util
 {
@@ -58,12 +58,20 @@ namespace Dorrevia.Toolbox.Util
             }
         }
 
-        [DllImport("Kernel32.dll")]
-        private static extern bool QueryPerformanceCounter(
-            out long lpPerformanceCount);
+        // Stopwatch reads the same performance counter on Windows and has one on every other
+        // platform, where Kernel32.dll is not there.
+        private static bool QueryPerformanceCounter(
+            out long lpPerformanceCount)
+        {
+            lpPerformanceCount = Stopwatch.GetTimestamp();
+            return true;
+        }
 
-        [DllImport("Kernel32.dll")]
-        private static extern bool QueryPerformanceFrequency(
-            out long lpFrequency);
+        private static bool QueryPerformanceFrequency(
+            out long lpFrequency)
+        {
+            lpFrequency = Stopwatch.Frequency;
+            return Stopwatch.IsHighResolution;
+        }
     }
 }

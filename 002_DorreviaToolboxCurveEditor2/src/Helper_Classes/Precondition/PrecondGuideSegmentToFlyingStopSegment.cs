@@ -29,7 +29,7 @@ namespace Dorrevia.Toolbox.CurveEditor2.Helper_Classes.Precondition
         {
             // Nodes on a curve of any other type always pass. On a flying stop curve the preceding
             // node must be moving and the succeeding node stopped, both compared exactly with 0.0.
-            return PrecedingNode.RelatedCurve.CurveType != enumGuideCurveType.FlyingStopCurve || (PrecedingNode.Speed != 0.0 && SucceedingNode.Speed == 0.0);
+            return PrecedingNode.RelatedCurve.CurveType != BusinessLogic.DriveControl.SynchronizedMotion.IsdCurveType.Isd510AdvancedCamProfile || (PrecedingNode.Speed != 0.0 && SucceedingNode.Speed == 0.0);
         }
     }
 }

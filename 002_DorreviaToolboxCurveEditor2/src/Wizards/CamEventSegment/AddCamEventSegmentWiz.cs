@@ -75,7 +75,7 @@ namespace Dorrevia.Toolbox.CurveEditor2.Wizards.CamEventSegment
             switch (e.SegmentType)
             {
                 // Only this type adds page 2.
-                case enumTimeSegmentType.TIME_POLYNOMIAL__NON_STD_DG_DPOS:
+                case enumTimeSegmentType.TimePoly:
                     WizardPages.Add(2, WizardPagesList.GetPageByIndex(2));
                     break;
                 default:

@@ -30,7 +30,7 @@ namespace Dorrevia.Toolbox.CurveEditor2.Wizards.CamGuideNode
             // continues.
             if (c == null || c.CurveType != IsdCurveType.Isd510AdvancedCamProfile)
             {
-                StandardOutput.WriteLine(OutputType.Error, LoggingLevel.Error, "Internal CAM Editor error {0}.",
+                StandardOutput.WriteLine(OutputType.Error, LoggingLevel.HighLevel, "Internal CAM Editor error {0}.",
                     1281u);
             }
         }
@@ -63,7 +63,7 @@ namespace Dorrevia.Toolbox.CurveEditor2.Wizards.CamGuideNode
                 // Unknown curve types log error 1280 and return before LoadWizard, so the wizard
                 // gets no pages.
                 default:
-                    StandardOutput.WriteLine(OutputType.Error, LoggingLevel.Error, "Internal CAM Editor error {0}.",
+                    StandardOutput.WriteLine(OutputType.Error, LoggingLevel.HighLevel, "Internal CAM Editor error {0}.",
                         1280u);
                     return;
             }

@@ -7,6 +7,7 @@ using Dorrevia.Toolbox.CurveEditor2.Elements;
 using Dorrevia.Toolbox.CurveEditor2.Wizards.CamGuideSegment;
 using Dorrevia.Toolbox.CurveEditor2.Wizards.CamProfile;
 using Dorrevia.Toolbox.BusinessLogic.DriveControl.CAMControl.Segments;
+using GuidePoly = Dorrevia.Toolbox.CurveEditor2.Elements.GuidePoly;
 
 namespace Dorrevia.Toolbox.CurveEditor2.Wizards.CamGuideSegment
 {

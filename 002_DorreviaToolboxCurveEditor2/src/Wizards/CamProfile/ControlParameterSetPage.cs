@@ -124,14 +124,14 @@ namespace Dorrevia.Toolbox.CurveEditor2.Wizards.CamProfile
         {
             IControlParametersGuiWrapper toModify;
 
-            if (m_Curve.CurveType == IsdCurveType.Isd510BasicCamProfile)
+            if (m_Curve.CurveType == BusinessLogic.DriveControl.SynchronizedMotion.IsdCurveType.Isd510BasicCamProfile)
             {
                 if (m_cpSet == 1)
                     toModify = ((Isd510BasicCamSpecificData)m_Curve.CurveData).ControlParameters.ControlParameterSet1;
                 else
                     toModify = ((Isd510BasicCamSpecificData)m_Curve.CurveData).ControlParameters.ControlParameterSet2;
             }
-            else if (m_Curve.CurveType == IsdCurveType.Isd510AdvancedCamProfile)
+            else if (m_Curve.CurveType == BusinessLogic.DriveControl.SynchronizedMotion.IsdCurveType.Isd510AdvancedCamProfile)
             {
                 if (m_cpSet == 1)
                     toModify = ((Isd510AdvancedCamSpecificData)m_Curve.CurveData).ControlParameters.ControlParameterSet1;
@@ -258,14 +258,14 @@ namespace Dorrevia.Toolbox.CurveEditor2.Wizards.CamProfile
         {
             IControlParametersGuiWrapper toModify;
 
-            if (m_Curve.CurveType == IsdCurveType.Isd510BasicCamProfile)
+            if (m_Curve.CurveType == BusinessLogic.DriveControl.SynchronizedMotion.IsdCurveType.Isd510BasicCamProfile)
             {
                 if (m_cpSet == 1)
                     toModify = ((Isd510BasicCamSpecificData)m_Curve.CurveData).ControlParameters.ControlParameterSet1;
                 else
                     toModify = ((Isd510BasicCamSpecificData)m_Curve.CurveData).ControlParameters.ControlParameterSet2;
             }
-            else if (m_Curve.CurveType == IsdCurveType.Isd510AdvancedCamProfile)
+            else if (m_Curve.CurveType == BusinessLogic.DriveControl.SynchronizedMotion.IsdCurveType.Isd510AdvancedCamProfile)
             {
                 if (m_cpSet == 1)
                     toModify = ((Isd510AdvancedCamSpecificData)m_Curve.CurveData).ControlParameters.ControlParameterSet1;

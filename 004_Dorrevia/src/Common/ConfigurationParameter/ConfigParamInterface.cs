@@ -238,7 +238,7 @@ namespace Dorrevia.Common.ConfigurationParameter
             // argument is not used.
             Option<XmlDocument> out_dat = None.Value;
 
-            return out_dat.ReduceOptional(FileHelper.TryReadXmlFromDatFile(path, FileHelper.KeyEnum.Basic));
+            return out_dat.ReduceOptional(FileHelper.TryReadEncryptedXmlFile(path, FileHelper.KeyEnum.Basic));
         }
 
         internal bool IsConfigDirty => (ConfigParameter.GetParameterState() & ParamConfigurationValueState.Dirty) == ParamConfigurationValueState.Dirty;

@@ -84,9 +84,13 @@ namespace Dorrevia.Toolbox.BusinessLogic.TraceControl
                 s_traceControls.Add(device, traceControl);
             }
 
-            // The descriptors are read in the background; SignalDescriptorsLoaded and the
-            // SignalDescriptorsLoad event tell when they are there.
-            ThreadPool.QueueUserWorkItem(o => traceControl.LoadSignalDescriptors());
+            // The sample memory and the descriptors are read in the background;
+            // SignalDescriptorsLoaded and the SignalDescriptorsLoad event tell when they are there.
+            ThreadPool.QueueUserWorkItem(o =>
+            {
+                traceControl.ReadMaxNumSamples();
+                traceControl.LoadSignalDescriptors();
+            });
             return traceControl;
         }
 

@@ -1,0 +1,110 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Runtime.CompilerServices;
+using System.Xml;
+using Dorrevia.Toolbox.BusinessLogic;
+using Dorrevia.Toolbox.BusinessLogic.DriveControl.CAMControl;
+using Dorrevia.Toolbox.CurveEditor2;
+using Dorrevia.Toolbox.CurveEditor2.Elements;
+using Xunit;
+using Editor = Dorrevia.Toolbox.CurveEditor2.CurveEditor2;
+
+namespace Dorrevia.Toolbox.Tests
+{
+    /// <summary>
+    /// CAM editor plug-in (002): its factory as the Toolbox loads it, and the editor's own
+    /// commands on an offline drive: open and save a profile, undo and redo, the Nolte import and
+    /// its error path.
+    /// </summary>
+    public class CurveEditorTests
+    {
+        static CurveEditorTests()
+        {
+            MainForm.LoadApplicationFolder(Path.GetDirectoryName(new Uri(typeof(CurveEditorTests).Assembly.CodeBase).LocalPath));
+        }
+
+        private static string DataFile(string name, [CallerFilePath] string sourceFile = "")
+        {
+            return Path.Combine(Path.GetDirectoryName(sourceFile), "Data", "CurveEditor", name);
+        }
+
+        /// <summary>
+        /// The CAM editor on an offline DDS drive.
+        /// </summary>
+        private static Editor OpenEditor()
+        {
+            FirmwareVersion firmware = new FirmwareVersion(1, 0, 0) { ApplicationTypeCode = 0x310 };
+            Device drive = Device.CreateDevice(enumBaudrate.NONE, firmware, 7, "firmware_drive",
+                Path.Combine(MainForm.ApplicationFolder, "Config"), false);
+            Editor editor = new Editor();
+            editor.SetDevice(drive);
+            return editor;
+        }
+
+        [Fact]
+        public void ProfileOpenedAndSavedThroughTheEditorReadsBackEqual()
+        {
+            using (Editor editor = OpenEditor())
+            {
+                Curve curve = editor.ImportCam(DataFile("basic.cam"));
+                string saved = Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".cam");
+                editor.SaveCam(curve, saved);
+
+                Curve reopened = editor.ImportCam(saved);
+                File.Delete(saved);
+
+                Assert.Equal(Isd510CamProfileType.Basic, curve.ProfileType);
+                Assert.Equal(3, curve.GuideNodeCount);
+                Assert.Equal(((CamProfile)curve.IsdCurve).Serialize().DocumentElement.InnerXml,
+                    ((CamProfile)reopened.IsdCurve).Serialize().DocumentElement.InnerXml);
+            }
+        }
+
+        [Fact]
+        public void UndoRemovesTheOpenedCurveAndRedoBringsItBack()
+        {
+            using (Editor editor = OpenEditor())
+            {
+                Curve curve = editor.ImportCam(DataFile("basic.cam"));
+
+                editor.Undo();
+                Curve afterUndo = editor.CurrentCurve;
+                editor.Redo();
+
+                Assert.Null(afterUndo);
+                Assert.Same(curve, editor.CurrentCurve);
+            }
+        }
+
+        [Fact]
+        public void NolteImportMakesNodesAndClosedSegments()
+        {
+            using (Editor editor = OpenEditor())
+            {
+                string error;
+                Assert.True(editor.ImportNolte(DataFile("nolte.txt"), out error), error);
+
+                Curve curve = editor.CurrentCurve;
+                // The 360 line repeats the 0 line and is skipped; the last node joins the first.
+                Assert.Equal(4, curve.GuideNodeCount);
+                Assert.Equal(4, curve.GuideSegmentCount);
+                Assert.Equal(45.0, curve.GuideNodeValues.Single(n => n.PositionX == 90.0).PositionYDeg, 6);
+            }
+        }
+
+        [Fact]
+        public void MalformedNolteFileIsRejectedWithItsLine()
+        {
+            using (Editor editor = OpenEditor())
+            {
+                string error;
+                bool imported = editor.ImportNolte(DataFile("nolte_malformed.txt"), out error);
+
+                Assert.False(imported);
+                Assert.Equal("There is an error when trying to parse abc in line 2", error);
+                Assert.Null(editor.CurrentCurve);
+            }
+        }
+    }
+}

@@ -1,0 +1,147 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using Dorrevia.Toolbox.BusinessLogic;
+using Dorrevia.Toolbox.BusinessLogic.TraceControl;
+using Xunit;
+
+namespace Dorrevia.Toolbox.Tests
+{
+    public class ScopeTests
+    {
+        private const uint PositionActual = 0x606400;
+        private const uint VelocityActual = 0x606C00;
+
+        private static Device CreateOfflineDrive(byte id)
+        {
+            MainForm.LoadApplicationFolder(Path.GetDirectoryName(new Uri(typeof(ScopeTests).Assembly.CodeBase).LocalPath));
+            FirmwareVersion firmware = new FirmwareVersion(1, 0, 0) { ApplicationTypeCode = 0x310 };
+            Device device = Device.CreateDevice(enumBaudrate.NONE, firmware, id, "firmware_drive",
+                Path.Combine(MainForm.ApplicationFolder, "Config"), false);
+            TraceControl.GetTraceControl(device).LoadSignalDescriptors();
+            return device;
+        }
+
+        private static string TempFile(string extension)
+        {
+            return Path.Combine(Path.GetTempPath(), Path.GetRandomFileName() + extension);
+        }
+
+        [Fact]
+        public void IsdtrcFileRoundTripKeepsSettingsDataAndDevice()
+        {
+            Device device = CreateOfflineDrive(3);
+            TraceControl traceControl = TraceControl.GetTraceControl(device);
+            TraceSettings settings = new TraceSettings
+            {
+                SampleCount = 3,
+                Prescaler = 2,
+                TaskLevel = TaskLevel.Fast,
+                TriggeringEnabled = true,
+                TriggerSlope = TriggerSlope.Falling,
+                TriggerLevel = 1.5,
+                PreTriggerCount = 1,
+                TriggerVarId = PositionActual,
+                Device = device
+            };
+            settings.AddSignalDescriptor(traceControl.GetDescriptor(PositionActual));
+            settings.AddSignalDescriptor(traceControl.GetDescriptor(VelocityActual));
+            TraceData data = new TraceData { Comment = "run 1" };
+            data.AddTrace(settings, new List<double[]> { new[] { 1.0, 2.0, 3.0 }, new[] { -4.5, 0.0, 7.25 } }, 0);
+            data.TimeStamps = new long[] { 131000000000000000L };
+            string file = TempFile(".isdtrc");
+
+            Assert.True(TraceIO.WriteXmlFile(file, settings, data));
+            TraceData read;
+            TraceSettings readSettings;
+            Assert.True(TraceIO.ReadXmlFile(file, traceControl, out read, out readSettings));
+
+            Assert.Equal(new[] { 1.0, 2.0, 3.0 }, read.ScaledValues[0][traceControl.GetDescriptor(PositionActual)]);
+            Assert.Equal(new[] { -4.5, 0.0, 7.25 }, read.ScaledValues[0][traceControl.GetDescriptor(VelocityActual)]);
+            Assert.Equal(new[] { PositionActual, VelocityActual }, readSettings.Signals.Select(s => s.SignalId));
+            Assert.Equal(TaskLevel.Fast, readSettings.TaskLevel);
+            Assert.Equal(TriggerSlope.Falling, readSettings.TriggerSlope);
+            Assert.True(readSettings.TriggeringEnabled);
+            Assert.Equal(1, readSettings.PreTriggerCount);
+            Assert.Equal(2, readSettings.Prescaler);
+            Assert.Equal("run 1", read.Comment);
+            Assert.Equal(131000000000000000L, read.FirstTriggerTimestamp);
+
+            // The command-line loader finds the traced device in the same file.
+            Dictionary<uint, byte> ids;
+            Dictionary<uint, string> firmwares;
+            Dictionary<uint, ushort> applicationTypes;
+            Assert.True(TraceIO.GetDevicesFromIsdProj(file, out ids, out firmwares, out applicationTypes));
+            Assert.Equal((byte)3, ids.Single().Value);
+            Assert.Equal((ushort)0x310, applicationTypes.Single().Value);
+        }
+
+        [Fact]
+        public void TraceIsRefusedWithoutSignalsOrBeyondTheSampleMemory()
+        {
+            Device device = CreateOfflineDrive(7);
+            TraceControl traceControl = TraceControl.GetTraceControl(device);
+            TraceData data;
+            Assert.Equal(TraceResult.NoSignals, traceControl.TraceSync(out data));
+
+            traceControl.TraceSettings.AddSignalDescriptor(traceControl.GetDescriptor(PositionActual));
+            traceControl.TraceSettings.AddSignalDescriptor(traceControl.GetDescriptor(VelocityActual));
+            // Two channels share the 16000 samples of the drive's trace memory.
+            traceControl.TraceSettings.SampleCount = 8001;
+            Assert.Equal(TraceResult.TooManySamples, traceControl.TraceSync(out data));
+            Assert.Null(data);
+        }
+
+        [Fact]
+        public void MultiDeviceTraceFileGivesEachSignalItsDevice()
+        {
+            Device first = CreateOfflineDrive(4);
+            Device second = CreateOfflineDrive(5);
+            TraceSettings settings = new TraceSettings { SampleCount = 2, Device = first };
+            SignalDescriptor firstSignal = TraceControl.GetTraceControl(first).GetDescriptor(PositionActual).Clone();
+            firstSignal.Tag = first;
+            SignalDescriptor secondSignal = TraceControl.GetTraceControl(second).GetDescriptor(PositionActual).Clone();
+            secondSignal.Tag = second;
+            settings.AddSignalDescriptor(firstSignal);
+            settings.AddSignalDescriptor(secondSignal);
+            TraceData data = new TraceData();
+            data.AddTrace(settings, new List<double[]> { new[] { 1.0, 2.0 }, new[] { 5.0, 6.0 } }, 0);
+            string file = TempFile(".isdtrc");
+            Assert.True(TraceIO.WriteXmlFile(file, settings, data));
+
+            TraceData read;
+            TraceSettings readSettings;
+            Assert.True(TraceIO.ReadXmlFile(file, new Dictionary<uint, Device> { { 0, first }, { 1, second } }, out read, out readSettings));
+
+            SignalDescriptor readSecond = readSettings.Signals.Single(s => s.Tag == second);
+            Assert.Equal(new[] { 5.0, 6.0 }, read.ScaledValues[0][readSecond]);
+            Assert.Equal(first, readSettings.Signals[0].Tag);
+        }
+
+        [Fact]
+        public void MalformedTraceFilesAreRejected()
+        {
+            // Not XML at all: no devices can be read from it.
+            string broken = TempFile(".isdtrc");
+            File.WriteAllText(broken, "<ISD_Toolbox_Trace><Devices><Device key=");
+            Dictionary<uint, byte> ids;
+            Dictionary<uint, string> firmwares;
+            Dictionary<uint, ushort> applicationTypes;
+            Assert.False(TraceIO.GetDevicesFromIsdProj(broken, out ids, out firmwares, out applicationTypes));
+
+            // Well-formed, but a signal holds fewer samples than the settings say.
+            Device device = CreateOfflineDrive(6);
+            string shortData = TempFile(".isdtrc");
+            File.WriteAllText(shortData,
+                "<ISD_Toolbox_Trace version=\"1\"><Devices><Device key=\"0\" id=\"6\" firmware=\"1.0.0\" applicationType=\"784\" /></Devices>" +
+                "<TraceSettings sampleCount=\"3\" prescaler=\"1\" taskLevel=\"2\" triggeringEnabled=\"False\" triggerSlope=\"1\" triggerLevel=\"0\" " +
+                "preTriggerCount=\"0\" triggerSignal=\"0\" multipleTraceCount=\"1\" pwmSwitchingFrequency=\"0\" />" +
+                "<Trace number=\"0\"><Signal id=\"6317056\" device=\"0\">1 2</Signal></Trace></ISD_Toolbox_Trace>");
+            TraceData data;
+            TraceSettings settings;
+            Assert.False(TraceIO.ReadXmlFile(shortData, TraceControl.GetTraceControl(device), out data, out settings));
+            Assert.Null(data);
+        }
+    }
+}
