@@ -93,7 +93,7 @@ namespace Dorrevia.Toolbox.CurveEditor2
 
                         if (newDevice != null)
                         {
-                            editor = (ExtensionEnvironment.Instance.LoadAndShowExtension(((ExtensionFactory.Instance as ExtensionFactory).ExtensionTypes.ElementAt<FormExtensionType>(1), newDevice)) as CurveEditor2) as CurveEditor2;
+                            editor = (ExtensionEnvironment.Instance.LoadAndShowExtension((ExtensionFactory.Instance as ExtensionFactory).ExtensionTypes.ElementAt<FormExtensionType>(1), newDevice) as CurveEditor2) as CurveEditor2;
 
                             // Queued onto a pool thread and then marshalled back with BeginInvoke,
                             // so the window changes run after the current UI work has finished.

@@ -40,7 +40,7 @@ namespace Dorrevia.Toolbox.CurveEditor2
             {
                 return false;
             }
-            bool ok = GetCamControl().TransmitCamProfileFile((CamProfile)curve.IsdCurve, profileIndex, null);
+            bool ok = GetCamControl().TransmitCamProfileFile((CamProfile)curve.IsdCurve, profileIndex, percent => true);
             outputWin.OutputText = string.Format("Sending {0} to profile {1}: {2}.\n", curve.Name, profileIndex, ok ? "done" : "failed");
             return ok;
         }

@@ -203,12 +203,11 @@ namespace Dorrevia.Toolbox.CurveEditor2
                 try
                 {
                     // To select a curve, 
-                    // there has to be an active CurveWindow as the active MDI child of Form.ActiveForm.
+                    // there has to be an active CurveWindow as the active MDI child of this manager's editor.
                     // The selected curve is the one in the project's CurveContainer named by that window.
-                    if (Form.ActiveForm != null
-                        && Form.ActiveForm.ActiveMdiChild is CurveWindow)
+                    if (m_editor.ActiveMdiChild is CurveWindow)
                     {
-                        string cWname = (Form.ActiveForm.ActiveMdiChild as CurveWindow).CurveName;
+                        string cWname = (m_editor.ActiveMdiChild as CurveWindow).CurveName;
 
                         if (project.CurveContainer.ContainsKey(cWname))
                         {

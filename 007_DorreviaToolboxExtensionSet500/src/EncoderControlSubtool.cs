@@ -67,7 +67,7 @@ namespace Dorrevia.Toolbox.ExtensionSet500
 			
 			switch (Device.DeviceType)
 			{
-				case enumDeviceType.DEVICE_DRIVE:
+				case enumDeviceType.Drive:
 					m_guideValueProvider = DeviceGuideValueProvider<DriveDevice>.GetProvider(Device as DriveDevice);
 					
 					cb_source.Items.Add("Actual value");
@@ -77,7 +77,7 @@ namespace Dorrevia.Toolbox.ExtensionSet500
 
 					break;
 
-				case enumDeviceType.DEVICE_SAB:
+				case enumDeviceType.Sab:
 					m_guideValueProvider = DeviceGuideValueProvider<SabDevice>.GetProvider(Device as SabDevice);
 
 					cb_source.Items.Add("External encoder");
@@ -85,7 +85,7 @@ namespace Dorrevia.Toolbox.ExtensionSet500
 
 					break;
 
-				case enumDeviceType.DEVICE_PSM:
+				case enumDeviceType.Psm:
 					m_guideValueProvider = DeviceGuideValueProvider<PsmDevice>.GetProvider(Device as PsmDevice);
 
 					cb_source.Items.Add("External encoder");
@@ -93,7 +93,7 @@ namespace Dorrevia.Toolbox.ExtensionSet500
 
 					break;
 
-				case enumDeviceType.DEVICE_DAM:
+				case enumDeviceType.Dam:
 					m_guideValueProvider = DeviceGuideValueProvider<DamDevice>.GetProvider(Device as DamDevice);
 
 					cb_source.Items.Add("External encoder");
@@ -192,7 +192,7 @@ namespace Dorrevia.Toolbox.ExtensionSet500
 					break;
 
 				case GuideValueSourceType.ExternalEncoder:
-					if (Device.DeviceType == enumDeviceType.DEVICE_SAB || Device.DeviceType == enumDeviceType.DEVICE_DAM || Device.DeviceType == enumDeviceType.DEVICE_PSM)
+					if (Device.DeviceType == enumDeviceType.Sab || Device.DeviceType == enumDeviceType.Dam || Device.DeviceType == enumDeviceType.Psm)
 					{
 						cb_source.SelectedIndex = 0;
 					}
@@ -204,7 +204,7 @@ namespace Dorrevia.Toolbox.ExtensionSet500
 					break;
 
 				case GuideValueSourceType.EncoderSimulation:
-					if (Device.DeviceType == enumDeviceType.DEVICE_SAB || Device.DeviceType == enumDeviceType.DEVICE_DAM || Device.DeviceType == enumDeviceType.DEVICE_PSM)
+					if (Device.DeviceType == enumDeviceType.Sab || Device.DeviceType == enumDeviceType.Dam || Device.DeviceType == enumDeviceType.Psm)
 					{
 						cb_source.SelectedIndex = 1;
 					}
@@ -265,7 +265,7 @@ namespace Dorrevia.Toolbox.ExtensionSet500
 		{
 			switch (m_guideValueProvider.ExternalEncoderSettings.Type)
 			{
-				case ExternalEncoderType.None:
+				case ExternalEncoderType.NoEncoder:
 					BeginInvoke((MethodInvoker)(() =>
 					{
 						// Index mirrors the Items order of cb_encoderType.
@@ -282,7 +282,7 @@ namespace Dorrevia.Toolbox.ExtensionSet500
 					}));
 					break;
 
-				case ExternalEncoderType.SSI:
+				case ExternalEncoderType.Ssi:
 					BeginInvoke((MethodInvoker)(() =>
 					{
 						cb_encoderType.SelectedIndex = 2;
@@ -521,7 +521,7 @@ namespace Dorrevia.Toolbox.ExtensionSet500
 				return;
 			}
 
-			if (Device.DeviceType == enumDeviceType.DEVICE_DRIVE)
+			if (Device.DeviceType == enumDeviceType.Drive)
 			{
 				switch (cb_source.SelectedIndex)
 				{
@@ -542,7 +542,7 @@ namespace Dorrevia.Toolbox.ExtensionSet500
 						break;
 				}
 			}
-			else if (Device.DeviceType == enumDeviceType.DEVICE_SAB || Device.DeviceType == enumDeviceType.DEVICE_PSM)
+			else if (Device.DeviceType == enumDeviceType.Sab || Device.DeviceType == enumDeviceType.Psm)
 			{
 				switch (cb_source.SelectedIndex)
 				{
@@ -555,7 +555,7 @@ namespace Dorrevia.Toolbox.ExtensionSet500
 						break;
 				}
 			}
-			else if (Device.DeviceType == enumDeviceType.DEVICE_DAM)
+			else if (Device.DeviceType == enumDeviceType.Dam)
 			{
 				switch (cb_source.SelectedIndex)
 				{
@@ -592,7 +592,7 @@ namespace Dorrevia.Toolbox.ExtensionSet500
 			switch (cb_encoderType.SelectedIndex)
 			{
 				case 0:
-					m_guideValueProvider.ExternalEncoderSettings.Type = ExternalEncoderType.None;
+					m_guideValueProvider.ExternalEncoderSettings.Type = ExternalEncoderType.NoEncoder;
 					SetEncoderControlMode(false);
 					break;
 
@@ -602,7 +602,7 @@ namespace Dorrevia.Toolbox.ExtensionSet500
 					break;
 
 				case 2:
-					m_guideValueProvider.ExternalEncoderSettings.Type = ExternalEncoderType.SSI;
+					m_guideValueProvider.ExternalEncoderSettings.Type = ExternalEncoderType.Ssi;
 					SetEncoderControlMode(true);
 					break;
 

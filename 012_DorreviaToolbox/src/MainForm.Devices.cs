@@ -50,8 +50,13 @@ namespace Dorrevia.Toolbox
             Controls.Add(splitter_devices);
             Controls.Add(lv_devices);
             Controls.Add(statusStrip);
-            // The dock panel fills what the list, the splitter and the status bar leave.
+            // Docking goes from the last control to the first: the menu and the status bar span
+            // the window, the device list and its splitter take the left, the dock panel the rest.
+            lv_devices.BringToFront();
+            splitter_devices.BringToFront();
             dockPanel.BringToFront();
+            statusStrip.SendToBack();
+            menuStrip.SendToBack();
 
             // Network menu
             ToolStripMenuItem networkMenu = new ToolStripMenuItem("&Network");

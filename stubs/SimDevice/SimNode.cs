@@ -186,6 +186,11 @@ namespace Dorrevia.Stubs.Simulation
                 return;
             }
 
+            // The device keeps its own description: one Version element with the object dictionary first.
+            XElement description = new XElement(version);
+            description.Elements("EmergencyCodes").Remove();
+            m_files["DSP/fs/object_dictionary.dat"] = System.Text.Encoding.UTF8.GetBytes(description.ToString());
+
             foreach (XElement element in version.Descendants("Object"))
             {
                 ushort index = ParseNumber16(Attr(element, "Index"));

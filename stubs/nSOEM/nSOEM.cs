@@ -443,6 +443,13 @@ namespace nSOEM
             SimNode node = SimNetwork.ForBus("ethercat").GetNode(slave);
             lock (m_lock)
             {
+                // The slave keeps its entry (as in the master's slave table) when the same device answers again.
+                EcSlave known = m_slaves.FirstOrDefault(s => s.SlaveIndex == slave);
+                if (known != null && known.Node == node)
+                {
+                    known.RefreshState();
+                    return;
+                }
                 m_slaves.RemoveAll(s => s.SlaveIndex == slave);
                 if (node != null && m_adapter != null)
                 {

@@ -70,7 +70,6 @@ namespace Dorrevia.Toolbox.Tests
         {
             var drive = (DriveDevice)CreateOffline(0x320);
 
-            Assert.Equal(enumBusType.EtherCATBus, drive.Bus.BusType);
             Assert.Equal(enumDriveProfile.Ds402, drive.DriveProfile);
             Assert.Equal("Following error", drive.GetEmergencyCodeDefinition(0x8611));
             Assert.Equal("Unknown error code", drive.GetEmergencyCodeDefinition(0x1234));

@@ -30,16 +30,25 @@ namespace Dorrevia.Toolbox.Tests
         }
 
         /// <summary>
-        /// The CAM editor on an offline DDS drive.
+        /// The CAM editor on an offline DDS drive, made by the plug-in's factory.
         /// </summary>
         private static Editor OpenEditor()
         {
             FirmwareVersion firmware = new FirmwareVersion(1, 0, 0) { ApplicationTypeCode = 0x310 };
             Device drive = Device.CreateDevice(enumBaudrate.NONE, firmware, 7, "firmware_drive",
                 Path.Combine(MainForm.ApplicationFolder, "Config"), false);
-            Editor editor = new Editor();
-            editor.SetDevice(drive);
-            return editor;
+            IExtensionFactory factory = ExtensionFactory.Instance;
+            return (Editor)factory.CreateInstance(factory.ExtensionTypes.ElementAt(1), drive);
+        }
+
+        [Fact]
+        public void FactoryRegistersBothEditorsThroughTheExtensionEnvironment()
+        {
+            string[] names = ExtensionEnvironment.Instance.Extensions
+                .Where(t => t.RuntimeType == typeof(Editor)).Select(t => t.Name).ToArray();
+
+            Assert.Contains("Curve Editor", names);
+            Assert.Contains("CAM Editor", names);
         }
 
         [Fact]

@@ -3,16 +3,23 @@ using System.Collections.ObjectModel;
 using System.IO;
 using System.Linq;
 using System.Runtime.CompilerServices;
+using System.Threading;
 using System.Xml;
+using Dorrevia.Stubs.Simulation;
+using Dorrevia.Toolbox.BusinessLogic;
+using Dorrevia.Toolbox.BusinessLogic.DeviceImplementation;
+using Dorrevia.Toolbox.BusinessLogic.DriveControl;
 using Dorrevia.Toolbox.BusinessLogic.DriveControl.CAMControl;
 using Dorrevia.Toolbox.BusinessLogic.DriveControl.CAMControl.SpecializedCam;
 using Dorrevia.Toolbox.BusinessLogic.DriveControl.CurveControl;
 using Dorrevia.Toolbox.BusinessLogic.DriveControl.SynchronizedMotion;
+using Dorrevia.Toolbox.BusinessLogic.StateMachine;
 using Xunit;
 using SanityChecks = Dorrevia.Toolbox.BusinessLogic.DriveControl.SynchronizedMotion.SanityCheck.SanityCheck;
 
 namespace Dorrevia.Toolbox.Tests
 {
+    [Collection("BusManager")]
     public class DriveControlTests
     {
         static string DataFile(string name, [CallerFilePath] string sourceFile = "")
@@ -163,6 +170,94 @@ namespace Dorrevia.Toolbox.Tests
             Assert.Equal(0x4100, word(control + 4));
             Assert.Equal(2, word(control + 8));
             Assert.Equal(32768, BitConverter.ToUInt16(bytes, bytes.Length - 12 + 6));
+        }
+            /// <summary>
+        /// The simulated drive (node 1 on the EtherCAT stand-in), online through BusManager and
+        /// DeviceManager.
+        /// </summary>
+        static DriveDevice OnlineDrive()
+        {
+            Environment.SetEnvironmentVariable(SimNetwork.SettingName, "drive:1,psm:2");
+            SimNetwork.Reload();
+            MainForm.LoadApplicationFolder(Path.GetDirectoryName(new Uri(typeof(DriveControlTests).Assembly.CodeBase).LocalPath));
+            BusManager.Instance.DisconnectFromNet();
+            BusManager.Instance.CurrentBusType = enumBusType.EtherCATBus;
+            Assert.True(BusManager.Instance.ConnectToNet(BusManager.Instance.Networks.Single()));
+            DriveDevice drive = BusManager.Instance.SearchForConnectedDevices(1, 1, false).OfType<DriveDevice>().Single();
+            DeviceManager.Instance.Add(drive);
+            Assert.True(DeviceManager.Instance.TryGoOnline(drive, false));
+            return drive;
+        }
+
+        static void WaitFor(Func<bool> condition)
+        {
+            for (int i = 0; i < 200 && !condition(); i++)
+            {
+                Thread.Sleep(25);
+            }
+        }
+
+        /// <summary>
+        /// Each step takes the command the drive control offers from its current state to the next
+        /// one, writes the control word it builds to the simulated drive and lets the control read
+        /// back the status word the drive answers with.
+        /// </summary>
+        [Fact]
+        public void Ds402DriveControlFollowsTheDriveToOperationEnabledAndBack()
+        {
+            DriveDevice drive = OnlineDrive();
+            try
+            {
+                DriveControlDs402 control = DriveControlDs402.GetDriveControl(drive);
+                WaitFor(() => control.CurrentState == DriveStates.SwitchOnDisabled);
+                Assert.Same(DriveStates.SwitchOnDisabled, control.CurrentState);
+                // No single command leads from switch-on disabled to operation enabled.
+                Assert.Null(control.CurrentState.GetCommand(DriveStates.OperationEnabled));
+
+                var controlWords = new System.Collections.Generic.List<ushort>();
+                foreach (IDeviceState step in new[] { DriveStates.ReadyToSwitchOn, DriveStates.SwitchedOn, DriveStates.OperationEnabled, DriveStates.QuickStopActive, DriveStates.SwitchOnDisabled })
+                {
+                    ushort controlWord = control.CurrentState.GetCommand(step).GetControlWord(control.CurrentMode).ToODValue();
+                    controlWords.Add(controlWord);
+                    Assert.Equal(0u, drive.WriteSync(new ODMultiplexer(0x6040), controlWord));
+                    ushort statusWord;
+                    Assert.Equal(0u, drive.ReadSync(new ODMultiplexer(0x6041), out statusWord));
+                    WaitFor(() => control.CurrentState == step);
+                    Assert.Same(step, control.CurrentState);
+                }
+                Assert.Equal(new ushort[] { 0x06, 0x07, 0x0F, 0x02, 0x00 }, controlWords);
+            }
+            finally
+            {
+                DeviceManager.Instance.TryGoOffline(drive);
+                BusManager.Instance.DisconnectFromNet();
+            }
+        }
+
+        [Fact]
+        public void CamProfileUploadedToTheDriveComesBackTheSame()
+        {
+            DriveDevice drive = OnlineDrive();
+            try
+            {
+                ReadOnlyCollection<string> messages;
+                CamProfile profile = ParseFile("basic.cam", true, out messages);
+                CamControl cam = CamControl.GetCamControl(DriveControlDs402.GetDriveControl(drive));
+
+                Assert.True(cam.TransmitCamProfileFile(profile, 2, percent => true));
+                byte[] stored;
+                Assert.True(SimNetwork.ForBus("ethercat").GetNode(1).GetFile("DSP/fs/Profile3.cam", out stored));
+
+                CamProfile downloaded;
+                Assert.True(cam.GetCamProfileFile(2, out downloaded));
+                Assert.Equal(profile.Serialize().OuterXml, downloaded.Serialize().OuterXml);
+                Assert.False(cam.GetCamProfileFile(8, out downloaded));
+            }
+            finally
+            {
+                DeviceManager.Instance.TryGoOffline(drive);
+                BusManager.Instance.DisconnectFromNet();
+            }
         }
     }
 }

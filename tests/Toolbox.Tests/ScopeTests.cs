@@ -8,6 +8,7 @@ using Xunit;
 
 namespace Dorrevia.Toolbox.Tests
 {
+    [Collection("BusManager")]
     public class ScopeTests
     {
         private const uint PositionActual = 0x606400;
@@ -77,6 +78,50 @@ namespace Dorrevia.Toolbox.Tests
             Assert.Equal((ushort)0x310, applicationTypes.Single().Value);
         }
 
+        /// <summary>
+        /// A trace of two signals of the simulated drive on the EtherCAT stand-in: the samples are
+        /// the drive's own control word and the status word that follows it.
+        /// </summary>
+        [Fact]
+        public void TraceRunRecordsTheDrivesOwnObjects()
+        {
+            MainForm.LoadApplicationFolder(Path.GetDirectoryName(new Uri(typeof(ScopeTests).Assembly.CodeBase).LocalPath));
+            DeviceManager.Instance.ReadApplicationAndSoftwareTypes();
+            BusManager.Instance.DisconnectFromNet();
+            BusManager.Instance.CurrentBusType = enumBusType.EtherCATBus;
+            Assert.True(BusManager.Instance.ConnectToNet(BusManager.Instance.Networks.Single()));
+            Device drive = BusManager.Instance.SearchForConnectedDevices(1, 1, false).Single();
+            DeviceManager.Instance.Add(drive);
+            Assert.True(DeviceManager.Instance.TryGoOnline(drive, false));
+            try
+            {
+                Assert.Equal(0u, drive.WriteSync(new ODMultiplexer(0x6040), (ushort)0x0006));
+                TraceControl traceControl = TraceControl.GetTraceControl(drive);
+                for (int i = 0; i < 200 && !traceControl.SignalDescriptorsLoaded; i++)
+                    System.Threading.Thread.Sleep(25);
+                traceControl.TraceSettings.SampleCount = 20;
+                traceControl.TraceSettings.Prescaler = 1;
+                traceControl.TraceSettings.TaskLevel = TaskLevel.Fast;
+                traceControl.TraceSettings.AddSignalDescriptor(traceControl.GetDescriptor(0x604000));
+                traceControl.TraceSettings.AddSignalDescriptor(traceControl.GetDescriptor(0x604100));
+
+                TraceData data;
+                Assert.Equal(TraceResult.Success, traceControl.TraceSync(out data));
+
+                ushort status;
+                Assert.Equal(0u, drive.ReadSync(new ODMultiplexer(0x6041), out status));
+                Assert.Equal(Enumerable.Repeat(6.0, 20), data.ScaledValues[0][traceControl.GetDescriptor(0x604000)]);
+                Assert.Equal(Enumerable.Repeat((double)status, 20), data.ScaledValues[0][traceControl.GetDescriptor(0x604100)]);
+                Assert.Equal(-1, data.TriggerPointIndex);
+                Assert.False(traceControl.IsRunning);
+            }
+            finally
+            {
+                DeviceManager.Instance.TryGoOffline(drive);
+                BusManager.Instance.DisconnectFromNet();
+            }
+        }
+
         [Fact]
         public void TraceIsRefusedWithoutSignalsOrBeyondTheSampleMemory()
         {
@@ -122,13 +167,12 @@ namespace Dorrevia.Toolbox.Tests
         [Fact]
         public void MalformedTraceFilesAreRejected()
         {
-            // Not XML at all: no devices can be read from it.
+            // Not XML at all: the command-line loader of the Scope declines it.
             string broken = TempFile(".isdtrc");
             File.WriteAllText(broken, "<ISD_Toolbox_Trace><Devices><Device key=");
-            Dictionary<uint, byte> ids;
-            Dictionary<uint, string> firmwares;
-            Dictionary<uint, ushort> applicationTypes;
-            Assert.False(TraceIO.GetDevicesFromIsdProj(broken, out ids, out firmwares, out applicationTypes));
+            ICustomArgsLoader loader = ScopePrototype.ExtensionFactory.Instance.CustomArgumentsLoaders.Single();
+            Assert.True(loader.SupportsArgument(broken));
+            Assert.False(loader.ProcessArgument(broken));
 
             // Well-formed, but a signal holds fewer samples than the settings say.
             Device device = CreateOfflineDrive(6);

@@ -41,7 +41,7 @@ namespace Dorrevia.Toolbox.ExtensionSet500
         {
             // The cyclic path is used when the control word is in either the CS or the user PDO
             // mapping.
-            if (device.CsPdoIsMapped(controlWordMux) || device.UserPdoIsMapped(controlWordMux))
+            if (device.CsPdoIsMapped(controlWordMux, true) || device.UserPdoIsMapped(controlWordMux, true))
                 return DoAutoStartupCyclic(device);
             else
                 return DoAutoStartupAcyclic(device);
@@ -305,7 +305,7 @@ namespace Dorrevia.Toolbox.ExtensionSet500
             if (driveControl.CurrentState != DriveStates.Fault)
                 return true;
             // Reset Fault/Fault Reaction
-            if (device.CsPdoIsMapped(controlWordMux) || device.UserPdoIsMapped(controlWordMux))
+            if (device.CsPdoIsMapped(controlWordMux, true) || device.UserPdoIsMapped(controlWordMux, true))
                 driveControl.TransitionToState(DriveStates.SwitchOnDisabled);
             else
             {
@@ -375,7 +375,7 @@ namespace Dorrevia.Toolbox.ExtensionSet500
 
             // When the control word is mapped to a PDO, the controller drives the transition;
             // otherwise the control word is written acyclically.
-            if (device.CsPdoIsMapped(controlWordMux) || device.UserPdoIsMapped(controlWordMux))
+            if (device.CsPdoIsMapped(controlWordMux, true) || device.UserPdoIsMapped(controlWordMux, true))
                 driveControl.TransitionToState(DriveStates.SwitchOnDisabled);
             else
             {

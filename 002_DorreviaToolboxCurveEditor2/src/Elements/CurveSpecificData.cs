@@ -194,7 +194,7 @@ namespace Dorrevia.Toolbox.CurveEditor2.Elements
             if (m_guideNodes.TryGetValue(nodeName, out node))
             {
                 m_guideNodes.Remove(nodeName);
-                m_curve.RemoveNode(node.ToolboxNode);
+                m_curve.RemoveNode(node.ToolboxNode, null);
                 if (FirstNode == node)
                 {
                     FirstNode = null;
@@ -214,7 +214,7 @@ namespace Dorrevia.Toolbox.CurveEditor2.Elements
             if (m_timeNodes.TryGetValue(nodeName, out node))
             {
                 m_timeNodes.Remove(nodeName);
-                m_curve.RemoveNode(node.ToolboxNode);
+                m_curve.RemoveNode(node.ToolboxNode, null);
             }
         }
 
@@ -236,7 +236,7 @@ namespace Dorrevia.Toolbox.CurveEditor2.Elements
             if (m_guideSegments.TryGetValue(segmentName, out segment))
             {
                 m_guideSegments.Remove(segmentName);
-                m_curve.RemoveSegment(segment.ToolboxSegment);
+                m_curve.RemoveSegment(segment.ToolboxSegment, null);
             }
         }
 
@@ -263,7 +263,7 @@ namespace Dorrevia.Toolbox.CurveEditor2.Elements
             if (m_timeSegments.TryGetValue(segmentName, out segment))
             {
                 m_timeSegments.Remove(segmentName);
-                m_curve.RemoveSegment(segment.ToolboxSegment);
+                m_curve.RemoveSegment(segment.ToolboxSegment, null);
             }
         }
     }

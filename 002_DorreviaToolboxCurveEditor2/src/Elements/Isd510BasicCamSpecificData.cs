@@ -123,7 +123,7 @@ namespace Dorrevia.Toolbox.CurveEditor2.Elements
             if (m_dataPointElements.TryGetValue(nodeName, out element))
             {
                 m_dataPointElements.Remove(nodeName);
-                CamProfile.RemoveNode(element.ToolboxGuideNode);
+                CamProfile.RemoveNode(element.ToolboxGuideNode, null);
                 if (FirstNode == element)
                 {
                     FirstNode = m_dataPointElements.Count == 0 ? null : GetSortedGuideNodes()[0];

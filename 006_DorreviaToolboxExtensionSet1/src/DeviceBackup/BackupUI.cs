@@ -5,10 +5,13 @@ using System.Windows.Forms;
 
 using Dorrevia.Toolbox;
 using Dorrevia.Toolbox.BusinessLogic;
-using Dorrevia.Toolbox.ExtensionSet500;
+using Dorrevia.Common;
+using Dorrevia.Toolbox.DeviceBackup;
 
 namespace Dorrevia.Toolbox.ExtensionSet1.DeviceBackup
 {
+    using DeviceBackup = Dorrevia.Toolbox.DeviceBackup.DeviceBackup;
+
     /// <summary>
     /// Reads the configuration of an online device and saves it, with a name and description, to a
     /// file under the default backup folder.
@@ -35,7 +38,7 @@ namespace Dorrevia.Toolbox.ExtensionSet1.DeviceBackup
             // Same mapping as Restore.SetDeviceImage; keep the two in step with the image list
             // keys.
             string imageName = m_Device.DeviceType.ToString().ToUpper();
-            if (m_Device.DeviceType == enumDeviceType.FSM)
+            if (m_Device.DeviceType == enumDeviceType.Drive)
             {
                 string deviceType = Util.GetDeviceType(m_Device);
                 if (deviceType == "ISD")

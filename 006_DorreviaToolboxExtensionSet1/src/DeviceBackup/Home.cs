@@ -12,12 +12,12 @@ using BrightIdeasSoftware;
 using Dorrevia.Toolbox;
 using Dorrevia.Toolbox.BusinessLogic;
 
-using Dorrevia.Toolbox.ExtensionSet1.Util;
-using Dorrevia.Toolbox.ExtensionSet1.DeviceBackup.Properties;
+using Dorrevia.Toolbox.DeviceBackup;
 
 namespace Dorrevia.Toolbox.ExtensionSet1.DeviceBackup
 {
     using OutputWindow;
+    using DeviceBackup = Dorrevia.Toolbox.DeviceBackup.DeviceBackup;
 
     /// <summary>
     /// Form listing the backups from the backup folder and raising RestoreBackup for the selected
@@ -84,7 +84,7 @@ namespace Dorrevia.Toolbox.ExtensionSet1.DeviceBackup
             }
             catch
             {
-                StandardOutput.WriteLine(OutputWindow.OutputType.Error, LoggingLevel.Low,
+                StandardOutput.WriteLine(OutputType.Error, LoggingLevel.LowLevel,
                     string.Format("Could not create the user profile directory: {0}.", Path.GetDirectoryName(DEFAULT_BACKUP_FOLDER)));
             }
         }
@@ -212,7 +212,7 @@ namespace Dorrevia.Toolbox.ExtensionSet1.DeviceBackup
             {
                 Backup backup;
 
-                if (Backup.ReadFromFile(file, out backup, true))
+                if (BackupUtil.ReadFromFile(file, out backup, true))
                     backups.Add(backup);
             }
 
@@ -239,7 +239,7 @@ namespace Dorrevia.Toolbox.ExtensionSet1.DeviceBackup
 
             // Restore is offered only for a backup that did not fail and fits the connected
             // device.
-            if (backup.Result == enumBackupResult.Failed || !backup.IsCompatibleWithDevice(m_Device))
+            if (backup.Result == enumBackupResult.Failed || !backup.IsCompatibleWith(m_Device))
             {
                 btn_Restore.Enabled = false;
                 return;

@@ -72,7 +72,7 @@ namespace Dorrevia.Toolbox.ExtensionSet500.DriveCommissioning
         /// <summary>
         /// Automatic Motor Adaptation
         /// </summary>
-        protected override enumModesOfOperation CommissioningMode { get { return enumModesOfOperation.AMA; } }
+        protected override enumModesOfOperation CommissioningMode { get { return enumModesOfOperation.Ama; } }
 
         /// <summary>
         /// The MessageBox Caption
@@ -216,7 +216,7 @@ namespace Dorrevia.Toolbox.ExtensionSet500.DriveCommissioning
             else if (!driveControl.CurrentStatusWord[COMPLETED_BIT] && !driveControl.CurrentStatusWord[FAILED_BIT] && driveControl.CurrentStatusWord[RUNNING_BIT])
             {
                 // Called when commissioning mode is running, must be enabled(!)
-                StandardOutput.WriteLine(OutputType.Info, LoggingLevel.Debug, "{0}: AMA mode is running", Device.ToString());
+                StandardOutput.WriteLine(OutputType.Information, LoggingLevel.Verbose, "{0}: AMA mode is running", Device.ToString());
                 this.BeginInvoke(new MethodInvoker(() =>
                 {
                     tb_estimatedResistence.Text = "";
@@ -263,7 +263,7 @@ namespace Dorrevia.Toolbox.ExtensionSet500.DriveCommissioning
             else if (!driveControl.CurrentStatusWord[COMPLETED_BIT] && driveControl.CurrentStatusWord[FAILED_BIT] && !driveControl.CurrentStatusWord[RUNNING_BIT])
             {
                 // Called when commissioning completed with error(s)
-                StandardOutput.WriteLine(OutputType.Error, LoggingLevel.Debug, "{0}: AMA mode error. Error code {1}: {2}", Device.ToString(), amaResult, errorCode);
+                StandardOutput.WriteLine(OutputType.Error, LoggingLevel.Verbose, "{0}: AMA mode error. Error code {1}: {2}", Device.ToString(), amaResult, errorCode);
                 this.BeginInvoke(new MethodInvoker(() =>
                 {
                     tb_estimatedResistence.Text = "";
@@ -275,7 +275,7 @@ namespace Dorrevia.Toolbox.ExtensionSet500.DriveCommissioning
             else if (driveControl.CurrentStatusWord[COMPLETED_BIT] && driveControl.CurrentStatusWord[FAILED_BIT] && !driveControl.CurrentStatusWord[RUNNING_BIT])
             {
                 // Called when commissioning completed with error(s)
-                StandardOutput.WriteLine(OutputType.Error, LoggingLevel.Debug, "{0}: AMA mode completed with error. Error code {1}: {2}", Device.ToString(), amaResult, ErrorCode(driveControl));
+                StandardOutput.WriteLine(OutputType.Error, LoggingLevel.Verbose, "{0}: AMA mode completed with error. Error code {1}: {2}", Device.ToString(), amaResult, ErrorCode(driveControl));
                 this.BeginInvoke(new MethodInvoker(() =>
                 {
                     tb_estimatedResistence.Text = "";
@@ -297,10 +297,10 @@ namespace Dorrevia.Toolbox.ExtensionSet500.DriveCommissioning
                 this.Device.ReadSync<float>(new ODMultiplexer(0x2132, 2), out estimatedInductance);
                 this.Device.ReadSync<float>(new ODMultiplexer(0x2132, 3), out estimatedPolePair);
 
-                StandardOutput.WriteLine(OutputType.Info, LoggingLevel.Debug, "{0}: AMA mode successfully completed", Device.ToString());
+                StandardOutput.WriteLine(OutputType.Information, LoggingLevel.Verbose, "{0}: AMA mode successfully completed", Device.ToString());
                 // The units logged here match the [Ω] and [mH] labels next to the result boxes.
-                StandardOutput.WriteLine(OutputType.Info, LoggingLevel.Debug, "{0}: Estimated resistence: {1} Ω", Device.ToString(), estimatedResistence);
-                StandardOutput.WriteLine(OutputType.Info, LoggingLevel.Debug, "{0}: Estimated inductance: {1} mH", Device.ToString(), estimatedInductance);
+                StandardOutput.WriteLine(OutputType.Information, LoggingLevel.Verbose, "{0}: Estimated resistence: {1} Ω", Device.ToString(), estimatedResistence);
+                StandardOutput.WriteLine(OutputType.Information, LoggingLevel.Verbose, "{0}: Estimated inductance: {1} mH", Device.ToString(), estimatedInductance);
 
                 // The pole pair is shown only when the wiring check box is ticked. Otherwise its
                 // box keeps the empty text set while the run was in progress, even though all
@@ -308,7 +308,7 @@ namespace Dorrevia.Toolbox.ExtensionSet500.DriveCommissioning
                 if (cb_wiring.Checked)
                 {
                     // show pole pair when wiring check was performed
-                    StandardOutput.WriteLine(OutputType.Info, LoggingLevel.Debug, "{0}: Estimated pole pair: {1}", Device.ToString(), estimatedPolePair);
+                    StandardOutput.WriteLine(OutputType.Information, LoggingLevel.Verbose, "{0}: Estimated pole pair: {1}", Device.ToString(), estimatedPolePair);
                     this.BeginInvoke(new MethodInvoker(() => tb_estimatedPolePair.Text = estimatedPolePair.ToString()));
                 }
 
@@ -422,7 +422,7 @@ namespace Dorrevia.Toolbox.ExtensionSet500.DriveCommissioning
             // parking.
             if (cb_wiring.Checked && !cb_parking.Checked)
             {
-                StandardOutput.WriteLine(OutputType.Warning, LoggingLevel.Debug, "{0}: Warning: for wiring check rotor has to be moved.", Device.ToString());
+                StandardOutput.WriteLine(OutputType.Warning, LoggingLevel.Verbose, "{0}: Warning: for wiring check rotor has to be moved.", Device.ToString());
             }
         }
 

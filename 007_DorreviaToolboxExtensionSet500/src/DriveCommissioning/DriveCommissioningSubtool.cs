@@ -7,7 +7,6 @@ using System.Threading;
 using Dorrevia.Toolbox.BusinessLogic;
 using Dorrevia.Toolbox.BusinessLogic.DriveControl;
 using Dorrevia.Toolbox.BusinessLogic.DeviceImplementation;
-using Dorrevia.Toolbox.BusinessLogic.MotorFeedbackSensor;
 using Dorrevia.Toolbox.Util;
 using System.Runtime.InteropServices;
 

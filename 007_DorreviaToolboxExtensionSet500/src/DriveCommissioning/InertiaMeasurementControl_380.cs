@@ -42,7 +42,7 @@ namespace Dorrevia.Toolbox.ExtensionSet500.DriveCommissioning
 
         protected override enumModesOfOperation CommissioningMode
         {
-            get { return enumModesOfOperation.modcom_InertiaMeasurement; }
+            get { return enumModesOfOperation.CommissioningInertiaM380; }
         }
 
         protected override string MessageBoxCaption

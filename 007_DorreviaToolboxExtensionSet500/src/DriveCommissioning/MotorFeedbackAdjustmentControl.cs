@@ -23,7 +23,7 @@ namespace Dorrevia.Toolbox.ExtensionSet500.DriveCommissioning
 
         protected override enumModesOfOperation CommissioningMode
         {
-            get { return enumModesOfOperation.modcom_MotorFeedbackAdjustment; }
+            get { return enumModesOfOperation.FeedbackAdjustment; }
         }
 
         protected override string MessageBoxCaption

@@ -569,7 +569,7 @@ namespace Dorrevia.Toolbox.BroadcastSubTools
         private void GuideValueManagementSubtool_Load(object sender, EventArgs e)
         {
             initializing = true;
-            if (BusManager.Instance.GuideValueProvider.State == Dorrevia.Toolbox.BusinessLogic.GuideValueProviders.GuideValueProviderState.Off)
+            if (BusManager.Instance.GuideValueProvider.State == Dorrevia.Toolbox.BusinessLogic.GuideValueProviders.GuideValueProviderState.stopped)
             {
                 // The form starts with neither button checked, so checking radioButton2 does not
                 // fire radioButton1_CheckedChanged. That is why the fonts are set by hand here.

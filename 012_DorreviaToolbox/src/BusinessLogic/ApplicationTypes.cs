@@ -14,6 +14,25 @@ namespace Dorrevia.Toolbox.BusinessLogic
 		private static readonly object							m_syncLock					= new object();
 		
 		
+		/// <summary>
+		/// Product family codes (bits 8 to 11 of the application type code, as listed in
+		/// Config/ProductCodes.dat).
+		/// </summary>
+		public const byte ISD = 0x3;
+		public const byte SAB = 0x4;
+		public const byte DSD = 0x5;
+
+		/// <summary>
+		/// Product families of the CAN devices: drives after the device profile (ISD) and the
+		/// C-Box and E-Box modules.
+		/// </summary>
+		public static class ProductType
+		{
+			public const byte DeviceProfile = ISD;
+			public const byte ChargeBox = 0x1;
+			public const byte Chopper = 0x2;
+		}
+
 		public static IEnumerable<ushort> ApplicationTypeCodes
 		{
 			get { return m_applicationTypeNames.Keys; }

@@ -3455,7 +3455,15 @@ namespace Dorrevia.Toolbox.BusinessLogic
                     startInfo.Arguments = args;
                     startInfo.CreateNoWindow = true;
                     process.StartInfo = startInfo;
-                    process.Start();
+                    // Without cmd.exe (Mono off Windows) there is no route table to print.
+                    try
+                    {
+                        process.Start();
+                    }
+                    catch (System.ComponentModel.Win32Exception)
+                    {
+                        return string.Empty;
+                    }
                     // Blocks until the process closes its output. This is used for "route print",
                     // which needs no elevation.
                     return process.StandardOutput.ReadToEnd().Trim();

@@ -19,10 +19,12 @@ namespace Dorrevia.Toolbox.BusinessLogic
         private static List<IOdeScaler> registeredScalerPrototypes = new List<IOdeScaler>();
 
         /// <summary>
-        /// The default scaler matches every expression without "[" and so comes last.
+        /// The factor group scaler takes the factor_pos/vel/acc expressions; the default scaler
+        /// matches every expression without "[" and so comes last.
         /// </summary>
         static ScalingManager()
         {
+            RegisterScaler(DriveControl.FactorGroupScaler.Prototype);
             RegisterScaler(DefaultOdeScaler.Prototype);
         }
 

@@ -97,7 +97,8 @@ namespace Dorrevia.Toolbox.BusinessLogic
         /// Creates the device described by the firmware version from the Config device
         /// description configDirectory/configFileName.dat, with its object dictionary and its bus.
         /// Returns null (and reports why) when the file is missing or holds no description of the
-        /// firmware.
+        /// firmware. isRealDevice tells whether the device was found on the network; the
+        /// description is taken from the Config in both cases.
         /// </summary>
         public static Device CreateDevice(enumBaudrate baudRate, FirmwareVersion firmwareVersion, byte id, string configFileName, string configDirectory, bool isRealDevice)
         {
@@ -145,11 +146,9 @@ namespace Dorrevia.Toolbox.BusinessLogic
                 device.ParameterDatabaseView.Configure(Path.Combine(configDirectory, versionElement.GetAttribute("ParameterGroups")), device);
             }
 
-            DeviceBus bus = null;
-            if (isRealDevice || BusManager.Instance.OnlineState == OnlineState.online)
-            {
-                bus = BusManager.Instance.CreateDeviceBus(id, baudRate, device.CreateCsOdMap(), device.ConfigData(BusManager.Instance.CurrentBusType));
-            }
+            // The bus of the selected fieldbus; without one (no fieldbus chosen) the device stays
+            // an offline description.
+            DeviceBus bus = BusManager.Instance.CreateDeviceBus(id, baudRate, device.CreateCsOdMap(), device.ConfigData(BusManager.Instance.CurrentBusType));
             device.Bus = bus ?? new OfflineBus(baudRate, ApplicationTypes.FieldBusType(firmwareVersion.ApplicationTypeCode));
             device.Bus.EndInitialization(device);
 

@@ -79,6 +79,11 @@ namespace Dorrevia.Toolbox.BusinessLogic
 
         public string ApplicationTypeShortName { get; private set; }
 
+        /// <summary>
+        /// The software type of the firmware, or null while the device has reported none.
+        /// </summary>
+        public SoftwareType SoftwareType { get; internal set; }
+
         public bool IsMajorValid { get; set; }
 
         /// <summary>

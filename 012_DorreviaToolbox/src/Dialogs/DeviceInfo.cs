@@ -71,7 +71,7 @@ namespace Dorrevia.Toolbox.Dialogs
 				lbl_canId.Text = value.ID.ToString();
 				lbl_deviceType.Text = value.DeviceType.ToString();
 				lbl_firmwareVer.Text = value.FirmwareVersion.VersionString;
-				lbl_productCode.Text = value.FirmwareVersion.ProductCode.ToString();
+				lbl_productCode.Text = value.FirmwareVersion.ApplicationTypeCode.ToString();
 				lbl_productDescription.Text = value.FirmwareVersion.ApplicationTypeName;
 			}
 		}

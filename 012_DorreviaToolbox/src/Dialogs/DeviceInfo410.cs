@@ -67,7 +67,7 @@ namespace Dorrevia.Toolbox.Dialogs
                 }
                 lbl_firmwareVer.Text = value.FirmwareVersion.VersionString;
                 Text = string.Format("Device Information - {0} [ID={1}]", value.DeviceType.ToString(), value.ID);
-                lbl_productCode.Text = value.FirmwareVersion.ProductCode.ToString();
+                lbl_productCode.Text = value.FirmwareVersion.ApplicationTypeCode.ToString();
                 lbl_productDescription.Text = value.FirmwareVersion.ApplicationTypeName;
             }
         }

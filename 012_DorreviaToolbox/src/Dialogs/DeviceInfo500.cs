@@ -77,7 +77,7 @@ namespace Dorrevia.Toolbox.Dialogs
 			// BeginInvoke.
 			ThreadPool.QueueUserWorkItem(o =>
 			{
-				if (m_tftpHelper.GetDeviceInfo(out DeviceInfo deviceInfo))
+				if (m_tftpHelper.GetDeviceInfo(out BusinessLogic.EPL.DeviceInfo deviceInfo))
 				{
 					BeginInvoke(new MethodInvoker(() =>
 					{

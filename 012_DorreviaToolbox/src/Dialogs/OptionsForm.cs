@@ -1,7 +1,7 @@
 using System;
 using System.Windows.Forms;
 using Dorrevia.Toolbox.Properties;
-using Dorrevia.Toolbox.BusinessLogic.DriveControl.FactorGroup;
+using static Dorrevia.Toolbox.BusinessLogic.DriveControl.FactorGroup;
 
 namespace Dorrevia.Toolbox.Dialogs
 {

@@ -10,7 +10,7 @@ namespace Dorrevia.Toolbox.Util
         /// </summary>
         /// <param name="value">The enum value.</param>
         /// <returns>The description attribute, or if this doesn't exist, the enum value name itself.</returns>
-        public static string GetDescription(Enum value)
+        public static string GetDescription(this Enum value)
         {
             Type type = value.GetType();
             string name = value.ToString();

@@ -67,7 +67,7 @@ namespace Dorrevia.Toolbox.DeviceBackup
 
         private static bool ReadFromDatFile(string path, out Backup backup)
         {
-            Option<XmlDocument> maybeXml = FileHelper.TryReadXmlFromDatFile(path);
+            Option<XmlDocument> maybeXml = FileHelper.TryReadEncryptedXmlFile(path, FileHelper.KeyEnum.Basic);
             backup = new DeviceBackup();
 
             if (CreateBackup(maybeXml, path, out backup) != string.Empty)
@@ -329,15 +329,15 @@ namespace Dorrevia.Toolbox.DeviceBackup
         {
             switch (ApplicationTypes.GetDeviceType(appType))
             {
-                case enumDeviceType.PSM:
+                case enumDeviceType.Psm:
                     return new PsmDevice(id, fwVersion);
-                case enumDeviceType.DAM:
+                case enumDeviceType.Dam:
                     return new DamDevice(id, fwVersion);
-                case enumDeviceType.ACM:
+                case enumDeviceType.Acm:
                     return new AcmDevice(id, fwVersion);
-                case enumDeviceType.SAB:
+                case enumDeviceType.Sab:
                     return new SabDevice(id, fwVersion);
-                case enumDeviceType.VACON:
+                case enumDeviceType.Drive:
                     return new DriveDevice(id, fwVersion);
                 default:
                     return new UnknownDevice(id, fwVersion);

@@ -12,7 +12,11 @@ namespace Dorrevia.Toolbox.DeviceBackup
         private static readonly ExtensionFactory m_instance = new ExtensionFactory();
         public static ExtensionFactory Instance { get { return m_instance; } }
 
-        private FormExtensionType[] m_extensions;
+        private FormExtensionType[] m_extensions = new FormExtensionType[] {
+            new FormExtensionType(typeof(DeviceBackupUI), enumExtensionClass.parametersConfig,
+                "Device Backup", "Backup and restore of the configuration of the devices on the network",
+                1, false, false, new enumDeviceType[0], new ushort[0])
+        };
         public IEnumerable<FormExtensionType> ExtensionTypes
         {
             get { return m_extensions; }

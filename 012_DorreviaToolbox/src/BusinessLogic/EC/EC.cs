@@ -4,7 +4,6 @@ using System.Linq;
 using System.Threading;
 using Dorrevia.Toolbox.OutputWindow;
 
-
 namespace Dorrevia.Toolbox.BusinessLogic.EC
 {
 	/// <summary>

@@ -6,7 +6,6 @@ using System.Runtime.CompilerServices;
 using Dorrevia.Toolbox.OutputWindow;
 
 
-
 namespace Dorrevia.Toolbox.BusinessLogic.EC
 {
 	// Fieldbus independent

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using Dorrevia.Toolbox.BusinessLogic.ContextSensitivePdo;
-
 using System.Text;
 using System.Threading;
 

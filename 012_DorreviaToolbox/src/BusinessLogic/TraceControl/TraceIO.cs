@@ -36,9 +36,12 @@ namespace Dorrevia.Toolbox.BusinessLogic.TraceControl
                 root.SetAttribute("version", "1");
                 doc.AppendChild(root);
 
-                // Devices are numbered in the order their first signal appears.
+                // Every signal held in the data is written, in the data's order, so a multi-device
+                // trace keeps the signals of all devices. Devices are numbered in the order their
+                // first signal appears.
+                List<SignalDescriptor> signals = data.ScaledValues.SelectMany(trace => trace.Keys).Distinct(new SameSignal()).ToList();
                 List<Device> devices = new List<Device>();
-                foreach (var signal in settings.Signals)
+                foreach (var signal in signals)
                 {
                     Device device = (signal.Tag as Device) ?? settings.Device;
                     if (device != null && !devices.Contains(device))
@@ -84,7 +87,7 @@ namespace Dorrevia.Toolbox.BusinessLogic.TraceControl
                 {
                     XmlElement traceElement = doc.CreateElement("Trace");
                     traceElement.SetAttribute("number", n.ToString(Inv));
-                    foreach (var signal in settings.Signals)
+                    foreach (var signal in signals)
                     {
                         double[] values;
                         if (!data.ScaledValues[n].TryGetValue(signal, out values))
@@ -267,6 +270,23 @@ namespace Dorrevia.Toolbox.BusinessLogic.TraceControl
                 data = null;
                 settings = null;
                 return false;
+            }
+        }
+
+        /// <summary>
+        /// Signals are the same when they are the same descriptor object; equal ids of different
+        /// devices stay apart.
+        /// </summary>
+        private class SameSignal : IEqualityComparer<SignalDescriptor>
+        {
+            public bool Equals(SignalDescriptor x, SignalDescriptor y)
+            {
+                return ReferenceEquals(x, y);
+            }
+
+            public int GetHashCode(SignalDescriptor obj)
+            {
+                return System.Runtime.CompilerServices.RuntimeHelpers.GetHashCode(obj);
             }
         }
 

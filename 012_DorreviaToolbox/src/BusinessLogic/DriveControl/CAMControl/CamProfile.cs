@@ -82,7 +82,7 @@ namespace Dorrevia.Toolbox.BusinessLogic.DriveControl.CAMControl
                 return null;
             }
 
-            string filename = xmlDoc.BaseURI.Replace("file:///", "");
+            string filename = string.IsNullOrEmpty(xmlDoc.BaseURI) ? string.Empty : new Uri(xmlDoc.BaseURI).LocalPath;
 
             try
             {

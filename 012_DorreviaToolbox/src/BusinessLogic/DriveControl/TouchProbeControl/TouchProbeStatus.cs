@@ -289,11 +289,11 @@ namespace Dorrevia.Toolbox.BusinessLogic.DriveControl.TouchProbeControl
             {
                 // Positions use ScaledValue and reach listeners as double in user units, while
                 // timestamps and counters pass the raw value.
-                ThreadPool.QueueUserWorkItem(o => OnTouchProbe1PositiveEdgePositionUpdated((e as ODEventArgs<Int32>).ScaledValue));
+                ThreadPool.QueueUserWorkItem(o => OnTouchProbe1PositiveEdgePositionUpdated(Convert.ToDouble((e as ODEventArgs<Int32>).ScaledValue)));
             }
             else if (e.Multiplexer == this.touchProbe1NegativeEdgePositionMux)
             {
-                ThreadPool.QueueUserWorkItem(o => OnTouchProbe1NegativeEdgePositionUpdated((e as ODEventArgs<Int32>).ScaledValue));
+                ThreadPool.QueueUserWorkItem(o => OnTouchProbe1NegativeEdgePositionUpdated(Convert.ToDouble((e as ODEventArgs<Int32>).ScaledValue)));
             }
             else if (e.Multiplexer == this.touchProbe1PositiveEdgeTimestampMux)
             {
@@ -315,11 +315,11 @@ namespace Dorrevia.Toolbox.BusinessLogic.DriveControl.TouchProbeControl
             // probe 1 branches above has run; no object is in both chains.
             if (e.Multiplexer == this.touchProbe2PositiveEdgePositionMux)
             {
-                ThreadPool.QueueUserWorkItem(o => OnTouchProbe2PositiveEdgePositionUpdated((e as ODEventArgs<Int32>).ScaledValue));
+                ThreadPool.QueueUserWorkItem(o => OnTouchProbe2PositiveEdgePositionUpdated(Convert.ToDouble((e as ODEventArgs<Int32>).ScaledValue)));
             }
             else if (e.Multiplexer == this.touchProbe2NegativeEdgePositionMux)
             {
-                ThreadPool.QueueUserWorkItem(o => OnTouchProbe2NegativeEdgePositionUpdated((e as ODEventArgs<Int32>).ScaledValue));
+                ThreadPool.QueueUserWorkItem(o => OnTouchProbe2NegativeEdgePositionUpdated(Convert.ToDouble((e as ODEventArgs<Int32>).ScaledValue)));
             }
             else if (e.Multiplexer == this.touchProbe2PositiveEdgeTimestampMux)
             {
