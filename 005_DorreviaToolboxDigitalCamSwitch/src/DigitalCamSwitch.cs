@@ -1,7 +1,5 @@
 using System.Collections.Generic;
 
-using Dorrevia.Toolbox.Logging;
-using Dorrevia.Toolbox.Utility;
 
 namespace Dorrevia.Toolbox.DigitalCamSwitch
 {

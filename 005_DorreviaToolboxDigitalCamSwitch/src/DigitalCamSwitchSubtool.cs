@@ -74,7 +74,6 @@ namespace Dorrevia.Toolbox.DigitalCamSwitch
                     cb_dcsActive.Checked = false;
                 }
                 btn_sendToDevice.Enabled = true;
-                cb_dcsActive.Checked = true;
                 cb_dcsActive.Enabled = true;
                 btn_updateStatus.Enabled = true;
                 UpdateStatus();
@@ -309,7 +308,7 @@ namespace Dorrevia.Toolbox.DigitalCamSwitch
                             // The same rpm × ms / 60000 distance is passed through the factor
                             // group and then multiplied by 10^DecimalPlaces, e.g. ×1000 for 3
                             // decimal places.
-                            var revValue = fg.ConvertPosition(PositionUnits.PositionUnitIUs, PositionUnits.Revolutions,
+                            var revValue = fg.ConvertPosition(PositionUnits.Revolutions, PositionUnits.Degree,
                                 (double)((1.0 / 60000.0) * velocity * s.OffTime));
                             var userValue = revValue * decimalPow;
 

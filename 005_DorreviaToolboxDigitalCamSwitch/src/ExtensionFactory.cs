@@ -15,7 +15,7 @@ namespace Dorrevia.Toolbox.DigitalCamSwitch
         public static IExtensionFactory Instance { get { return instance; } }
 
         /// <summary>
-        /// One extension type, offered only for the FC302 with the software IDs listed below;
+        /// One extension type, offered only for drives with the software IDs listed below;
         /// CreateInstance recognises it by its RuntimeType.
         /// </summary>
         private static readonly FormExtensionType[] digitalCamSwitchExtensionType = new FormExtensionType[]
@@ -23,15 +23,15 @@ namespace Dorrevia.Toolbox.DigitalCamSwitch
 		    new FormExtensionType
 		    (
 			    runtimeType: typeof (DigitalCamSwitchSubtool),
-			    extensionClass: enumExtensionClass.Information,
-			    languageIndependingName: "Digital CAM Switch",
-			    languageDependingName: "Digital CAM Switch Visualization",
-			    sortValue: 1,
-			    needsGlobalConnect: false,
-			    needsFixtureTable: true,
+			    extensionClass: enumExtensionClass.parametersConfig,
+			    name: "Digital CAM Switch",
+			    description: "Digital CAM Switch Visualization",
+			    maximumConcurrentInstances: 1,
+			    dockableWindow: false,
+			    showInDeviceEnvironment: true,
 
-			    supportedDeviceTypes: new enumDeviceType[] { enumDeviceType.FC302 },
-			    supportedSoftwareID:  new ushort[]
+			    supportedDeviceTypes: new enumDeviceType[] { enumDeviceType.Drive },
+			    supportedApplicationTypes: new ushort[]
 			    {
 				    0x0310,
 				    0x0311,

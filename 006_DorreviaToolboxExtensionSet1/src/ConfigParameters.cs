@@ -1,12 +1,8 @@
 namespace Dorrevia.Toolbox.ExtensionSet1
 {
     using Dorrevia.Toolbox.BusinessLogic;
-    using Dorrevia.Toolbox.BusinessLogic.ConfigParam;
-    using Dorrevia.Toolbox.BusinessLogic.Device_Models.A5BASE;
-    using Dorrevia.Toolbox.BusinessLogic.Device_Models.A5BASE.Instructions;
-    using Dorrevia.Toolbox.BusinessLogic.Reader_Writer;
-    using Dorrevia.Toolbox.ExtensionSet1.Util;
-    using Dorrevia.Toolbox.GUI.Design;
+    using Dorrevia.Common.ConfigurationParameter.ConfigParam;
+    using Dorrevia.Toolbox.Util;
     using Dorrevia.Toolbox.Util.Option;
 
     using System;
@@ -136,19 +132,19 @@ namespace Dorrevia.Toolbox.ExtensionSet1
             // the load.
             lastFilePath = path;
 
-            // A default-state configuration is accepted without a version check.
-            if (tempEditor.configParam.State == ConfigParameter.ConfigurationState.Default)
+            // An invalid-state configuration is accepted without a version check.
+            if (tempEditor.configParam.State == ConfigParameter.ConfigurationState.Invalid)
             {
                 return string.Empty;
             }
 
             ConfigParameter other = tempEditor.configParam;
             // Check overall compatibility first
-            ConfigParameter.VersionMismatch matched = other.MismatchesWith(configParam);
-            // An empty return means compatible. Incompatible blocks the load, while HardMismatch
+            ConfigParameter.VersionMismatch matched = other.MismatchesWith(configParam, ConfigParameter.ConfigComponent.Config);
+            // An empty return means compatible. Major blocks the load, while Minor
             // returns text the caller shows as a yes/no question, so both outcomes reach the
             // caller as non-empty strings.
-            if (matched == ConfigParameter.VersionMismatch.Incompatible)
+            if (matched == ConfigParameter.VersionMismatch.Major)
             {
                 warningText = $"Parameters not compatible with current configuration.\n\n(Parameters version: {other.ConfigVersion.ToString(CultureInfo.InvariantCulture)} - " +
                     $"Current configuration: {configParam.OptionsVersion.ToString(CultureInfo.InvariantCulture)})\n\n" +
@@ -156,7 +152,7 @@ namespace Dorrevia.Toolbox.ExtensionSet1
                 return warningText;
             }
             // Else if hard compatible, we can prompt a warning (with possibility to ignore)
-            else if (other.MismatchesWith(configParam) == ConfigParameter.VersionMismatch.HardMismatch)
+            else if (other.MismatchesWith(configParam, ConfigParameter.ConfigComponent.Config) == ConfigParameter.VersionMismatch.Minor)
             {
                 warningText = $"Parameters not aligned with current configuration:\n\n" +
                     $"(Parameters version: {other.ConfigVersion.ToString(CultureInfo.InvariantCulture)} - " +
@@ -173,9 +169,9 @@ namespace Dorrevia.Toolbox.ExtensionSet1
         /// </summary>
         internal Task<string> OpenLastReadConfiguration()
         {
-            if (tempEditor.configParam.State == ConfigParameter.ConfigurationState.Default)
+            if (tempEditor.configParam.State == ConfigParameter.ConfigurationState.Invalid)
             {
-                // A default-state configuration replaces the current one with a deep copy, so
+                // An invalid-state configuration replaces the current one with a deep copy, so
                 // later edits never reach the scratch editor.
                 this.configParam = tempEditor.configParam.DeepCopy();
                 HasChanged = true;
@@ -185,9 +181,9 @@ namespace Dorrevia.Toolbox.ExtensionSet1
             XmlDocument open = new XmlDocument();
             open.LoadXml(tempEditor.configParam.GetConfigParamToString());
             CurrentPath = lastFilePath;
-            // Values are merged as Changed because they are not yet saved to CurrentPath or
+            // Values are merged as Dirty because they are not yet saved to CurrentPath or
             // written to the device.
-            string result = configParam.TryLoadParams(open, ConfigParameter.ImportParamsOptions.ConfigureParamMetaData, ParamConfigurationValueState.Changed);
+            string result = configParam.TryLoadParams(open, ConfigParameter.ImportParamsOptions.All, ParamConfigurationValueState.Dirty);
             // After an upgrade the contents no longer match the file on disk, so the path is
             // cleared and the next Save goes to the default location.
             if (!string.IsNullOrEmpty(CurrentPath) && configParam.IsUpgraded)
@@ -201,13 +197,13 @@ namespace Dorrevia.Toolbox.ExtensionSet1
         {
             // A file that decrypts but has no ConfigurationData root counts as missing, the same
             // as an unreadable file.
-            return TryReadConfigFromFile(path, ConfigParameter.ImportParamsOptions.ConfigureParamMetaData)
+            return TryReadConfigFromFile(path, ConfigParameter.ImportParamsOptions.All)
                 .MapOptional(xmlDoc => xmlDoc.When(xmlDoc.SelectSingleNode("ConfigurationData") != null));
         }
 
         private Option<XmlDocument> TryOpenConfigParamOptions(string path)
         {
-            return TryReadConfigFromFile(path, ConfigParameter.ImportParamsOptions.ParamOptions)
+            return TryReadConfigFromFile(path, ConfigParameter.ImportParamsOptions.Options)
                 .MapOptional(xmlDoc => xmlDoc.When(xmlDoc.SelectSingleNode("ConfigurationDataOptions") != null));
         }
 
@@ -252,13 +248,13 @@ namespace Dorrevia.Toolbox.ExtensionSet1
         }
 
         /// <summary>
-        /// Dirty when any parameter carries the Changed flag.
+        /// Dirty when any parameter carries the Dirty flag.
         /// </summary>
-        internal bool IsConfigDirty { get { return (configParam.GetParameterState() & ConfigParameter.ParameterState.Changed) == ConfigParameter.ParameterState.Changed; } }
+        internal bool IsConfigDirty { get { return (configParam.GetParameterState() & ParamConfigurationValueState.Dirty) == ParamConfigurationValueState.Dirty; } }
 
         internal bool IsInvalid
         {
-            get { return (configParam.GetParameterState() & ConfigParameter.ParameterState.Invalid) == ConfigParameter.ParameterState.Invalid; }
+            get { return (configParam.GetParameterState() & ParamConfigurationValueState.Invalid) == ParamConfigurationValueState.Invalid; }
         }
 
         internal bool HasChanged { get; set; }
@@ -321,7 +317,7 @@ namespace Dorrevia.Toolbox.ExtensionSet1
             }
             // An empty path makes the parameter load fall through without error, so the new
             // configuration is built from options only.
-            result = LoadLocalConfiguration(ConfigParameter.ImportParamsOptions.ConfigureParamMetaData, string.Empty, true);
+            result = LoadLocalConfiguration(ConfigParameter.ImportParamsOptions.All, string.Empty, true);
 
             return result;
         }
@@ -372,7 +368,7 @@ namespace Dorrevia.Toolbox.ExtensionSet1
             }
             if (result == string.Empty)
             {
-                result = LoadLocalConfiguration(ConfigParameter.ImportParamsOptions.ParamOptions, filepath, false);
+                result = LoadLocalConfiguration(ConfigParameter.ImportParamsOptions.Options, filepath, false);
             }
             // Falls back only when asked. The fallback rereads the same local file and then the
             // copy shipped in the toolbox Config folder, so a stale download can still be used
@@ -380,7 +376,7 @@ namespace Dorrevia.Toolbox.ExtensionSet1
             if (result != string.Empty)
             {
                 if (localFallback)
-                    result = LoadLocalConfiguration(ConfigParameter.ImportParamsOptions.ParamOptions, filepath, true);
+                    result = LoadLocalConfiguration(ConfigParameter.ImportParamsOptions.Options, filepath, true);
             }
             return Task.FromResult(result);
         }
@@ -425,7 +421,7 @@ namespace Dorrevia.Toolbox.ExtensionSet1
         {
             string result = "";
             Option<XmlDocument> doc;
-            if ((options & ConfigParameter.ImportParamsOptions.ParamOptions) == ConfigParameter.ImportParamsOptions.ParamOptions)
+            if ((options & ConfigParameter.ImportParamsOptions.Options) == ConfigParameter.ImportParamsOptions.Options)
             {
                 doc = TryOpenConfigParamOptions(path);
                 result = doc.Map(xml => configParam.TryLoadOptions(xml))
@@ -440,8 +436,8 @@ namespace Dorrevia.Toolbox.ExtensionSet1
                 }
             }
 
-            if ((options & ConfigParameter.ImportParamsOptions.ConfigureParamMetaData) == ConfigParameter.ImportParamsOptions.ConfigureParamMetaData ||
-                (options & ConfigParameter.ImportParamsOptions.ParamData) == ConfigParameter.ImportParamsOptions.ParamData)
+            if ((options & ConfigParameter.ImportParamsOptions.All) == ConfigParameter.ImportParamsOptions.All ||
+                (options & ConfigParameter.ImportParamsOptions.ConcealedOnly) == ConfigParameter.ImportParamsOptions.ConcealedOnly)
             {
                 doc = TryOpenConfigParam(path);
                 result = doc.Map(xml => string.Empty)
@@ -452,7 +448,7 @@ namespace Dorrevia.Toolbox.ExtensionSet1
                 {
                     return "Loading of configuration failed, missing or corrupt config data.";
                 }
-                ParamConfigurationValueState state = doc.Map(xml => ParamConfigurationValueState.Original).Reduce(ParamConfigurationValueState.Invalid);
+                ParamConfigurationValueState state = doc.Map(xml => ParamConfigurationValueState.Consistent).Reduce(ParamConfigurationValueState.Invalid);
                 result = configParam.TryLoadParams(doc, options, state);
             }
 
@@ -479,8 +475,8 @@ namespace Dorrevia.Toolbox.ExtensionSet1
             // parameters from loading.
             if ((l_LoadedConfigParam) || (l_LoadedConfigParam & l_LoadedParamOptions))
             {
-                ParamConfigurationValueState state = doc.Map(xml => ParamConfigurationValueState.Original).Reduce(ParamConfigurationValueState.Invalid);
-                return configParam.TryLoadParams(doc, ConfigParameter.ImportParamsOptions.ConfigureParamMetaData | ConfigParameter.ImportParamsOptions.ParamData, state);
+                ParamConfigurationValueState state = doc.Map(xml => ParamConfigurationValueState.Consistent).Reduce(ParamConfigurationValueState.Invalid);
+                return configParam.TryLoadParams(doc, ConfigParameter.ImportParamsOptions.All | ConfigParameter.ImportParamsOptions.ConcealedOnly, state);
             }
             else
                 return "Loading of configuration failed, missing or corrupt config data.";
@@ -499,8 +495,8 @@ namespace Dorrevia.Toolbox.ExtensionSet1
             {
                 //LOADING OPTIONS SUCCESSFUL
                 doc = TryReadConfigFromZipArchive(archive, path);
-                ParamConfigurationValueState state = doc.Map(xml => ParamConfigurationValueState.Original).Reduce(ParamConfigurationValueState.Invalid);
-                result = configParam.TryLoadParams(doc, ConfigParameter.ImportParamsOptions.ConfigureParamMetaData, state);
+                ParamConfigurationValueState state = doc.Map(xml => ParamConfigurationValueState.Consistent).Reduce(ParamConfigurationValueState.Invalid);
+                result = configParam.TryLoadParams(doc, ConfigParameter.ImportParamsOptions.All, state);
             }
 
             return result;
@@ -520,9 +516,9 @@ namespace Dorrevia.Toolbox.ExtensionSet1
                 CurrentPath = Path.Combine(LOCAL_STORAGE_PATH, LOCAL_CONFIG_FILENAME);
             if (Save(CurrentPath))
             {
-                // After a successful save everything counts as Original again; the empty group
+                // After a successful save everything counts as Consistent again; the empty group
                 // name applies this to every group.
-                configParam.SetParametersState(ParamConfigurationValueState.Original, "");
+                configParam.SetParametersState(ParamConfigurationValueState.Consistent, "");
                 return true;
             }
             return false;
@@ -545,7 +541,7 @@ namespace Dorrevia.Toolbox.ExtensionSet1
             tempEditor.Clear();
             string result = await tempEditor.PullDeviceOptions();
             // The options result is overwritten, so only a failed config pull stops the write.
-            result = await tempEditor.PullDeviceConfig(ConfigParameter.ImportParamsOptions.ConfigureParamMetaData);
+            result = await tempEditor.PullDeviceConfig(ConfigParameter.ImportParamsOptions.All);
             if (!string.IsNullOrEmpty(result) && !force)
             {
                 return result;
@@ -566,7 +562,7 @@ namespace Dorrevia.Toolbox.ExtensionSet1
             if (string.IsNullOrEmpty(result))
             {
                 //Now all config param have been transfered and should be marked as original (green in gui)
-                configParam.SetParametersState(ParamConfigurationValueState.Original, groupName);
+                configParam.SetParametersState(ParamConfigurationValueState.Consistent, groupName);
                 return string.Empty;
             }
             return "Error transfering the configuration parameter data to the device.";

@@ -21,14 +21,48 @@ namespace Dorrevia.Toolbox.ExtensionSet1
             get { return instance; }
         }
 
+        public ExtensionFactory()
+        {
+            // One type per branch of CreateInstance; an empty application type list accepts every
+            // application type of the listed device types.
+            enumDeviceType[] allDevices = (enumDeviceType[])Enum.GetValues(typeof(enumDeviceType));
+            enumDeviceType[] modules = new[] { enumDeviceType.Drive, enumDeviceType.Psm, enumDeviceType.Dam, enumDeviceType.Sab, enumDeviceType.Acm };
+            enumDeviceType[] drive = new[] { enumDeviceType.Drive };
+            ushort[] allApplicationTypes = new ushort[0];
+            // ISD drives (product family 3) on POWERLINK, EtherCAT and PROFINET.
+            ushort[] isdApplicationTypes = new ushort[] { 0x310, 0x311, 0x314, 0x320, 0x321, 0x324, 0x340 };
+
+            MotorDataBankExtensionType = new FormExtensionType(typeof(MotorDatabaseSubtool), enumExtensionClass.parametersConfig,
+                "Motor Database", "Predefined and user defined motors", 1, false, true, drive, allApplicationTypes);
+
+            m_extensionTypes = new FormExtensionType[]
+            {
+                new FormExtensionType(typeof(ParameterList), enumExtensionClass.parametersConfig,
+                    "Parameter List", "Object dictionary entries of the device with their values", 4, false, true, allDevices, allApplicationTypes),
+                new FormExtensionType(typeof(ConfigParamEditorUI), enumExtensionClass.parametersConfig,
+                    "Configuration Parameters", "Configuration parameters stored on the device", 1, false, true, modules, allApplicationTypes),
+                MotorDataBankExtensionType,
+                new FormExtensionType(typeof(NMTSubTool), enumExtensionClass.run,
+                    "NMT Tool", "Network management commands for the device", 1, false, true, modules, allApplicationTypes),
+                new FormExtensionType(typeof(SetUnitsSubtool), enumExtensionClass.parametersConfig,
+                    "Set Units", "User units, gear ratio and factors of the drive", 1, false, true, drive, allApplicationTypes),
+                new FormExtensionType(typeof(ISDInertiaModeSubtool), enumExtensionClass.test,
+                    "Inertia Measurement Mode", "Measures the inertia of the load of the drive", 1, false, true, drive, isdApplicationTypes),
+                new FormExtensionType(typeof(GetErrorHistory), enumExtensionClass.log,
+                    "Error History", "Error history log of the device", 1, false, true, modules, allApplicationTypes),
+                new FormExtensionType(typeof(FirmwareDownloadTool), enumExtensionClass.parametersConfig,
+                    "Firmware Download", "Downloads a firmware image to the device", 1, false, true, allDevices, allApplicationTypes)
+            };
+        }
+
         public IEnumerable<FormExtensionType> ExtensionTypes
         {
             get { return m_extensionTypes; }
         }
 
-        public IEnumerable<Interfaces.ICustomArgsLoader> CustomArgumentsLoaders
+        public IEnumerable<ICustomArgsLoader> CustomArgumentsLoaders
         {
-            get { return new Interfaces.ICustomArgsLoader[] { }; }
+            get { return new ICustomArgsLoader[] { }; }
         }
 
         /// <summary>

@@ -6,7 +6,6 @@ using System.IO;
 using Dorrevia.Toolbox.BusinessLogic.FirmwareDownload;
 using System.Globalization;
 using Dorrevia.Toolbox.BusinessLogic;
-using SourceGrid;
 
 namespace Dorrevia.Toolbox.ExtensionSet1
 {
@@ -114,13 +113,13 @@ namespace Dorrevia.Toolbox.ExtensionSet1
             // empty.
             switch (ApplicationTypes.FieldBusType(this.Device.FirmwareVersion.ApplicationTypeCode))
             {
-                case enumBusType.ECAT:
+                case enumBusType.EtherCATBus:
                     pb_deviceFieldbus.Image = ilFieldbus.Images[0];
                     break;
-                case enumBusType.POWERLINK:
+                case enumBusType.EplBus:
                     pb_deviceFieldbus.Image = ilFieldbus.Images[1];
                     break;
-                case enumBusType.PROFINET:
+                case enumBusType.ProfiNetBus:
                     pb_deviceFieldbus.Image = ilFieldbus.Images[2];
                     break;
                 default:
@@ -129,7 +128,7 @@ namespace Dorrevia.Toolbox.ExtensionSet1
             }
 
             // The version is re-read from the device before it is displayed.
-            Device.ReadDeviceVersion();
+            Device.ReadFirmwareVersion();
             tb_deviceVersion.Text = Device.FirmwareVersion.VersionString;
             pb_downloadProgress.Visible = false;
             SetUiValues();
@@ -340,13 +339,13 @@ namespace Dorrevia.Toolbox.ExtensionSet1
                 pb_packageFieldbus.Visible = true;
                 switch (ApplicationTypes.FieldBusType(m_loadedImage.FirmwareVersion.ApplicationTypeCode))
                 {
-                    case enumBusType.ECAT:
+                    case enumBusType.EtherCATBus:
                         pb_packageFieldbus.Image = ilFieldbus.Images[0];
                         break;
-                    case enumBusType.POWERLINK:
+                    case enumBusType.EplBus:
                         pb_packageFieldbus.Image = ilFieldbus.Images[1];
                         break;
-                    case enumBusType.PROFINET:
+                    case enumBusType.ProfiNetBus:
                         pb_packageFieldbus.Image = ilFieldbus.Images[2];
                         break;
                     default:
@@ -566,7 +565,7 @@ namespace Dorrevia.Toolbox.ExtensionSet1
             catch
             {
                 // Any failure reading the drop data is only logged. The loaded image is unchanged.
-                StandardOutput.WriteLine(OutputWindow.OutputType.Warning, Dorrevia.Toolbox.BusinessLogic.LoggingLevel.Basic, "Error opening opening firmware file via drag and drop.");
+                StandardOutput.WriteLine(OutputWindow.OutputType.Warning, LoggingLevel.HighLevel, "Error opening opening firmware file via drag and drop.");
             }
         }
 

@@ -7,8 +7,6 @@ using System.Windows.Forms;
 
 using Dorrevia.Toolbox;
 using Dorrevia.Toolbox.BusinessLogic;
-using Dorrevia.Toolbox.ViewLogic;
-using Dorrevia.Toolbox.UI;
 
 using WeifenLuo.WinFormsUI.Docking;
 
@@ -52,10 +50,10 @@ namespace Dorrevia.Toolbox.ExtensionSet1
             switch (this.Device.DeviceType)
             {
                 case enumDeviceType.Drive:
-                case enumDeviceType.SAB:
-                case enumDeviceType.MCA:
-                case enumDeviceType.HeatSpreader:
-                case enumDeviceType.PSM:
+                case enumDeviceType.Sab:
+                case enumDeviceType.Psm:
+                case enumDeviceType.Dam:
+                case enumDeviceType.Acm:
                     // The listener is added only for the device types that the read button and
                     // OnValueUpdated handle. Other types never receive history updates.
                     this.Device.AddEventListener(new ODMultiplexer(0x2017, 0), this);
@@ -117,10 +115,10 @@ namespace Dorrevia.Toolbox.ExtensionSet1
             switch (this.Device.DeviceType)
             {
                 case enumDeviceType.Drive:
-                case enumDeviceType.SAB:
-                case enumDeviceType.MCA:
-                case enumDeviceType.HeatSpreader:
-                case enumDeviceType.PSM:
+                case enumDeviceType.Sab:
+                case enumDeviceType.Psm:
+                case enumDeviceType.Dam:
+                case enumDeviceType.Acm:
                     this.Cursor = Cursors.WaitCursor;
                     this.Device.Read(new ODMultiplexer(0x2017), 0);
                     // The reply arrives through OnValueUpdated. If none comes within 10 s, this
@@ -657,16 +655,16 @@ namespace Dorrevia.Toolbox.ExtensionSet1
                     case enumDeviceType.Drive:
                         ParseDriveErrorHistory((e as ODEventArgs<byte[]>).Value);
                         break;
-                    case enumDeviceType.SAB:
+                    case enumDeviceType.Sab:
                         ParseSabErrorHistory((e as ODEventArgs<byte[]>).Value);
                         break;
-                    case enumDeviceType.MCA:
+                    case enumDeviceType.Psm:
                         ParsePsmErrorHistory((e as ODEventArgs<byte[]>).Value);
                         break;
-                    case enumDeviceType.HeatSpreader:
+                    case enumDeviceType.Dam:
                         ParseDamErrorHistory((e as ODEventArgs<byte[]>).Value);
                         break;
-                    case enumDeviceType.PSM:
+                    case enumDeviceType.Acm:
                         ParseAcmErrorHistory((e as ODEventArgs<byte[]>).Value);
                         break;
                     default:

@@ -3,19 +3,13 @@ using System.Drawing;
 using System.Windows.Forms;
 
 using Dorrevia.Toolbox.BusinessLogic;
-using Dorrevia.Toolbox.BusinessLogic.CanOpen;
 using Dorrevia.Toolbox.BusinessLogic.DeviceImplementation;
 using Dorrevia.Toolbox.BusinessLogic.DriveControl;
-using Dorrevia.Toolbox.BusinessLogic.ValueModel;
 using Dorrevia.Toolbox.ToolboxHelp;
-using Dorrevia.Toolbox.CommunicationGateway;
-using Dorrevia.Toolbox.CommunicationGateway.Protocols.Can;
-using Dorrevia.Toolbox.CommunicationGateway.Protocols.CanOpen;
+using Dorrevia.Toolbox.ExtensionSet500;
 
 using WeifenLuo.WinFormsUI.Docking;
 using System.IO;
-using Dorrevia.Toolbox.BusinessLogic.CanOpen.Messages;
-using Dorrevia.Toolbox.CommunicationGateway.Protocols.CanOpen.Designators;
 using Dorrevia.Toolbox.BusinessLogic.StateMachine;
 
 namespace Dorrevia.Toolbox.ExtensionSet1
@@ -93,7 +87,7 @@ namespace Dorrevia.Toolbox.ExtensionSet1
                     // The read is synchronous and runs on the thread that raised the event, before
                     // the result goes to the UI.
                     Device.ReadSync(new ODMultiplexer(0x2009), out calcInertia);
-                    StandardOutput.WriteLine(OutputWindow.OutputType.SuccessOrError, LoggingLevel.Default, "{0}: Inertia measured: {1} kg*m²", Device.ToString(), calcInertia);
+                    StandardOutput.WriteLine(OutputWindow.OutputType.Information, LoggingLevel.Default, "{0}: Inertia measured: {1} kg*m²", Device.ToString(), calcInertia);
                     // The event may arrive off the UI thread, so the text box is updated through
                     // BeginInvoke, which also leaves this handler unblocked.
                     MethodInvoker del = new MethodInvoker(() => { this.textBox1.Text = calcInertia.ToString(); });
@@ -171,7 +165,7 @@ namespace Dorrevia.Toolbox.ExtensionSet1
         /// <param name="e">Event arguments</param>
         private void btn_startMeasurement_Click(object sender, EventArgs e)
         {
-            StandardOutput.WriteLine(OutputWindow.OutputType.SuccessOrError, LoggingLevel.Default, "{0}: Starting inertia measurement.", Device.ToString());
+            StandardOutput.WriteLine(OutputWindow.OutputType.Information, LoggingLevel.Default, "{0}: Starting inertia measurement.", Device.ToString());
             (Device as DriveDevice).DoAutoStartup();
         }
 
@@ -187,7 +181,7 @@ namespace Dorrevia.Toolbox.ExtensionSet1
             // Abort also acts while an auto startup is pending, not only when operation is already
             // enabled.
             if (m_driveControl.CurrentState.StateId == DriveStates.OperationEnabled.StateId ||
-                DriveExtensions.m_autoStartupInitiated)
+                DriveExtensions.AutoStartupInitiated(Device as DriveDevice))
             {
                 // The target is ReadyToSwitchOn, not the SwitchOnDisabled state that the state
                 // handler waits for before reading the inertia.

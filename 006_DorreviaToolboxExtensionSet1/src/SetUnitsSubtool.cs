@@ -47,7 +47,7 @@ namespace Dorrevia.Toolbox.ExtensionSet1
             cb_jerkUnit.SelectedIndex = (int)m_driveControl.FactorGroup.CurrentJerkUnit;
 
             // Read drive values...
-            if (DeviceManager.Instance.DeviceOnlineState(this.Device) == OnlineState.Idle)
+            if (DeviceManager.Instance.DeviceOnlineState(this.Device) == OnlineState.online)
             {
                 // Motor and driving shaft revolutions
                 uint motorShaftRev, drivingShaftRev;
@@ -81,7 +81,7 @@ namespace Dorrevia.Toolbox.ExtensionSet1
                     // Reads the drive only when it is idle; otherwise, or when ReadSync returns
                     // non-zero, the numerator falls back to 1, which keeps the factor at least
                     // defined.
-                    if (this.Device.State != OnlineState.Idle || this.Device.ReadSync<int>(velNum.Multiplexer, out value) != 0)
+                    if (this.Device.State != OnlineState.online || this.Device.ReadSync<int>(velNum.Multiplexer, out value) != 0)
                         value = 1;
                     nu_velNum.Value = value;
                 }
@@ -93,7 +93,7 @@ namespace Dorrevia.Toolbox.ExtensionSet1
                 else
                 {
                     int value;
-                    if (this.Device.State != OnlineState.Idle || this.Device.ReadSync<int>(velDiv.Multiplexer, out value) != 0)
+                    if (this.Device.State != OnlineState.online || this.Device.ReadSync<int>(velDiv.Multiplexer, out value) != 0)
                         value = 1;
                     nu_velDiv.Value = value;
                 }
@@ -122,7 +122,7 @@ namespace Dorrevia.Toolbox.ExtensionSet1
                     int value;
                     // Same fallback as the velocity factor: 1 when the drive is busy or the read
                     // fails.
-                    if (this.Device.State != OnlineState.Idle || this.Device.ReadSync<int>(accNum.Multiplexer, out value) != 0)
+                    if (this.Device.State != OnlineState.online || this.Device.ReadSync<int>(accNum.Multiplexer, out value) != 0)
                         value = 1;
                     nu_accNum.Value = value;
                 }
@@ -134,7 +134,7 @@ namespace Dorrevia.Toolbox.ExtensionSet1
                 else
                 {
                     int value;
-                    if (this.Device.State != OnlineState.Idle || this.Device.ReadSync<int>(accDiv.Multiplexer, out value) != 0)
+                    if (this.Device.State != OnlineState.online || this.Device.ReadSync<int>(accDiv.Multiplexer, out value) != 0)
                         value = 1;
                     nu_accDiv.Value = value;
                 }

@@ -14,12 +14,8 @@ namespace Dorrevia.Toolbox.ExtensionSet500
     using Dorrevia.Toolbox.BusinessLogic.DeviceImplementation;
     using Dorrevia.Toolbox.BusinessLogic.DriveControl;
     using Dorrevia.Toolbox.BusinessLogic.DriveControl.CAMControl;
-    using Dorrevia.Toolbox.BusinessLogic.DriveControl.Parsing422Error;
     using Dorrevia.Toolbox.BusinessLogic.DriveControl.SynchronizedMotion;
     using Dorrevia.Toolbox.BusinessLogic.DriveControl.SynchronizedMotion.SanityCheck;
-    using Dorrevia.Toolbox.BusinessLogic.Parser.Config.V2;
-    using Dorrevia.Toolbox.BusinessLogic.Services;
-    using Dorrevia.Toolbox.BusinessLogic.Services.Events;
     using Dorrevia.Toolbox.CurveEditor2;
     using Dorrevia.Toolbox.CurveEditor2.Elements;
     using Dorrevia.Toolbox.CurveEditor2.SanityCheck;
@@ -140,7 +136,7 @@ namespace Dorrevia.Toolbox.ExtensionSet500
             set
             {
                 this.tb_status.Text = value;
-                StandardOutput.WriteLine(OutputType.Error, LoggingLevel.Error, "{0} CAM Control Error: {1}", this.Device, value);
+                StandardOutput.WriteLine(OutputType.Error, LoggingLevel.HighLevel, "{0} CAM Control Error: {1}", this.Device, value);
             }
         }
 
@@ -163,7 +159,7 @@ namespace Dorrevia.Toolbox.ExtensionSet500
                         this.tb_status.Text = value;
                     }
 
-                    StandardOutput.WriteLine(OutputType.Information, LoggingLevel.Informational, "{0} CAM Control: {1}", this.Device, value);
+                    StandardOutput.WriteLine(OutputType.Information, LoggingLevel.MediumLevel, "{0} CAM Control: {1}", this.Device, value);
                 }
             }
         }
@@ -326,13 +322,13 @@ namespace Dorrevia.Toolbox.ExtensionSet500
                                 // type not listed leaves the previous text in place.
                                 switch (this.LoadedProfile.CurveType)
                                 {
-                                    case IsdCurveType.Advanced:
+                                    case IsdCurveType.Isd510AdvancedCamProfile:
                                         this.tb_loadedProfileInfo.Text = "Advanced CAM profile loaded.";
                                         break;
-                                    case IsdCurveType.Basic:
+                                    case IsdCurveType.Isd510BasicCamProfile:
                                         this.tb_loadedProfileInfo.Text = "Basic CAM profile loaded.";
                                         break;
-                                    case IsdCurveType.Labeling:
+                                    case IsdCurveType.Isd510LabelingCamProfile:
                                         this.tb_loadedProfileInfo.Text = "Labeling CAM profile loaded.";
                                         break;
                                     case 0:
@@ -344,7 +340,7 @@ namespace Dorrevia.Toolbox.ExtensionSet500
                                 // is Uncertain. For example, a Basic profile shows "UDU Basic CAM
                                 // profile loaded.".
                                 if (this.LoadedProfile.CurveType != 0
-                                    && this.LoadedProfile.CurveSubType == IsdCurveSubType.Uncertain)
+                                    && this.LoadedProfile.CurveSubType == IsdCurveSubType.Udu)
                                 {
                                     this.tb_loadedProfileInfo.Text = "UDU " + this.tb_loadedProfileInfo.Text;
                                 }

@@ -312,7 +312,7 @@ namespace Dorrevia.Toolbox.ExtensionSet500
 			   
 				// On Powerlink over X20, or on SLC, the state is still shown but the tab pages are
 				// disabled.
-				if ((BusManager.Instance.CurrentBusType == enumBusType.EplBus && BusManager.Instance.BusConfig.PowerlinkConfig.CommunicationOverX20) || BusManager.Instance.CurrentBusType == enumBusType.SLC)
+				if ((BusManager.Instance.CurrentBusType == enumBusType.EplBus && BusManager.Instance.BusConfig.PowerlinkConfig.CommunicationOverX20) || BusManager.Instance.CurrentBusType == enumBusType.DDComBus)
 				{
 					this.SetDamControlState(false);
 				}

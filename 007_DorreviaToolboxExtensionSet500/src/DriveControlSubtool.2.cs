@@ -75,7 +75,7 @@ namespace Dorrevia.Toolbox.ExtensionSet500
             // not the raw object value.
             m_maxMotorSpeed /= multiplicator;
             double maxMotorSpeedDec = m_maxMotorSpeed;
-            maxMotorSpeedDec = m_driveControl.FactorGroup.ConvertVelocity(VelocityUnits.MachineUnits, m_driveControl.FactorGroup.CurrentVelocityUnit, maxMotorSpeedDec);
+            maxMotorSpeedDec = m_driveControl.FactorGroup.ConvertVelocity(VelocityUnits.DegreesPerSecond, m_driveControl.FactorGroup.CurrentVelocityUnit, maxMotorSpeedDec);
             // This can run off the UI thread, so the control update is marshalled with
             // BeginInvoke. The UI update may then happen after this method returns.
             if (InvokeRequired)
@@ -164,7 +164,7 @@ namespace Dorrevia.Toolbox.ExtensionSet500
             // The slider position is the target speed as a fraction of m_maxMotorSpeed, and both
             // are compared in machine units. For example, a target of 1500 with a maximum of 3000
             // and TbMaxProfileVelocity 500 gives a slider offset of 250.
-            double v = m_driveControl.FactorGroup.ConvertVelocity(m_driveControl.FactorGroup.CurrentVelocityUnit, VelocityUnits.MachineUnits, (double)NuTgtVelocityValue);
+            double v = m_driveControl.FactorGroup.ConvertVelocity(m_driveControl.FactorGroup.CurrentVelocityUnit, VelocityUnits.DegreesPerSecond, (double)NuTgtVelocityValue);
             // A zero maximum would divide by zero, so the slider is centred instead.
             if (m_maxMotorSpeed == 0)
             {
@@ -472,7 +472,7 @@ namespace Dorrevia.Toolbox.ExtensionSet500
             var command = (CamControlWordAction)(cb_camCmd.SelectedIndex + 1);
             switch (command)
             {
-                case CamControlWordAction.StartMasterSync:
+                case CamControlWordAction.GoToSetPoint:
                     var directionOptions = (from CamDirectionOptionCode val in System.Enum.GetValues(typeof(CamDirectionOptionCode)) select val.GetDescription()).ToArray();
                     cb_camCmdParam1.Items.Clear();
                     cb_camCmdParam1.Items.AddRange(directionOptions);
@@ -487,7 +487,7 @@ namespace Dorrevia.Toolbox.ExtensionSet500
                     // CamCmdParam1Updated).
                     btn_camSendCmd.Enabled = false;
                     break;
-                case CamControlWordAction.GearOut:
+                case CamControlWordAction.NodeSignalingStatus:
                     cb_camCmdParam1.Visible = false;
                     nu_camCmdParam1.Visible = true;
                     lbl_camCmdParam1.Text = "Node ID: ";
@@ -500,7 +500,7 @@ namespace Dorrevia.Toolbox.ExtensionSet500
                     nu_camCmdParam2.Visible = true;
                     btn_camSendCmd.Enabled = true;
                     break;
-                case CamControlWordAction.StopMotor:
+                case CamControlWordAction.RotationStop:
                     var stopOptions = (from RotationStopOptionCode val in System.Enum.GetValues(typeof(RotationStopOptionCode)) select val.GetDescription()).ToArray();
                     cb_camCmdParam1.Items.Clear();
                     cb_camCmdParam1.Items.AddRange(stopOptions);
@@ -516,7 +516,7 @@ namespace Dorrevia.Toolbox.ExtensionSet500
                     // Send stays disabled until a stop option is chosen.
                     btn_camSendCmd.Enabled = false;
                     break;
-                case CamControlWordAction.ApplyNewParam:
+                case CamControlWordAction.SegmentParamDuringRuntime:
                     cb_camCmdParam1.Visible = false;
                     nu_camCmdParam1.Visible = true;
                     lbl_camCmdParam1.Text = "Segment ID: ";
@@ -529,7 +529,7 @@ namespace Dorrevia.Toolbox.ExtensionSet500
                     nu_camCmdParam2.Visible = true;
                     btn_camSendCmd.Enabled = true;
                     break;
-                case CamControlWordAction.Enable:
+                case CamControlWordAction.SetFollowSegment:
                     cb_camCmdParam1.Visible = false;
                     nu_camCmdParam1.Visible = true;
                     lbl_camCmdParam1.Text = "Node ID: ";
@@ -582,7 +582,7 @@ namespace Dorrevia.Toolbox.ExtensionSet500
             bool allowed;
             switch (command)
             {
-                case CamControlWordAction.StartMasterSync:
+                case CamControlWordAction.GoToSetPoint:
                     if (cb_camCmdParam1.SelectedIndex >= 0)
                     {
                         // The combo index is used directly as the option code. IsDefined rejects
@@ -606,7 +606,7 @@ namespace Dorrevia.Toolbox.ExtensionSet500
                         allowed = false;
                     }
                     break;
-                case CamControlWordAction.GearOut:
+                case CamControlWordAction.NodeSignalingStatus:
                     {
                         UInt16 nodeID = (UInt16)nu_camCmdParam1.Value;
                         UInt16 enabled = (UInt16)nu_camCmdParam2.Value;
@@ -614,7 +614,7 @@ namespace Dorrevia.Toolbox.ExtensionSet500
                         allowed = true;
                     }
                     break;
-                case CamControlWordAction.StopMotor:
+                case CamControlWordAction.RotationStop:
                     if (cb_camCmdParam1.SelectedIndex >= 0)
                     {
                         var rotationStopOption = (RotationStopOptionCode)(UInt16)cb_camCmdParam1.SelectedIndex;
@@ -634,7 +634,7 @@ namespace Dorrevia.Toolbox.ExtensionSet500
                         allowed = false;
                     }
                     break;
-                case CamControlWordAction.ApplyNewParam:
+                case CamControlWordAction.SegmentParamDuringRuntime:
                     {
                         UInt16 segment_id = (UInt16)nu_camCmdParam1.Value;
                         float parameter = (float)nu_camCmdParam2.Value;
@@ -642,7 +642,7 @@ namespace Dorrevia.Toolbox.ExtensionSet500
                         allowed = true;
                     }
                     break;
-                case CamControlWordAction.Enable:
+                case CamControlWordAction.SetFollowSegment:
                     {
                         UInt16 nodeID = (UInt16)nu_camCmdParam1.Value;
                         UInt16 segmentID = (UInt16)nu_camCmdParam2.Value;
@@ -667,7 +667,7 @@ namespace Dorrevia.Toolbox.ExtensionSet500
             ThreadPool.QueueUserWorkItem(delegate (object o)
             {
                 StringBuilder sb = new StringBuilder();
-                if (CamControl.StatusWord.StatusCode == CamStatusCode.NoCommandExecuting)
+                if (CamControl.StatusWord.StatusCode == CamStatusCode.None)
                 {
                     // A single space is written when no command is running, so the box still
                     // changes its text.
@@ -681,16 +681,16 @@ namespace Dorrevia.Toolbox.ExtensionSet500
                     // code. The 32-bit value is formatted with the invariant culture.
                     switch (CamControl.StatusWord.StatusCode)
                     {
-                        case CamStatusCode.InvalidSlaveReg:
+                        case CamStatusCode.FollowingError:
                             break;
-                        case CamStatusCode.SetupMasterSync:
-                        case CamStatusCode.StopDelayActive:
-                        case CamStatusCode.STOP_MOTOR:
+                        case CamStatusCode.NodePassed:
+                        case CamStatusCode.BadParameterFollowingNode:
+                        case CamStatusCode.ResultOfDynamicAlignment:
                             sb.AppendLine(CamControl.StatusWord.Parameter2Description + ": " + CamControl.StatusWord.Parameter2ValueDescription);
                             break;
-                        case CamStatusCode.LCDSegments:
-                        case CamStatusCode.STOP_MODIF:
-                        case CamStatusCode.STOP_LCD_SEG:
+                        case CamStatusCode.BadParameterSegment:
+                        case CamStatusCode.CorrectionAngleIndication:
+                        case CamStatusCode.FlyingStopAngleIndication:
                             sb.AppendLine(CamControl.StatusWord.Parameter2Description + ": " + CamControl.StatusWord.Parameter2_32bit.ToString(System.Globalization.CultureInfo.InvariantCulture));
                             break;
 

@@ -150,7 +150,7 @@ namespace Dorrevia.Toolbox.ExtensionSet500
             if ((int)m_driveControl.CurrentMode.ModeId != IsdGearModeId)
             {
                 success = false;
-                StandardOutput.WriteLine(OutputType.FMM, LoggingLevel.None, "{0}: Timeout reached while changing mode of operation to Gear Mode.", Device.NameString);                   
+                StandardOutput.WriteLine(OutputType.Error, LoggingLevel.HighLevel, "{0}: Timeout reached while changing mode of operation to Gear Mode.", Device.NameString);                   
             }
             // Success needs the worker's result, the mode check and time left on the outer wait.
             success = success && timeout_ms > 0;
@@ -377,7 +377,7 @@ namespace Dorrevia.Toolbox.ExtensionSet500
                     }
                     break;
 
-                case VelocityUnits.RadPerSeconds:
+                case VelocityUnits.RadiansPerSecond:
                     {
                         lbl_torqueMaxSpeedUnit.Text = "rad/s";
                     }

@@ -85,10 +85,11 @@ namespace Dorrevia.Toolbox.ExtensionSet500
             }
 
             decimal selected;
+            double scaledValue = Convert.ToDouble(e.ScaledValue);
             // Casting NaN or infinity to decimal throws, and so do finite doubles beyond the
             // decimal range. The catch below covers those, so every case ends as 0 before
             // clamping.
-            if (double.IsInfinity(e.ScaledValue) || double.IsNaN(e.ScaledValue))
+            if (double.IsInfinity(scaledValue) || double.IsNaN(scaledValue))
             {
                 selected = 0;
             }
@@ -96,7 +97,7 @@ namespace Dorrevia.Toolbox.ExtensionSet500
             {
                 try
                 {
-                    selected = (decimal)e.ScaledValue;
+                    selected = (decimal)scaledValue;
                 }
                 catch
                 {
@@ -676,7 +677,7 @@ namespace Dorrevia.Toolbox.ExtensionSet500
             }
             else
             {
-                StandardOutput.WriteLine(OutputType.Error, LoggingLevel.Silent, "DC Link voltage low. U/f default values cannot be set.");
+                StandardOutput.WriteLine(OutputType.Error, LoggingLevel.HighLevel, "DC Link voltage low. U/f default values cannot be set.");
             }
         }
 

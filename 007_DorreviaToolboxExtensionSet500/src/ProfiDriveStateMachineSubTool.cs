@@ -157,13 +157,13 @@ namespace Dorrevia.Toolbox.ExtensionSet500
             // repeats the same checks, so keep both lists in step.
             if (ApplicationTypes.ProductFamily(Device) == 10)
             {
-                (Device as DriveDevice).SetProfileSync(enumDriveProfile.PRODRIVE);
+                (Device as DriveDevice).SetProfileSync(enumDriveProfile.ProfiDriveAc1);
             }
             if (ApplicationTypes.ProductFamily(Device) == 3 ||
                 ApplicationTypes.ProductFamily(Device) == 5 ||
                 ApplicationTypes.ProductFamily(Device) == 8)
             {
-                (Device as DriveDevice).SetProfileSync(enumDriveProfile.PRODRIVE);
+                (Device as DriveDevice).SetProfileSync(enumDriveProfile.ProfiDriveAc1);
             }
 
 
@@ -618,13 +618,13 @@ namespace Dorrevia.Toolbox.ExtensionSet500
             // Same profile forcing as in OnSetDevice, reapplied after the device reconnects.
             if (ApplicationTypes.ProductFamily(Device) == 10)
             {
-                (Device as DriveDevice).SetProfileSync(enumDriveProfile.PRODRIVE);
+                (Device as DriveDevice).SetProfileSync(enumDriveProfile.ProfiDriveAc1);
             }
             if (ApplicationTypes.ProductFamily(Device) == 3 ||
                 ApplicationTypes.ProductFamily(Device) == 5 ||
                 ApplicationTypes.ProductFamily(Device) == 8)
             {
-                (Device as DriveDevice).SetProfileSync(enumDriveProfile.PRODRIVE);
+                (Device as DriveDevice).SetProfileSync(enumDriveProfile.ProfiDriveAc1);
             }
             SetProfiDriveControlState(true);
         }

@@ -311,9 +311,9 @@ namespace Dorrevia.Toolbox.ExtensionSet500
                 // Powerlink through X20, or CANopen, disables the whole tab page instead of
                 // enabling the adjacent buttons, so the current state is shown but cannot be
                 // changed.
-                if( ( BusManager.Instance.CurrentBusType == enumBusType.ePOWERLINK && 
+                if( ( BusManager.Instance.CurrentBusType == enumBusType.EplBus && 
                       BusManager.Instance.BusConfig.PowerlinkConfig.CommunicationOverX20 ) ||
-                    BusManager.Instance.CurrentBusType == enumBusType.eCANOPEN )
+                    BusManager.Instance.CurrentBusType == enumBusType.CanBus )
                 {
                     this.SetPsmControlState( false );
                 }
@@ -334,7 +334,7 @@ namespace Dorrevia.Toolbox.ExtensionSet500
             if( e.NewState == enumNMTState.Operational )
             {
                 // Powerlink through X20 keeps the page disabled even in Operational.
-                if( BusManager.Instance.CurrentBusType == enumBusType.ePOWERLINK && 
+                if( BusManager.Instance.CurrentBusType == enumBusType.EplBus && 
                     BusManager.Instance.BusConfig.PowerlinkConfig.CommunicationOverX20 )
                 {
                     this.SetPsmControlState( false );
@@ -428,7 +428,7 @@ namespace Dorrevia.Toolbox.ExtensionSet500
                 text = "You are currently not connected to a network. You will not be able to control this PSM.";
                 enabled = false;
             }
-            else if( BusManager.Instance.CurrentBusType == enumBusType.ePOWERLINK )
+            else if( BusManager.Instance.CurrentBusType == enumBusType.EplBus )
             {
                 if( BusManager.Instance.BusConfig.PowerlinkConfig.CommunicationOverX20 )
                 {
@@ -441,7 +441,7 @@ namespace Dorrevia.Toolbox.ExtensionSet500
                     enabled = false;
                 }
             }
-            else if( BusManager.Instance.CurrentBusType == enumBusType.eETHERCAT )
+            else if( BusManager.Instance.CurrentBusType == enumBusType.EtherCATBus )
             {
                 if( !BusManager.Instance.BusConfig.EtherCatConfig.CyclicCommunication )
                 {

@@ -195,7 +195,7 @@ namespace Dorrevia.Toolbox.ExtensionSet500
             // Triggering
             if (rb_triggerFirst.Checked == true)
             {
-                m_config.TriggerType = TouchProbeTrigger.Once;
+                m_config.TriggerType = TouchProbeTrigger.TriggerFirstEvent;
             }
             else
             {
@@ -205,20 +205,20 @@ namespace Dorrevia.Toolbox.ExtensionSet500
             // Edge
             if (cb_positiveEdge.Checked == true)
             {
-                m_config.SamplingConfigPositive = TouchProbeSamplingConfig.Enabled;
+                m_config.SamplingConfigPositive = TouchProbeSamplingConfig.Enable;
             }
             else
             {
-                m_config.SamplingConfigPositive = TouchProbeSamplingConfig.Disabled;
+                m_config.SamplingConfigPositive = TouchProbeSamplingConfig.Disable;
             }
 
             if (cb_negativeEdge.Checked == true)
             {
-                m_config.SamplingConfigNegative = TouchProbeSamplingConfig.Enabled;
+                m_config.SamplingConfigNegative = TouchProbeSamplingConfig.Enable;
             }
             else
             {
-                m_config.SamplingConfigNegative = TouchProbeSamplingConfig.Disabled;
+                m_config.SamplingConfigNegative = TouchProbeSamplingConfig.Disable;
             }
 
             // Source
@@ -234,11 +234,11 @@ namespace Dorrevia.Toolbox.ExtensionSet500
             // Window
             if (rb_windowAlways.Checked == true)
             {
-                m_config.TriggerEventAcceptCondition = TouchProbeTriggerEvent.AlwaysTrigger;
+                m_config.TriggerEventAcceptCondition = TouchProbeTriggerEvent.Always;
             }
             else
             {
-                m_config.TriggerEventAcceptCondition = TouchProbeTriggerEvent.WindowTrigger;
+                m_config.TriggerEventAcceptCondition = TouchProbeTriggerEvent.Window;
 
                 // Transmit window configuration
                 var position = DriveControlDs402.GetDriveControl(m_device).FactorGroup;

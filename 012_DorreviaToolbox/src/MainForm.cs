@@ -111,7 +111,9 @@ namespace Dorrevia.Toolbox
             if (form is OutputWindow.OutputWindow)
                 { StandardOutput.Window = (OutputWindow.OutputWindow)form; }
 
-            if (form.DockPanel == null)
+            if (form.DockPanel == null && extensionType.IsExternalTool)
+                { form.Tag = this; form.Show(); }
+            else if (form.DockPanel == null)
                 { form.Show(dockPanel); }
             else
                 { form.Activate(); }

@@ -256,6 +256,7 @@ namespace System.Windows.Forms.DataVisualization.Charting
         public Color ForeColor { get; set; } = Color.Black;
         public bool Enabled { get; set; } = true;
         public Font Font { get; set; }
+        public string Format { get; set; }
     }
 
     public class Grid
@@ -393,6 +394,7 @@ namespace System.Windows.Forms.DataVisualization.Charting
         {
             this.AxisX = new Axis(this);
             this.AxisY = new Axis(this);
+            this.AxisX2 = new Axis(this);
         }
 
         public ChartArea(string name) : this()
@@ -402,6 +404,7 @@ namespace System.Windows.Forms.DataVisualization.Charting
 
         public Axis AxisX { get; private set; }
         public Axis AxisY { get; private set; }
+        public Axis AxisX2 { get; private set; }
         public Cursor CursorX { get; } = new Cursor();
         public Cursor CursorY { get; } = new Cursor();
         public ChartArea3DStyle Area3DStyle { get; } = new ChartArea3DStyle();
@@ -443,6 +446,7 @@ namespace System.Windows.Forms.DataVisualization.Charting
 
         public double XValue { get; set; }
         public double[] YValues { get; set; }
+        public object Tag { get; set; }
     }
 
     /// <summary>
@@ -508,6 +512,7 @@ namespace System.Windows.Forms.DataVisualization.Charting
         public SeriesChartType ChartType { get; set; } = SeriesChartType.Line;
         public string ChartArea { get; set; }
         public Color Color { get; set; } = Color.Empty;
+        public int BorderWidth { get; set; } = 1;
         public Color BorderColor { get; set; }
         public Color ShadowColor { get; set; }
         public object Tag { get; set; }
@@ -979,7 +984,7 @@ namespace System.Windows.Forms.DataVisualization.Charting
 
             Region clip = g.Clip;
             g.SetClip(plot);
-            using (Pen pen = new Pen(series.Color))
+            using (Pen pen = new Pen(series.Color, Math.Max(1, series.BorderWidth)))
                 g.DrawLines(pen, points.ToArray());
             g.Clip = clip;
         }

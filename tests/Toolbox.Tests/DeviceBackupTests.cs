@@ -25,11 +25,13 @@ namespace Dorrevia.Toolbox.Tests
         private const string OPTIONS =
             "<ConfigurationDataOptions><DeviceData><AppType>{0}</AppType><ParameterVersion><Major>1</Major><Minor>0</Minor></ParameterVersion></DeviceData>" +
             "<Limits><MaxCurrent><ParameterName>Maximum current</ParameterName><Description>Current limit</Description><MinValue>0</MinValue>" +
-            "<MaxValue>100</MaxValue><DefaultValue>10</DefaultValue><DataType>UINT16</DataType><Attributes>0</Attributes></MaxCurrent></Limits></ConfigurationDataOptions>";
+            "<MaxValue>100</MaxValue><DefaultValue>10</DefaultValue><DataType>UINT16</DataType><Attributes>0</Attributes></MaxCurrent></Limits>" +
+            "<Motor><Poles><ParameterName>Pole pairs</ParameterName><Description>Pole pairs</Description><MinValue>1</MinValue>" +
+            "<MaxValue>50</MaxValue><DefaultValue>4</DefaultValue><DataType>UINT16</DataType><Attributes>0</Attributes></Poles></Motor></ConfigurationDataOptions>";
 
         private const string CONFIG =
             "<ConfigurationData><DeviceData><AppType>{0}</AppType><ParameterVersion><Major>1</Major><Minor>0</Minor></ParameterVersion></DeviceData>" +
-            "<Limits><MaxCurrent>{1}</MaxCurrent></Limits></ConfigurationData>";
+            "<Limits><MaxCurrent>{1}</MaxCurrent></Limits><Motor><Poles>5</Poles></Motor></ConfigurationData>";
 
         private readonly string m_Folder = Path.Combine(Path.GetTempPath(), "DeviceBackupTests", Guid.NewGuid().ToString("N"));
         private readonly Device m_Drive;
@@ -88,12 +90,12 @@ namespace Dorrevia.Toolbox.Tests
             File.Delete(file);
         }
 
-        private static async Task<string> ReadFromDevice(Device device)
+        private static async Task<string> ReadFromDevice(Device device, string parameter = PARAMETER)
         {
             ConfigParamInterface editor = new ConfigParamInterface(device);
             Assert.Equal(string.Empty, await editor.PullDeviceOptions());
             Assert.Equal(string.Empty, await editor.PullDeviceConfig(ConfigParameter.ImportParamsOptions.All));
-            return editor.ConfigParameter.GetParameterValue(PARAMETER);
+            return editor.ConfigParameter.GetParameterValue(parameter);
         }
 
         [Fact]
@@ -160,6 +162,35 @@ namespace Dorrevia.Toolbox.Tests
             Assert.True(SimNetwork.ForBus("ethercat").GetNode(2).GetFile("DSP/fs/ConfigParam.dat", out after));
             Assert.Equal(before, after);
             Assert.Equal("17", await ReadFromDevice(m_Psm));
+        }
+
+        [Fact]
+        public async Task FactoryResetWritesTheDefaultValuesToTheDevice()
+        {
+            ConfigParamInterface editor = new ConfigParamInterface(m_Drive);
+
+            Assert.Equal(string.Empty, await editor.FactoryReset());
+
+            Assert.Equal("10", await ReadFromDevice(m_Drive));
+            Assert.Equal("4", await ReadFromDevice(m_Drive, "Motor/Poles"));
+        }
+
+        [Fact]
+        public async Task WritingAGroupSendsOnlyThatGroupsValues()
+        {
+            ConfigParamInterface editor = new ConfigParamInterface(m_Drive);
+            Assert.Equal(string.Empty, await editor.PullDeviceOptions());
+            Assert.Equal(string.Empty, await editor.PullDeviceConfig(ConfigParameter.ImportParamsOptions.All));
+            ParamConfigurationProperty property;
+            Assert.True(editor.TryGetProperty(PARAMETER, out property));
+            property.Value = "77";
+            Assert.True(editor.TryGetProperty("Motor/Poles", out property));
+            property.Value = "8";
+
+            Assert.Equal(string.Empty, await editor.WriteGroupToDevice("Limits", false));
+
+            Assert.Equal("77", await ReadFromDevice(m_Drive));
+            Assert.Equal("5", await ReadFromDevice(m_Drive, "Motor/Poles"));
         }
     }
 }

@@ -10,7 +10,7 @@ namespace Dorrevia.Toolbox.ControlLoopOptimization
 	internal struct FrequencyResponseConfiguration
 	{
 		public FrequencyResponseMode Mode { get; set; }
-		public FrequencyResponseControlLoopMode ControlLoopMode { get; set; }
+		public ExcitationControlLoopMode ControlLoopMode { get; set; }
 		public FrequencyResponseAmplitudeMode AmplitudeMode { get; set; }
 		public float Amplitude { get; set; }
 		/// <summary>

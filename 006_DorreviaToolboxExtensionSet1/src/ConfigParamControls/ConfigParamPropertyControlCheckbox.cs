@@ -55,7 +55,7 @@ namespace Dorrevia.Toolbox.ExtensionSet1.ConfigParamControls
         if (this.checkBox1.Checked == flag)
           return;
         // Fires checkBox1_CheckedChanged, so even a value pushed from the parameter is written
-        // back and marked Modified.
+        // back and marked Dirty.
         this.checkBox1.Checked = flag;
       }
     }
@@ -73,10 +73,10 @@ namespace Dorrevia.Toolbox.ExtensionSet1.ConfigParamControls
 
     protected override void OnPropertyStateChanged(ParamConfigurationState state)
     {
-      // Any state other than Updated shows yellow.
+      // Any state other than InConfig shows yellow.
       if (this.InvokeRequired)
         this.BeginInvoke((Delegate)new MethodInvoker((() => this.OnPropertyStateChanged(state))));
-      else if (state == ParamConfigurationState.Updated)
+      else if (state == ParamConfigurationState.InConfig)
         this.checkBox1.BackColor = Control.DefaultBackColor;
       else
         this.checkBox1.BackColor = Color.Yellow;
@@ -86,7 +86,7 @@ namespace Dorrevia.Toolbox.ExtensionSet1.ConfigParamControls
     {
       if (this.InvokeRequired)
         this.BeginInvoke((Delegate)new MethodInvoker((() => this.OnPropertyValueStateUpdated(state))));
-      else if (state == ParamConfigurationValueState.Modified)
+      else if (state == ParamConfigurationValueState.Dirty)
         this.label1.Visible = true;
       else
         this.label1.Visible = false;
@@ -110,7 +110,7 @@ namespace Dorrevia.Toolbox.ExtensionSet1.ConfigParamControls
     {
       // Needs a non-null parameter.
       this.m_parameter.Value = this.ParameterValue;
-      this.m_parameter.ValueState = ParamConfigurationValueState.Modified;
+      this.m_parameter.ValueState = ParamConfigurationValueState.Dirty;
       this.OnValueChanged(new EventArgs());
     }
 

@@ -78,6 +78,7 @@ namespace Dorrevia.Toolbox.ExtensionSet1.DeviceBackup
                 Name = tB_BackupName.Text,
                 Description = tB_Description.Text,
                 Path = SetPath(),
+                Timestamp = DateTime.Now.ToString(),
             };
 
             string result = await deviceBackup.TakeDeviceBackup();

@@ -104,8 +104,8 @@ namespace Dorrevia.Toolbox.ExtensionSet500.DriveCommissioning
         {
             get
             {
-                return ApplicationTypes.ProductFamily(this.Device) == enumDeviceProductFamily.synchron5
-                    || ApplicationTypes.ProductFamily(this.Device) == enumDeviceProductFamily.encoderless;
+                return (enumDeviceProductFamily)ApplicationTypes.ProductFamily(this.Device) == enumDeviceProductFamily.synchron5
+                    || (enumDeviceProductFamily)ApplicationTypes.ProductFamily(this.Device) == enumDeviceProductFamily.encoderless;
             }
         }
 
@@ -113,8 +113,8 @@ namespace Dorrevia.Toolbox.ExtensionSet500.DriveCommissioning
         {
             get
             {
-                return ApplicationTypes.ProductFamily(this.Device) == enumDeviceProductFamily.synchron5
-                    || ApplicationTypes.ProductFamily(this.Device) == enumDeviceProductFamily.encoderless;
+                return (enumDeviceProductFamily)ApplicationTypes.ProductFamily(this.Device) == enumDeviceProductFamily.synchron5
+                    || (enumDeviceProductFamily)ApplicationTypes.ProductFamily(this.Device) == enumDeviceProductFamily.encoderless;
             }
         }
 
@@ -122,8 +122,8 @@ namespace Dorrevia.Toolbox.ExtensionSet500.DriveCommissioning
         {
             get
             {
-                return ApplicationTypes.ProductFamily(this.Device) == enumDeviceProductFamily.synchron5
-                    || ApplicationTypes.ProductFamily(this.Device) == enumDeviceProductFamily.encoderless;
+                return (enumDeviceProductFamily)ApplicationTypes.ProductFamily(this.Device) == enumDeviceProductFamily.synchron5
+                    || (enumDeviceProductFamily)ApplicationTypes.ProductFamily(this.Device) == enumDeviceProductFamily.encoderless;
             }
         }
 
@@ -585,7 +585,7 @@ namespace Dorrevia.Toolbox.ExtensionSet500.DriveCommissioning
             DriveDevice drive = Device as DriveDevice;
             // Short-circuit: SetProfileSync is attempted only when the drive is not already in the
             // DS402 profile.
-            if ((drive.DriveProfile != enumDriveProfile.Device402) && !drive.SetProfileSync(enumDriveProfile.Device402))
+            if ((drive.DriveProfile != enumDriveProfile.Ds402) && !drive.SetProfileSync(enumDriveProfile.Ds402))
             {
                 MessageBox.Show(this,
                     String.Format("Commissioning mode {0} requires Ds402 profile.", mode.GetDescription()),

@@ -574,7 +574,7 @@ namespace Dorrevia.Toolbox.ExtensionSet500.DriveCommissioning
 
                 infotext1 = "Measurement is finished and can be displayed";
 
-                StandardOutput.WriteLine(OutputType.ConsoleApp, LoggingLevel.Production, $@"{Device.ToString()}: Inertia measured: {inertia} kg*m²");
+                StandardOutput.WriteLine(OutputType.Information, LoggingLevel.HighLevel, $@"{Device.ToString()}: Inertia measured: {inertia} kg*m²");
                 // Invariant culture keeps the decimal point fixed regardless of the Windows
                 // locale. Inertia gets five decimals because values in kg m² are usually small.
                 tb_EstimatedInertia.Text = string.Format(System.Globalization.CultureInfo.InvariantCulture, "{0:0.00000}", inertia);

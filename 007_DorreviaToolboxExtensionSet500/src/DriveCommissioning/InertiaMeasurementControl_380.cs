@@ -399,7 +399,7 @@ namespace Dorrevia.Toolbox.ExtensionSet500.DriveCommissioning
                 // measurement succeeded - display measured inertia
                 float measInertia = MeasuredInertia;
 
-                StandardOutput.WriteLine(OutputWindow.OutputType.Log, LoggingLevel.Unrestricted, "{0}: Inertia measured: {1} kg*m²",
+                StandardOutput.WriteLine(OutputWindow.OutputType.Information, LoggingLevel.HighLevel, "{0}: Inertia measured: {1} kg*m²",
                     this.Device.ToString(), measInertia);
                 lblMeasuredInertia.Visible = true;
                 tb_measuredInertia.Visible = true;

@@ -153,11 +153,27 @@ namespace Dorrevia.Toolbox.BusinessLogic.DriveControl
         }
 
         /// <summary>
+        /// A velocity entered in the current velocity unit, in whole drive units.
+        /// </summary>
+        public int ScaleVelocity(decimal value)
+        {
+            return (int)Math.Round(ScaleVelocity((double)value));
+        }
+
+        /// <summary>
         /// An acceleration in the current acceleration unit, in drive units.
         /// </summary>
         public double ScaleAcceleration(double value)
         {
             return ConvertAcceleration(CurrentAccelerationUnit, AccelerationUnits.DegreesPerSecondSquared, value) * DecimalFactor;
+        }
+
+        /// <summary>
+        /// An acceleration entered in the current acceleration unit, in whole drive units.
+        /// </summary>
+        public int ScaleAcceleration(decimal value)
+        {
+            return (int)Math.Round(ScaleAcceleration((double)value));
         }
 
         public void Dispose()
