@@ -97,6 +97,7 @@ namespace Dorrevia.Toolbox.CurveEditor2
             ToolStripMenuItem editMenu = new ToolStripMenuItem("&Edit");
             editMenu.DropDownItems.Add("&Undo", null, (s, e) => Undo());
             editMenu.DropDownItems.Add("&Redo", null, (s, e) => Redo());
+            editMenu.DropDownItems.Add("&Delete", null, (s, e) => DeleteSelection());
             editMenu.DropDownItems.Add(new ToolStripSeparator());
             editMenu.DropDownItems.Add("Add &guide node...", null, (s, e) => ShowWizard(new AddCamGuideNodeWiz(this)));
             editMenu.DropDownItems.Add("Add guide &segment...", null, (s, e) => ShowWizard(new AddCamGuideSegmentWiz(this)));
@@ -163,7 +164,22 @@ namespace Dorrevia.Toolbox.CurveEditor2
             Text = "CAM Editor - " + Device.NameString;
             StaticManagement.GetManager(this);
             m_PropertyWindow.Initialize(this);
+            m_PropertyWindow.ElementSelected += PropertyWindow_ElementSelected;
             m_PropertyWindow.Show();
+        }
+
+        /// <summary>
+        /// An element picked in the project tree is selected in the chart window of its curve.
+        /// </summary>
+        private void PropertyWindow_ElementSelected(object sender, EventArgs e)
+        {
+            ElementSelectionEventArgs args = (ElementSelectionEventArgs)e;
+            Curve curve = args.Elem is Curve ? (Curve)args.Elem : args.Elem.RelatedCurve;
+            if (curve == null || !Manager.project.CurveContainer.ContainsValue(curve))
+            {
+                return;
+            }
+            OpenCurveWindow(curve).OnElementSelected(args.Elem, args.Modifier);
         }
 
         private StaticManagement Manager
@@ -441,6 +457,40 @@ namespace Dorrevia.Toolbox.CurveEditor2
         {
             Manager.history.Redo();
             Manager.TreeViewNeedsUpdate = true;
+            RefreshViews();
+        }
+
+        /// <summary>
+        /// Removes the elements selected in the active chart window as one undo step; segments
+        /// go first, so removing a node does not meet them again.
+        /// </summary>
+        public void DeleteSelection()
+        {
+            CurveWindow window = ActiveMdiChild as CurveWindow;
+            if (window == null || window.Selection.SelectedElementsCount == 0)
+            {
+                return;
+            }
+            List<Element> elements = window.Selection.SelectedElements.OrderBy(el => el is Elements.Node ? 1 : 0).ToList();
+            window.Selection.Clear();
+            Manager.history.BeginCompoundDo();
+            try
+            {
+                foreach (Element element in elements)
+                {
+                    bool stillThere = element is Elements.Node
+                        ? element.RelatedCurve.ContainsGuideNode(element.Name) || element.RelatedCurve.ContainsTimeNode(element.Name)
+                        : element.RelatedCurve.ContainsGuideSegment(element.Name) || element.RelatedCurve.ContainsTimeSegment(element.Name);
+                    if (stillThere)
+                    {
+                        Command.DeleteElement(this, element, true);
+                    }
+                }
+            }
+            finally
+            {
+                Manager.history.EndCompoundDo();
+            }
             RefreshViews();
         }
 

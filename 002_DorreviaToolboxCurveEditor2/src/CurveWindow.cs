@@ -332,11 +332,20 @@ namespace Dorrevia.Toolbox.CurveEditor2
         }
 
         /// <summary>
-        /// Tells the editor which element was selected, so the tree and the property grid follow.
+        /// Selects element in this window (with Ctrl added to the selection, otherwise instead of
+        /// it) and redraws.
         /// </summary>
-        protected virtual void OnElementSelected(Element element)
+        public virtual void OnElementSelected(Element elem, Keys modifier)
         {
-            StaticManagement.GetManager(editor).ToBeSelected = element;
+            if ((modifier & Keys.Control) == 0)
+            {
+                Selection.Clear();
+            }
+            if (!(elem is Curve))
+            {
+                Selection.Add(elem);
+            }
+            UpdateCurve();
         }
 
         /// <summary>
@@ -375,17 +384,16 @@ namespace Dorrevia.Toolbox.CurveEditor2
             }
 
             List<Element> hits = Helper.GetHitElements(curve, chart_RotorAngle.C2DataCollection.DataSeries, scrPt, MagnetRadiusX * 2, MagnetRadiusY * 2);
-            if ((ModifierKeys & Keys.Control) == 0)
+            Element hit = hits.FirstOrDefault();
+            if (hit == null)
             {
                 Selection.Clear();
+                UpdateCurve();
+                return;
             }
-            Element hit = hits.FirstOrDefault();
-            if (hit != null)
-            {
-                Selection.Add(hit);
-                OnElementSelected(hit);
-            }
-            UpdateCurve();
+            OnElementSelected(hit, ModifierKeys);
+            // The tree and the property grid follow the element picked in the chart.
+            StaticManagement.GetManager(editor).ToBeSelected = hit;
         }
 
         private void zoomMarqueeToolStripButton_Click(object sender, EventArgs e)

@@ -33,11 +33,8 @@ namespace Dorrevia.Toolbox.DDEI
         Operational = 0x8,
         Error = 0x10,
         /// <summary>
-        /// Names the Toolbox uses for the same states: no contact is Unreachable, and an EtherCAT slave
-        /// is "stopped" in Safe-Operational. NmtCsBasicEthernet is a POWERLINK state no slave reports.
+        /// A POWERLINK state no slave reports.
         /// </summary>
-        NoContact = Unreachable,
-        Stopped = SafeOperational,
         NmtCsBasicEthernet = 0x20
     }
 

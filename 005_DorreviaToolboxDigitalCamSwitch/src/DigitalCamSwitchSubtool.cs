@@ -63,7 +63,7 @@ namespace Dorrevia.Toolbox.DigitalCamSwitch
             cb_unit.SelectedIndex = 0;
 
             // initiailize run and status
-            if(DeviceManager.Instance.DeviceOnlineState(Device) == OnlineState.Online)
+            if(DeviceManager.Instance.DeviceOnlineState(Device) == OnlineState.online)
             {
                 if(DriveControlDs402.GetDriveControl(Device as DriveDevice).DcsActive)
                 {
@@ -300,7 +300,7 @@ namespace Dorrevia.Toolbox.DigitalCamSwitch
                     {
                         // User units need the drive's factor group, so the distance is only
                         // converted while the drive is online.
-                        if (DeviceManager.Instance.DeviceOnlineState(Device) == OnlineState.Online)
+                        if (DeviceManager.Instance.DeviceOnlineState(Device) == OnlineState.online)
                         {
                             FactorGroup fg = DriveControlDs402.GetDriveControl((Device as DriveDevice)).FactorGroup;
                             Double decimalPow = Math.Pow(10, fg.DecimalPlaces);
@@ -640,7 +640,7 @@ namespace Dorrevia.Toolbox.DigitalCamSwitch
         /// </summary>
         private void cb_dcsActive_Click(object sender, EventArgs e)
         {
-            if (DeviceManager.Instance.DeviceOnlineState(Device) == OnlineState.Online)
+            if (DeviceManager.Instance.DeviceOnlineState(Device) == OnlineState.online)
             {
                 DriveControlDs402 drive = DriveControlDs402.GetDriveControl(Device as DriveDevice);
                 drive.DcsActive = cb_dcsActive.Checked;
@@ -727,7 +727,7 @@ namespace Dorrevia.Toolbox.DigitalCamSwitch
 
         private void btn_sendToDevice_Click(object sender, EventArgs e)
         {
-            if (DeviceManager.Instance.DeviceOnlineState(Device) != OnlineState.Online)
+            if (DeviceManager.Instance.DeviceOnlineState(Device) != OnlineState.online)
             {
                 MessageBox.Show("Drive not online.", "Send to drive", MessageBoxButtons.OK, MessageBoxIcon.Error);
                 return;

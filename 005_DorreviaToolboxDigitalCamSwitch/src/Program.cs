@@ -40,7 +40,9 @@ namespace Dorrevia.Toolbox.DigitalCamSwitch
         }
         private int BinarySearchImpl(SwitchInstance[] switches, float firstPos, float secondPos, float onCompensationDist, float offCompensationDist, float hysteresis, int axisModuloMax, int imin, int imax)
         {
-            int binaryLength = imax - imin + 1;
+            // imax is exclusive (the number of switches searched), so a search that ends past the
+            // last switch is caught below.
+            int binaryLength = imax - imin;
             // With onCompensationDist -2 and hysteresis 1 the effective on point sits 1 below
             // OnPosition.
             float onCompensatedHysteresisDist = onCompensationDist + hysteresis;

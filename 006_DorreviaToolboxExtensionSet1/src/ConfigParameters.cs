@@ -354,7 +354,7 @@ namespace Dorrevia.Toolbox.ExtensionSet1
             string LOCAL_PATH = DEVICE_STORAGE_PATH + DEVICE_OPTIONS_FILENAME;
 
             //Check if the device is online.
-            if (DeviceManager.Instance.DeviceOnlineState(m_Device) == OnlineState.Online)
+            if (DeviceManager.Instance.DeviceOnlineState(m_Device) == OnlineState.online)
             {
                 //Fetch the file on the device.
                 if (!FileService.Instance.Get(m_Device, LOCAL_PATH, filepath))
@@ -389,7 +389,7 @@ namespace Dorrevia.Toolbox.ExtensionSet1
             string LOCAL_PATH = DEVICE_STORAGE_PATH + DEVICE_CONFIG_FILENAME;
             
             //Check if the device is online.
-            if (DeviceManager.Instance.DeviceOnlineState(m_Device) == OnlineState.Online)
+            if (DeviceManager.Instance.DeviceOnlineState(m_Device) == OnlineState.online)
             {
                 //Fetch the file on the device.
                 if (!FileService.Instance.Get(m_Device, LOCAL_PATH, filepath))

@@ -93,7 +93,7 @@ namespace Dorrevia.Toolbox.ExtensionSet1
                 {
                     string operationFailedMessage =
                         "The subtool {0} could not be loaded. This often indicates a corrupt Toolbox installation.";
-                    StandardOutput.WriteLine(OutputType.Warning, LoggingLevel.Normal, operationFailedMessage,
+                    StandardOutput.WriteLine(OutputType.Warning, LoggingLevel.MediumLevel, operationFailedMessage,
                                              extensionType.Name);
                     return null;
                 }
@@ -110,7 +110,7 @@ namespace Dorrevia.Toolbox.ExtensionSet1
                 {
                     string operationFailedMessage =
                         "The subtool {0} could not be loaded. This often indicates a corrupt Toolbox installation.";
-                    StandardOutput.WriteLine(OutputType.Warning, LoggingLevel.Normal, operationFailedMessage,
+                    StandardOutput.WriteLine(OutputType.Warning, LoggingLevel.MediumLevel, operationFailedMessage,
                                              extensionType.Name);
                     return null;
                 }

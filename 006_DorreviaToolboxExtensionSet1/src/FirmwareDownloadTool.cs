@@ -371,7 +371,7 @@ namespace Dorrevia.Toolbox.ExtensionSet1
                 cb_fieldbus.Enabled = ApplicationTypes.FieldBusType(m_loadedImage.FirmwareVersion.ApplicationTypeCode) !=
                                       ApplicationTypes.FieldBusType(Device.FirmwareVersion.ApplicationTypeCode); //Can change bus type
                 // Update is offered only while the device is online, even with a valid image.
-                btn_flash.Enabled = DeviceManager.Instance.DeviceOnlineState(Device) == OnlineState.Online;
+                btn_flash.Enabled = DeviceManager.Instance.DeviceOnlineState(Device) == OnlineState.online;
                 lbl_downloadProgress.Text = "Ready";
             }
             else
@@ -420,7 +420,7 @@ namespace Dorrevia.Toolbox.ExtensionSet1
 
         private void DownloadFirmware()
         {
-            if (DeviceManager.Instance.DeviceOnlineState(Device) == OnlineState.Online && IsImageLoaded)
+            if (DeviceManager.Instance.DeviceOnlineState(Device) == OnlineState.online && IsImageLoaded)
             {
                 if (m_downloadStarted || FirmwareDownload.DownloadProcessing)
                 {
@@ -491,7 +491,7 @@ namespace Dorrevia.Toolbox.ExtensionSet1
                         int timeout = 5000;
                         // Polls every 100 ms for up to 5000 ms, which is about 51 checks, before
                         // giving up.
-                        while (DeviceManager.Instance.DeviceOnlineState(Device) != OnlineState.Online && timeout >= 0)
+                        while (DeviceManager.Instance.DeviceOnlineState(Device) != OnlineState.online && timeout >= 0)
                         {
                             Thread.Sleep(100);
                             timeout -= 100;
@@ -659,7 +659,7 @@ namespace Dorrevia.Toolbox.ExtensionSet1
             string message;
             // Requires both a bus state that allows downloads and the device being online.
             if (!BusManager.Instance.StateSupportsFirmwareDownload(out message) ||
-                DeviceManager.Instance.DeviceOnlineState(this.Device) != OnlineState.Online)
+                DeviceManager.Instance.DeviceOnlineState(this.Device) != OnlineState.online)
             {
                 if (displayMessageOnError)
                 {

@@ -87,7 +87,7 @@ namespace Dorrevia.Toolbox.ExtensionSet1
                     // The read is synchronous and runs on the thread that raised the event, before
                     // the result goes to the UI.
                     Device.ReadSync(new ODMultiplexer(0x2009), out calcInertia);
-                    StandardOutput.WriteLine(OutputWindow.OutputType.Information, LoggingLevel.Default, "{0}: Inertia measured: {1} kg*m²", Device.ToString(), calcInertia);
+                    StandardOutput.WriteLine(OutputWindow.OutputType.Information, LoggingLevel.HighLevel, "{0}: Inertia measured: {1} kg*m²", Device.ToString(), calcInertia);
                     // The event may arrive off the UI thread, so the text box is updated through
                     // BeginInvoke, which also leaves this handler unblocked.
                     MethodInvoker del = new MethodInvoker(() => { this.textBox1.Text = calcInertia.ToString(); });
@@ -165,7 +165,7 @@ namespace Dorrevia.Toolbox.ExtensionSet1
         /// <param name="e">Event arguments</param>
         private void btn_startMeasurement_Click(object sender, EventArgs e)
         {
-            StandardOutput.WriteLine(OutputWindow.OutputType.Information, LoggingLevel.Default, "{0}: Starting inertia measurement.", Device.ToString());
+            StandardOutput.WriteLine(OutputWindow.OutputType.Information, LoggingLevel.HighLevel, "{0}: Starting inertia measurement.", Device.ToString());
             (Device as DriveDevice).DoAutoStartup();
         }
 

@@ -99,7 +99,7 @@ namespace Dorrevia.Toolbox.ExtensionSet1
             }
             catch (XmlException ex)
             {
-                StandardOutput.WriteLine(OutputWindow.OutputType.Warning, LoggingLevel.Default,
+                StandardOutput.WriteLine(OutputWindow.OutputType.Warning, LoggingLevel.HighLevel,
                     "The motor database {0} could not be read: {1}", path, ex.Message);
                 return;
             }
@@ -152,7 +152,7 @@ namespace Dorrevia.Toolbox.ExtensionSet1
             }
             catch (Exception ex)
             {
-                StandardOutput.WriteLine(OutputWindow.OutputType.Error, LoggingLevel.Default,
+                StandardOutput.WriteLine(OutputWindow.OutputType.Error, LoggingLevel.HighLevel,
                     "The motor database {0} could not be saved: {1}", UserDatabasePath, ex.Message);
                 return false;
             }
@@ -368,6 +368,7 @@ namespace Dorrevia.Toolbox.ExtensionSet1
             this.treeView1.Dock = System.Windows.Forms.DockStyle.Fill;
             this.treeView1.HideSelection = false;
             this.treeView1.Name = "treeView1";
+            this.treeView1.PathSeparator = "/";
             this.treeView1.ShowNodeToolTips = true;
             this.treeView1.TabIndex = 0;
             this.treeView1.AfterSelect += new System.Windows.Forms.TreeViewEventHandler(this.treeView1_AfterSelect);

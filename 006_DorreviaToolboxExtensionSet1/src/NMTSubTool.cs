@@ -38,7 +38,7 @@ namespace Dorrevia.Toolbox.ExtensionSet1
             
             // Events only report changes, so the state at open time is applied here, after
             // subscribing. Any state other than Online greys the buttons.
-            if (DeviceManager.Instance.DeviceOnlineState(Device) != OnlineState.Online)
+            if (DeviceManager.Instance.DeviceOnlineState(Device) != OnlineState.online)
                 Device_GoneOffline(this, null);
         }
 

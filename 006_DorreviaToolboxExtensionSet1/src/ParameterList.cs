@@ -69,7 +69,7 @@ namespace Dorrevia.Toolbox.ExtensionSet1
                 Device.GoneOffline -= Device_GoneOffline;
             };
 
-            if (DeviceManager.Instance.DeviceOnlineState(Device) != OnlineState.Online)
+            if (DeviceManager.Instance.DeviceOnlineState(Device) != OnlineState.online)
                 Device_GoneOffline(this, null);
         }
 
@@ -124,7 +124,7 @@ namespace Dorrevia.Toolbox.ExtensionSet1
             }
             catch (Exception)
             {
-                StandardOutput.WriteLine(OutputWindow.OutputType.Warning, LoggingLevel.Default,
+                StandardOutput.WriteLine(OutputWindow.OutputType.Warning, LoggingLevel.HighLevel,
                     "{0}: '{1}' is not a valid value for {2}.", Device.ToString(), text, entry.Name);
                 return (uint)DeviceReadWriteCodes.DeviceReadCodes.GENERAL_ERROR;
             }
@@ -132,7 +132,7 @@ namespace Dorrevia.Toolbox.ExtensionSet1
             uint abortCode = Device.WriteSync(entry.Multiplexer, value);
             if (abortCode != 0)
             {
-                StandardOutput.WriteLine(OutputWindow.OutputType.Warning, LoggingLevel.Default,
+                StandardOutput.WriteLine(OutputWindow.OutputType.Warning, LoggingLevel.HighLevel,
                     "{0}: Writing {1} failed (abort code 0x{2:X8}).", Device.ToString(), entry.Name, abortCode);
             }
             return abortCode;

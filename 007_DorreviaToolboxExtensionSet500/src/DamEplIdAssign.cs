@@ -370,56 +370,56 @@ namespace Dorrevia.Toolbox.ExtensionSet500
                     MessageBox.Show("The operation has been successfully completed" + Environment.NewLine + "Please, power cycle the devices to make sure that ID changes are fully applied.", "ID assignment success.", MessageBoxButtons.OK, MessageBoxIcon.Information);
                     break;
                 }
-                case DamDeviceAssignmentErrorCode.Error_WrongState:
+                case DamDeviceAssignmentErrorCode.InvalidNmtState:
                 {
                     MessageBox.Show("Device cannot execute request in actual NMT state", "ID assignment error.", MessageBoxButtons.OK, MessageBoxIcon.Error);
                     break;
                 }
-                case DamDeviceAssignmentErrorCode.Error_Invalid_Command:
+                case DamDeviceAssignmentErrorCode.InvalidCommand:
                 {
                     MessageBox.Show("Invalid command, device cannot execute", "ID assignment error.", MessageBoxButtons.OK, MessageBoxIcon.Error);
                     break;
                 }
-                case DamDeviceAssignmentErrorCode.Error_Invalid_Port:
+                case DamDeviceAssignmentErrorCode.InvalidLine:
                 {
                     MessageBox.Show("Invalid ethernet port", "ID assignment error.", MessageBoxButtons.OK, MessageBoxIcon.Error);
                     break;
                 }
-                case DamDeviceAssignmentErrorCode.Error_Invalid_NDOE_ID:
+                case DamDeviceAssignmentErrorCode.InvalidNodeId:
                 {
                     MessageBox.Show("Device cannot execute request due to invalid node ID value: must be between 1 and 239", "ID assignment error.", MessageBoxButtons.OK, MessageBoxIcon.Error);
                     break;
                 }
-                case DamDeviceAssignmentErrorCode.Error_Device_not_assign_id:
+                case DamDeviceAssignmentErrorCode.IdAssignmentFailed:
                 {
                     MessageBox.Show("A device rejected ID assignment", "ID assignment error.", MessageBoxButtons.OK, MessageBoxIcon.Error);
                     break;
                 }
-                case DamDeviceAssignmentErrorCode.Error_Duplicate_Mac:
+                case DamDeviceAssignmentErrorCode.InvalidMacAddress:
                 {
                     MessageBox.Show("Found duplicate MAC address on two DAM devices", "ID assignment error.", MessageBoxButtons.OK, MessageBoxIcon.Error);
                     break;
                 }
-                case DamDeviceAssignmentErrorCode.Error_Invalid_SW:
+                case DamDeviceAssignmentErrorCode.InvalidSwVersion:
                 {
                     MessageBox.Show("Found a DAM devices with invalid SW version", "ID assignment error.", MessageBoxButtons.OK, MessageBoxIcon.Error);
                     break;
                 }
-                case DamDeviceAssignmentErrorCode.Error_Invalid_DeviceIndex:
+                case DamDeviceAssignmentErrorCode.InvalidNodeIndex:
                 {
                     MessageBox.Show("Invalid device position index: must be between 1 and 238", "ID assignment error.", MessageBoxButtons.OK, MessageBoxIcon.Error);
                     break;
                 }
-                case DamDeviceAssignmentErrorCode.Error_Out_Range:
+                case DamDeviceAssignmentErrorCode.IncompleteAssignment:
                 {
                     MessageBox.Show("Could not assign all devices on the fieldbus (reached ID 239)", "ID assignment error.", MessageBoxButtons.OK, MessageBoxIcon.Error); break;
                 }
-                case DamDeviceAssignmentErrorCode.Error_Not_Found:
+                case DamDeviceAssignmentErrorCode.NoDeviceFound:
                 {
                     MessageBox.Show("Could not find any device", "ID assignment error.", MessageBoxButtons.OK, MessageBoxIcon.Error);
                     break;
                 }
-                case DamDeviceAssignmentErrorCode.Error_Internal:
+                case DamDeviceAssignmentErrorCode.InternalFailure:
                 {
                     MessageBox.Show("Device reported an internal error during assignment process", "ID assignment error.", MessageBoxButtons.OK, MessageBoxIcon.Error);
                     break;

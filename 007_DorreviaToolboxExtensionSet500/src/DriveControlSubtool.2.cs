@@ -132,7 +132,7 @@ namespace Dorrevia.Toolbox.ExtensionSet500
             }
             // The scaled value is checked for infinity and NaN because casting either to decimal
             // would throw.
-            if (double.IsInfinity((double)maxMotorSpeedObj.ScaledValueObj) || double.IsNaN((double)maxMotorSpeedObj.ScaledValueObj))
+            if (double.IsInfinity(Convert.ToDouble(maxMotorSpeedObj.ScaledValueObj)) || double.IsNaN(Convert.ToDouble(maxMotorSpeedObj.ScaledValueObj)))
             {
                 nu_maxVelocitySpeed.Value = decimal.Zero;
             }
@@ -140,7 +140,7 @@ namespace Dorrevia.Toolbox.ExtensionSet500
             {
                 try
                 {
-                    nu_maxVelocitySpeed.Value = (decimal)(double)maxMotorSpeedObj.ScaledValueObj;
+                    nu_maxVelocitySpeed.Value = (decimal)Convert.ToDouble(maxMotorSpeedObj.ScaledValueObj);
                 }
                 catch
                 {

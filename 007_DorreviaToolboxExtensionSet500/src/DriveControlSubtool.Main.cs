@@ -39,6 +39,8 @@ namespace Dorrevia.Toolbox.ExtensionSet500
 
         private static ODMultiplexer ufWordMux = new ODMultiplexer(0x2160);
 
+        private bool m_listenersRegistered;
+
         public DriveControlSubtool()
         {
             InitializeComponent();
@@ -92,7 +94,6 @@ namespace Dorrevia.Toolbox.ExtensionSet500
             Text = "Drive Control [ID = " + Device.ID.ToString() + "]";
             m_driveControl = DriveControlDs402.GetDriveControl(Device as DriveDevice);
 
-            RegisterEventHandlers();
             homingModeControl.SetDevice(Device as DriveDevice);
 
             m_driveControl.StateChanged += m_driveControl_StateChanged;
@@ -113,6 +114,20 @@ namespace Dorrevia.Toolbox.ExtensionSet500
         #endregion
 
         #region Event handling
+
+        /// <summary>
+        /// The value events are marshalled to the UI thread, so the listeners are added once the
+        /// window handle exists.
+        /// </summary>
+        protected override void OnHandleCreated(EventArgs e)
+        {
+            base.OnHandleCreated(e);
+            if (Device != null && !m_listenersRegistered)
+            {
+                m_listenersRegistered = true;
+                RegisterEventHandlers();
+            }
+        }
 
         private void RegisterEventHandlers()
         {
@@ -181,7 +196,7 @@ namespace Dorrevia.Toolbox.ExtensionSet500
 
         private void m_driveControl_StateChanged(object sender, StateChangedEventArgs e)
         {
-            if (IsDisposed)
+            if (IsDisposed || !IsHandleCreated)
             {
                 return;
             }
@@ -191,7 +206,7 @@ namespace Dorrevia.Toolbox.ExtensionSet500
 
         private void m_driveControl_CurrentModeChanged(object sender, EventArgs e)
         {
-            if (IsDisposed)
+            if (IsDisposed || !IsHandleCreated)
             {
                 return;
             }
@@ -205,7 +220,7 @@ namespace Dorrevia.Toolbox.ExtensionSet500
 
         private void CamControl_CamStatusUpdated(object sender, EventArgs e)
         {
-            if (IsDisposed)
+            if (IsDisposed || !IsHandleCreated)
             {
                 return;
             }

@@ -516,63 +516,63 @@ namespace Dorrevia.Toolbox.ExtensionSet500
             switch (errorCode)
             {
                 //success
-                case PsmDeviceAssignmentErrorCode.Success:
+                case PsmDeviceAssignmentErrorCode.NoError:
                     MessageBox.Show("The operation has been successfully completed" + Environment.NewLine + "Please, power cycle the devices to make sure that ID changes are fully applied.", "ID assignment success.",
                                     MessageBoxButtons.OK, MessageBoxIcon.Information);
                     break;
 
                 //Errors
-                case PsmDeviceAssignmentErrorCode.CommandReturnedWhenDeviceAssignmentNotActive:
+                case PsmDeviceAssignmentErrorCode.InvalidNmtState:
                     MessageBox.Show("Device cannot execute request in actual NMT state", "ID assignment error.", 
                                     MessageBoxButtons.OK, MessageBoxIcon.Error);
                     break;
 
-                case PsmDeviceAssignmentErrorCode.ReceivedCommandContainsWrongContextInformation:
+                case PsmDeviceAssignmentErrorCode.InvalidCommand:
                     MessageBox.Show("Invalid command, device cannot execute", "ID assignment error.",
                                     MessageBoxButtons.OK, MessageBoxIcon.Error);
                     break;
 
-                case PsmDeviceAssignmentErrorCode.ReceivedCommandContainsWrongEthPort:
+                case PsmDeviceAssignmentErrorCode.InvalidLine:
                     MessageBox.Show("Invalid ethernet port", "ID assignment error.",
                                     MessageBoxButtons.OK, MessageBoxIcon.Error);
                     break;
 
-                case PsmDeviceAssignmentErrorCode.ReceivedCommandContainsWrongNodeIdParameter:
+                case PsmDeviceAssignmentErrorCode.InvalidNodeId:
                     MessageBox.Show("Device cannot execute request due to invalid node ID value: must be between 1 and 239", "ID assignment error.",
                                     MessageBoxButtons.OK, MessageBoxIcon.Error);
                     break;
 
-                case PsmDeviceAssignmentErrorCode.ReceivedCommandCantBeExecutedOnSelectedDevice:
+                case PsmDeviceAssignmentErrorCode.IdAssignmentFailed:
                     MessageBox.Show("A device rejected ID assignment", "ID assignment error.",
                                     MessageBoxButtons.OK, MessageBoxIcon.Error);
                     break;
 
-                case PsmDeviceAssignmentErrorCode.TwoOrMoreDamsWithSameMacAddress:
+                case PsmDeviceAssignmentErrorCode.InvalidMacAddress:
                     MessageBox.Show("Found duplicate MAC address on two DAM devices", "ID assignment error.",
                                     MessageBoxButtons.OK, MessageBoxIcon.Error);
                     break;
 
-                case PsmDeviceAssignmentErrorCode.DamWithInvalidSwVersion:
+                case PsmDeviceAssignmentErrorCode.InvalidSwVersion:
                     MessageBox.Show("Found a DAM devices with invalid SW version", "ID assignment error.",
                                     MessageBoxButtons.OK, MessageBoxIcon.Error);
                     break;
 
-                case PsmDeviceAssignmentErrorCode.ReceivedCommandContainsWrongPositionIndex:
+                case PsmDeviceAssignmentErrorCode.InvalidNodeIndex:
                     MessageBox.Show("Invalid device position index: must be between 1 and 238", "ID assignment error.",
                                     MessageBoxButtons.OK, MessageBoxIcon.Error);
                     break;
 
-                case PsmDeviceAssignmentErrorCode.NoFreeNodeIdAvailable:
+                case PsmDeviceAssignmentErrorCode.IncompleteAssignment:
                     MessageBox.Show("Could not assign all devices on the fieldbus (reached ID 239)", "ID assignment error.",
                                     MessageBoxButtons.OK, MessageBoxIcon.Error);
                     break;
 
-                case PsmDeviceAssignmentErrorCode.NoDevicesFound:
+                case PsmDeviceAssignmentErrorCode.NoDeviceFound:
                     MessageBox.Show("Could not find any device", "ID assignment error.",
                                     MessageBoxButtons.OK, MessageBoxIcon.Error);
                     break;
 
-                case PsmDeviceAssignmentErrorCode.DeviceReportedAssignmentInternalError:
+                case PsmDeviceAssignmentErrorCode.InternalFailure:
                     MessageBox.Show("Device reported an internal error during assignment process", "ID assignment error.",
                                     MessageBoxButtons.OK, MessageBoxIcon.Error);
                     break;

@@ -9,11 +9,5 @@ namespace Dorrevia.Toolbox
         MediumLevel = 1,
         LowLevel = 2,
         Verbose = 3,
-
-        // Other spellings used by the plug-ins.
-        Off = HighLevel,
-        Default = HighLevel,
-        Normal = MediumLevel,
-        Trace = Verbose,
     }
 }

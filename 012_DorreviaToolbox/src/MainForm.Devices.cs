@@ -359,7 +359,7 @@ namespace Dorrevia.Toolbox
         /// <summary>
         /// Opens the information dialog that fits the device's fieldbus and kind.
         /// </summary>
-        private void ShowDeviceInfo(Device device)
+        internal void ShowDeviceInfo(Device device)
         {
             if (device == null)
                 { return; }

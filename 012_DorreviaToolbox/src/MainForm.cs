@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Drawing;
 using System.IO;
 using System.Linq;
 using System.Windows.Forms;
@@ -111,8 +112,15 @@ namespace Dorrevia.Toolbox
             if (form is OutputWindow.OutputWindow)
                 { StandardOutput.Window = (OutputWindow.OutputWindow)form; }
 
+            // The curve download goes to the drives the toolbox holds.
+            if (form is ISDCurveDownloadBroadcast)
+                { ((ISDCurveDownloadBroadcast)form).SetDevices(DeviceManager.Instance.Devices); }
+
             if (form.DockPanel == null && extensionType.IsExternalTool)
                 { form.Tag = this; form.Show(); }
+            else if (form.DockPanel == null && (form.ShowHint == DockState.Float || form.DockAreas == DockAreas.Float))
+                // A floating tool window opens at the size its form was laid out for.
+                { form.Show(dockPanel, new Rectangle(dockPanel.PointToScreen(new Point(40, 40)), form.Size)); }
             else if (form.DockPanel == null)
                 { form.Show(dockPanel); }
             else

@@ -12,7 +12,7 @@ namespace Dorrevia.Toolbox.ComAutomation {
     using System.Windows.Forms;
     using Dorrevia.Toolbox.BusinessLogic;
     using Dorrevia.Toolbox.BusinessLogic.DeviceImplementation;
-    using Dorrevia.Toolbox.BusinessLogic.DeviceReadWriteCodes;
+    using static Dorrevia.Toolbox.BusinessLogic.DeviceReadWriteCodes;
     using Dorrevia.Toolbox.BusinessLogic.DriveControl;
     using Dorrevia.Toolbox.BusinessLogic.EC;
     using Dorrevia.Toolbox.BusinessLogic.EPL;
@@ -23,6 +23,7 @@ namespace Dorrevia.Toolbox.ComAutomation {
     using Dorrevia.Toolbox.WatchlistWindow;
     using Dorrevia.Toolbox.BusinessLogic.FirmwareDownload;
 	using Dorrevia.Toolbox.BusinessLogic.TraceControl;
+    using Dorrevia.Toolbox.ExtensionSet500;
 
     // This class contains all methods that are to be
     // exposed to .NET COM clients.
@@ -316,7 +317,7 @@ namespace Dorrevia.Toolbox.ComAutomation {
 
         public void Output_WriteLine(string message)
         {
-            StandardOutput.WriteLine(LoggingLevel.Messages, message);
+            StandardOutput.WriteLine(LoggingLevel.HighLevel, message);
         }
 
 
@@ -465,24 +466,24 @@ namespace Dorrevia.Toolbox.ComAutomation {
             string configDirName = ApplicationTypes.ProductFamily(applicationTypeCode) == 15 ? "firmware_generic" : "firmware_" + firmwareVer.DeviceType.ToString().ToLower();
             
             enumBusType bus = ApplicationTypes.FieldBusType(applicationTypeCode);
-            bool isLocalBus = bus == enumBusType.POWERLINK || bus == enumBusType.ETHERCAT;
+            bool isLocalBus = bus == enumBusType.EplBus || bus == enumBusType.EtherCATBus;
             // On POWERLINK and EtherCAT, ids above MAX_ID_LOCALBUS (239) are rejected before any
             // file is loaded.
             if (isLocalBus && id > MAX_ID_LOCALBUS) {
                 return false;    // Program supports ids up to 239 on local bus topologies.
             }
 
-            Device dev = Device.CreateDevice(enumBaudrate.BAUDRATE_500, firmwareVer, id, configDirName, Path.Combine(MainForm.ApplicationFolder, "Config"), false);
+            Device dev = Device.CreateDevice(enumBaudrate.Baud500K, firmwareVer, id, configDirName, Path.Combine(MainForm.ApplicationFolder, "Config"), false);
 
             if (dev == null) {
                 // We could not locate the device type in the firmware folder set.
-                StandardOutput.WriteLine(OutputType.ERROR, LoggingLevel.Messages, "A device of type {0} with the firmware version {1} could not be loaded", firmwareVer.DeviceType, majorFirmwareVersion);
+                StandardOutput.WriteLine(OutputType.Error, LoggingLevel.HighLevel, "A device of type {0} with the firmware version {1} could not be loaded", firmwareVer.DeviceType, majorFirmwareVersion);
                 return false;
             }
 
             // A type NONE result counts as failure except for application type 3856.
             // AddOnlineDevices relies on that type to probe devices it does not know yet.
-            if (dev.DeviceType == enumDeviceType.NONE && applicationTypeCode != 3856) {
+            if (dev.DeviceType == enumDeviceType.Unknown && applicationTypeCode != 3856) {
                 return false;
             }
 
@@ -561,7 +562,7 @@ namespace Dorrevia.Toolbox.ComAutomation {
         }
 
 		public bool IsOnline(byte deviceId) {
-            return DeviceFound(deviceId) && DeviceManager.Instance.DeviceOnlineState(GetDevice(deviceId)) == OnlineState.ONLINE;
+            return DeviceFound(deviceId) && DeviceManager.Instance.DeviceOnlineState(GetDevice(deviceId)) == OnlineState.online;
 		}
 
 		public bool DeviceFound(byte deviceId) {
@@ -626,7 +627,7 @@ namespace Dorrevia.Toolbox.ComAutomation {
                 return false;
             }
             //Check if online.
-            if (DeviceManager.Instance.DeviceOnlineState(device) == OnlineState.ONLINE) {
+            if (DeviceManager.Instance.DeviceOnlineState(device) == OnlineState.online) {
                 state = "online";
             } else {
                 state = "offline";
@@ -656,7 +657,7 @@ namespace Dorrevia.Toolbox.ComAutomation {
 				var deviceType = ApplicationTypes.GetDeviceType(appType);
 
 				switch (deviceType) {
-					case enumDeviceType.DRIVE:
+					case enumDeviceType.Drive:
 
 						// Families 0 and 3 differ only in curve mode versus inertia measurement
 						// plus cam mode.
@@ -690,7 +691,7 @@ namespace Dorrevia.Toolbox.ComAutomation {
 
 						break;
 
-					case enumDeviceType.CSA:
+					case enumDeviceType.Sab:
 
 						#region CSA
 
@@ -700,7 +701,7 @@ namespace Dorrevia.Toolbox.ComAutomation {
 
 						break;
 
-                    case enumDeviceType.PSM:
+                    case enumDeviceType.Psm:
 
                         #region PSM
 
@@ -710,7 +711,7 @@ namespace Dorrevia.Toolbox.ComAutomation {
 
                         break;
 
-					case enumDeviceType.DAM:
+					case enumDeviceType.Dam:
 
 						#region DAM
 
@@ -720,7 +721,7 @@ namespace Dorrevia.Toolbox.ComAutomation {
 
 						break;
 
-					case enumDeviceType.ACM:
+					case enumDeviceType.Acm:
 
 						#region ACM
 
@@ -812,7 +813,7 @@ namespace Dorrevia.Toolbox.ComAutomation {
 		/// </summary>
 		public bool Drive_EnablePdos(byte deviceId) {
 			var dev = GetDevice(deviceId);
-			if(dev == null || dev.DeviceType != enumDeviceType.DRIVE) {
+			if(dev == null || dev.DeviceType != enumDeviceType.Drive) {
 				return false;
 			}
 
@@ -821,9 +822,9 @@ namespace Dorrevia.Toolbox.ComAutomation {
 			}
 
 			switch(BusManager.Instance.CurrentBusType) {
-				case enumBusType.POWERLINK:
+				case enumBusType.EplBus:
 					return true;
-				case enumBusType.ETHERCAT:
+				case enumBusType.EtherCATBus:
 					return EC_SetDefaultPdos(dev);
 				default:
 					return false;
@@ -849,7 +850,7 @@ namespace Dorrevia.Toolbox.ComAutomation {
 		/// </summary>
 		public bool Drive_AutoStartup(byte deviceId) {
             var dev = GetDevice( deviceId );
-            if( dev == null || dev.DeviceType != enumDeviceType.DRIVE ) {
+            if( dev == null || dev.DeviceType != enumDeviceType.Drive ) {
 				return false;
 			}
 		    NmtStart(deviceId);
@@ -859,7 +860,7 @@ namespace Dorrevia.Toolbox.ComAutomation {
 
 		public bool Drive_SwitchOnDisabled(byte deviceId) {
 			var dev = GetDevice(deviceId);
-			if (dev == null || dev.DeviceType != enumDeviceType.DRIVE) {
+			if (dev == null || dev.DeviceType != enumDeviceType.Drive) {
 				return false;
 			}
 			var dc = DriveControlDs402.GetDriveControl(dev as DriveDevice);
@@ -869,7 +870,7 @@ namespace Dorrevia.Toolbox.ComAutomation {
 		public bool Drive_EnterCurveMode(byte deviceId)
 		{
 			var dev = GetDevice(deviceId);
-			if (dev == null || dev.DeviceType != enumDeviceType.DRIVE) {
+			if (dev == null || dev.DeviceType != enumDeviceType.Drive) {
 				return false;
 			}
 			var dc = DriveControlDs402.GetDriveControl(dev as DriveDevice);
@@ -878,7 +879,7 @@ namespace Dorrevia.Toolbox.ComAutomation {
 		}
 
 		/// <summary>
-		/// COM-side codes: 0 unknown or no drive, 1 mm, 2 cp, 3 degrees. The Set method must use
+		/// COM-side codes: 0 unknown or no drive, 1 rad, 2 rev, 3 deg. The Set method must use
 		/// the same numbers.
 		/// </summary>
 		public byte Drive_GetPositionUnit(byte deviceId) {
@@ -889,9 +890,9 @@ namespace Dorrevia.Toolbox.ComAutomation {
 
 			switch (driveControl.FactorGroup.CurrentPositionUnit)
 			{
-				case PositionUnits.Mms: return 1; // mms
-				case PositionUnits.Cp: return 2; // cp
-				case PositionUnits.Degrees: return 3; // degrees
+				case PositionUnits.Radian: return 1; // rad
+				case PositionUnits.Revolutions: return 2; // rev
+				case PositionUnits.Degree: return 3; // deg
 				default: return 0; // unknown
 			}
 		}
@@ -903,10 +904,10 @@ namespace Dorrevia.Toolbox.ComAutomation {
 			}
 
 			switch (driveControl.FactorGroup.CurrentVelocityUnit) {
-				case VelocityUnits.Cpps: return 1; // cpps
-				case VelocityUnits.Mmps: return 2; // mmps
+				case VelocityUnits.Rps: return 1; // rps
+				case VelocityUnits.RadiansPerSecond: return 2; // rad/s
 				case VelocityUnits.Rpm: return 3; // rpm
-				case VelocityUnits.Dps: return 4; // dps
+				case VelocityUnits.DegreesPerSecond: return 4; // deg/s
 				default: return 0; // unknown
 			}
 		}
@@ -918,10 +919,10 @@ namespace Dorrevia.Toolbox.ComAutomation {
 			}
 
 			switch (driveControl.FactorGroup.CurrentAccelerationUnit) {
-				case AccelerationUnits.Cpps2: return 1; // cpps2
-				case AccelerationUnits.Mmps2: return 2; // mmps2
-				case AccelerationUnits.ms: return 3; // ms
-				case AccelerationUnits.dps2: return 4; // dps2
+				case AccelerationUnits.RpsPerSecond: return 1; // rps/s
+				case AccelerationUnits.RadiansPerSecondSquared: return 2; // rad/s²
+				case AccelerationUnits.RpmPerSecond: return 3; // rpm/s
+				case AccelerationUnits.DegreesPerSecondSquared: return 4; // deg/s²
 				default: return 0; // unknown
 			}
 		}
@@ -931,9 +932,9 @@ namespace Dorrevia.Toolbox.ComAutomation {
 		/// </summary>
 		public bool Drive_SetPositionUnit(byte deviceId, byte positionUnit) {
 			switch (positionUnit) {
-				case 1: FactorGroup.GlobalSettings.Instance.CurrentPositionUnit = PositionUnits.Mms; break;
-				case 2: FactorGroup.GlobalSettings.Instance.CurrentPositionUnit = PositionUnits.Cp; break;
-				case 3: FactorGroup.GlobalSettings.Instance.CurrentPositionUnit = PositionUnits.Degrees; break;
+				case 1: FactorGroup.GlobalSettings.Instance.CurrentPositionUnit = PositionUnits.Radian; break;
+				case 2: FactorGroup.GlobalSettings.Instance.CurrentPositionUnit = PositionUnits.Revolutions; break;
+				case 3: FactorGroup.GlobalSettings.Instance.CurrentPositionUnit = PositionUnits.Degree; break;
 				default: return false;
 			}
 			return true;
@@ -941,10 +942,10 @@ namespace Dorrevia.Toolbox.ComAutomation {
 
 		public bool Drive_SetVelocityUnit(byte deviceId, byte velocityUnit) {
 			switch (velocityUnit) {
-			case 1: FactorGroup.GlobalSettings.Instance.CurrentVelocityUnit = VelocityUnits.Cpps; break;
-			case 2: FactorGroup.GlobalSettings.Instance.CurrentVelocityUnit = VelocityUnits.Mmps; break;
+			case 1: FactorGroup.GlobalSettings.Instance.CurrentVelocityUnit = VelocityUnits.Rps; break;
+			case 2: FactorGroup.GlobalSettings.Instance.CurrentVelocityUnit = VelocityUnits.RadiansPerSecond; break;
 			case 3: FactorGroup.GlobalSettings.Instance.CurrentVelocityUnit = VelocityUnits.Rpm; break;
-			case 4: FactorGroup.GlobalSettings.Instance.CurrentVelocityUnit = VelocityUnits.Dps; break;
+			case 4: FactorGroup.GlobalSettings.Instance.CurrentVelocityUnit = VelocityUnits.DegreesPerSecond; break;
 			default: return false;
 			}
 			return true;
@@ -952,10 +953,10 @@ namespace Dorrevia.Toolbox.ComAutomation {
 
 		public bool Drive_SetAccelerationUnit(byte deviceId, byte accelerationUnit) {
 			switch (accelerationUnit) {
-			case 1: FactorGroup.GlobalSettings.Instance.CurrentAccelerationUnit = AccelerationUnits.Cpps2; break;
-			case 2: FactorGroup.GlobalSettings.Instance.CurrentAccelerationUnit = AccelerationUnits.Mmps2; break;
-			case 3: FactorGroup.GlobalSettings.Instance.CurrentAccelerationUnit = AccelerationUnits.ms; break;
-			case 4: FactorGroup.GlobalSettings.Instance.CurrentAccelerationUnit = AccelerationUnits.dps2; break;
+			case 1: FactorGroup.GlobalSettings.Instance.CurrentAccelerationUnit = AccelerationUnits.RpsPerSecond; break;
+			case 2: FactorGroup.GlobalSettings.Instance.CurrentAccelerationUnit = AccelerationUnits.RadiansPerSecondSquared; break;
+			case 3: FactorGroup.GlobalSettings.Instance.CurrentAccelerationUnit = AccelerationUnits.RpmPerSecond; break;
+			case 4: FactorGroup.GlobalSettings.Instance.CurrentAccelerationUnit = AccelerationUnits.DegreesPerSecondSquared; break;
 			default: return false;
 			}
 			return true;
@@ -979,7 +980,7 @@ namespace Dorrevia.Toolbox.ComAutomation {
 			if(driveControl == null) {
 				return null;
 			}
-			double position = driveControl.FactorGroup.ConvertPosition(PositionUnits.Cp, driveControl.FactorGroup.CurrentPositionUnit, positionValue);
+			double position = driveControl.FactorGroup.ConvertPosition(PositionUnits.Revolutions, driveControl.FactorGroup.CurrentPositionUnit, positionValue);
 			return driveControl.FactorGroup.ScalePosition(position);
 		}
 
@@ -1016,7 +1017,7 @@ namespace Dorrevia.Toolbox.ComAutomation {
 
 			//NOTE: 'DecimalFactor == Math.Pow(10.0, DecimalPlaces)' on cpps and degrees for now.
 			double tmp = 1.0 / ((uint)Math.Pow(10.0, driveControl.FactorGroup.DecimalPlaces));
-			tmp = driveControl.FactorGroup.ConvertPosition(PositionUnits.Mms, driveControl.FactorGroup.CurrentPositionUnit, tmp); // if 0, described relation isn't the case
+			tmp = driveControl.FactorGroup.ConvertPosition(PositionUnits.Degree, driveControl.FactorGroup.CurrentPositionUnit, tmp); // if 0, described relation isn't the case
 			if (tmp == 0) {
 				return null;
 			}
@@ -1037,7 +1038,7 @@ namespace Dorrevia.Toolbox.ComAutomation {
 			// DecimalFactor was checked for 0 above, so this division is defined. The result is
 			// converted from mm to cp, not to the current unit.
 			double tmp = 1.0 / ((uint)driveControl.FactorGroup.DecimalFactor);
-			tmp = driveControl.FactorGroup.ConvertPosition(PositionUnits.Mms, PositionUnits.Cp, tmp);
+			tmp = driveControl.FactorGroup.ConvertPosition(PositionUnits.Degree, PositionUnits.Revolutions, tmp);
 			return positionRaw * tmp;
 		}
 
@@ -1049,7 +1050,7 @@ namespace Dorrevia.Toolbox.ComAutomation {
 
 			//NOTE: 'DecimalFactor == Math.Pow(10.0, DecimalPlaces)' on cpps and rpm for now.
 			double tmp = 1.0 / ((uint)Math.Pow(10.0, driveControl.FactorGroup.DecimalPlaces));
-			tmp = driveControl.FactorGroup.ConvertVelocity(VelocityUnits.Cpps, driveControl.FactorGroup.CurrentVelocityUnit, tmp); // if 0, described relation isn't the case
+			tmp = driveControl.FactorGroup.ConvertVelocity(VelocityUnits.DegreesPerSecond, driveControl.FactorGroup.CurrentVelocityUnit, tmp); // if 0, described relation isn't the case
 			if (tmp == 0) {
 				return null;
 			}
@@ -1064,7 +1065,7 @@ namespace Dorrevia.Toolbox.ComAutomation {
 
 			//NOTE: 'DecimalFactor == Math.Pow(10.0, DecimalPlaces)' on cpps and dps then
 			double tmp = 1.0 / ((uint)Math.Pow(10.0, driveControl.FactorGroup.DecimalPlaces));
-			tmp = driveControl.FactorGroup.ConvertAcceleration(AccelerationUnits.Cpps2, driveControl.FactorGroup.CurrentAccelerationUnit, tmp);
+			tmp = driveControl.FactorGroup.ConvertAcceleration(AccelerationUnits.DegreesPerSecondSquared, driveControl.FactorGroup.CurrentAccelerationUnit, tmp);
 			if (tmp == 0) {
 				return null;
 			}
@@ -1098,7 +1099,7 @@ namespace Dorrevia.Toolbox.ComAutomation {
 				}
 			}
 
-			if (BusManager.Instance.CurrentBusType == enumBusType.POWERLINK || BusManager.Instance.CurrentBusType == enumBusType.ETHERCAT) {
+			if (BusManager.Instance.CurrentBusType == enumBusType.EplBus || BusManager.Instance.CurrentBusType == enumBusType.EtherCATBus) {
 				var networkInterfaces = NetworkInterface.GetAllNetworkInterfaces();
 				foreach (var netInterface in networkInterfaces) {
 					if (netInterface.Name.Trim().Equals(netName.Trim()) || netInterface.Description.Trim().Equals(netName.Trim())) {
@@ -1122,7 +1123,7 @@ namespace Dorrevia.Toolbox.ComAutomation {
 		}
 
 		public bool IsConnected() {
-			return BusManager.Instance.OnlineState == OnlineState.ONLINE;
+			return BusManager.Instance.OnlineState == OnlineState.online;
 		}
 
 		/// <summary>
@@ -1132,11 +1133,11 @@ namespace Dorrevia.Toolbox.ComAutomation {
 		public bool SetBusType(byte type) {
 			switch(type) {
 				case 1:
-					BusManager.Instance.CurrentBusType = enumBusType.POWERLINK;
-					return BusManager.Instance.CurrentBusType == enumBusType.POWERLINK;
+					BusManager.Instance.CurrentBusType = enumBusType.EplBus;
+					return BusManager.Instance.CurrentBusType == enumBusType.EplBus;
 				case 2:
-					BusManager.Instance.CurrentBusType = enumBusType.ETHERCAT;
-					return BusManager.Instance.CurrentBusType == enumBusType.ETHERCAT;
+					BusManager.Instance.CurrentBusType = enumBusType.EtherCATBus;
+					return BusManager.Instance.CurrentBusType == enumBusType.EtherCATBus;
 				default:
 					return false;
 			}
@@ -1148,9 +1149,9 @@ namespace Dorrevia.Toolbox.ComAutomation {
 		public byte GetBusType() {
 			switch (BusManager.Instance.CurrentBusType)
 			{
-				case enumBusType.POWERLINK:
+				case enumBusType.EplBus:
 					return (byte)1;
-				case enumBusType.ETHERCAT:
+				case enumBusType.EtherCATBus:
 					return (byte)2;
 				default:
 					return (byte)255;
@@ -1234,13 +1235,13 @@ namespace Dorrevia.Toolbox.ComAutomation {
 		/// </summary>
 		public bool CyclicCommunication {
 			get {
-				if (BusManager.Instance.OnlineState != OnlineState.ONLINE) {
+				if (BusManager.Instance.OnlineState != OnlineState.online) {
 					return false;
 				}
 				switch (BusManager.Instance.CurrentBusType) {
-					case enumBusType.POWERLINK:
+					case enumBusType.EplBus:
 						return BusManager.Instance.BusConfig.PowerlinkConfig.CyclicCommunication;
-					case enumBusType.ETHERCAT:
+					case enumBusType.EtherCATBus:
 						return BusManager.Instance.BusConfig.EtherCatConfig.CyclicCommunication;
 					default:
 						return false;
@@ -1258,14 +1259,13 @@ namespace Dorrevia.Toolbox.ComAutomation {
 				return false;
 			}
 			switch(dev.DeviceType) {
-				case enumDeviceType.DRIVE:
+				case enumDeviceType.Drive:
 					return Drive_EnablePdos(deviceId);
 
-				case enumDeviceType.SAB:
-				case enumDeviceType.ACM:
-				case enumDeviceType.PSM:
-				case enumDeviceType.DAM:
-				case enumDeviceType.CSA:
+				case enumDeviceType.Sab:
+				case enumDeviceType.Acm:
+				case enumDeviceType.Psm:
+				case enumDeviceType.Dam:
 					return true;
 
 				default:
@@ -1328,7 +1328,7 @@ namespace Dorrevia.Toolbox.ComAutomation {
         /// </summary>
         public bool FirmwareUpdate(byte deviceId, string firmwareFile) {
             var dev = GetDevice(deviceId);
-            if (dev == null || dev.DeviceType == enumDeviceType.NONE) {
+            if (dev == null || dev.DeviceType == enumDeviceType.Unknown) {
                 return false;
             }
 
@@ -1338,7 +1338,7 @@ namespace Dorrevia.Toolbox.ComAutomation {
             }
 
 			var fwDownload = FirmwareDownload.DownloadFirmware(fwImg, new[] {dev});
-			return fwDownload.ResultCode == FirmwareDownloadResult.FirmwareDownloadResultCode.RESULT_OK;
+			return fwDownload.ResultCode == FirmwareDownloadResult.FirmwareDownloadResultCode.Success;
 		}
 
         /// <summary>
@@ -1348,7 +1348,7 @@ namespace Dorrevia.Toolbox.ComAutomation {
         public bool FirmwareUpdateAsync(byte deviceId, string firmwareFile) {
             // Locate the device
             var dev = GetDevice(deviceId);
-            if(dev == null || dev.DeviceType == enumDeviceType.NONE) {
+            if(dev == null || dev.DeviceType == enumDeviceType.Unknown) {
                 return false;
             }
 
@@ -1508,7 +1508,7 @@ namespace Dorrevia.Toolbox.ComAutomation {
 			if(device == null) {
 				return null;
 			}
-			if(device.DeviceType != enumDeviceType.DRIVE) {
+			if(device.DeviceType != enumDeviceType.Drive) {
 				return null;
 			}
 			return DriveControlDs402.GetDriveControl(device as DriveDevice);
@@ -1521,13 +1521,13 @@ namespace Dorrevia.Toolbox.ComAutomation {
 		/// </summary>
 		private int AddOnlineDevices(IEnumerable<Byte> ids, bool downloadObjectDictionary) {
 
-			if (BusManager.Instance.OnlineState != OnlineState.ONLINE) {
+			if (BusManager.Instance.OnlineState != OnlineState.online) {
 				return -1;
 			}
 			List<Device> failed;
 			List<Device> devices;
 			var input = new DeviceConnectionState();
-            if (BusManager.Instance.CurrentBusType == enumBusType.POWERLINK && BusManager.Instance.BusConfig.PowerlinkConfig.CyclicCommunication) {
+            if (BusManager.Instance.CurrentBusType == enumBusType.EplBus && BusManager.Instance.BusConfig.PowerlinkConfig.CyclicCommunication) {
 				devices = new List<Device>();
                 foreach (Byte id in ids) {
                     if (!DeviceFound(id)) {
@@ -1889,11 +1889,11 @@ namespace Dorrevia.Toolbox.ComAutomation {
                     if (handler.TxTransactionId == expectedTxTransactionId && handler.RxTransactionId == handler.RxTransactionId) {
                         res.acknowledged = true;
                     } else {
-                        StandardOutput.WriteLine(OutputType.WARNING, LoggingLevel.Messages, "Not expected PDO rx and tx IDs. Omitting handling this event. (Expected: Rx[{0}] - Tx[{1}]), (Actual Rx[{2}] - Tx[{3}])", expectedRxTransactionId, expectedTxTransactionId, e.RxTransactionId, e.TxTransactionId);
+                        StandardOutput.WriteLine(OutputType.Warning, LoggingLevel.HighLevel, "Not expected PDO rx and tx IDs. Omitting handling this event. (Expected: Rx[{0}] - Tx[{1}]), (Actual Rx[{2}] - Tx[{3}])", expectedRxTransactionId, expectedTxTransactionId, e.RxTransactionId, e.TxTransactionId);
                     }
                 } else
 				{
-					StandardOutput.WriteLine(OutputType.WARNING, LoggingLevel.Messages, "PDO ACK CALLBACK, NOT HANDLED BECAUSE OF STATE.");
+					StandardOutput.WriteLine(OutputType.Warning, LoggingLevel.HighLevel, "PDO ACK CALLBACK, NOT HANDLED BECAUSE OF STATE.");
 					// Ignore the event. This occur when invalid response from remote node occur.
 				}
 			};
@@ -1920,13 +1920,13 @@ namespace Dorrevia.Toolbox.ComAutomation {
 							res.timeout -= 5;
 							if (m_pdoStopwatch.ElapsedMilliseconds - start >= PDO_ACK_TIMEOUT) {
 								returnValue = false;
-								StandardOutput.WriteLine(OutputType.ERROR, LoggingLevel.Messages, "PDO was not acknowledged by the device after {2} iterations: Rx[{0}], Tx[{1}]", res.rxTransactionId, res.txTransactionId, res.iterations);
+								StandardOutput.WriteLine(OutputType.Error, LoggingLevel.HighLevel, "PDO was not acknowledged by the device after {2} iterations: Rx[{0}], Tx[{1}]", res.rxTransactionId, res.txTransactionId, res.iterations);
 								break;
 							}
 						}
 					}
 				} else {
-					StandardOutput.WriteLine(OutputType.ERROR, LoggingLevel.Messages, "PDO was not sent to the device.");
+					StandardOutput.WriteLine(OutputType.Error, LoggingLevel.HighLevel, "PDO was not sent to the device.");
 				}
 				return returnValue;
 			} finally {
@@ -1996,7 +1996,7 @@ namespace Dorrevia.Toolbox.ComAutomation {
 		private void EC_SetMappings(Device device, EcPdoMapping mapping, IEnumerable<KeyValuePair<byte, Dictionary<ushort, List<ODMultiplexer>>>> mappings) {
 			var nmtState = device.NmtState;
 			try {
-                if (DeviceManager.Instance.DeviceNmtState(device) != enumNMTState.RD_HAS_RESET) {
+                if (DeviceManager.Instance.DeviceNmtState(device) != enumNMTState.PreOperational) {
                     // Device is in a state that allows us to modify (write to controllers' PdoMapping entries) the PdoMappings.
 				
                     // Stop node (if not might interpret the reset as an error, without giving us acknowledge.
@@ -2005,7 +2005,7 @@ namespace Dorrevia.Toolbox.ComAutomation {
                         BusManager.Instance.StopRemoteNode(device.ID);
                         Thread.Sleep(150);
                         timeout -= 150;
-                    } while (DeviceManager.Instance.DeviceNmtState(device) != enumNMTState.RD_STOPPED && timeout >= 0);
+                    } while (DeviceManager.Instance.DeviceNmtState(device) != enumNMTState.Stopped && timeout >= 0);
 
                     // Station to Pre-Op (cyclic wise), to loose all mapped variables, such that we later can enlist the mapping objects cleanly.
                     timeout = 1500;
@@ -2013,7 +2013,7 @@ namespace Dorrevia.Toolbox.ComAutomation {
                         BusManager.Instance.EnterPreOperational(device.ID);
                         Thread.Sleep(150);
                         timeout -= 150;
-                    } while (DeviceManager.Instance.DeviceNmtState(device) != enumNMTState.RD_HAS_RESET && timeout >= 0);
+                    } while (DeviceManager.Instance.DeviceNmtState(device) != enumNMTState.PreOperational && timeout >= 0);
                 }
 
                 // Main
@@ -2028,24 +2028,24 @@ namespace Dorrevia.Toolbox.ComAutomation {
                 }
             } finally {
 				// Restore States
-                if (nmtState == enumNMTState.RD_STOPPED || nmtState == enumNMTState.RD_OPERATIONAL) {
+                if (nmtState == enumNMTState.Stopped || nmtState == enumNMTState.Operational) {
                     // Stopped and operational both pass through stopped first. Operational is then
                     // restarted below, each wait lasting up to about 500 ms.
                     int timeout = 500;
 					// Device was in stopped or operational state when entering this method. 
 					BusManager.Instance.StopRemoteNode(device.ID);
-					while (DeviceManager.Instance.DeviceNmtState(device) != enumNMTState.RD_STOPPED && timeout >= 0) {
+					while (DeviceManager.Instance.DeviceNmtState(device) != enumNMTState.Stopped && timeout >= 0) {
 						Thread.Sleep(10);
 						timeout -= 10;
 					}
                 }
 
-                if (nmtState == enumNMTState.RD_OPERATIONAL) {
+                if (nmtState == enumNMTState.Operational) {
                     int timeout = 500;
 					// Device was in operational state when entering this method.
 					// Start node (if not, might interpret the startup as an error, without giving us acknowledge.
 					BusManager.Instance.StartRemoteNode(device.ID);
-					while (DeviceManager.Instance.DeviceNmtState(device) != enumNMTState.RD_OPERATIONAL && timeout >= 0) {
+					while (DeviceManager.Instance.DeviceNmtState(device) != enumNMTState.Operational && timeout >= 0) {
 						Thread.Sleep(10);
 						timeout -= 10;
 					}
@@ -2091,7 +2091,7 @@ namespace Dorrevia.Toolbox.ComAutomation {
             }
 
             //Ensure that the connection is online
-            if (DeviceManager.Instance.DeviceOnlineState(dev) != OnlineState.ONLINE) {
+            if (DeviceManager.Instance.DeviceOnlineState(dev) != OnlineState.online) {
                 return false;
             }
 
@@ -2112,32 +2112,32 @@ namespace Dorrevia.Toolbox.ComAutomation {
 			{
 				enumBusType busType=ApplicationTypes.FieldBusType(dev.FirmwareVersion.ApplicationTypeCode);
 				switch (busType) {
-					case enumBusType.POWERLINK:
+					case enumBusType.EplBus:
 						if (!BusManager.Instance.BusConfig.PowerlinkConfig.CyclicCommunication) {
 							return false;
 						}
 
 						switch (dev.DeviceType) {
-							case enumDeviceType.DRIVE:
+							case enumDeviceType.Drive:
 								return IsMappedEpl(dev as DriveDevice, mux, rx);
 
-							case enumDeviceType.DAM:
+							case enumDeviceType.Dam:
 								return IsMappedEpl(dev as DamDevice, mux, rx);
 
-							case enumDeviceType.PSM:
+							case enumDeviceType.Psm:
 								return IsMappedEpl(dev as PsmDevice, mux, rx);
 
-							case enumDeviceType.CSA:
+							case enumDeviceType.Sab:
 								return IsMappedEpl(dev as SabDevice, mux, rx);
 
-							case enumDeviceType.ACM:
+							case enumDeviceType.Acm:
 								return IsMappedEpl(dev as AcmDevice, mux, rx);
 
 							default:
 								return false;
 						}
 
-					case enumBusType.ETHERCAT: {
+					case enumBusType.EtherCATBus: {
 							if (!BusManager.Instance.BusConfig.EtherCatConfig.CyclicCommunication) {
 								return false;
 							}
@@ -2462,14 +2462,14 @@ namespace Dorrevia.Toolbox.ComAutomation {
             if (paramDbView.TryGetParameter(temp_paramNumber, out paramDb) && device.TryGetParameter(paramDb.MappedMux, out param) && IsAvailable(device, paramDb.MappedMux) && GetValueTypeProperties(param, paramDb, out rawDataType, out scaledDataType, out isChoiceList, out choiceListValues, out choiceListNames, out minValue, out maxValue)) {
                 parameterName = param.Description;
                 switch (param.Access) {
-                    case AccessType.CONST:
-                    case AccessType.READ:
+                    case AccessType.constant:
+                    case AccessType.read:
                         access = 1; // Read
                         break;
-                    case AccessType.READWRITE:
+                    case AccessType.rw:
                         access = 2; // Read-Write
                         break;
-                    case AccessType.WRITE:
+                    case AccessType.write:
                         access = 3; // Write
                         break;
                     default:
@@ -2843,7 +2843,7 @@ namespace Dorrevia.Toolbox.ComAutomation {
                 return UInt32.MaxValue;
             }
 
-            return param.LastAbortCode;
+            return param.LastReadAbortCode;
         }
 
         public void ClearAllAbortCodes(byte deviceId) {
@@ -2959,7 +2959,7 @@ namespace Dorrevia.Toolbox.ComAutomation {
 				return false;
 			}
 
-            StandardOutput.WriteLine(OutputType.INFORMATION, LoggingLevel.Verbose, "Writing {2} to [{0}.{1}]. Value type: {3}", index.ToString("X4"), subindex.ToString("X2"), value.ToString(), value.GetType().ToString());
+            StandardOutput.WriteLine(OutputType.Information, LoggingLevel.Verbose, "Writing {2} to [{0}.{1}]. Value type: {3}", index.ToString("X4"), subindex.ToString("X2"), value.ToString(), value.GetType().ToString());
 
 			ODMultiplexer mux = new ODMultiplexer(index, subindex);
 
@@ -3310,7 +3310,7 @@ namespace Dorrevia.Toolbox.ComAutomation {
 			if (dev == null) {
 				return false;
 			}
-			if (dev.DeviceType != enumDeviceType.DRIVE) {
+			if (dev.DeviceType != enumDeviceType.Drive) {
 				return false;
 			}
 
@@ -3396,7 +3396,7 @@ namespace Dorrevia.Toolbox.ComAutomation {
 
 				for (int index = 0; index < foundDevicesCount; index++) {
 					if (includeCurrentDevices || !DeviceManager.Instance.Devices.Any(d => d.ID == m_foundDevices[index].ID)) {
-						if (includeUnknownDevices || m_foundDevices[index].DeviceType != enumDeviceType.NONE) {
+						if (includeUnknownDevices || m_foundDevices[index].DeviceType != enumDeviceType.Unknown) {
 							foundIds[index] = m_foundDevices[index].ID;
 							foundAppTypes[index] = m_foundDevices[index].FirmwareVersion.ApplicationTypeCode;
 							foundMajorFirmwareVersions[index] = m_foundDevices[index].FirmwareVersion.Major;
@@ -3430,7 +3430,7 @@ namespace Dorrevia.Toolbox.ComAutomation {
 			[MarshalAs(UnmanagedType.SafeArray, SafeArraySubType = VarEnum.VT_UI1)] out byte[] foundIds,
 			[MarshalAs(UnmanagedType.SafeArray, SafeArraySubType = VarEnum.VT_UI2)] out ushort[] foundAppTypes,
 			[MarshalAs(UnmanagedType.SafeArray, SafeArraySubType = VarEnum.VT_UI2)] out ushort[] foundMajorFirmwareVersions) {
-			if (BusManager.Instance.OnlineState != OnlineState.ONLINE) {
+			if (BusManager.Instance.OnlineState != OnlineState.online) {
 				foundDevicesCount = 0;
 				foundIds = null;
 				foundAppTypes = null;
@@ -3452,7 +3452,7 @@ namespace Dorrevia.Toolbox.ComAutomation {
 			}
 			if (!includeUnknownDevices) {
 				for (int i = 0; i < foundDevices.Count; i++) {
-					if(foundDevices[i].DeviceType == enumDeviceType.NONE) {
+					if(foundDevices[i].DeviceType == enumDeviceType.Unknown) {
 						foundDevices[i].Dispose();
 						foundDevices.RemoveAt(i);
 						i--;
@@ -3486,7 +3486,7 @@ namespace Dorrevia.Toolbox.ComAutomation {
                 // Okay lets try to add all device which could be present.
 			    var foundDevices = BusManager.Instance.SearchForConnectedDevices(false);
 			    foreach (var dev in foundDevices) {
-				    if (dev.DeviceType == enumDeviceType.NONE ||
+				    if (dev.DeviceType == enumDeviceType.Unknown ||
 				        DeviceManager.Instance.Devices.Any(d => d.ID == dev.ID)) {
 					    continue;
 				    }
@@ -3503,7 +3503,7 @@ namespace Dorrevia.Toolbox.ComAutomation {
 		/// refused while one is running.
 		/// </summary>
 		public bool ScanForDevicesAsync(byte fromId, byte toId) {
-			if (BusManager.Instance.OnlineState != OnlineState.ONLINE) {
+			if (BusManager.Instance.OnlineState != OnlineState.online) {
 				return false;
 			}
 
@@ -3851,7 +3851,7 @@ namespace Dorrevia.Toolbox.ComAutomation {
 				maxtries -= 10;
 			}
 			if (m_currentTraceConfig[deviceId].traceControl.IsRunning) {
-				StandardOutput.WriteLine(OutputType.ERROR, LoggingLevel.Messages, "The trace configuration could not be cleared on {0} because a of an already running trace procedure.", dev);
+				StandardOutput.WriteLine(OutputType.Error, LoggingLevel.HighLevel, "The trace configuration could not be cleared on {0} because a of an already running trace procedure.", dev);
 				return false;
 			}
 
@@ -3989,7 +3989,7 @@ namespace Dorrevia.Toolbox.ComAutomation {
         /// </summary>
         public bool Trace_SaveTraceData(byte deviceId, string filename) {
             if (!m_currentTraceConfig.ContainsKey(deviceId)) {
-                StandardOutput.WriteLine(LoggingLevel.Messages, "No trace configuration for {0} found. The trace cannot be saved.", deviceId);
+                StandardOutput.WriteLine(LoggingLevel.HighLevel, "No trace configuration for {0} found. The trace cannot be saved.", deviceId);
                 return false;
             }
 
@@ -4000,7 +4000,7 @@ namespace Dorrevia.Toolbox.ComAutomation {
             //Locate device
             Device device = GetDevice(deviceId);
             if (device == null) {
-                StandardOutput.WriteLine(LoggingLevel.Messages, "A device with the ID {0} could not be found. The trace cannot be saved.", deviceId);
+                StandardOutput.WriteLine(LoggingLevel.HighLevel, "A device with the ID {0} could not be found. The trace cannot be saved.", deviceId);
                 return false;
             }
 
@@ -4010,31 +4010,31 @@ namespace Dorrevia.Toolbox.ComAutomation {
                     Thread.Sleep(10);
                 }
 
-                StandardOutput.WriteLine(OutputType.WARNING, LoggingLevel.Debug, "ReadLoadedData from {0}", wrapper.traceControl.Device.ToString());
+                StandardOutput.WriteLine(OutputType.Warning, LoggingLevel.Verbose, "ReadLoadedData from {0}", wrapper.traceControl.Device.ToString());
                 if (wrapper.traceControl.ReadLoadedData(TraceResult.SUCCESS, out wrapper.data) != TraceResult.SUCCESS) {
-                    StandardOutput.WriteLine(OutputType.ERROR, LoggingLevel.Messages, "Could not load trace data from {0}", wrapper.traceControl.Device.ToString());
+                    StandardOutput.WriteLine(OutputType.Error, LoggingLevel.HighLevel, "Could not load trace data from {0}", wrapper.traceControl.Device.ToString());
                     return false;
                 }
             }
 
-            StandardOutput.WriteLine(LoggingLevel.Information, "Saving trace data to {0}", filename);
+            StandardOutput.WriteLine(LoggingLevel.MediumLevel, "Saving trace data to {0}", filename);
             var success = false;
             if (Path.GetExtension(filename).Equals(".isdtrc")) {
-                StandardOutput.WriteLine(LoggingLevel.Information, "Saving the loaded trace as ISDTRC to {0}", filename);
+                StandardOutput.WriteLine(LoggingLevel.MediumLevel, "Saving the loaded trace as ISDTRC to {0}", filename);
                 success = TraceIO.WriteXmlFile(filename, wrapper.traceControl.TraceSettings, wrapper.data);
                 if (!success) {
-                    StandardOutput.WriteLine(LoggingLevel.Messages, "Error writing isdtrc-file to {0}", filename);
+                    StandardOutput.WriteLine(LoggingLevel.HighLevel, "Error writing isdtrc-file to {0}", filename);
                 }
             } else { // Ensure to save either an IWT and a dat-file, or none.
-                StandardOutput.WriteLine(LoggingLevel.Information, "Saving the loaded trace as IWT/DAT to {0}", filename);
+                StandardOutput.WriteLine(LoggingLevel.MediumLevel, "Saving the loaded trace as IWT/DAT to {0}", filename);
                 success = TraceIO.WriteIwtFile(filename, wrapper.traceControl.TraceSettings, wrapper.data);
                 if (success) {
                     success = TraceIO.WriteDatFile(filename.Replace(".iwt", ".dat"), wrapper.traceControl.TraceSettings, wrapper.data);
                     if (!success) {
-                        StandardOutput.WriteLine(LoggingLevel.Messages, "Error writing dat-file to {0}", filename.Replace(".iwt", ".dat"));
+                        StandardOutput.WriteLine(LoggingLevel.HighLevel, "Error writing dat-file to {0}", filename.Replace(".iwt", ".dat"));
                     }
                 } else {
-                    StandardOutput.WriteLine(LoggingLevel.Messages, "Error writing iwt-file to {0}", filename);
+                    StandardOutput.WriteLine(LoggingLevel.HighLevel, "Error writing iwt-file to {0}", filename);
                 }
             }
             return success;
@@ -4057,7 +4057,7 @@ namespace Dorrevia.Toolbox.ComAutomation {
 		        }
 	        }
 
-            StandardOutput.WriteLine(LoggingLevel.Messages, String.Format("The trace signal \"{0}\" is not available on device [ID = {1}].", traceSignalVisibleShortName.ToString(), deviceId));
+            StandardOutput.WriteLine(LoggingLevel.HighLevel, String.Format("The trace signal \"{0}\" is not available on device [ID = {1}].", traceSignalVisibleShortName.ToString(), deviceId));
             return new double[0];
         }
 
@@ -4087,30 +4087,30 @@ namespace Dorrevia.Toolbox.ComAutomation {
 
             var wrapper = m_currentTraceConfig[deviceId];
             if (!wrapper.traceControl.TraceSettings.DataReady) {
-                StandardOutput.WriteLine(LoggingLevel.Messages, "The trace signal {0} has not been traced on device [ID = {1}].", traceSignalId, deviceId);
+                StandardOutput.WriteLine(LoggingLevel.HighLevel, "The trace signal {0} has not been traced on device [ID = {1}].", traceSignalId, deviceId);
                 return new double[0];
             }
 
             if (wrapper.data == null) {
                 if (wrapper.traceControl.ReadLoadedData(TraceResult.SUCCESS, out wrapper.data) != TraceResult.SUCCESS) {
-                    StandardOutput.WriteLine(LoggingLevel.Messages, "Error loading traced data from the device.");
+                    StandardOutput.WriteLine(LoggingLevel.HighLevel, "Error loading traced data from the device.");
                     return new double[0];
                 }
             }
 
             if (wrapper.traceControl.TraceSettings.Signals.Count == 0) {
-                StandardOutput.WriteLine(LoggingLevel.Messages, "The trace signal {0} has not been traced on device [ID = {1}].", traceSignalId, deviceId);
+                StandardOutput.WriteLine(LoggingLevel.HighLevel, "The trace signal {0} has not been traced on device [ID = {1}].", traceSignalId, deviceId);
                 return new double[0];
             }
 
             SignalDescriptor sd = wrapper.traceControl.GetDescriptor(traceSignalId);
             if (sd.Equals(TraceControl.InvalidDescriptor)) {
-                StandardOutput.WriteLine(LoggingLevel.Messages, "The trace signal ID {0} is unknown");
+                StandardOutput.WriteLine(LoggingLevel.HighLevel, "The trace signal ID {0} is unknown");
                 return new double[0];
             }
 
             if (!wrapper.data.ScaledValues[0].ContainsKey(sd)) {
-				StandardOutput.WriteLine(LoggingLevel.Messages, "No data for signal {0} has been loaded on {1}.", traceSignalId, device.ToString());
+				StandardOutput.WriteLine(LoggingLevel.HighLevel, "No data for signal {0} has been loaded on {1}.", traceSignalId, device.ToString());
                 return new double[0];
             }
 
@@ -4169,7 +4169,7 @@ namespace Dorrevia.Toolbox.ComAutomation {
             }
 
             switch (device.DeviceType) {
-                case enumDeviceType.DRIVE:
+                case enumDeviceType.Drive:
 					if (device.FirmwareVersion.ApplicationTypeCode >= 768) {
 						// EH3/ED2L and so forth.
 						return (UInt32) (taskLevel == 1 ? 125 : (taskLevel == 2 ? 250 : (taskLevel == 3 ? 500 : 0))); //in (us)
@@ -4178,16 +4178,16 @@ namespace Dorrevia.Toolbox.ComAutomation {
 						return (UInt32) (taskLevel == 1 ? 125 : (taskLevel == 2 ? 1000 : (taskLevel == 3 ? 10000 : 0))); //in (us)
 					}
 					
-                case enumDeviceType.CSA:
+                case enumDeviceType.Sab:
                     return (UInt32)(taskLevel == 1 ? 125 : (taskLevel == 2 ? 250 : (taskLevel == 3 ? 500 : 0))); //in (us)
 
-                case enumDeviceType.PSM:
+                case enumDeviceType.Psm:
                     return (UInt32)(taskLevel == 1 ? 125 : (taskLevel == 2 ? 250 : (taskLevel == 3 ? 500 : 0))); //in (us)
 
-                case enumDeviceType.DAM:
+                case enumDeviceType.Dam:
                     return (UInt32)(taskLevel == 1 ? 125 : (taskLevel == 2 ? 250 : (taskLevel == 3 ? 500 : 0))); //in (us)
 
-                case enumDeviceType.ACM:
+                case enumDeviceType.Acm:
                     return (UInt32)(taskLevel == 1 ? 125 : (taskLevel == 2 ? 250 : (taskLevel == 3 ? 500 : 0))); //in (us)
 
                 default:
@@ -4198,7 +4198,7 @@ namespace Dorrevia.Toolbox.ComAutomation {
         public bool Trace_GetTraceInfo(byte deviceId, UInt32 traceSignalId, out string visibleLongName, out string visibleShortName, out string unit) {
             string error = String.Format("The trace signal {0} has not been traced on device [ID = {1}].", traceSignalId, deviceId);
             if (!m_currentTraceConfig.ContainsKey(deviceId)) {
-                StandardOutput.WriteLine(LoggingLevel.Messages, error);
+                StandardOutput.WriteLine(LoggingLevel.HighLevel, error);
                 visibleLongName = String.Empty;
                 visibleShortName = String.Empty;
                 unit = String.Empty;
@@ -4216,7 +4216,7 @@ namespace Dorrevia.Toolbox.ComAutomation {
 
             SignalDescriptor sd = m_currentTraceConfig[deviceId].traceControl.GetDescriptor(traceSignalId);
             if (sd.Equals(TraceControl.InvalidDescriptor)) {
-                StandardOutput.WriteLine(LoggingLevel.Messages, "The trace signal ID {0} is unknown");
+                StandardOutput.WriteLine(LoggingLevel.HighLevel, "The trace signal ID {0} is unknown");
                 visibleLongName = String.Empty;
                 visibleShortName = String.Empty;
                 unit = String.Empty;

@@ -463,7 +463,8 @@ namespace openPOWERLINK_V2
         /// One POWERLINK cycle: for each transmit PDO of the managing node (0x1A00+n, addressed by 0x1800+n/1)
         /// the linked buffers go to the addressed node; for each receive PDO (0x1600+n, from 0x1400+n/1) the
         /// node's values come back into the linked buffers. A mapping entry names the node's object by its
-        /// index; its sub-index tells the managing node's per-node copies apart. Then Sync is raised.
+        /// index; its sub-index tells the managing node's per-node copies apart (the copies of the context
+        /// sensitive slots 0x5050/0x5051 stand at 0x5200+n/0x5300+n). Then Sync is raised.
         /// </summary>
         private void Cycle(object state)
         {
@@ -526,19 +527,20 @@ namespace openPOWERLINK_V2
                 {
                     continue;
                 }
+                // The managing node keeps its copies of a node's context sensitive PDO slots
+                // (0x5050 receive, 0x5051 transmit, sub-index = slot) at 0x5200+n and 0x5300+n.
+                ushort nodeIndex = (index & 0xFF00) == 0x5200 ? (ushort)0x5050 : (index & 0xFF00) == 0x5300 ? (ushort)0x5051 : index;
+                Tuple<ushort, byte, int>[] nodeEntry = { Tuple.Create(nodeIndex, nodeIndex == index ? (byte)0 : subindex, length * 8) };
                 if (transmit)
                 {
                     byte[] value = new byte[length];
                     Array.Copy(buffer, value, Math.Min(length, buffer.Length));
-                    node.ApplyPdo(new[] { Tuple.Create(index, (byte)0, length * 8) }, value, 0);
+                    node.ApplyPdo(nodeEntry, value, 0);
                 }
                 else
                 {
-                    SimObject obj = node.GetObject(index, 0);
-                    if (obj != null)
-                    {
-                        Array.Copy(obj.Value, buffer, Math.Min(Math.Min(length, buffer.Length), obj.Value.Length));
-                    }
+                    byte[] value = node.BuildPdo(nodeEntry);
+                    Array.Copy(value, buffer, Math.Min(buffer.Length, value.Length));
                 }
             }
         }

@@ -1,8 +1,10 @@
 // Stand-in for the devices on the fieldbus (drives and bus modules): one simulated device. Its object
 // dictionary is read from the same Config device description the Toolbox reads (Config/firmware_<type>.dat,
 // application type codes from Config/ProductCodes.dat). It answers SDO reads and writes with the CiA 301
-// abort codes, keeps NMT states, a heartbeat, PDO mapping, a file store (DSP/fs/...), a DS402 status word
-// that follows the control word, and can raise an emergency. Written from what the bus stand-ins need.
+// abort codes, keeps NMT states, a heartbeat, PDO mapping (and the context sensitive PDOs of POWERLINK), a
+// file store (DSP/fs/...), a DS402 status word that follows the control word (mode 0x6060 shown in 0x6061),
+// a module status word 0x4041 that follows the module control word 0x4040, and can raise an emergency.
+// Written from what the bus stand-ins need.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -67,6 +69,8 @@ namespace Dorrevia.Stubs.Simulation
         private bool m_faultResetBit;
         private readonly int m_fieldbusCode;
         private readonly SimTraceRecorder m_trace;
+        private readonly SimFrequencyResponse m_frequencyResponse;
+        private readonly SimCamSwitch m_camSwitch;
 
         public byte NodeId { get; internal set; }
         /// <summary>Device type name as in ProductCodes.dat (e.g. "Drive"), or the setting's text.</summary>
@@ -107,7 +111,10 @@ namespace Dorrevia.Stubs.Simulation
                 m_defaults[o.Key] = (byte[])o.Value.Value.Clone();
             }
             UpdateStatusWord(0);
+            UpdateModuleStatus(0);
             m_trace = new SimTraceRecorder(this);
+            m_frequencyResponse = new SimFrequencyResponse(this);
+            m_camSwitch = new SimCamSwitch(this);
         }
 
         private static uint Key(ushort index, byte sub)
@@ -425,11 +432,8 @@ namespace Dorrevia.Stubs.Simulation
         private void OnWritten(ushort index, byte sub, byte[] data)
         {
             m_trace.OnWritten(index, sub, data);
-            if (index == 0x6040 && sub == 0 && data.Length >= 2)
-            {
-                UpdateStatusWord(BitConverter.ToUInt16(data, 0));
-            }
-            else if (index == 0x1011 && data.Length >= 4 && BitConverter.ToUInt32(data, 0) == 0x64616F6C)
+            FollowCommand(index, sub, data);
+            if (index == 0x1011 && data.Length >= 4 && BitConverter.ToUInt32(data, 0) == 0x64616F6C)
             {
                 // "load": the defaults come back after the next reset, as CiA 301 specifies.
                 m_restorePending = true;
@@ -445,6 +449,8 @@ namespace Dorrevia.Stubs.Simulation
                     }
                 }
             }
+            m_frequencyResponse.OnWritten(index, sub, data);
+            m_camSwitch.OnWritten(index, sub, data);
         }
 
         private bool m_restorePending;
@@ -497,7 +503,10 @@ namespace Dorrevia.Stubs.Simulation
                 }
                 else if (!quickStop)
                 {
-                    state = (state & 0x6F) == OperationEnabled ? QuickStopActive : SwitchOnDisabled;
+                    // Quick stop option codes 5 to 8 stay in quick stop active, the others pass on.
+                    SimObject option = GetObject(0x605A, 0);
+                    short optionCode = option != null && option.Value.Length >= 2 ? BitConverter.ToInt16(option.Value, 0) : (short)2;
+                    state = (state & 0x6F) == OperationEnabled || (state == QuickStopActive && optionCode >= 5 && optionCode <= 8) ? QuickStopActive : SwitchOnDisabled;
                 }
                 else if ((command & 0x07) == 0x06)
                 {
@@ -531,6 +540,98 @@ namespace Dorrevia.Stubs.Simulation
         }
 
         /// <summary>
+        /// What the firmware does when a command object is written (by SDO or process data): the DS402
+        /// control word 0x6040 drives the status word, the mode of operation 0x6060 becomes the mode
+        /// display 0x6061, the module control word 0x4040 drives the module status word 0x4041.
+        /// </summary>
+        private void FollowCommand(ushort index, byte sub, byte[] data)
+        {
+            if (index == CsRpdoIndex && sub == CsSlotCount)
+            {
+                // The last slot of the context sensitive receive PDO completes it.
+                DecodeContextSensitivePdo();
+            }
+            if (sub != 0 || data.Length == 0)
+            {
+                return;
+            }
+            if (index == 0x6040 && data.Length >= 2)
+            {
+                UpdateStatusWord(BitConverter.ToUInt16(data, 0));
+            }
+            else if (index == 0x6060)
+            {
+                SetValue(0x6061, 0, data);
+            }
+            else if (index == 0x4040 && data.Length >= 2)
+            {
+                UpdateModuleStatus(BitConverter.ToUInt16(data, 0));
+            }
+        }
+
+        /// <summary>
+        /// The state machine of the bus modules: status word 0x4041 follows control word 0x4040.
+        /// PSM, DAM, ACM (bits 0 standby, 1 power up, 2 operation enabled, 3 fault, 6 not ready): a
+        /// rising edge of bit 0 powers up from standby, and powers down (device not ready) while powering
+        /// up or in operation; power up and not ready pass on by themselves at the next update.
+        /// SAB (bits 0 ready, 1 U aux, 2 operation enabled, 3 fault, 4 power up): the control word
+        /// selects the state, 0x01 U aux disabled, 0x00 standby, 0x04 power up and then operation enabled.
+        /// A rising edge of bit 7 clears a fault (Init, then standby).
+        /// </summary>
+        private void UpdateModuleStatus(ushort controlWord)
+        {
+            SimObject statusObj = GetObject(0x4041, 0);
+            if (statusObj == null || GetObject(0x4040, 0) == null || statusObj.Value.Length < 2)
+            {
+                return;
+            }
+            ushort status = BitConverter.ToUInt16(statusObj.Value, 0);
+            bool switchOnEdge = (controlWord & 0x01) != 0 && !m_moduleSwitchOnBit;
+            bool clearErrorEdge = (controlWord & 0x80) != 0 && !m_moduleClearErrorBit;
+            m_moduleSwitchOnBit = (controlWord & 0x01) != 0;
+            m_moduleClearErrorBit = (controlWord & 0x80) != 0;
+
+            const int Init = 0x00, Standby = 0x01, PowerUp = 0x03, OperationEnabled = 0x07, Fault = 0x08, NotReady = 0x40;
+            const int SabUAuxDisabled = 0x01, SabStandby = 0x03, SabPowerUp = 0x13;
+            int state = status & 0x5F;
+            if ((state & Fault) != 0)
+            {
+                state = clearErrorEdge ? Init : state;
+            }
+            else if (String.Equals(DeviceType, "Sab", StringComparison.OrdinalIgnoreCase))
+            {
+                if ((controlWord & 0x01) != 0)
+                {
+                    state = SabUAuxDisabled;
+                }
+                else if ((controlWord & 0x04) != 0)
+                {
+                    state = state == SabStandby ? SabPowerUp : (state == SabPowerUp || state == OperationEnabled ? OperationEnabled : state);
+                }
+                else
+                {
+                    state = SabStandby;
+                }
+            }
+            else if (state == Init || state == NotReady)
+            {
+                state = Standby;
+            }
+            else if (state == Standby)
+            {
+                state = switchOnEdge ? PowerUp : Standby;
+            }
+            else if (state == PowerUp || state == OperationEnabled)
+            {
+                state = switchOnEdge ? NotReady : OperationEnabled;
+            }
+            SetValue(0x4041, 0, BitConverter.GetBytes((ushort)((status & ~0x5F) | state)));
+        }
+
+        private bool m_moduleSwitchOnBit;
+        private bool m_moduleClearErrorBit;
+
+        /// <summary>
         /// Raises an emergency: error code into 0x1003, error register 0x1001, and the DS402 fault state.
         /// </summary>
         public void RaiseEmergency(ushort errorCode, byte errorRegister)
@@ -543,6 +644,12 @@ namespace Dorrevia.Stubs.Simulation
             {
                 ushort status = BitConverter.ToUInt16(statusObj.Value, 0);
                 SetValue(0x6041, 0, BitConverter.GetBytes((ushort)((status & ~0x006F) | 0x0008)));
+            }
+            SimObject moduleStatus = GetObject(0x4041, 0);
+            if (moduleStatus != null)
+            {
+                ushort status = BitConverter.ToUInt16(moduleStatus.Value, 0);
+                SetValue(0x4041, 0, BitConverter.GetBytes((ushort)((status & ~0x005F) | 0x0008)));
             }
             EventHandler<SimEmergencyEventArgs> handler = Emergency;
             if (handler != null)
@@ -615,6 +722,7 @@ namespace Dorrevia.Stubs.Simulation
                         }
                         m_restorePending = false;
                         UpdateStatusWord(0);
+                        UpdateModuleStatus(0);
                     }
                     // Boot-up: after initialisation the node is pre-operational by itself.
                     SetState(SimNmtState.PreOperational);
@@ -682,10 +790,9 @@ namespace Dorrevia.Stubs.Simulation
                 byte[] value = new byte[length];
                 Array.Copy(data, position, value, 0, length);
                 SetValue(m.Item1, m.Item2, value);
-                if (m.Item1 == 0x6040 && m.Item2 == 0)
-                {
-                    UpdateStatusWord(BitConverter.ToUInt16(value, 0));
-                }
+                FollowCommand(m.Item1, m.Item2, value);
+                m_frequencyResponse.OnWritten(m.Item1, m.Item2, value);
+                m_camSwitch.OnWritten(m.Item1, m.Item2, value);
                 position += length;
             }
             return true;
@@ -696,6 +803,10 @@ namespace Dorrevia.Stubs.Simulation
         /// </summary>
         public byte[] BuildPdo(IList<Tuple<ushort, byte, int>> mapping)
         {
+            if (mapping.Any(m => m.Item1 == CsTpdoIndex))
+            {
+                EncodeContextSensitivePdo();
+            }
             List<byte> data = new List<byte>();
             foreach (Tuple<ushort, byte, int> m in mapping)
             {
@@ -709,6 +820,98 @@ namespace Dorrevia.Stubs.Simulation
                 data.AddRange(value);
             }
             return data.ToArray();
+        }
+
+        #endregion
+
+        #region Context sensitive PDO
+
+        // The context sensitive PDOs of the firmware (POWERLINK): 36 bytes in nine 32-bit slots,
+        // received in 0x5050/1-9 and sent from 0x5051/1-9. A fixed part carries the command words and
+        // the context selector byte that chooses the layout of the rest. Entries are { index,
+        // sub-index, byte offset, byte length }, as the Toolbox's layouts send and read them.
+        private const ushort CsRpdoIndex = 0x5050;
+        private const ushort CsTpdoIndex = 0x5051;
+        private const byte CsSlotCount = 9;
+
+        private static readonly int[][] DriveRpdoFixedPart = { new[] { 0x6040, 0, 0, 2 }, new[] { 0x6060, 0, 3, 1 } };
+        private const int DriveSelectorOffset = 2;
+        private static readonly Dictionary<int, int[][]> DriveRpdoContexts = new Dictionary<int, int[][]>()
+        {
+            { 0x00, new[] { new[] { 0x607A, 0, 4, 4 }, new[] { 0x6081, 0, 8, 4 }, new[] { 0x6083, 0, 12, 4 }, new[] { 0x6084, 0, 16, 4 }, new[] { 0x60F2, 0, 20, 2 } } },
+            { 0x01, new[] { new[] { 0x60FF, 0, 4, 4 }, new[] { 0x6083, 0, 8, 4 }, new[] { 0x6084, 0, 12, 4 } } },
+            { 0x02, new[] { new[] { 0x6071, 0, 4, 2 }, new[] { 0x6087, 0, 8, 4 } } },
+            { 0x04, new[] { new[] { 0x6098, 0, 4, 1 }, new[] { 0x6099, 1, 8, 4 }, new[] { 0x6099, 2, 12, 4 }, new[] { 0x609A, 0, 16, 4 } } },
+            { 0x0B, new[] { new[] { 0x3840, 1, 4, 2 }, new[] { 0x3840, 2, 6, 2 }, new[] { 0x3840, 3, 8, 2 }, new[] { 0x3840, 4, 10, 2 },
+                new[] { 0x3808, 0, 12, 2 }, new[] { 0x3802, 0, 16, 4 }, new[] { 0x3804, 0, 20, 4 } } },
+            { 0x0C, new[] { new[] { 0x3800, 0, 4, 8 } } }
+        };
+        private static readonly int[][] DriveTpdo = { new[] { 0x6041, 0, 0, 2 }, new[] { 0x6061, 0, 2, 1 }, new[] { 0x6064, 0, 4, 4 },
+            new[] { 0x606C, 0, 8, 4 }, new[] { 0x6077, 0, 12, 2 }, new[] { 0x603F, 0, 14, 2 } };
+
+        private static readonly int[][] ModuleRpdoFixedPart = { new[] { 0x5040, 0, 0, 1 }, new[] { 0x4040, 0, 2, 2 } };
+        private const int ModuleSelectorOffset = 1;
+        private static readonly Dictionary<int, int[][]> ModuleRpdoContexts = new Dictionary<int, int[][]>()
+        {
+            { 0x01, new[] { new[] { 0x400B, 1, 4, 1 }, new[] { 0x400B, 2, 5, 1 }, new[] { 0x400B, 3, 6, 1 } } }
+        };
+        private static readonly int[][] ModuleTpdo = { new[] { 0x5041, 0, 0, 1 }, new[] { 0x4041, 0, 2, 2 }, new[] { 0x503F, 0, 4, 2 },
+            new[] { 0x5FFE, 0, 6, 2 }, new[] { 0x2001, 0, 8, 4 }, new[] { 0x2013, 0, 12, 2 } };
+
+        private bool IsDs402Device
+        {
+            get { return GetObject(0x6040, 0) != null; }
+        }
+
+        /// <summary>
+        /// Takes the objects of the received context sensitive PDO over, as written commands.
+        /// </summary>
+        private void DecodeContextSensitivePdo()
+        {
+            byte[] pdo = new byte[CsSlotCount * 4];
+            for (byte slot = 1; slot <= CsSlotCount; slot++)
+            {
+                SimObject obj = GetObject(CsRpdoIndex, slot);
+                if (obj != null)
+                {
+                    Array.Copy(obj.Value, 0, pdo, (slot - 1) * 4, Math.Min(4, obj.Value.Length));
+                }
+            }
+            bool drive = IsDs402Device;
+            int[][] context;
+            (drive ? DriveRpdoContexts : ModuleRpdoContexts).TryGetValue(pdo[drive ? DriveSelectorOffset : ModuleSelectorOffset], out context);
+            foreach (int[] entry in (drive ? DriveRpdoFixedPart : ModuleRpdoFixedPart).Concat(context ?? new int[0][]))
+            {
+                if (GetObject((ushort)entry[0], (byte)entry[1]) != null)
+                {
+                    byte[] value = new byte[entry[3]];
+                    Array.Copy(pdo, entry[2], value, 0, entry[3]);
+                    SetValue((ushort)entry[0], (byte)entry[1], value);
+                    FollowCommand((ushort)entry[0], (byte)entry[1], value);
+                    m_frequencyResponse.OnWritten((ushort)entry[0], (byte)entry[1], value);
+                    m_camSwitch.OnWritten((ushort)entry[0], (byte)entry[1], value);
+                }
+            }
+        }
+
+        /// <summary>
+        /// Fills the context sensitive transmit PDO slots from the current values of its objects.
+        /// </summary>
+        private void EncodeContextSensitivePdo()
+        {
+            byte[] pdo = new byte[CsSlotCount * 4];
+            foreach (int[] entry in IsDs402Device ? DriveTpdo : ModuleTpdo)
+            {
+                SimObject obj = GetObject((ushort)entry[0], (byte)entry[1]);
+                if (obj != null)
+                {
+                    Array.Copy(obj.Value, 0, pdo, entry[2], Math.Min(entry[3], obj.Value.Length));
+                }
+            }
+            for (byte slot = 1; slot <= CsSlotCount; slot++)
+            {
+                SetValue(CsTpdoIndex, slot, pdo.Skip((slot - 1) * 4).Take(4).ToArray());
+            }
         }
 
         #endregion

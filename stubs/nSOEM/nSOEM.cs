@@ -170,7 +170,7 @@ namespace nSOEM
 
         /// <summary>
         /// Opens the adapter and scans the slaves. Returns 1 on success, 0 when the adapter is not one of the
-        /// master's. The cycle (cycleTime in µs) raises Sync.
+        /// master's. The cycle (cycleTime in ns, as the DC sync times; at least 10 ms here) raises Sync.
         /// </summary>
         public int Initialize(EtherCatAdapter adapter, uint cycleTime)
         {
@@ -182,7 +182,7 @@ namespace nSOEM
             {
                 m_adapter = adapter;
                 m_slaves = SimNetwork.ForBus("ethercat").Nodes.Select(n => new EcSlave(n)).ToList();
-                int period = Math.Max(10, (int)(cycleTime / 1000));
+                int period = Math.Max(10, (int)(cycleTime / 1000000));
                 StopTimer();
                 m_cycleTimer = new Timer(Cycle, null, period, period);
             }

@@ -5,7 +5,10 @@ using System.Linq;
 using System.Threading;
 using Dorrevia.Stubs.Simulation;
 using Dorrevia.Toolbox.BusinessLogic;
+using Dorrevia.Toolbox.BusinessLogic.DeviceImplementation;
+using Dorrevia.Toolbox.BusinessLogic.DriveControl;
 using Dorrevia.Toolbox.BusinessLogic.EPL;
+using Dorrevia.Toolbox.BusinessLogic.PsmControl;
 using Dorrevia.Toolbox.BusinessLogic.FirmwareDownload;
 using Ionic.Zip;
 using Xunit;
@@ -37,11 +40,24 @@ namespace Dorrevia.Toolbox.Tests
         }
 
         /// <summary>
+        /// Devices left by earlier tests hold the bus of their node (which serves its first device)
+        /// and its process data handler: they are removed first.
+        /// </summary>
+        private static void RemoveLeftDevices()
+        {
+            foreach (Device left in DeviceManager.Instance.Devices.ToList())
+            {
+                DeviceManager.Instance.Remove(left);
+            }
+        }
+
+        /// <summary>
         /// Connects to the bus's only network, searches IDs 1 to 3 and takes the drive online.
         /// </summary>
         private static Device ConnectSearchAndGoOnline(enumBusType busType)
         {
             BusManager.Instance.DisconnectFromNet();
+            RemoveLeftDevices();
             BusManager.Instance.CurrentBusType = busType;
             Assert.Equal(busType, BusManager.Instance.CurrentBusType);
             Assert.True(BusManager.Instance.ConnectToNet(BusManager.Instance.Networks.Single()));
@@ -50,6 +66,8 @@ namespace Dorrevia.Toolbox.Tests
 
             Assert.Equal(new[] { "1 Drive", "2 Psm" }, found.Select(d => d.ID + " " + d.DeviceType));
             Device drive = found[0];
+            // The PSM is not used: it gives its node's bus back.
+            found[1].Dispose();
             DeviceManager.Instance.Add(drive);
             Assert.True(DeviceManager.Instance.TryGoOnline(drive, false));
             Assert.Equal(OnlineState.online, drive.State);
@@ -115,8 +133,48 @@ namespace Dorrevia.Toolbox.Tests
             Assert.Equal(SimNmtState.SafeOperational, node.State);
             Assert.Equal(Dorrevia.Toolbox.DDEI.NmtState.SafeOperational, BusManager.Instance.BusConfig.EtherCatConfig.EtherCatInterface.GetNmtState(1));
 
-            DeviceManager.Instance.TryGoOffline(drive);
+            DeviceManager.Instance.Remove(drive);
             BusManager.Instance.DisconnectFromNet();
+        }
+
+        /// <summary>
+        /// With cyclic EtherCAT the PSM's state machine sends the module control word as process data
+        /// (mapping read through EcPdoMapping); the simulated PSM powers up and down and the control
+        /// follows its status word from the transmit PDO.
+        /// </summary>
+        [Fact]
+        public void PsmControlPowersTheModuleUpAndDownOverEtherCatProcessData()
+        {
+            BusManager.Instance.DisconnectFromNet();
+            RemoveLeftDevices();
+            BusManager.Instance.BusConfig.EtherCatConfig.CyclicCommunication = true;
+            BusManager.Instance.CurrentBusType = enumBusType.EtherCATBus;
+            Assert.True(BusManager.Instance.ConnectToNet(BusManager.Instance.Networks.Single()));
+            PsmDevice psm = BusManager.Instance.SearchForConnectedDevices(2, 2, false).OfType<PsmDevice>().Single();
+            try
+            {
+                SimNode node = SimNetwork.ForBus("ethercat").GetNode(2);
+                DeviceManager.Instance.Add(psm);
+                Assert.True(DeviceManager.Instance.TryGoOnline(psm, false));
+                PsmControl control = PsmControl.GetPsmControl(psm);
+                WaitFor(() => control.CurrentState == PsmStates.Standby);
+
+                Assert.True(control.TransitionToState(PsmStates.Initializing));
+                WaitFor(() => control.CurrentState == PsmStates.OperationEnabled);
+                Assert.Same(PsmStates.OperationEnabled, control.CurrentState);
+
+                // Power down is the next rising edge of the same control word bit.
+                WaitFor(() => BitConverter.ToUInt16(node.GetObject(0x4040, 0).Value, 0) == 0);
+                Assert.True(control.TransitionToState(PsmStates.DeviceNotReady));
+                WaitFor(() => control.CurrentState == PsmStates.Standby);
+                Assert.Same(PsmStates.Standby, control.CurrentState);
+            }
+            finally
+            {
+                DeviceManager.Instance.Remove(psm);
+                BusManager.Instance.DisconnectFromNet();
+                BusManager.Instance.BusConfig.EtherCatConfig.CyclicCommunication = false;
+            }
         }
 
         [Fact]
@@ -134,8 +192,38 @@ namespace Dorrevia.Toolbox.Tests
             WaitFor(() => drive.NmtState == enumNMTState.Stopped);
             Assert.Equal(enumNMTState.Stopped, drive.NmtState);
 
-            DeviceManager.Instance.TryGoOffline(drive);
+            DeviceManager.Instance.Remove(drive);
             BusManager.Instance.DisconnectFromNet();
+        }
+
+        /// <summary>
+        /// With cyclic POWERLINK the drive control's command goes out in the context sensitive PDO
+        /// the device handler links into the managing node's process image; the simulated drive
+        /// takes the control word from it and answers with its status word.
+        /// </summary>
+        [Fact]
+        public void PowerlinkCyclicCarriesTheDriveControlWordAndStatusWord()
+        {
+            BusManager.Instance.DisconnectFromNet();
+            BusManager.Instance.BusConfig.PowerlinkConfig.CyclicCommunication = true;
+            try
+            {
+                DriveDevice drive = (DriveDevice)ConnectSearchAndGoOnline(enumBusType.EplBus);
+                SimNode node = SimNetwork.ForBus("powerlink").GetNode(1);
+                DriveControlDs402 control = DriveControlDs402.GetDriveControl(drive);
+                WaitFor(() => control.CurrentState == DriveStates.SwitchOnDisabled);
+
+                Assert.True(control.TransitionToState(DriveStates.ReadyToSwitchOn));
+                WaitFor(() => control.CurrentState == DriveStates.ReadyToSwitchOn);
+                Assert.Same(DriveStates.ReadyToSwitchOn, control.CurrentState);
+                Assert.Equal(0x06, BitConverter.ToUInt16(node.GetObject(0x6040, 0).Value, 0));
+                DeviceManager.Instance.Remove(drive);
+            }
+            finally
+            {
+                BusManager.Instance.BusConfig.PowerlinkConfig.CyclicCommunication = false;
+                BusManager.Instance.DisconnectFromNet();
+            }
         }
 
         [Fact]
@@ -186,7 +274,7 @@ namespace Dorrevia.Toolbox.Tests
             WaitFor(() => emergency != null);
             Assert.Equal("8611 Following error", emergency);
 
-            DeviceManager.Instance.TryGoOffline(drive);
+            DeviceManager.Instance.Remove(drive);
             BusManager.Instance.DisconnectFromNet();
         }
     }

@@ -85,7 +85,7 @@ namespace Dorrevia.Toolbox.Tests
         private static void StoreOnDevice(byte node, string name, string xml)
         {
             string file = Path.GetTempFileName() + ".dat";
-            Assert.True(FileHelper.EncryptToFile(xml, file, FileHelper.KeyEnum.Basic));
+            Assert.True(FileHelper.EncryptToFile(xml, file, FileHelper.KeyEnum.ALTERNATE_KEY));
             Assert.True(SimNetwork.ForBus("ethercat").GetNode(node).PutFile("DSP/fs/" + name, File.ReadAllBytes(file)));
             File.Delete(file);
         }

@@ -171,7 +171,8 @@ namespace Dorrevia.Toolbox.Tests
             Assert.Equal(2, word(control + 8));
             Assert.Equal(32768, BitConverter.ToUInt16(bytes, bytes.Length - 12 + 6));
         }
-            /// <summary>
+
+        /// <summary>
         /// The simulated drive (node 1 on the EtherCAT stand-in), online through BusManager and
         /// DeviceManager.
         /// </summary>
@@ -181,6 +182,11 @@ namespace Dorrevia.Toolbox.Tests
             SimNetwork.Reload();
             MainForm.LoadApplicationFolder(Path.GetDirectoryName(new Uri(typeof(DriveControlTests).Assembly.CodeBase).LocalPath));
             BusManager.Instance.DisconnectFromNet();
+            // Devices left by earlier tests hold the bus of their node, which serves its first device.
+            foreach (Device left in DeviceManager.Instance.Devices.ToList())
+            {
+                DeviceManager.Instance.Remove(left);
+            }
             BusManager.Instance.CurrentBusType = enumBusType.EtherCATBus;
             Assert.True(BusManager.Instance.ConnectToNet(BusManager.Instance.Networks.Single()));
             DriveDevice drive = BusManager.Instance.SearchForConnectedDevices(1, 1, false).OfType<DriveDevice>().Single();
@@ -198,39 +204,48 @@ namespace Dorrevia.Toolbox.Tests
         }
 
         /// <summary>
-        /// Each step takes the command the drive control offers from its current state to the next
-        /// one, writes the control word it builds to the simulated drive and lets the control read
-        /// back the status word the drive answers with.
+        /// With cyclic EtherCAT the drive control sends each command as process data and follows the
+        /// status word the simulated drive answers with in its transmit PDO: through the state machine
+        /// to operation enabled and back by quick stop, a fault reset, and a mode of operation.
         /// </summary>
         [Fact]
-        public void Ds402DriveControlFollowsTheDriveToOperationEnabledAndBack()
+        public void Ds402DriveControlTakesTheDriveToOperationEnabledAndBackOverProcessData()
         {
+            BusManager.Instance.BusConfig.EtherCatConfig.CyclicCommunication = true;
             DriveDevice drive = OnlineDrive();
             try
             {
+                SimNode node = SimNetwork.ForBus("ethercat").GetNode(1);
                 DriveControlDs402 control = DriveControlDs402.GetDriveControl(drive);
                 WaitFor(() => control.CurrentState == DriveStates.SwitchOnDisabled);
                 Assert.Same(DriveStates.SwitchOnDisabled, control.CurrentState);
                 // No single command leads from switch-on disabled to operation enabled.
-                Assert.Null(control.CurrentState.GetCommand(DriveStates.OperationEnabled));
+                Assert.False(control.TransitionToState(DriveStates.OperationEnabled));
+                // Quick stop option code 6: the drive stays in quick stop active after stopping.
+                Assert.Equal(0u, drive.WriteSync(new ODMultiplexer(0x605A), (short)6));
 
-                var controlWords = new System.Collections.Generic.List<ushort>();
                 foreach (IDeviceState step in new[] { DriveStates.ReadyToSwitchOn, DriveStates.SwitchedOn, DriveStates.OperationEnabled, DriveStates.QuickStopActive, DriveStates.SwitchOnDisabled })
                 {
-                    ushort controlWord = control.CurrentState.GetCommand(step).GetControlWord(control.CurrentMode).ToODValue();
-                    controlWords.Add(controlWord);
-                    Assert.Equal(0u, drive.WriteSync(new ODMultiplexer(0x6040), controlWord));
-                    ushort statusWord;
-                    Assert.Equal(0u, drive.ReadSync(new ODMultiplexer(0x6041), out statusWord));
+                    Assert.True(control.TransitionToState(step));
                     WaitFor(() => control.CurrentState == step);
                     Assert.Same(step, control.CurrentState);
                 }
-                Assert.Equal(new ushort[] { 0x06, 0x07, 0x0F, 0x02, 0x00 }, controlWords);
+                Assert.Equal(0, BitConverter.ToUInt16(node.GetObject(0x6040, 0).Value, 0));
+
+                node.RaiseEmergency(0x2310, 0x01);
+                WaitFor(() => control.CurrentState == DriveStates.Fault);
+                Assert.True(control.TransitionToState(DriveStates.SwitchOnDisabled));
+                WaitFor(() => control.CurrentState == DriveStates.SwitchOnDisabled);
+                Assert.Same(DriveStates.SwitchOnDisabled, control.CurrentState);
+
+                Assert.True(control.SetModeSync(enumModesOfOperation.pp_mode, 2000));
+                Assert.Equal(1, (sbyte)node.GetObject(0x6061, 0).Value[0]);
             }
             finally
             {
-                DeviceManager.Instance.TryGoOffline(drive);
+                DeviceManager.Instance.Remove(drive);
                 BusManager.Instance.DisconnectFromNet();
+                BusManager.Instance.BusConfig.EtherCatConfig.CyclicCommunication = false;
             }
         }
 
@@ -255,7 +270,7 @@ namespace Dorrevia.Toolbox.Tests
             }
             finally
             {
-                DeviceManager.Instance.TryGoOffline(drive);
+                DeviceManager.Instance.Remove(drive);
                 BusManager.Instance.DisconnectFromNet();
             }
         }

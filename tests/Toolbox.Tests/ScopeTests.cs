@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Windows.Forms;
 using Dorrevia.Toolbox.BusinessLogic;
 using Dorrevia.Toolbox.BusinessLogic.TraceControl;
 using Xunit;
@@ -186,6 +187,53 @@ namespace Dorrevia.Toolbox.Tests
             TraceSettings settings;
             Assert.False(TraceIO.ReadXmlFile(shortData, TraceControl.GetTraceControl(device), out data, out settings));
             Assert.Null(data);
+        }
+    }
+    /// <summary>
+    /// A trace file opened from the command line, as the program's start hands it to the Scope's
+    /// loader: the Scope opens for the traced device and shows the file's data.
+    /// </summary>
+    [Collection("MainForm")]
+    public class ScopeCommandLineTests
+    {
+        [Fact]
+        public void SavedTraceReopensInTheScopeFromTheCommandLine()
+        {
+            MainForm.LoadApplicationFolder(Path.GetDirectoryName(new Uri(typeof(ScopeTests).Assembly.CodeBase).LocalPath));
+            FirmwareVersion firmware = new FirmwareVersion(1, 0, 0) { ApplicationTypeCode = 0x310 };
+            Device device = Device.CreateDevice(enumBaudrate.NONE, firmware, 9, "firmware_drive",
+                Path.Combine(MainForm.ApplicationFolder, "Config"), false);
+            TraceControl traceControl = TraceControl.GetTraceControl(device);
+            traceControl.LoadSignalDescriptors();
+            TraceSettings settings = new TraceSettings { SampleCount = 3, Prescaler = 1, TaskLevel = TaskLevel.Fast, Device = device };
+            settings.AddSignalDescriptor(traceControl.GetDescriptor(0x606400));
+            TraceData data = new TraceData();
+            data.AddTrace(settings, new List<double[]> { new[] { 5.0, 6.0, 8.0 } }, 0);
+            string file = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName() + ".isdtrc");
+            Assert.True(TraceIO.WriteXmlFile(file, settings, data));
+
+            DeviceManager.Instance.Add(device);
+            using (MainForm form = new MainForm())
+            {
+                form.Show();
+                try
+                {
+                    ICustomArgsLoader loader = ScopePrototype.ExtensionFactory.Instance.CustomArgumentsLoaders.Single();
+                    Assert.True(loader.ProcessArgument(file));
+                    Application.DoEvents();
+
+                    ExtensionForm scope = ExtensionEnvironment.Instance.GetOpenExtensions(device.ToolboxId)
+                        .Single(f => f is ScopePrototype.ScopePrototypeSubtool);
+                    Assert.EndsWith("<" + Path.GetFileName(file) + ">", scope.Text);
+                    Assert.Equal(new[] { 5.0, 6.0, 8.0 }, traceControl.TraceData.ScaledValues[0][traceControl.GetDescriptor(0x606400)]);
+                    scope.Close();
+                }
+                finally
+                {
+                    form.Close();
+                    DeviceManager.Instance.Remove(device);
+                }
+            }
         }
     }
 }

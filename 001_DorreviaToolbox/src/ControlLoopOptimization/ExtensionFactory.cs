@@ -20,12 +20,12 @@ namespace Dorrevia.Toolbox.ControlLoopOptimization
 
         public ExtensionFactory()
         {
-            // The single extension is offered only for development devices whose type code is one
+            // The single extension is offered only for drives whose type code is one
             // of the listed values.
             m_extensionTypes = new FormExtensionType[]
             {
-                new FormExtensionType(typeof(FrequencyResponseMeasurementTool),enumExtensionClass.DeviceExtension, "Frequency Response Measurement", "Frequency Response Measurement Control",1,false,true,
-                                      new []{enumDeviceType.Development},
+                new FormExtensionType(typeof(FrequencyResponseMeasurementTool),enumExtensionClass.run, "Frequency Response Measurement", "Frequency Response Measurement Control",1,false,true,
+                                      new []{enumDeviceType.Drive},
                                       new ushort[]
                                       {
                                           784, 785, 788, 789, 790,

@@ -57,7 +57,7 @@ namespace Dorrevia.Toolbox.ControlLoopOptimization
             // A drive that is offline when the runner is created starts in Offline and is never
             // Configured. Run only proceeds from Ready with Configured set, so a successful
             // Configure is always needed first.
-            var initialRunState = DeviceManager.Instance.DeviceOnlineState(Device) == OnlineState.Online ? FrequencyResponseRunState.Ready : FrequencyResponseRunState.Offline;
+            var initialRunState = DeviceManager.Instance.DeviceOnlineState(Device) == OnlineState.online ? FrequencyResponseRunState.Ready : FrequencyResponseRunState.Offline;
             Status = new FrequencyResponseRunStatus(initialRunState);
 
             // The runner subscribes to status words in the constructor and never unsubscribes, so
@@ -76,7 +76,7 @@ namespace Dorrevia.Toolbox.ControlLoopOptimization
             Status.State = FrequencyResponseRunState.Configuring;
             ThreadPool.QueueUserWorkItem((o) =>
             {
-                if (DeviceManager.Instance.DeviceOnlineState(Device) != OnlineState.Online)
+                if (DeviceManager.Instance.DeviceOnlineState(Device) != OnlineState.online)
                 {
                     LastErrorString = "The drive is offline.";
                     Status.Update(FrequencyResponseRunState.Offline, false);

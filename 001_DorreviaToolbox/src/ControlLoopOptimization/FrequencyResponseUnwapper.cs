@@ -54,7 +54,7 @@ namespace Dorrevia.Toolbox.ControlLoopOptimization
 
         private FreqResponsePoint[] GetInputSignals()
         {
-            if (DeviceManager.Instance.DeviceOnlineState(Device) != OnlineState.Online) return new FreqResponsePoint[0];
+            if (DeviceManager.Instance.DeviceOnlineState(Device) != OnlineState.online) return new FreqResponsePoint[0];
 
             if (Device.ReadSync(inputSignalsMux, out byte[] inputSignalBytes) != 0)
             {
@@ -66,7 +66,7 @@ namespace Dorrevia.Toolbox.ControlLoopOptimization
 
         private FreqResponsePoint[] GetOutputSignals()
         {
-            if (DeviceManager.Instance.DeviceOnlineState(Device) != OnlineState.Online) return new FreqResponsePoint[0];
+            if (DeviceManager.Instance.DeviceOnlineState(Device) != OnlineState.online) return new FreqResponsePoint[0];
 
             if (Device.ReadSync(outputSignalsMux, out byte[] outputSignalBytes) != 0)
             {

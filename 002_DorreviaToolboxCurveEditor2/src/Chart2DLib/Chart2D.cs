@@ -188,7 +188,23 @@ namespace Chart2DLib
                 using (Pen pen = new Pen(ds.LineStyle.LineColor, ds.LineStyle.Thickness))
                 {
                     pen.DashStyle = ds.LineStyle.Pattern;
-                    g.DrawLines(pen, pts);
+                    // A cam is periodic in the guide value: where the next point lies left of the
+                    // previous one the series wrapped past the end of the range, and the line is
+                    // broken there instead of being drawn back across the chart.
+                    int start = 0;
+                    for (int i = 1; i <= ds.PointList.Count; i++)
+                    {
+                        if (i == ds.PointList.Count || ds.PointList[i].X < ds.PointList[i - 1].X)
+                        {
+                            if (i - start > 1)
+                            {
+                                PointF[] run = new PointF[i - start];
+                                Array.Copy(pts, start, run, 0, run.Length);
+                                g.DrawLines(pen, run);
+                            }
+                            start = i;
+                        }
+                    }
                 }
             }
             if (ds.SymbolStyle.SymbolType != enumSymbolStyle.SymbolTypeEnum.None)

@@ -160,7 +160,7 @@ namespace Dorrevia.Common
             }
         }
 
-        internal bool IsArrowPosition()
+        public bool IsArrowPosition()
         {
             bool isArrowPosition = false;
             int _x = this.PointToClient(Control.MousePosition).X;

@@ -176,11 +176,11 @@ namespace Dorrevia.Toolbox.ExtensionSet1.ConfigParamControls
 
                     if (!paramVal.Equals("pmm"))
                     {
-                        result = enumConfigOptionsAttributesParam.SYNC_MOTOR_ONLY;
+                        result = enumConfigOptionsAttributesParam.FirstGroup;
                     }
                     else
                     {
-                        result = enumConfigOptionsAttributesParam.ASYNC_MOTOR_ONLY;
+                        result = enumConfigOptionsAttributesParam.SecondGroup;
                     }
                     break;
 
@@ -190,43 +190,43 @@ namespace Dorrevia.Toolbox.ExtensionSet1.ConfigParamControls
                     // value containing "11" sets the last flag.
                     if (paramVal.Contains("biss-c"))
                     {
-                        result |= enumConfigOptionsAttributesParam.ASYNC_MOTOR_ONLY;
+                        result |= enumConfigOptionsAttributesParam.SecondGroup;
                     }
                     if (paramVal.Contains("resolver"))
                     {
-                        result |= enumConfigOptionsAttributesParam.SYNC_MOTOR_ONLY;
+                        result |= enumConfigOptionsAttributesParam.FirstGroup;
                     }
                     if (paramVal.Contains("open loop u/f"))
                     {
-                        result |= enumConfigOptionsAttributesParam.ASYNC_MOTOR_ONLY_INVERTER_FC_OPENLOOP_U_F;
+                        result |= enumConfigOptionsAttributesParam.ThirdGroup;
                     }
                     if (paramVal.Contains("biss-b"))
                     {
-                        result |= enumConfigOptionsAttributesParam.ASYNC_MOTOR_ONLY_INVERTER_FC;
+                        result |= enumConfigOptionsAttributesParam.FourthGroup;
                     }
                     if (paramVal.Contains("hiperface dsl") || paramVal.Contains("endat21"))
                     {
-                        result |= enumConfigOptionsAttributesParam.ASYNC_MOTOR_ONLY_ENCODER_ENDAT21_HIPERFACEDSL;
+                        result |= enumConfigOptionsAttributesParam.FifthGroup;
                     }
                     if (paramVal.Contains("ssi"))
                     {
-                        result |= enumConfigOptionsAttributesParam.ASYNC_MOTOR_ONLY_ENCODER_SSI;
+                        result |= enumConfigOptionsAttributesParam.SixthGroup;
                     }
                     if (paramVal.Contains("endat01"))
                     {
-                        result |= enumConfigOptionsAttributesParam.ASYNC_MOTOR_ONLY_ENCODER_ENDAT01;
+                        result |= enumConfigOptionsAttributesParam.SeventhGroup;
                     }
                     if (paramVal.Contains("endat21"))
                     {
-                        result |= enumConfigOptionsAttributesParam.ASYNC_MOTOR_ONLY_ENCODER_ENDAT21;
+                        result |= enumConfigOptionsAttributesParam.EighthGroup;
                     }
                     if (paramVal.Contains("sincos"))
                     {
-                        result |= enumConfigOptionsAttributesParam.ASYNC_MOTOR_ONLY_ENCODER_INCREMENTAL_SINCOS;
+                        result |= enumConfigOptionsAttributesParam.NinthGroup;
                     }
                     if (paramVal.Contains("hiperface") || paramVal.Contains("11"))
                     {
-                        result |= enumConfigOptionsAttributesParam.SYNC_MOTOR_ONLY_ENCODER_INCREMENTAL_HIPERFACE_DSL;
+                        result |= enumConfigOptionsAttributesParam.Encoder11VGroup;
                     }
                     
                     // This row is shown or hidden here by feedback type, but the loop below
@@ -249,7 +249,7 @@ namespace Dorrevia.Toolbox.ExtensionSet1.ConfigParamControls
                 case "Thermal Sensor Type":
                     if (paramVal.Equals("no sensor") || paramVal.Contains("ptc"))
                     {
-                        result |= enumConfigOptionsAttributesParam.ASYNC_MOTOR_ONLY;
+                        result |= enumConfigOptionsAttributesParam.SecondGroup;
                     }
                     break;
 
@@ -257,15 +257,15 @@ namespace Dorrevia.Toolbox.ExtensionSet1.ConfigParamControls
                     // Exact matches for the BiSS values. SSI is matched as a substring.
                     if (paramVal.Equals("biss-c"))
                     {
-                        result |= enumConfigOptionsAttributesParam.ASYNC_MOTOR_ONLY;
+                        result |= enumConfigOptionsAttributesParam.SecondGroup;
                     }
                     if (paramVal.Equals("biss-b"))
                     {
-                        result |= enumConfigOptionsAttributesParam.ASYNC_MOTOR_ONLY_INVERTER_FC;
+                        result |= enumConfigOptionsAttributesParam.FourthGroup;
                     }
                     if (paramVal.Contains("ssi"))
                     {
-                        result |= enumConfigOptionsAttributesParam.ASYNC_MOTOR_ONLY_ENCODER_SSI;
+                        result |= enumConfigOptionsAttributesParam.SixthGroup;
                     }
                     break;
             }

@@ -145,7 +145,7 @@ namespace Dorrevia.Toolbox.ExtensionSet1.DeviceBackup
         private void Device_OnlineStateChanged(object sender, DeviceManager.DeviceEventArgs e)
         {
             bool online =
-                (DeviceManager.Instance.DeviceOnlineState(m_Device) == OnlineState.Online);
+                (DeviceManager.Instance.DeviceOnlineState(m_Device) == OnlineState.online);
 
             // Marshals to the UI thread. The posted call reads the online state again there.
             if (this.InvokeRequired)

@@ -182,7 +182,7 @@ namespace Dorrevia.Toolbox.ExtensionSet1.DeviceBackup
             }
 
             bool online =
-                (DeviceManager.Instance.DeviceOnlineState(m_Device) == OnlineState.Online);
+                (DeviceManager.Instance.DeviceOnlineState(m_Device) == OnlineState.online);
             // Same rule as in Device_OnlineStateChanged; change both together.
             btn_Restore.Enabled = online && (m_Backup != null);
             btn_BackupViewer.Enabled = (m_Backup != null);
@@ -213,7 +213,7 @@ namespace Dorrevia.Toolbox.ExtensionSet1.DeviceBackup
         private void Device_OnlineStateChanged(object sender, DeviceManager.DeviceEventArgs e)
         {
             bool online =
-                (DeviceManager.Instance.DeviceOnlineState(m_Device) == OnlineState.Online);
+                (DeviceManager.Instance.DeviceOnlineState(m_Device) == OnlineState.online);
 
             // The event can arrive off the UI thread. The call is posted back and returns, and the
             // posted call reads the online state again on the UI thread.

@@ -21,9 +21,7 @@ namespace Dorrevia.Toolbox.Util
         public enum KeyEnum
         {
             MAIN_KEY,
-            ALTERNATE_KEY,
-            Secret = MAIN_KEY,
-            Basic = ALTERNATE_KEY
+            ALTERNATE_KEY
         }
 
         internal static bool SaveFilesToZipArchive(string path, Dictionary<string, string> files)

@@ -96,7 +96,7 @@ namespace Dorrevia.Toolbox.MultiDeviceScope
                         {
                             StartTrace(triggerFollowerEntries, false);
                             long ms3 = stt.ElapsedMilliseconds;
-                            StandardOutput.WriteLine(LoggingLevel.Trace, "ms1: {0}, ms2: {1}, ms3: {2}", ms1, ms2, ms3);
+                            StandardOutput.WriteLine(LoggingLevel.Verbose, "ms1: {0}, ms2: {1}, ms3: {2}", ms1, ms2, ms3);
 
                             // AwaitTraces waits on every active device, leader included, with the
                             // same two-minute limit. The form may have been closed meanwhile, so
@@ -374,11 +374,11 @@ namespace Dorrevia.Toolbox.MultiDeviceScope
             {
                 // If neither 1 ms nor 10 ms is checked, the level falls back to 125 us.
                 if (this.rb_1ms.Checked)
-                    return TaskLevel.Tl1Ms;
+                    return TaskLevel.Fast;
                 else if (rb_10ms.Checked)
-                    return TaskLevel.Tl10Ms;
+                    return TaskLevel.SlowTask;
                 else
-                    return TaskLevel.Tl125Us;
+                    return TaskLevel.RealTime;
             }
         }
 
@@ -404,11 +404,11 @@ namespace Dorrevia.Toolbox.MultiDeviceScope
             traceControl.TraceSettings.Prescaler = (ushort)this.nu_subSampling.Value;
 
             if (this.rb_1ms.Checked)
-                traceControl.TraceSettings.TaskLevel = TaskLevel.Tl1Ms;
+                traceControl.TraceSettings.TaskLevel = TaskLevel.Fast;
             else if (this.rb_10ms.Checked)
-                traceControl.TraceSettings.TaskLevel = TaskLevel.Tl10Ms;
+                traceControl.TraceSettings.TaskLevel = TaskLevel.SlowTask;
             else if (this.rb_125us.Checked)
-                traceControl.TraceSettings.TaskLevel = TaskLevel.Tl125Us;
+                traceControl.TraceSettings.TaskLevel = TaskLevel.RealTime;
 
             if (this.TriggeringEnabled)
             {
@@ -416,7 +416,7 @@ namespace Dorrevia.Toolbox.MultiDeviceScope
                 SignalDescriptor triggerSignal = null;
                 double level = 0.0;
                 decimal preTrigger = 0.0m;
-                TriggerSlope slope = TriggerSlope.NEGATIVE;
+                TriggerSlope slope = TriggerSlope.Falling;
 
                 if (this.TriggeringSeparately)
                 {
@@ -553,7 +553,7 @@ namespace Dorrevia.Toolbox.MultiDeviceScope
         /// </summary>
         private bool ConfigureTrace(Dictionary<Device, List<SignalDescriptor>> devices)
         {
-            TraceResult res = TraceResult.OK;
+            TraceResult res = TraceResult.Success;
             foreach (var pair in devices)
             {
                 Device device = pair.Key;
@@ -561,7 +561,7 @@ namespace Dorrevia.Toolbox.MultiDeviceScope
 
                 // Only the first failing device is recorded. The remaining devices are not
                 // configured.
-                if (res != TraceResult.OK)
+                if (res != TraceResult.Success)
                 {
                     lock (m_traceSyncLock)
                     {
@@ -579,8 +579,8 @@ namespace Dorrevia.Toolbox.MultiDeviceScope
                 }
             }
 
-            this.m_configurationComplete = res == TraceResult.OK;
-            return res == TraceResult.OK;
+            this.m_configurationComplete = res == TraceResult.Success;
+            return res == TraceResult.Success;
         }
 
         /// <summary>
@@ -593,7 +593,7 @@ namespace Dorrevia.Toolbox.MultiDeviceScope
             {
                 if (configure)
                 {
-                    TraceResult res = TraceResult.OK;
+                    TraceResult res = TraceResult.Success;
 
                     // The device map arrives as the work item's state object, the same instance
                     // that was passed as devices.
@@ -603,7 +603,7 @@ namespace Dorrevia.Toolbox.MultiDeviceScope
                     {
                         res = TraceControl.GetTraceControl(device).ConfigureTrace();
 
-                        if (res != TraceResult.OK)
+                        if (res != TraceResult.Success)
                         {
                             lock (m_traceSyncLock)
                             {
@@ -623,7 +623,7 @@ namespace Dorrevia.Toolbox.MultiDeviceScope
 
                     // A configuration failure ends the work item before any device is started, so
                     // m_initComplete stays false.
-                    if (res != TraceResult.OK)
+                    if (res != TraceResult.Success)
                         return;
 
                     this.m_configurationComplete = true;
@@ -631,11 +631,11 @@ namespace Dorrevia.Toolbox.MultiDeviceScope
 
                 Dictionary<Device, List<SignalDescriptor>> devices1 = (o as Dictionary<Device, List<SignalDescriptor>>);
 
-                TraceResult result = TraceResult.OK;
+                TraceResult result = TraceResult.Success;
                 foreach (Device device in devices1.Select(x => x.Key))
                 {
                     result = TraceControl.GetTraceControl(device).StartTrace();
-                    if (result != TraceResult.OK)
+                    if (result != TraceResult.Success)
                     {
                         lock (m_traceSyncLock)
                         {
@@ -653,7 +653,7 @@ namespace Dorrevia.Toolbox.MultiDeviceScope
                     }
                 }
 
-                if (result != TraceResult.OK)
+                if (result != TraceResult.Success)
                     return;
 
                 // Set only after every device has started. AwaitTrigger spins on it before it
@@ -688,7 +688,7 @@ namespace Dorrevia.Toolbox.MultiDeviceScope
                             // The finally block below always decrements the counter, even when
                             // this download fails or throws, so a slot is never lost.
                             TraceResult pollResult = TraceControl.GetTraceControl(device).PollForTraceData(out data);
-                            if (pollResult == TraceResult.OK)
+                            if (pollResult == TraceResult.Success)
                             {
                                 lock (m_traceSyncLock)
                                 {

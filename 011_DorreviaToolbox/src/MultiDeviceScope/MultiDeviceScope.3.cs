@@ -30,10 +30,10 @@ namespace Dorrevia.Toolbox.MultiDeviceScope
             double factor;
             switch (traceTaskLevel)
             {
-                case TaskLevel.Ten:
+                case TaskLevel.Fast:
                     factor = 0.25;
                     break;
-                case TaskLevel.Five:
+                case TaskLevel.RealTime:
                     factor = 0.125;
                     break;
                 default:
@@ -93,7 +93,7 @@ namespace Dorrevia.Toolbox.MultiDeviceScope
             {
                 if (errorDetected)
                 {
-                    StandardOutput.WriteLine(OutputType.Error, LoggingLevel.Normal, errorString);
+                    StandardOutput.WriteLine(OutputType.Error, LoggingLevel.MediumLevel, errorString);
                     return false;
                 }
                 if (m_cancelTrace)
@@ -106,7 +106,7 @@ namespace Dorrevia.Toolbox.MultiDeviceScope
                 StandardOutput.WriteLine(LoggingLevel.Verbose, "Multi-device trace took {0} milliseconds.", new object[] { dur });
                 return true;
             }
-            StandardOutput.WriteLine(OutputType.Error, LoggingLevel.Normal, "Trace timed out.");
+            StandardOutput.WriteLine(OutputType.Error, LoggingLevel.MediumLevel, "Trace timed out.");
             return false;
         }
 

@@ -109,15 +109,15 @@ namespace Dorrevia.Toolbox.MultiDeviceScope
             // Any other task level leaves the previously checked radio button as it is.
             switch (traceController.TraceSettings.TaskLevel)
             {
-                case TaskLevel.Task_125us:
+                case TaskLevel.RealTime:
                     this.rb_125us.Checked = true;
                     break;
 
-                case TaskLevel.Task_1000us:
+                case TaskLevel.Fast:
                     this.rb_1ms.Checked = true;
                     break;
 
-                case TaskLevel.Task_10ms:
+                case TaskLevel.SlowTask:
                     this.rb_10ms.Checked = true;
                     break;
             }

@@ -381,7 +381,7 @@ namespace Dorrevia.Toolbox.MultiDeviceScope
             {
                 if (kvp.Key.SelectedDevice != null)
                 { 
-                    if(DeviceManager.Instance.DeviceOnlineState(kvp.Key.SelectedDevice) != OnlineState.Online)
+                    if(DeviceManager.Instance.DeviceOnlineState(kvp.Key.SelectedDevice) != OnlineState.online)
                     {
                         btn_run.Enabled = false;
                         btn_stop.Enabled = false;
@@ -433,7 +433,7 @@ namespace Dorrevia.Toolbox.MultiDeviceScope
                     
                     try
                     {
-                        if (DeviceManager.Instance.DeviceOnlineState(e.device) == OnlineState.Online)
+                        if (DeviceManager.Instance.DeviceOnlineState(e.device) == OnlineState.online)
                         {
                             // Button changes are marshalled back to the UI thread. Each branch
                             // acts only if the button is not already in the target state, so

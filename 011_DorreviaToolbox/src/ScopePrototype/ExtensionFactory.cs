@@ -83,7 +83,7 @@ namespace Dorrevia.Toolbox.ScopePrototype
 			new FormExtensionType(typeof(ScopePrototypeSubtool), enumExtensionClass.trace, "Scope", "Scope",
 				16, true, true, (enumDeviceType[])Enum.GetValues(typeof(enumDeviceType)), new ushort[0]),
 			
-			new FormExtensionType(typeof(Dorrevia.Toolbox.MultiDeviceScope.MultiDeviceScope), enumExtensionClass.trace, "MultiDeviceScope", "Multi-Device Scope",
+			new FormExtensionType(typeof(Dorrevia.Toolbox.MultiDeviceScope.MultiDeviceScope), enumExtensionClass.trace, "Multi-Device Scope", "Multi-Device Scope",
 				1, true, true, (enumDeviceType[])Enum.GetValues(typeof(enumDeviceType)), new ushort[0])
 
 		};
@@ -122,9 +122,9 @@ namespace Dorrevia.Toolbox.ScopePrototype
                     if (exception is FileNotFoundException || exception is TypeInitializationException)
                     {
                         String messageFormat = "The subtool {0} could not be loaded. Please make sure that all needed components are installed on the system.";
-                        StandardOutput.WriteLine(OutputType.Alert, LoggingLevel.Default, messageFormat, new object[] { extensionType.Name });
+                        StandardOutput.WriteLine(OutputType.Warning, LoggingLevel.HighLevel, messageFormat, new object[] { extensionType.Name });
                         messageFormat = "The following components are needed by the Scope subtool: \"Microsoft Chart Controls for .NET Framework 3.5\", \"Microsoft Report Viewer 2008 SP1\".";
-                        StandardOutput.WriteLine(OutputType.Alert, LoggingLevel.Default, messageFormat, new object[] { extensionType.Name });
+                        StandardOutput.WriteLine(OutputType.Warning, LoggingLevel.HighLevel, messageFormat, new object[] { extensionType.Name });
 
                         extensionForm = null;
                     }

@@ -52,14 +52,14 @@ namespace Dorrevia.Toolbox.ScopePrototype {
         public bool ProcessArgument(string argument) {
             if (!File.Exists(argument)) {
                 string message = "{0}: The file \"{1}\" does not exist or cannot be accessed.";
-                StandardOutput.WriteLine(OutputType.Error, LoggingLevel.Off, message, Name, argument);
+                StandardOutput.WriteLine(OutputType.Error, LoggingLevel.HighLevel, message, Name, argument);
                 return false;
             }
             // Trace files are read through the project reader; a false result means the device
             // descriptions could not be read at all, which is distinct from an empty list.
             if (!TraceIO.GetDevicesFromIsdProj(argument, out Dictionary<uint, byte> idList, out Dictionary<uint, string> firmwareList, out Dictionary<uint, ushort> applicationList)) {
                 string message = "{0}: No device descriptions could be retrieved from \"{1}\".";
-                StandardOutput.WriteLine(OutputType.Error, LoggingLevel.Off, message, Name, argument);
+                StandardOutput.WriteLine(OutputType.Error, LoggingLevel.HighLevel, message, Name, argument);
                 return false;
             }
             // A trace with no device descriptions is treated as coming from a single default
@@ -95,7 +95,7 @@ namespace Dorrevia.Toolbox.ScopePrototype {
             if (device == null) {
                 if (!FirmwareVersion.ParseVersionString(firmwareList[key], out ushort major, out ushort minor, out ushort patch, out string _)) {
                     string message = "{0}: No device firmware in \"{1}\" could not be resolved.";
-                    StandardOutput.WriteLine(OutputType.Error, LoggingLevel.Off, message, Name, argument);
+                    StandardOutput.WriteLine(OutputType.Error, LoggingLevel.HighLevel, message, Name, argument);
                     return false;
                 }
                 DeviceManager.Instance.ReadApplicationAndSoftwareTypes();
@@ -118,13 +118,13 @@ namespace Dorrevia.Toolbox.ScopePrototype {
             }
             if (device == null) {
                 string message = "{0}: The VLT Servo Toolbox configuration does not support the device type declared in \"{1}\".";
-                StandardOutput.WriteLine(OutputType.Error, LoggingLevel.Off, message, Name, argument);
+                StandardOutput.WriteLine(OutputType.Error, LoggingLevel.HighLevel, message, Name, argument);
                 return false;
             }
             TraceControl traceControl = TraceControl.GetTraceControl(device);
             if (traceControl == null) {
                 string message = "{0}: A trace control could not be initialized for {1}.";
-                StandardOutput.WriteLine(OutputType.Error, LoggingLevel.Off, message, Name, device.ToString());
+                StandardOutput.WriteLine(OutputType.Error, LoggingLevel.HighLevel, message, Name, device.ToString());
                 return false;
             }
 
@@ -146,7 +146,7 @@ namespace Dorrevia.Toolbox.ScopePrototype {
             }
             if (scope == null) {
                 string message = "{0}: Error opening Scope for {1}.";
-                StandardOutput.WriteLine(OutputType.Error, LoggingLevel.Off, message, Name, device.ToString());
+                StandardOutput.WriteLine(OutputType.Error, LoggingLevel.HighLevel, message, Name, device.ToString());
                 return false;
             }
 
@@ -205,7 +205,7 @@ namespace Dorrevia.Toolbox.ScopePrototype {
             // The device is created as not real, at a fixed baud rate, from the Config folder
             // beside the application. It is added to the device manager only when creation
             // succeeds, so the result may be null.
-            Device res = Device.CreateDevice(enumBaudrate.Baud_500000, firmware, id, fileName, Path.Combine(MainForm.ApplicationFolder, "Config"), isRealDevice: false);
+            Device res = Device.CreateDevice(enumBaudrate.Baud500K, firmware, id, fileName, Path.Combine(MainForm.ApplicationFolder, "Config"), isRealDevice: false);
             if (res != null) {
                 DeviceManager.Instance.Add(res);
             }

@@ -1254,7 +1254,7 @@ namespace Dorrevia.Toolbox.ScopePrototype
             Device.GoneOffline += Device_GoneOffline;
             Device.GoneOnline += Device_GoneOnline;
 
-            btn_run.Enabled = DeviceManager.Instance.DeviceOnlineState(Device) == OnlineState.Online;
+            btn_run.Enabled = DeviceManager.Instance.DeviceOnlineState(Device) == OnlineState.online;
             btn_stop.Enabled = false;
         }
 
@@ -1350,7 +1350,7 @@ namespace Dorrevia.Toolbox.ScopePrototype
                     if (count > 0)
                     {
                         ushort max = 0;
-                        if (DeviceManager.Instance.DeviceOnlineState(Device) == OnlineState.Online)
+                        if (DeviceManager.Instance.DeviceOnlineState(Device) == OnlineState.online)
                         {
                             max = TraceControl.GetTraceControl(Device).MaxNumberOfSamples;
                             if (max == 0)
@@ -1542,7 +1542,7 @@ namespace Dorrevia.Toolbox.ScopePrototype
                 if (IsDisposed)
                     return;
 
-                if (DeviceManager.Instance.DeviceOnlineState(Device) == OnlineState.Offline)
+                if (DeviceManager.Instance.DeviceOnlineState(Device) == OnlineState.offline)
                 {
                     btn_run.Enabled = false;
                     btn_stop.Enabled = false;
@@ -1667,7 +1667,7 @@ namespace Dorrevia.Toolbox.ScopePrototype
 
                 string area = VisualizeSeries(item.Key, item.Value, factor, offset, 0, 0, ref s, lastArea);
                 if (area == null)
-                    StandardOutput.WriteLine(OutputType.Information, LoggingLevel.Off,
+                    StandardOutput.WriteLine(OutputType.Information, LoggingLevel.HighLevel,
                         "Error displaying the trace data for {0}.", item.Key.Name);
                 else
                     lastArea = area;
@@ -1836,7 +1836,7 @@ namespace Dorrevia.Toolbox.ScopePrototype
 
                     string area = VisualizeSeries(item.Key, item.Value, factor, offset, 0, 0, ref s, lastArea);
                     if (area == null)
-                        StandardOutput.WriteLine(OutputType.Information, LoggingLevel.Off,
+                        StandardOutput.WriteLine(OutputType.Information, LoggingLevel.HighLevel,
                             "Error displaying the trace data for {0}.", item.Key.Name);
                     else
                         lastArea = area;
@@ -2206,7 +2206,7 @@ namespace Dorrevia.Toolbox.ScopePrototype
             }
             else if (rb_Slow.Checked)
             {
-                traceControl.TraceSettings.TaskLevel = TaskLevel.Slow;
+                traceControl.TraceSettings.TaskLevel = TaskLevel.SlowTask;
             }
 
             // Checked after the fast/slow branch, so real-time wins if it is set.
@@ -2874,7 +2874,7 @@ namespace Dorrevia.Toolbox.ScopePrototype
                         {
                             string msg = string.Format("Error loading the trace data from the device. Trace result: {0}", result.ToString());
                             MessageBox.Show(msg, "Trace data", MessageBoxButtons.OK, MessageBoxIcon.Error);
-                            StandardOutput.WriteLine(OutputType.Information, LoggingLevel.Off, msg);
+                            StandardOutput.WriteLine(OutputType.Information, LoggingLevel.HighLevel, msg);
                         }
                     }
                     else
@@ -3328,7 +3328,7 @@ namespace Dorrevia.Toolbox.ScopePrototype
             {
                 rb_RealTime.Checked = (settings.TaskLevel == TaskLevel.RealTime);
                 rb_Fast.Checked = (settings.TaskLevel == TaskLevel.Fast);
-                rb_Slow.Checked = (settings.TaskLevel == TaskLevel.Slow);
+                rb_Slow.Checked = (settings.TaskLevel == TaskLevel.SlowTask);
             }
 
             // The rate is taken from the settings' own device, which for loaded files can be
@@ -3381,7 +3381,7 @@ namespace Dorrevia.Toolbox.ScopePrototype
                 case enumDeviceType.X1_Master:
                 case enumDeviceType.X1_Elave:
                 case enumDeviceType.X2_APU:
-                    TraceControl.GetTraceControl(this.Device).TraceSettings.TaskLevel = TaskLevel.Slow;
+                    TraceControl.GetTraceControl(this.Device).TraceSettings.TaskLevel = TaskLevel.SlowTask;
                     break;
                 default:
                     TraceControl.GetTraceControl(this.Device).TraceSettings.TaskLevel = TaskLevel.Fast;
@@ -4021,13 +4021,13 @@ namespace Dorrevia.Toolbox.ScopePrototype
                     }
                     else
                     {
-                        StandardOutput.WriteLine(OutputType.Information, LoggingLevel.Off, "Could not update the scope settings in: {0}", new object[] { filename });
+                        StandardOutput.WriteLine(OutputType.Information, LoggingLevel.HighLevel, "Could not update the scope settings in: {0}", new object[] { filename });
                     }
                 }
                 catch (Exception e)
                 {
-                    StandardOutput.WriteLine(OutputType.Information, LoggingLevel.Off, "Error message: {0}", new object[] { e.Message });
-                    StandardOutput.WriteLine(OutputType.Information, LoggingLevel.Off, "Stack trace: {0}", new object[] { e.StackTrace });
+                    StandardOutput.WriteLine(OutputType.Information, LoggingLevel.HighLevel, "Error message: {0}", new object[] { e.Message });
+                    StandardOutput.WriteLine(OutputType.Information, LoggingLevel.HighLevel, "Stack trace: {0}", new object[] { e.StackTrace });
                 }
 
                 return false;
@@ -4055,8 +4055,8 @@ namespace Dorrevia.Toolbox.ScopePrototype
                     }
                     catch (Exception e)
                     {
-                        StandardOutput.WriteLine(OutputType.Information, LoggingLevel.Off, "Error message: {0}", new object[] { e.Message });
-                        StandardOutput.WriteLine(OutputType.Information, LoggingLevel.Off, "Stack trace: {0}", new object[] { e.StackTrace });
+                        StandardOutput.WriteLine(OutputType.Information, LoggingLevel.HighLevel, "Error message: {0}", new object[] { e.Message });
+                        StandardOutput.WriteLine(OutputType.Information, LoggingLevel.HighLevel, "Stack trace: {0}", new object[] { e.StackTrace });
                     }
                 }
 
@@ -4130,8 +4130,8 @@ namespace Dorrevia.Toolbox.ScopePrototype
                     }
                     catch (Exception e)
                     {
-                        StandardOutput.WriteLine(OutputType.Information, LoggingLevel.Off, "Error message: {0}", new object[] { e.Message });
-                        StandardOutput.WriteLine(OutputType.Information, LoggingLevel.Off, "Stack trace: {0}", new object[] { e.StackTrace });
+                        StandardOutput.WriteLine(OutputType.Information, LoggingLevel.HighLevel, "Error message: {0}", new object[] { e.Message });
+                        StandardOutput.WriteLine(OutputType.Information, LoggingLevel.HighLevel, "Stack trace: {0}", new object[] { e.StackTrace });
                         return false;
                     }
 
@@ -4140,8 +4140,8 @@ namespace Dorrevia.Toolbox.ScopePrototype
                 }
                 catch (Exception e)
                 {
-                    StandardOutput.WriteLine(OutputType.Information, LoggingLevel.Off, "Error message: {0}", new object[] { e.Message });
-                    StandardOutput.WriteLine(OutputType.Information, LoggingLevel.Off, "Stack trace: {0}", new object[] { e.StackTrace });
+                    StandardOutput.WriteLine(OutputType.Information, LoggingLevel.HighLevel, "Error message: {0}", new object[] { e.Message });
+                    StandardOutput.WriteLine(OutputType.Information, LoggingLevel.HighLevel, "Stack trace: {0}", new object[] { e.StackTrace });
                 }
 
                 return false;
@@ -4205,7 +4205,7 @@ namespace Dorrevia.Toolbox.ScopePrototype
                 else
                 {
                     scope.cb_triggeringEnabled.Checked = false;
-                    StandardOutput.WriteLine(OutputType.Error, LoggingLevel.Off,
+                    StandardOutput.WriteLine(OutputType.Error, LoggingLevel.HighLevel,
                         "Trace file read error: trigger signal ID " + triggerVarId.ToString() + " is not included in the list of trace signals.");
                 }
 

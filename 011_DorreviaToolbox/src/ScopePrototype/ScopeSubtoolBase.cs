@@ -545,7 +545,7 @@ namespace Dorrevia.Toolbox.ScopePrototype
             TraceControl traceCtrl = TraceControl.GetTraceControl(this.Device);
             int rtTime = traceCtrl.GetSamplingRateForTaskLevel(TaskLevel.RealTime);
             int ftTime = traceCtrl.GetSamplingRateForTaskLevel(TaskLevel.Fast);
-            int stTime = traceCtrl.GetSamplingRateForTaskLevel(TaskLevel.Slow);
+            int stTime = traceCtrl.GetSamplingRateForTaskLevel(TaskLevel.SlowTask);
             string rtUnit = "";
             string ftUnit = "";
             string stUnit = "";

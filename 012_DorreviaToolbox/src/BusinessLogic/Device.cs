@@ -945,6 +945,11 @@ namespace Dorrevia.Toolbox.BusinessLogic
             {
                 return value;
             }
+            if (value is byte[])
+            {
+                // Raw process data (EtherCAT PDO image bytes) of the entry.
+                return FromBytes((byte[])value, type);
+            }
             if (type.IsEnum)
             {
                 return Enum.ToObject(type, value);

@@ -8,9 +8,9 @@ namespace Dorrevia.Toolbox.BusinessLogic
     public enum enumBusType
     {
         None = 0,
-        CanBus = 1,
-        EplBus = 2,
-        EtherCATBus = 3,
+        EplBus = 1,
+        EtherCATBus = 2,
+        CanBus = 3,
         ProfiNetBus = 4,
         DDComBus = 5
     }

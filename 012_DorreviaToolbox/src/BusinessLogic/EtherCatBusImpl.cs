@@ -90,7 +90,7 @@ namespace Dorrevia.Toolbox.BusinessLogic
                 // because GoOnline assigns it before calling this.
                 NmtState = ConvertNmtState(m_ddeiSlave.NmtState);
 
-                if(m_ddeiSlave.NmtState == Dorrevia.Toolbox.DDEI.NmtState.NoContact)
+                if(m_ddeiSlave.NmtState == Dorrevia.Toolbox.DDEI.NmtState.Unreachable)
                 {
                     // Do not let Toolbox go automatically offline when during firmware updates.
                     if( this.m_device.State == OnlineState.online && !m_autoGoOfflineStarted)
@@ -551,7 +551,7 @@ namespace Dorrevia.Toolbox.BusinessLogic
             switch(m_ddeiSlave.NmtState)
             {
                 case DDEI.NmtState.Undefined:
-                case DDEI.NmtState.NoContact:
+                case DDEI.NmtState.Unreachable:
                     // With no contact, the slave is recovered and reset, and the PDO mapping is
                     // read again, because it may have changed.
                     BusManager.Instance.BusConfig.EtherCatConfig.EtherCatInterface.RecoverSlave((UInt16)dev.ID);
@@ -564,9 +564,9 @@ namespace Dorrevia.Toolbox.BusinessLogic
                 // The order used here is Initialisation, then PreOperational, then Stopped, then
                 // Operational, one request per tick.
                 case DDEI.NmtState.PreOperational:
-                    BusManager.Instance.BusConfig.EtherCatConfig.EtherCatInterface.EnterNmtState((UInt16)dev.ID, Dorrevia.Toolbox.DDEI.NmtState.Stopped);
+                    BusManager.Instance.BusConfig.EtherCatConfig.EtherCatInterface.EnterNmtState((UInt16)dev.ID, Dorrevia.Toolbox.DDEI.NmtState.SafeOperational);
                     break;
-                case DDEI.NmtState.Stopped:
+                case DDEI.NmtState.SafeOperational:
                     BusManager.Instance.BusConfig.EtherCatConfig.EtherCatInterface.EnterNmtState((UInt16)dev.ID, Dorrevia.Toolbox.DDEI.NmtState.Operational);
                     break;               
                 case DDEI.NmtState.Operational:
@@ -1086,7 +1086,7 @@ namespace Dorrevia.Toolbox.BusinessLogic
                     return enumNMTState.PreOperational;
                 case Dorrevia.Toolbox.DDEI.NmtState.NmtCsBasicEthernet:
                     return enumNMTState.NMT_CS_BASIC_ETHERNET;
-                case Dorrevia.Toolbox.DDEI.NmtState.Stopped:
+                case Dorrevia.Toolbox.DDEI.NmtState.SafeOperational:
                     return enumNMTState.Stopped;
                 case Dorrevia.Toolbox.DDEI.NmtState.Operational:
                     return enumNMTState.Operational;

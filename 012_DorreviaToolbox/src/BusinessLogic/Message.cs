@@ -23,11 +23,7 @@ namespace Dorrevia.Toolbox.BusinessLogic
         online,
         goingOffline,
         downloadingFirmware,
-        undefined,
-
-        // Other spellings used by the tools.
-        Online = online,
-        Offline = offline
+        undefined
     }
 
     public struct Message

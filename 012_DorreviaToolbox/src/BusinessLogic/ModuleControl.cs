@@ -231,6 +231,15 @@ namespace Dorrevia.Toolbox.BusinessLogic
         {
             CurrentControlWord = cmd.GetControlWord(null);
             m_device.SendPdo(CurrentControlWord.ToMessage());
+
+            // The module reacts to the rising edge of the command bit (the same SwitchOn word powers
+            // up and down), so the word is released after 100 ms for the next command.
+            System.Threading.ThreadPool.QueueUserWorkItem(o =>
+            {
+                System.Threading.Thread.Sleep(100);
+                CurrentControlWord = new ModuleControlWord(0);
+                m_device.SendPdo(CurrentControlWord.ToMessage());
+            });
         }
 
         private void Instance_DeviceOnlineStateChanged(object sender, DeviceManager.DeviceEventArgs e)

@@ -11,8 +11,5 @@ namespace Dorrevia.Toolbox.BusinessLogic
         Baud250K = 250000,
         Baud500K = 500000,
         Baud1M = 1000000,
-
-        // Other spelling used by the Scope.
-        Baud_500000 = Baud500K,
     }
 }

@@ -10,8 +10,5 @@ namespace Dorrevia.Toolbox.OutputWindow
         Warning = 1,
         Error = 2,
         Debug = 3,
-
-        // Other spelling used by the Scope.
-        Alert = Warning,
     }
 }

@@ -109,7 +109,7 @@ namespace Dorrevia.Common.ConfigurationParameter
             if (Path.GetExtension(path).Equals(".dat"))
             {
                 status = FileHelper.EncryptToFile(ConfigParameter.GetConfigParamToString(),                
-                    path, FileHelper.KeyEnum.Basic);
+                    path, FileHelper.KeyEnum.ALTERNATE_KEY);
             }
             return status;
         }
@@ -238,7 +238,7 @@ namespace Dorrevia.Common.ConfigurationParameter
             // argument is not used.
             Option<XmlDocument> out_dat = None.Value;
 
-            return out_dat.ReduceOptional(FileHelper.TryReadEncryptedXmlFile(path, FileHelper.KeyEnum.Basic));
+            return out_dat.ReduceOptional(FileHelper.TryReadEncryptedXmlFile(path, FileHelper.KeyEnum.ALTERNATE_KEY));
         }
 
         internal bool IsConfigDirty => (ConfigParameter.GetParameterState() & ParamConfigurationValueState.Dirty) == ParamConfigurationValueState.Dirty;

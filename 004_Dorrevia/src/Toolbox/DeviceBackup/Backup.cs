@@ -94,7 +94,7 @@ namespace Dorrevia.Toolbox.DeviceBackup
                             }
                         }
 
-                        return FileHelper.EncryptToFile(Convert.ToBase64String(backupMemStream.ToArray()), Path, FileHelper.KeyEnum.Secret);
+                        return FileHelper.EncryptToFile(Convert.ToBase64String(backupMemStream.ToArray()), Path, FileHelper.KeyEnum.MAIN_KEY);
                     }
                 }
                 catch

@@ -67,7 +67,7 @@ namespace Dorrevia.Toolbox.DeviceBackup
 
         private static bool ReadFromDatFile(string path, out Backup backup)
         {
-            Option<XmlDocument> maybeXml = FileHelper.TryReadEncryptedXmlFile(path, FileHelper.KeyEnum.Basic);
+            Option<XmlDocument> maybeXml = FileHelper.TryReadEncryptedXmlFile(path, FileHelper.KeyEnum.ALTERNATE_KEY);
             backup = new DeviceBackup();
 
             if (CreateBackup(maybeXml, path, out backup) != string.Empty)

@@ -180,7 +180,7 @@ namespace Dorrevia.Toolbox.DeviceBackup
                         }
                     }
 
-                    return FileHelper.EncryptToFile(Convert.ToBase64String(archiveMemStream.ToArray()), Path, FileHelper.KeyEnum.Secret);
+                    return FileHelper.EncryptToFile(Convert.ToBase64String(archiveMemStream.ToArray()), Path, FileHelper.KeyEnum.MAIN_KEY);
                 }
             }
             catch

@@ -134,7 +134,8 @@ namespace Dorrevia.Toolbox.BusinessLogic.ContextSelectors
 
         /// <summary>
         /// Variable receive parts of the drive: 0x00 profile position, 0x01 profile velocity,
-        /// 0x02 torque, 0x04 homing, 0x0B CAM, 0x0C curve.
+        /// 0x02 torque, 0x04 homing, 0x0B CAM (command 0x3840/1-4, profile selection and the guide
+        /// values, as CamControl sends them), 0x0C curve.
         /// </summary>
         internal static class Rpdo
         {
@@ -157,7 +158,13 @@ namespace Dorrevia.Toolbox.BusinessLogic.ContextSelectors
                 new[] { 0x6099, 2, 12, 4 },
                 new[] { 0x609A, 0, 16, 4 });
             public static readonly ContextSelector Context_0xB = ContextSelector.Create(0x0B,
-                new[] { 0x3840, 0, 4, 2 });
+                new[] { 0x3840, 1, 4, 2 },
+                new[] { 0x3840, 2, 6, 2 },
+                new[] { 0x3840, 3, 8, 2 },
+                new[] { 0x3840, 4, 10, 2 },
+                new[] { 0x3808, 0, 12, 2 },
+                new[] { 0x3802, 0, 16, 4 },
+                new[] { 0x3804, 0, 20, 4 });
             public static readonly ContextSelector Context_0xC = ContextSelector.Create(0x0C,
                 new[] { 0x3800, 0, 4, 8 });
         }

@@ -105,6 +105,55 @@ namespace Dorrevia.Toolbox.BusinessLogic.EPL
         }
 
         /// <summary>
+        /// The line a node sits on, or null when the last scan did not find it.
+        /// </summary>
+        public EplLine GetLine(EplNode node)
+        {
+            lock (m_syncLock)
+            {
+                return this.FirstOrDefault(line => line.Contains(node));
+            }
+        }
+
+        /// <summary>
+        /// The nodes between the master and a node on the node's line, nearest first.
+        /// </summary>
+        public List<EplLine> GetReverseTopology(EplNode node)
+        {
+            lock (m_syncLock)
+            {
+                EplLine line = this.FirstOrDefault(l => l.Contains(node));
+                if (line == null)
+                {
+                    return new List<EplLine>();
+                }
+
+                List<EplNode> before = line.TakeWhile(n => n != node).Reverse().ToList();
+                return new List<EplLine> { new EplLine(before, line.HeadDam) };
+            }
+        }
+
+        /// <summary>
+        /// The nodes after a node on the node's line, followed by the lines behind the DAMs among them.
+        /// </summary>
+        public List<EplLine> GetRightTopology(EplNode node)
+        {
+            lock (m_syncLock)
+            {
+                EplLine line = this.FirstOrDefault(l => l.Contains(node));
+                if (line == null)
+                {
+                    return new List<EplLine>();
+                }
+
+                List<EplNode> after = line.SkipWhile(n => n != node).Skip(1).ToList();
+                List<EplLine> result = new List<EplLine> { new EplLine(after, line.HeadDam) };
+                result.AddRange(this.Where(l => l.HeadDam != null && after.Contains(l.HeadDam)));
+                return result;
+            }
+        }
+
+        /// <summary>
         /// Gives all nodes of the last scan consecutive IDs from startId on, in scan order, counting up or
         /// down. startId returns the next free ID.
         /// </summary>

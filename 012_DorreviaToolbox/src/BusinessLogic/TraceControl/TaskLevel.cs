@@ -9,17 +9,6 @@ namespace Dorrevia.Toolbox.BusinessLogic.TraceControl
         TableAngle = 0,
         RealTime = 1,
         Fast = 2,
-        SlowTask = 3,
-
-        // Other spellings of the same levels used by the scope forms.
-        Slow = SlowTask,
-        Tl125Us = RealTime,
-        Tl1Ms = Fast,
-        Tl10Ms = SlowTask,
-        Task_125us = RealTime,
-        Task_1000us = Fast,
-        Task_10ms = SlowTask,
-        Five = RealTime,
-        Ten = Fast
+        SlowTask = 3
     }
 }

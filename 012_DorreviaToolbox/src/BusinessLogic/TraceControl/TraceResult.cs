@@ -1,13 +1,12 @@
 namespace Dorrevia.Toolbox.BusinessLogic.TraceControl
 {
     /// <summary>
-    /// Outcome of a trace operation. The callers spell success three ways (Success, OK, SUCCESS);
-    /// all three name the same value.
+    /// Outcome of a trace operation. The automation library spells success SUCCESS; it names the
+    /// same value as Success.
     /// </summary>
     public enum TraceResult
     {
         Success = 0,
-        OK = Success,
         SUCCESS = Success,
         /// <summary>A trace is already running on the device.</summary>
         Busy,

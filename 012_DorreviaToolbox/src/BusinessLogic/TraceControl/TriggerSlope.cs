@@ -8,9 +8,8 @@ namespace Dorrevia.Toolbox.BusinessLogic.TraceControl
         Falling = 0,
         Rising = 1,
 
-        // Other spellings of the same edges used by the automation library and the scope forms.
+        // Other spellings of the same edges used by the automation library.
         FALLING = Falling,
-        RISING = Rising,
-        NEGATIVE = Falling
+        RISING = Rising
     }
 }

@@ -24,6 +24,7 @@ namespace Dorrevia.Toolbox.ControlLoopOptimization.Tools.FrequencyResponse
         private ReadOnlyCollection<double> m_frequencies;
         private Series m_magnitudeSeries;
         private Series m_phaseSeries;
+        private bool m_configuring;
 
         public FrequencyResponseMeasurementTool()
         {
@@ -110,6 +111,18 @@ namespace Dorrevia.Toolbox.ControlLoopOptimization.Tools.FrequencyResponse
                 m_runner.AbortReset();
             }
 
+            // The runner keeps its last error, so it is shown only for a configuration that
+            // failed or a run that went wrong.
+            if (m_configuring && e != FrequencyResponseRunState.Configuring)
+            {
+                m_configuring = false;
+                lbl_error.Text = m_runner.Status.Configured ? string.Empty : m_runner.LastErrorString;
+            }
+            else if (e == FrequencyResponseRunState.Error)
+            {
+                lbl_error.Text = m_runner.LastErrorString;
+            }
+
             UpdateControls();
         }
 
@@ -124,6 +137,8 @@ namespace Dorrevia.Toolbox.ControlLoopOptimization.Tools.FrequencyResponse
             configuration.Amplitude = (float)nu_amplitude.Value;
             configuration.Frequencies = m_frequencies;
 
+            m_configuring = true;
+            lbl_error.Text = string.Empty;
             m_runner.Configure(configuration);
         }
 
@@ -134,7 +149,11 @@ namespace Dorrevia.Toolbox.ControlLoopOptimization.Tools.FrequencyResponse
             {
                 if (!m_runner.Run())
                 {
-                    BeginInvoke(new MethodInvoker(UpdateControls));
+                    BeginInvoke(new MethodInvoker(() =>
+                    {
+                        lbl_error.Text = m_runner.LastErrorString;
+                        UpdateControls();
+                    }));
                 }
             });
         }
@@ -172,7 +191,6 @@ namespace Dorrevia.Toolbox.ControlLoopOptimization.Tools.FrequencyResponse
             btn_result.Enabled = state == FrequencyResponseRunState.Acquiring;
 
             lbl_state.Text = string.Format("State: {0}{1}", state, configured ? " (configured)" : string.Empty);
-            lbl_error.Text = m_runner.LastErrorString ?? string.Empty;
         }
 
         /// <summary>

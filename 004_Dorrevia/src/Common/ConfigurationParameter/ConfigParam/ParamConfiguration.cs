@@ -23,18 +23,6 @@ namespace Dorrevia.Common.ConfigurationParameter.ConfigParam
         EighthGroup = 0x00000100,
         NinthGroup = 0x00000200,
         Encoder11VGroup = 0x40000000,
-
-        // Names ExtensionSet1's configuration controls give the groups, in the same order.
-        SYNC_MOTOR_ONLY = FirstGroup,
-        ASYNC_MOTOR_ONLY = SecondGroup,
-        ASYNC_MOTOR_ONLY_INVERTER_FC_OPENLOOP_U_F = ThirdGroup,
-        ASYNC_MOTOR_ONLY_INVERTER_FC = FourthGroup,
-        ASYNC_MOTOR_ONLY_ENCODER_ENDAT21_HIPERFACEDSL = FifthGroup,
-        ASYNC_MOTOR_ONLY_ENCODER_SSI = SixthGroup,
-        ASYNC_MOTOR_ONLY_ENCODER_ENDAT01 = SeventhGroup,
-        ASYNC_MOTOR_ONLY_ENCODER_ENDAT21 = EighthGroup,
-        ASYNC_MOTOR_ONLY_ENCODER_INCREMENTAL_SINCOS = NinthGroup,
-        SYNC_MOTOR_ONLY_ENCODER_INCREMENTAL_HIPERFACE_DSL = Encoder11VGroup,
     }
 
     public enum ParamConfigurationValueState

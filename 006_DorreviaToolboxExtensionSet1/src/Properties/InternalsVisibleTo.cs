@@ -1,0 +1,4 @@
+using System.Runtime.CompilerServices;
+
+// The tests drive the tools through their internal members.
+[assembly: InternalsVisibleTo("Toolbox.Tests")]

@@ -1,0 +1,181 @@
+using System;
+using System.IO;
+using System.Threading;
+using Dorrevia.Stubs.Simulation;
+using Dorrevia.Toolbox.ComAutomation;
+using Ionic.Zip;
+using Xunit;
+
+namespace Dorrevia.Toolbox.Tests
+{
+    /// <summary>
+    /// The automation class (013) as a script uses it, against the simulated drive at node 1.
+    /// </summary>
+    [Collection("BusManager")]
+    public class AutomationTests
+    {
+        private const byte Drive = 1;
+
+        /// <summary>
+        /// Bus type 1 = POWERLINK, 2 = EtherCAT (with cyclic communication); the drive is added online.
+        /// </summary>
+        private static ToolboxComInterface ConnectAndAddDrive(byte busType)
+        {
+            Environment.SetEnvironmentVariable(SimNetwork.SettingName, "drive:1");
+            SimNetwork.Reload();
+            ToolboxComInterface toolbox = new ToolboxComInterface();
+            toolbox.SetApplicationFolder(Path.GetDirectoryName(new Uri(typeof(AutomationTests).Assembly.CodeBase).LocalPath));
+            toolbox.DisconnectFromNet();
+            // Devices other tests left at the same id go first.
+            while (toolbox.RemoveDevice(Drive))
+            {
+            }
+            Assert.True(toolbox.SetBusType(busType));
+            if (busType == 2)
+            {
+                toolbox.EC_EnableEtherCatCycle();
+            }
+            else
+            {
+                // Straight to the stand-in on this machine, not through an X20 gateway; SDO only.
+                toolbox.EPL_CommunicationOverX20 = false;
+                toolbox.EPL_DisablePowerlinkCycle();
+            }
+            Assert.True(toolbox.ConnectToNet(toolbox.GetAvailableNetworkNames()[0]), "ConnectToNet");
+            Assert.True(toolbox.AddOnlineDevice(Drive, false), "AddOnlineDevice");
+            return toolbox;
+        }
+
+        private static void Disconnect(ToolboxComInterface toolbox)
+        {
+            toolbox.GoOffline(Drive);
+            toolbox.RemoveDevice(Drive);
+            toolbox.DisconnectFromNet();
+            toolbox.EC_DisableEtherCatCycle();
+            toolbox.EPL_CommunicationOverX20 = true;
+        }
+
+        private static void WaitFor(Func<bool> condition)
+        {
+            for (int i = 0; i < 200 && !condition(); i++)
+            {
+                Thread.Sleep(25);
+            }
+        }
+
+        [Fact]
+        public void ConnectsScansAndReadsAndWritesTheDrive()
+        {
+            ToolboxComInterface toolbox = ConnectAndAddDrive(2);
+            try
+            {
+                int count;
+                byte[] ids;
+                ushort[] appTypes, majors;
+                Assert.True(toolbox.ScanForDevices(true, true, out count, out ids, out appTypes, out majors));
+                Assert.Equal(new byte[] { Drive }, ids);
+
+                Assert.True(toolbox.WriteValue(Drive, 0x6065, 0, 1234));
+                Assert.Equal(1234u, BitConverter.ToUInt32(SimNetwork.ForBus("ethercat").GetNode(Drive).GetObject(0x6065, 0).Value, 0));
+                Assert.Equal(1234u, toolbox.ReadValue(Drive, 0x6065, 0));
+                Assert.False(toolbox.WriteValue(Drive, 0x6041, 0, 0x27));
+            }
+            finally
+            {
+                Disconnect(toolbox);
+            }
+        }
+
+        [Fact]
+        public void ReadOfAStoppedNodeFailsWithItsAbortCode()
+        {
+            ToolboxComInterface toolbox = ConnectAndAddDrive(1);
+            try
+            {
+                toolbox.NmtStop(Drive);
+                WaitFor(() => SimNetwork.ForBus("powerlink").GetNode(Drive).State == SimNmtState.Stopped);
+
+                Assert.Null(toolbox.ReadValue(Drive, 0x6065, 0));
+                Assert.Equal(0x08000022u, toolbox.GetLastReadAbortCode(Drive, 0x6065, 0));
+                Assert.Equal(UInt32.MaxValue, toolbox.GetLastReadAbortCode(Drive, 0x2FFF, 0));
+            }
+            finally
+            {
+                toolbox.NmtStart(Drive);
+                Disconnect(toolbox);
+            }
+        }
+
+        [Fact]
+        public void AutoStartupTakesTheDriveToOperationEnabled()
+        {
+            ToolboxComInterface toolbox = ConnectAndAddDrive(2);
+            try
+            {
+                // The drive control exists (units are read through it) and knows the drive's state.
+                Assert.NotEqual(0, toolbox.Drive_GetVelocityUnit(Drive));
+                WaitFor(() => (Convert.ToUInt16(toolbox.ReadValue(Drive, 0x6041, 0)) & 0x6F) == 0x40);
+
+                Assert.True(toolbox.Drive_AutoStartup(Drive));
+                WaitFor(() => (Convert.ToUInt16(toolbox.ReadValue(Drive, 0x6041, 0)) & 0x6F) == 0x27);
+                Assert.Equal(0x27, Convert.ToUInt16(toolbox.ReadValue(Drive, 0x6041, 0)) & 0x6F);
+
+                Assert.True(toolbox.Drive_SwitchOnDisabled(Drive));
+                WaitFor(() => (Convert.ToUInt16(toolbox.ReadValue(Drive, 0x6041, 0)) & 0x4F) == 0x40);
+                Assert.Equal(0x40, Convert.ToUInt16(toolbox.ReadValue(Drive, 0x6041, 0)) & 0x4F);
+            }
+            finally
+            {
+                Disconnect(toolbox);
+            }
+        }
+
+        [Fact]
+        public void FirmwareUpdateFlashesTheImageOnlyFromABinFile()
+        {
+            ToolboxComInterface toolbox = ConnectAndAddDrive(2);
+            string image = Path.Combine(Path.GetTempPath(), "AutomationTestsFirmware.bin");
+            try
+            {
+                using (ZipFile file = new ZipFile())
+                {
+                    file.AddEntry("DSP/fs/version.xml", "<Version><Package><AppType>0x310</AppType><Major>1</Major><Minor>4</Minor><Patch>0</Patch></Package></Version>");
+                    file.AddEntry("!targetid", "0x310");
+                    file.Save(image);
+                }
+                string otherExtension = Path.ChangeExtension(image, ".zip");
+                File.Copy(image, otherExtension, true);
+
+                Assert.False(toolbox.FirmwareUpdate(Drive, otherExtension));
+                Assert.True(toolbox.FirmwareUpdate(Drive, image));
+                byte[] flashed;
+                Assert.True(SimNetwork.ForBus("ethercat").GetNode(Drive).GetFile("ISD500.bin", out flashed));
+                Assert.Equal(File.ReadAllBytes(image), flashed);
+            }
+            finally
+            {
+                Disconnect(toolbox);
+            }
+        }
+
+        [Fact]
+        public void FactorGroupConversionsRoundTripInTheChosenUnit()
+        {
+            ToolboxComInterface toolbox = ConnectAndAddDrive(2);
+            try
+            {
+                Assert.True(toolbox.Drive_SetPositionUnit(Drive, 2));
+                Assert.Equal(2, toolbox.Drive_GetPositionUnit(Drive));
+                Assert.Equal(540000, toolbox.Drive_FactorGroupConvertPositionToRaw(Drive, 1.5));
+                Assert.Equal(1.5, (double)toolbox.Drive_FactorGroupScalePositionFromRaw(Drive, 540000), 9);
+                Assert.Equal(1.5, (double)toolbox.Drive_FactorGroupScalePositionFromRaw_REV(Drive, (int)toolbox.Drive_FactorGroupConvertPositionToRaw_REV(Drive, 1.5)), 9);
+                Assert.False(toolbox.Drive_SetPositionUnit(Drive, 4));
+            }
+            finally
+            {
+                toolbox.Drive_SetPositionUnit(Drive, 3);
+                Disconnect(toolbox);
+            }
+        }
+    }
+}
