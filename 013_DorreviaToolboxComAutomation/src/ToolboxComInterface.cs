@@ -3624,7 +3624,7 @@ namespace Dorrevia.Toolbox.ComAutomation {
             settings.Prescaler = prescaler;
             settings.TriggeringEnabled = enableTriggering;
             settings.TriggerVarId = triggerVariable;
-            settings.TriggerSlope = risingSlope ? TriggerSlope.RISING : TriggerSlope.FALLING;
+            settings.TriggerSlope = risingSlope ? TriggerSlope.Rising : TriggerSlope.Falling;
             settings.PreTriggerCount = pretriggerCount;
             settings.TriggerLevel = triggerLevel;
             return true;
@@ -3673,7 +3673,7 @@ namespace Dorrevia.Toolbox.ComAutomation {
             prescaler = settings.Prescaler;
             enableTriggering = settings.TriggeringEnabled;
             triggerVariable = settings.TriggerVarId;
-            risingSlope = settings.TriggerSlope == TriggerSlope.RISING;
+            risingSlope = settings.TriggerSlope == TriggerSlope.Rising;
             pretriggerCount = settings.PreTriggerCount;
             triggerLevel = (float)settings.TriggerLevel;
 
@@ -3899,7 +3899,7 @@ namespace Dorrevia.Toolbox.ComAutomation {
 			{
 				tempParam.IsValid = false;
 			}
-			return traceWrapper.traceControl.TraceSync(out traceWrapper.data) == TraceResult.SUCCESS;
+			return traceWrapper.traceControl.TraceSync(out traceWrapper.data) == TraceResult.Success;
         }
 
         public bool Trace_RunConfiguredTrace_Async(byte deviceId) {
@@ -3922,7 +3922,7 @@ namespace Dorrevia.Toolbox.ComAutomation {
 			{
 				tempParam.IsValid = false;
 			}
-			return traceWrapper.traceControl.TraceAsync(null) == TraceResult.SUCCESS;
+			return traceWrapper.traceControl.TraceAsync(null) == TraceResult.Success;
         }
 
         public bool Trace_RunConfiguredTrace_Callback(byte deviceId) {
@@ -3944,7 +3944,7 @@ namespace Dorrevia.Toolbox.ComAutomation {
 			{
 				tempParam.IsValid = false;
 			}
-			return traceWrapper.traceControl.TraceAsync((dev, res, data) => true) == TraceResult.SUCCESS;
+			return traceWrapper.traceControl.TraceAsync((dev, res, data) => true) == TraceResult.Success;
         }
 
         public bool Trace_CancelRunningTrace(byte deviceId) {
@@ -4011,7 +4011,7 @@ namespace Dorrevia.Toolbox.ComAutomation {
                 }
 
                 StandardOutput.WriteLine(OutputType.Warning, LoggingLevel.Verbose, "ReadLoadedData from {0}", wrapper.traceControl.Device.ToString());
-                if (wrapper.traceControl.ReadLoadedData(TraceResult.SUCCESS, out wrapper.data) != TraceResult.SUCCESS) {
+                if (wrapper.traceControl.ReadLoadedData(TraceResult.Success, out wrapper.data) != TraceResult.Success) {
                     StandardOutput.WriteLine(OutputType.Error, LoggingLevel.HighLevel, "Could not load trace data from {0}", wrapper.traceControl.Device.ToString());
                     return false;
                 }
@@ -4092,7 +4092,7 @@ namespace Dorrevia.Toolbox.ComAutomation {
             }
 
             if (wrapper.data == null) {
-                if (wrapper.traceControl.ReadLoadedData(TraceResult.SUCCESS, out wrapper.data) != TraceResult.SUCCESS) {
+                if (wrapper.traceControl.ReadLoadedData(TraceResult.Success, out wrapper.data) != TraceResult.Success) {
                     StandardOutput.WriteLine(LoggingLevel.HighLevel, "Error loading traced data from the device.");
                     return new double[0];
                 }
@@ -4264,7 +4264,7 @@ namespace Dorrevia.Toolbox.ComAutomation {
             lock (m_trcLock) {
                 m_currentTraceConfig[device.ID].data = data;
                 foreach (var del in m_registeredTrcFunctions) {
-                    del.Value(new TraceStateHandle(device.ID, result == TraceResult.SUCCESS ? (ushort)3 : (ushort)4));
+                    del.Value(new TraceStateHandle(device.ID, result == TraceResult.Success ? (ushort)3 : (ushort)4));
                 }
             }
             return true;

@@ -1,13 +1,11 @@
 namespace Dorrevia.Toolbox.BusinessLogic.TraceControl
 {
     /// <summary>
-    /// Outcome of a trace operation. The automation library spells success SUCCESS; it names the
-    /// same value as Success.
+    /// Outcome of a trace operation.
     /// </summary>
     public enum TraceResult
     {
         Success = 0,
-        SUCCESS = Success,
         /// <summary>A trace is already running on the device.</summary>
         Busy,
         /// <summary>No signal has been chosen for the trace.</summary>

@@ -6,10 +6,6 @@ namespace Dorrevia.Toolbox.BusinessLogic.TraceControl
     public enum TriggerSlope
     {
         Falling = 0,
-        Rising = 1,
-
-        // Other spellings of the same edges used by the automation library.
-        FALLING = Falling,
-        RISING = Rising
+        Rising = 1
     }
 }
