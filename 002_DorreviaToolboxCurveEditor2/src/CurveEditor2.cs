@@ -179,7 +179,15 @@ namespace Dorrevia.Toolbox.CurveEditor2
             {
                 return;
             }
-            OpenCurveWindow(curve).OnElementSelected(args.Elem, args.Modifier);
+            CurveWindow window = OpenCurveWindow(curve);
+            if (args.Elem is Curve)
+            {
+                // The curve itself has no drawn part to select.
+                window.Selection.Clear();
+                window.UpdateCurve();
+                return;
+            }
+            window.OnElementSelected(args.Elem, args.Modifier);
         }
 
         private StaticManagement Manager
@@ -213,9 +221,10 @@ namespace Dorrevia.Toolbox.CurveEditor2
             CurveWindow window = FindCurveWindow(curve);
             if (window == null)
             {
-                window = new CurveWindow(this, curve);
+                window = curve.ProfileType == Isd510CamProfileType.Labeling ? new LabelingCurveWindow(this, curve) : new CurveWindow(this, curve);
                 window.MdiParent = this;
                 window.Show();
+                window.UpdateCurve();
             }
             window.Activate();
             return window;
@@ -471,6 +480,17 @@ namespace Dorrevia.Toolbox.CurveEditor2
             {
                 return;
             }
+            LabelingCurveWindow labelingWindow = window as LabelingCurveWindow;
+            if (labelingWindow != null)
+            {
+                // In a labeling window the blocks the selected parts belong to are removed.
+                List<string> names = window.Selection.SelectedElements.Select(el => el.Name).ToList();
+                labelingWindow.RemoveBlocks(CurrentCurve.BlockValues.Where(b => names.Any(n => b.ContainsGuideNode(n)
+                    || b.ContainsGuideSegment(n) || b.ContainsTimeNode(n) || b.ContainsTimeSegment(n))).ToList());
+                window.Selection.Clear();
+                RefreshViews();
+                return;
+            }
             List<Element> elements = window.Selection.SelectedElements.OrderBy(el => el is Elements.Node ? 1 : 0).ToList();
             window.Selection.Clear();
             Manager.history.BeginCompoundDo();
@@ -547,42 +567,16 @@ namespace Dorrevia.Toolbox.CurveEditor2
             {
                 return;
             }
-            Isd510Block toolboxBlock;
-            switch (type)
+            Block block = new Block(this, curve, type, string.Empty, curve.GetOrCreateBlockId());
+            block.StartGuideValue = curve.ClampPositionX(pos.X);
+            block.Name = curve.GetFreeBlockName(block.Name);
+            curve.AddBlock(block.Name, block);
+            LabelingCurveWindow window = FindCurveWindow(curve) as LabelingCurveWindow;
+            if (window != null)
             {
-                case enumBlockType.InitBlock:
-                    toolboxBlock = new InitBlock();
-                    break;
-                case enumBlockType.StandstillBlock:
-                    toolboxBlock = new StandstillBlock();
-                    break;
-                case enumBlockType.RelativePositioningBlock:
-                    toolboxBlock = new RelativePositioningBlock();
-                    break;
-                case enumBlockType.AbsolutePositioningBlock:
-                    toolboxBlock = new AbsolutePositioningBlock();
-                    break;
-                case enumBlockType.ConstantSpeedBlock:
-                    toolboxBlock = new ConstantSpeedBlock();
-                    break;
-                case enumBlockType.ConstantGearBlock:
-                    toolboxBlock = new ConstantGearBlock();
-                    break;
-                case enumBlockType.StaticAlignmentBlock:
-                    toolboxBlock = new StaticAlignmentBlock();
-                    break;
-                case enumBlockType.DynamicAlignmentBlock:
-                    toolboxBlock = new DynamicAlignmentBlock();
-                    break;
-                case enumBlockType.MarkAlignmentBlock:
-                    toolboxBlock = new MarkAlignmentBlock();
-                    break;
-                default:
-                    toolboxBlock = new PatternAlignmentBlock();
-                    break;
+                window.AddBlock(block);
             }
-            toolboxBlock.StartGuideValue = curve.ClampPositionX(pos.X);
-            new Block(this, curve, type.ToString(), toolboxBlock).Add(curve);
+            Manager.history.Do(new AddBlockMemento(this, curve.Name, block));
             Manager.TreeViewNeedsUpdate = true;
             RefreshViews();
         }

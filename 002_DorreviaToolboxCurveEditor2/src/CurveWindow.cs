@@ -30,11 +30,11 @@ namespace Dorrevia.Toolbox.CurveEditor2
         protected Chart2D chart_RotorAngle;
         protected Chart2D chart_Speed;
         protected SplitContainer splitContainer;
-        protected ToolStrip toolStrip;
+        protected ToolStrip toolStrip1;
         protected ToolStripButton zoomMarqueeToolStripButton;
         protected ToolStripTrackBar encoderSpeedToolStripTrackBar;
         protected ToolStripLabel encoderSpeedToolStripLabel;
-        protected ContextMenuStrip contextMenuStrip;
+        protected ContextMenuStrip contextMenuStrip1;
 
         /// <summary>
         /// The corners of the zoom rectangle being drawn (data coordinates).
@@ -42,6 +42,34 @@ namespace Dorrevia.Toolbox.CurveEditor2
         protected DataSeries marqueeAction = new DataSeries();
 
         private DataSeries m_gridPoints;
+
+        /// <summary>
+        /// Mouse state of the rotor angle chart: pressed and last locations (pixels), the drag
+        /// start (data coordinates) and whether a drag or a pan is under way.
+        /// </summary>
+        protected System.Drawing.Point chart_mouseDownLocation;
+        protected System.Drawing.Point chart_lastMouseLocation;
+        protected Point draggingStart_chart;
+        protected bool doDragging;
+        protected bool panning;
+
+        /// <summary>
+        /// How each dragged segment moves its nodes, chosen by SelectDragType.
+        /// </summary>
+        protected Dictionary<Segment, AdvancedCamDragType> m_dragType = new Dictionary<Segment, AdvancedCamDragType>();
+
+        /// <summary>
+        /// Positions of the dragged guide nodes when the drag started, by node name.
+        /// </summary>
+        private readonly Dictionary<string, Point> m_dragStartPositions = new Dictionary<string, Point>();
+
+        /// <summary>
+        /// State of a node or segment being created with the mouse; reset when the action ends.
+        /// </summary>
+        protected GuideNode SelectedPrecNode { get; set; }
+        protected DataSeries segmentInCreationDataSeries = new DataSeries();
+        protected enumCreationMode PxCreation { get; set; }
+        protected double constAcc;
 
         /// <summary>
         /// Only for derived windows that call Initialize themselves.
@@ -122,18 +150,22 @@ namespace Dorrevia.Toolbox.CurveEditor2
             Selection = new ElementSelections(editor);
             InitializeComponent();
             Text = curve.Name;
+            // Edits that end with the editor invalidated (drags, block moves) are drawn anew.
+            InvalidateEventHandler redraw = (s, e) => UpdateCurve();
+            editor.Invalidated += redraw;
+            FormClosed += (s, e) => editor.Invalidated -= redraw;
         }
 
-        private void InitializeComponent()
+        protected void InitializeComponent()
         {
             this.chart_RotorAngle = new Chart2D();
             this.chart_Speed = new Chart2D();
             this.splitContainer = new SplitContainer();
-            this.toolStrip = new ToolStrip();
+            this.toolStrip1 = new ToolStrip();
             this.zoomMarqueeToolStripButton = new ToolStripButton();
             this.encoderSpeedToolStripLabel = new ToolStripLabel();
             this.encoderSpeedToolStripTrackBar = new ToolStripTrackBar();
-            this.contextMenuStrip = new ContextMenuStrip();
+            this.contextMenuStrip1 = new ContextMenuStrip();
             ((System.ComponentModel.ISupportInitialize)(this.splitContainer)).BeginInit();
             this.splitContainer.Panel1.SuspendLayout();
             this.splitContainer.Panel2.SuspendLayout();
@@ -178,26 +210,27 @@ namespace Dorrevia.Toolbox.CurveEditor2
             this.encoderSpeedToolStripTrackBar.Value = Math.Min(curve.EncoderSpeedRpm, curve.MaxEncoderSpeedRpm);
             this.encoderSpeedToolStripTrackBar.ValueChanged += new EventHandler(this.encoderSpeedToolStripTrackBar_ValueChanged);
             // 
-            // toolStrip
+            // toolStrip1
             // 
-            this.toolStrip.Items.AddRange(new ToolStripItem[] {
+            this.toolStrip1.Items.AddRange(new ToolStripItem[] {
                 this.zoomMarqueeToolStripButton,
                 new ToolStripButton("Fit", null, (s, e) => SetValueRange()),
                 new ToolStripSeparator(),
                 this.encoderSpeedToolStripLabel,
                 this.encoderSpeedToolStripTrackBar });
             // 
-            // contextMenuStrip
+            // contextMenuStrip1
             // 
-            this.contextMenuStrip.Items.Add("Select all", null, (s, e) => SelectAll());
-            this.contextMenuStrip.Items.Add("Fit to window", null, (s, e) => SetValueRange());
-            this.chart_RotorAngle.ContextMenuStrip = this.contextMenuStrip;
+            // Filled on each right click by BuildUpCommonContextMenu.
+            this.chart_RotorAngle.MouseClick += new MouseEventHandler(this.Chart_RotorAngle_MouseClick);
+            this.chart_RotorAngle.MouseMove += new MouseEventHandler(this.Chart_MouseMove);
+            this.chart_RotorAngle.PreviewKeyDown += new PreviewKeyDownEventHandler(this.Chart_PreviewKeyDown);
             // 
             // CurveWindow
             // 
             this.ClientSize = new Size(700, 500);
             this.Controls.Add(this.splitContainer);
-            this.Controls.Add(this.toolStrip);
+            this.Controls.Add(this.toolStrip1);
             this.Name = "CurveWindow";
             this.splitContainer.Panel1.ResumeLayout(false);
             this.splitContainer.Panel2.ResumeLayout(false);
@@ -404,6 +437,203 @@ namespace Dorrevia.Toolbox.CurveEditor2
         private void encoderSpeedToolStripTrackBar_ValueChanged(object sender, EventArgs e)
         {
             curve.EncoderSpeedRpm = encoderSpeedToolStripTrackBar.Value;
+            UpdateCurve();
+        }
+
+        /// <summary>
+        /// Adds elements to the selection (without Ctrl instead of it) and redraws.
+        /// </summary>
+        public void OnElementSelected(List<Element> elems, Keys modifier)
+        {
+            if ((modifier & Keys.Control) == 0)
+            {
+                Selection.Clear();
+            }
+            foreach (Element elem in elems)
+            {
+                if (!Selection.Contains(elem))
+                {
+                    Selection.Add(elem);
+                }
+            }
+            UpdateCurve();
+        }
+
+        /// <summary>
+        /// Shows the given guide value and rotor angle range in the rotor angle chart.
+        /// </summary>
+        public void SetValueRange(double xMin, double xMax, double yMin, double yMax)
+        {
+            chart_RotorAngle.C2XAxis.Scale(xMin, xMax);
+            chart_RotorAngle.C2YAxis.Scale(yMin, yMax);
+            chart_RotorAngle.Invalidate();
+        }
+
+        /// <summary>
+        /// Starts moving the selection: keeps where each selected guide node is, and the nodes
+        /// the selected segments take along, so RelocateElements can move them from there.
+        /// </summary>
+        internal virtual void StartDragging(System.Drawing.Point chartLocation)
+        {
+            doDragging = true;
+            draggingStart_chart = chart_RotorAngle.Point2DBack(chartLocation, chart_RotorAngle.C2XAxis, chart_RotorAngle.C2YAxis);
+            m_dragType.Clear();
+            m_dragStartPositions.Clear();
+            foreach (GuideNode node in Selection.SelectedGuideNodes)
+            {
+                m_dragStartPositions[node.Name] = new Point(node.PositionX, node.PositionY);
+            }
+            foreach (GuideSegment segment in Selection.SelectedGuideSegments)
+            {
+                SelectDragType(segment, draggingStart_chart, MagnetRadiusX, MagnetRadiusY);
+                AdvancedCamDragType dragType = m_dragType[segment];
+                if (dragType == AdvancedCamDragType.both && segment.PrecedingNode != null)
+                {
+                    m_dragStartPositions[segment.PrecedingNode.Name] = new Point(segment.PrecedingNode.PositionX, segment.PrecedingNode.PositionY);
+                }
+                if (dragType != AdvancedCamDragType.none && segment.SucceedingNode != null)
+                {
+                    m_dragStartPositions[segment.SucceedingNode.Name] = new Point(segment.SucceedingNode.PositionX, segment.SucceedingNode.PositionY);
+                }
+            }
+        }
+
+        /// <summary>
+        /// A segment grabbed near its end moves only its end node; elsewhere it moves both nodes.
+        /// </summary>
+        protected virtual void SelectDragType(Segment seg, Point mousePt, double radiusX, double radiusY)
+        {
+            GuideSegment segment = seg as GuideSegment;
+            bool nearEnd = segment != null && segment.SucceedingNode != null
+                && Math.Abs(segment.SucceedingNode.PositionX - mousePt.X) <= radiusX;
+            m_dragType[seg] = nearEnd ? AdvancedCamDragType.end : AdvancedCamDragType.both;
+        }
+
+        /// <summary>
+        /// Moves the dragged nodes by draggedX and draggedY from where they were when the drag
+        /// started.
+        /// </summary>
+        protected virtual void RelocateElements(double draggedX, double draggedY, Point mousePt)
+        {
+            foreach (KeyValuePair<string, Point> start in m_dragStartPositions)
+            {
+                GuideNode node = curve.GetGuideNode(start.Key);
+                if (node != null)
+                {
+                    node.PositionX = start.Value.X + draggedX;
+                    node.PositionY = start.Value.Y + draggedY;
+                }
+            }
+        }
+
+        /// <summary>
+        /// While dragging, the selection follows the mouse.
+        /// </summary>
+        protected virtual void Chart_MouseMove(object sender, MouseEventArgs e)
+        {
+            if (doDragging && sender == chart_RotorAngle)
+            {
+                Point scrPt = chart_RotorAngle.Point2DBack(e.Location, chart_RotorAngle.C2XAxis, chart_RotorAngle.C2YAxis);
+                RelocateElements(scrPt.X - draggingStart_chart.X, scrPt.Y - draggingStart_chart.Y, scrPt);
+                UpdateCurve();
+            }
+            chart_lastMouseLocation = e.Location;
+        }
+
+        /// <summary>
+        /// A right click opens the context menu built for the elements under the mouse.
+        /// </summary>
+        protected virtual void Chart_RotorAngle_MouseClick(object sender, MouseEventArgs e)
+        {
+            if (e.Button == MouseButtons.Right)
+            {
+                Point scrPt = chart_RotorAngle.Point2DBack(e.Location, chart_RotorAngle.C2XAxis, chart_RotorAngle.C2YAxis);
+                this.contextMenuStrip1.Items.Clear();
+                BuildUpCommonContextMenu(Helper.GetHitElements(curve, chart_RotorAngle.C2DataCollection.DataSeries, scrPt, MagnetRadiusX * 2, MagnetRadiusY * 2));
+                this.contextMenuStrip1.Show(this, PointToClient(Cursor.Position));
+            }
+        }
+
+        protected virtual void BuildUpCommonContextMenu(List<Element> hit)
+        {
+            this.contextMenuStrip1.Items.Add("Select all", null, (s, e) => SelectAll());
+            this.contextMenuStrip1.Items.Add("Fit to window", null, (s, e) => SetValueRange());
+            if (Selection.SelectedGuideNodes.Count == 1 && Selection.SelectedElementsCount == 1)
+            {
+                this.contextMenuStrip1.Items.Add("Move node", null, new EventHandler(this.ContextMenuStrip1_MoveNode));
+            }
+            else if (Selection.SelectedElementsCount > 0)
+            {
+                this.contextMenuStrip1.Items.Add("Move selection", null, new EventHandler(this.ContextMenuStrip1_MoveSelection));
+            }
+        }
+
+        /// <summary>
+        /// Moves the selected node by the distance asked for.
+        /// </summary>
+        protected virtual void ContextMenuStrip1_MoveNode(object sender, EventArgs e)
+        {
+            MoveSelectionBy();
+        }
+
+        /// <summary>
+        /// Moves the selection by the distance asked for.
+        /// </summary>
+        protected virtual void ContextMenuStrip1_MoveSelection(object sender, EventArgs e)
+        {
+            MoveSelectionBy();
+        }
+
+        private void MoveSelectionBy()
+        {
+            using (MoveSelection dialog = new MoveSelection())
+            {
+                dialog.UseDeltaX = true;
+                dialog.UseDeltaY = true;
+                if (dialog.ShowDialog(this) == DialogResult.OK)
+                {
+                    StartDragging(new System.Drawing.Point());
+                    doDragging = false;
+                    RelocateElements(dialog.DeltaX, dialog.DeltaY, new Point());
+                    UpdateCurve();
+                }
+            }
+        }
+
+        /// <summary>
+        /// Escape ends the current action.
+        /// </summary>
+        protected virtual void Chart_PreviewKeyDown(object sender, PreviewKeyDownEventArgs e)
+        {
+            if (e.KeyCode == Keys.Escape)
+            {
+                doDragging = false;
+                CurrentAction = enumCurrentCurveWindowAction.None;
+            }
+        }
+
+        /// <summary>
+        /// Sets the unit the curve's values are shown in (a PositionDisplay, VelocityDisplay,
+        /// AccelerationDisplay or JerkDisplay value).
+        /// </summary>
+        protected virtual void SetCurrentUnit(Enum value)
+        {
+            if (value is PositionDisplay)
+            {
+                curve.PositionUnit = (PositionDisplay)value;
+            }
+            else if (value is VelocityDisplay)
+            {
+                curve.VelocityUnit = (VelocityDisplay)value;
+            }
+            else if (value is AccelerationDisplay)
+            {
+                curve.AccelerationUnit = (AccelerationDisplay)value;
+            }
+            else if (value is JerkDisplay)
+            {
+                curve.JerkUnit = (JerkDisplay)value;
+            }
             UpdateCurve();
         }
 

@@ -10,6 +10,7 @@ using Dorrevia.Toolbox.CurveEditor2.Elements;
 using System.ComponentModel;
 using static Dorrevia.Toolbox.CurveEditor2.StaticManagement;
 using Point = System.Windows.Point;
+using GuideNode = Dorrevia.Toolbox.CurveEditor2.Elements.GuideNode;
 
 namespace Dorrevia.Toolbox.CurveEditor2
 {

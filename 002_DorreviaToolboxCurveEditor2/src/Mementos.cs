@@ -1,4 +1,5 @@
 using System.ComponentModel;
+using System.Linq;
 using System.Reflection;
 using System.Windows.Forms;
 using Dorrevia.Toolbox.CurveEditor2.Elements;
@@ -146,6 +147,100 @@ namespace Dorrevia.Toolbox.CurveEditor2
                 return null;
             }
             return parent.Value;
+        }
+    }
+
+    /// <summary>
+    /// Undo step for a block added to a labeling curve: takes it out of the curve (and out of
+    /// the curve's labeling window), and returns the step that adds it again.
+    /// </summary>
+    class AddBlockMemento : CurveMemento
+    {
+        private readonly string m_curveName;
+        private readonly Block m_block;
+
+        public AddBlockMemento(CurveEditor2 editor, string curveName, Block block) : base(editor)
+        {
+            m_curveName = curveName;
+            m_block = block;
+        }
+
+        public override bool IsSupported
+        {
+            get { return true; }
+        }
+
+        public override IMemento<CurveEditorProject> Restore(CurveEditorProject target)
+        {
+            if (m_block.BlockData != null)
+            {
+                m_block.Remove(m_block.BlockData.RelatedCurve);
+            }
+            target.CurveContainer[m_curveName].RemoveBlock(m_block.Name);
+            StaticManagement.GetManager(target.Editor).TreeViewNeedsUpdate = true;
+            return new RemoveBlockMemento(target.Editor, m_curveName, m_block);
+        }
+    }
+
+    /// <summary>
+    /// Undo step for a block removed from a labeling curve: puts it back (and draws it in the
+    /// curve's labeling window), and returns the step that removes it again.
+    /// </summary>
+    class RemoveBlockMemento : CurveMemento
+    {
+        private readonly string m_curveName;
+        private readonly Block m_block;
+
+        public RemoveBlockMemento(CurveEditor2 editor, string curveName, Block block) : base(editor)
+        {
+            m_curveName = curveName;
+            m_block = block;
+        }
+
+        public override bool IsSupported
+        {
+            get { return true; }
+        }
+
+        public override IMemento<CurveEditorProject> Restore(CurveEditorProject target)
+        {
+            target.CurveContainer[m_curveName].AddBlock(m_block.Name, m_block);
+            LabelingCurveWindow window = target.Editor.MdiChildren.OfType<LabelingCurveWindow>().FirstOrDefault(w => w.CurveName == m_curveName);
+            if (window != null)
+            {
+                window.AddBlock(m_block);
+            }
+            StaticManagement.GetManager(target.Editor).TreeViewNeedsUpdate = true;
+            return new AddBlockMemento(target.Editor, m_curveName, m_block);
+        }
+    }
+
+    /// <summary>
+    /// Undo step for a block moved or resized: puts it back to the placement it had, and returns
+    /// the step that moves it to the placement it has now.
+    /// </summary>
+    class RelocateBlockMemento : CurveMemento
+    {
+        private readonly Block m_block;
+        private readonly BlockParameters m_parameters;
+
+        public RelocateBlockMemento(CurveEditor2 editor, Block block, BlockParameters parameters) : base(editor)
+        {
+            m_block = block;
+            m_parameters = parameters;
+        }
+
+        public override bool IsSupported
+        {
+            get { return true; }
+        }
+
+        public override IMemento<CurveEditorProject> Restore(CurveEditorProject target)
+        {
+            RelocateBlockMemento redo = new RelocateBlockMemento(target.Editor, m_block, m_block.GetParameters());
+            m_block.SetParameters(m_parameters);
+            StaticManagement.GetManager(target.Editor).TreeViewNeedsUpdate = true;
+            return redo;
         }
     }
 }

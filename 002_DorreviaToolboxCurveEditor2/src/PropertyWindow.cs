@@ -355,6 +355,9 @@ namespace Dorrevia.Toolbox.CurveEditor2
             StaticManagement.GetManager(editor).TreeViewNeedsUpdate = false;
 
             tV_PropWin.BeginUpdate();
+            // Mono's Clear moves the selection to the next node while it removes them, which
+            // would select (and activate) another curve; with no selection nothing moves.
+            tV_PropWin.SelectedNode = null;
             tV_PropWin.Nodes.Clear();
             Font italic = new Font(this.tV_PropWin.Font, FontStyle.Italic);
 

@@ -193,4 +193,14 @@ namespace Dorrevia.Toolbox.CurveEditor2
         Jerk,
         All
     }
+
+    /// <summary>
+    /// How a dragged segment moves its nodes: not at all, only its end node, or both nodes.
+    /// </summary>
+    public enum AdvancedCamDragType
+    {
+        none,
+        end,
+        both
+    }
 }

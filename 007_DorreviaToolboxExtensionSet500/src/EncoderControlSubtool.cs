@@ -231,6 +231,12 @@ namespace Dorrevia.Toolbox.ExtensionSet500
 			
 			ThreadPool.QueueUserWorkItem(o =>
 			{
+				// OnSetDevice runs before the form has a handle, and BeginInvoke needs one.
+				while (!IsHandleCreated && !IsDisposed)
+				{
+					Thread.Sleep(30);
+				}
+
 				try
 				{
 					// Feedback is still off while these queued updates apply, so the ValueChanged

@@ -36,7 +36,7 @@ namespace Dorrevia.Toolbox.ExtensionSet500
 				"DAM ID Assignment", "POWERLINK ID assignment of the devices behind the DAM", 1, false, true, new[] { enumDeviceType.Dam }, allApplicationTypes);
 			TouchProbeWindowInfoExtensionType = new FormExtensionType(typeof(TouchProbeInfo), enumExtensionClass.run,
 				"Touch Probe Window Info", "How the touch probe window works", 1, false, false, drive, allApplicationTypes);
-			DriveCommissioningExtensionType = new FormExtensionType(typeof(DriveCommissioningSubtool), enumExtensionClass.test,
+			DriveCommissioningExtensionType = new FormExtensionType(typeof(DriveCommissioningSubtool), enumExtensionClass.run,
 				"Drive Commissioning", "Commissioning functions of the drive", 1, false, true, drive, allApplicationTypes);
 
 			m_extensionTypes = new FormExtensionType[]

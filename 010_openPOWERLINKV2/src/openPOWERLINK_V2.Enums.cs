@@ -1,16 +1,16 @@
 // Enumerations of the managed openPOWERLINK API that the structs of this library and the Toolbox use. The
 // library that declared them is not here; they are written from their callers, with the values of the
-// openPOWERLINK stack's own enumerations (tEplNmtState, tEplKernel, ...). Some members carry a second name
-// under which the Toolbox calls them.
+// openPOWERLINK stack's own enumerations (tEplNmtState, tEplKernel, ...). A member that the Toolbox calls by
+// another name carries that name instead of the stack's.
 namespace openPOWERLINK_V2
 {
     /// <summary>NMT states (tEplNmtState).</summary>
     public enum EplNmtState : ushort
     {
-        kEplNmtGsOff = 0x0000,
+        NMT_GS_OFF = 0x0000,
         kEplNmtGsInitialising = 0x0019,
         kEplNmtGsResetApplication = 0x0029,
-        kEplNmtGsResetCommunication = 0x0039,
+        NMT_GS_RESET_COMMUNICATION = 0x0039,
         kEplNmtGsResetConfiguration = 0x0079,
         kEplNmtCsNotActive = 0x011C,
         kEplNmtCsPreOperational1 = 0x011D,
@@ -25,19 +25,8 @@ namespace openPOWERLINK_V2
         kEplNmtMsReadyToOperate = 0x026D,
         kEplNmtMsOperational = 0x02FD,
         kEplNmtMsBasicEthernet = 0x021E,
-
-        NMT_GS_OFF = kEplNmtGsOff,
-        NMT_GS_INITIALISATION = kEplNmtGsInitialising,
-        NMT_GS_RESET_COMMUNICATION = kEplNmtGsResetCommunication,
         /// <summary>The CN super-state bit: any CN state of the POWERLINK mode.</summary>
-        NMT_CS_EPLMODE = 0x0100,
-        NMT_CS_NOT_ACTIVE = kEplNmtCsNotActive,
-        NMT_CS_BASIC_ETHERNET = kEplNmtCsBasicEthernet,
-        NMT_MS_NOT_ACTIVE = kEplNmtMsNotActive,
-        NMT_MS_PRE_OPERATIONAL_1 = kEplNmtMsPreOperational1,
-        NMT_MS_READY_TO_OPERATE = kEplNmtMsReadyToOperate,
-        NMT_MS_OPERATIONAL = kEplNmtMsOperational,
-        NMT_MS_BASIC_ETHERNET = kEplNmtMsBasicEthernet
+        NMT_CS_EPLMODE = 0x0100
     }
 
     /// <summary>NMT events (tEplNmtEvent).</summary>
@@ -46,15 +35,13 @@ namespace openPOWERLINK_V2
         kEplNmtEventNoEvent = 0x00,
         kEplNmtEventStartNode = 0x21,
         kEplNmtEventStopNode = 0x22,
-        kEplNmtEventEnterPreOperational2 = 0x23,
+        EnterPreOperational2 = 0x23,
         kEplNmtEventEnableReadyToOperate = 0x24,
         kEplNmtEventResetNode = 0x28,
         kEplNmtEventResetCom = 0x29,
         kEplNmtEventResetConfig = 0x2A,
         kEplNmtEventEnterPreOperational1 = 0x2B,
-        kEplNmtEventSwReset = 0x2E,
-
-        EnterPreOperational2 = kEplNmtEventEnterPreOperational2
+        kEplNmtEventSwReset = 0x2E
     }
 
     /// <summary>Events the MN reports about a CN (tEplNmtNodeEvent).</summary>
@@ -165,37 +152,32 @@ namespace openPOWERLINK_V2
         kEplSdoComTransferRunning = 0x01,
         kEplSdoComTransferTxAborted = 0x02,
         kEplSdoComTransferRxAborted = 0x03,
-        kEplSdoComTransferFinished = 0x04,
-        kEplSdoComTransferLowerLayerAbort = 0x05,
-
-        Finished = kEplSdoComTransferFinished
+        Finished = 0x04,
+        kEplSdoComTransferLowerLayerAbort = 0x05
     }
 
     /// <summary>SDO transport.</summary>
     public enum EplSdoType : byte
     {
         kEplSdoTypeAuto = 0x00,
-        kEplSdoTypeUdp = 0x01,
-        kEplSdoTypeAsnd = 0x02,
-        kEplSdoTypePdo = 0x03,
-
-        Udp = kEplSdoTypeUdp,
-        Asnd = kEplSdoTypeAsnd
+        Udp = 0x01,
+        Asnd = 0x02,
+        kEplSdoTypePdo = 0x03
     }
 
     /// <summary>Result codes of the stack (tEplKernel).</summary>
     public enum EplKernel : uint
     {
-        kEplSuccessful = 0x0000,
+        Success = 0x0000,
         kEplNoResource = 0x000A,
-        kEplGeneralError = 0x0012,
+        ErrnoResultError = 0x0012,
         kEplObdIndexNotExist = 0x0030,
         kEplObdSubindexNotExist = 0x0031,
         kEplObdReadViolation = 0x0032,
         kEplObdWriteViolation = 0x0033,
         kEplObdAccessViolation = 0x0034,
         kEplObdValueLengthError = 0x0036,
-        kEplApiTaskDeferred = 0x0140,
+        ErrnoReadWait = 0x0140,
         kEplApiInvalidParam = 0x0142,
         kEplApiNoObdInitRam = 0x0143,
         kEplApiSdoBusyIntern = 0x0144,
@@ -205,28 +187,15 @@ namespace openPOWERLINK_V2
         kEplApiPINotAllocated = 0x0148,
         kEplApiPIJustMapped = 0x0149,
         kEplApiPIMapError = 0x014A,
-        kEplApiPiSdoCmdProgHandlerEntryBusy = 0x0150,
-        kEplApiPiSdoAsndHandlerEntryBusy = 0x0151,
+        ApiPiSdoCmdProgHandlerEntryBusy = 0x0150,
+        ApiPiSdoAsndHandlerEntryBusy = 0x0151,
         kEplSdoUdpNoFreeHandle = 0x0315,
         kEplSdoAsndNoFreeHandle = 0x0321,
-        kEplSdoSeqNoFreeHandle = 0x0330,
-        kEplSdoSeqMaxtimeReached = 0x0336,
+        ErrnoResultMaxSdoSeq = 0x0330,
+        SdoSeqMaxtimeReached = 0x0336,
         kEplSdoComNoFreeHandle = 0x0362,
         kEplSdoComHandleBusy = 0x0364,
-        kEplSdoComBusy = 0x0368,
-        kEplSdoComQueueFull = 0x036A,
-
-        Success = kEplSuccessful,
-        Ok = kEplSuccessful,
-        Failed = kEplGeneralError,
-        ErrnoResultError = kEplGeneralError,
-        ErrnoReadWait = kEplApiTaskDeferred,
-        ApiTaskDeferred = kEplApiTaskDeferred,
-        ErrnoResultMaxSdoSeq = kEplSdoSeqNoFreeHandle,
-        SdoBusy = kEplSdoComBusy,
-        SdoQueueFull = kEplSdoComQueueFull,
-        SdoSeqMaxtimeReached = kEplSdoSeqMaxtimeReached,
-        ApiPiSdoCmdProgHandlerEntryBusy = kEplApiPiSdoCmdProgHandlerEntryBusy,
-        ApiPiSdoAsndHandlerEntryBusy = kEplApiPiSdoAsndHandlerEntryBusy
+        SdoBusy = 0x0368,
+        SdoQueueFull = 0x036A
     }
 }

@@ -78,6 +78,15 @@ namespace Dorrevia.Toolbox
             connectMenu.DropDownOpening += (sender, e) => FillNetworks(connectMenu);
 
             ToolStripMenuItem disconnectItem = new ToolStripMenuItem("&Disconnect", null, (sender, e) => Disconnect());
+            // Cyclic mode (the Toolbox as fieldbus master, process data every cycle) is chosen
+            // before connecting: EtherCAT and POWERLINK read the flag when they connect.
+            ToolStripMenuItem cyclicItem = new ToolStripMenuItem("C&yclic mode", null, (sender, e) => CyclicCommunication = !CyclicCommunication);
+            networkMenu.DropDownOpening += (sender, e) =>
+            {
+                cyclicItem.Checked = CyclicCommunication;
+                cyclicItem.Enabled = BusManager.Instance.OnlineState != OnlineState.online
+                    && (BusManager.Instance.CurrentBusType == enumBusType.EtherCATBus || BusManager.Instance.CurrentBusType == enumBusType.EplBus);
+            };
             ToolStripMenuItem searchItem = new ToolStripMenuItem("&Search devices...", null, (sender, e) => SearchDevices());
             ToolStripMenuItem offlineMenu = new ToolStripMenuItem("Add &offline device");
             offlineMenu.DropDownItems.Add(new ToolStripMenuItem("(no device descriptions)") { Enabled = false });
@@ -87,7 +96,7 @@ namespace Dorrevia.Toolbox
             ToolStripMenuItem pdoMappingItem = new ToolStripMenuItem("EtherCAT &PDO mapping...", null, (sender, e) => new EcPdoMappingMultiForm().Show(this));
             networkMenu.DropDownItems.AddRange(new ToolStripItem[]
             {
-                fieldbusMenu, connectMenu, disconnectItem, new ToolStripSeparator(),
+                fieldbusMenu, cyclicItem, connectMenu, disconnectItem, new ToolStripSeparator(),
                 searchItem, offlineMenu, new ToolStripSeparator(),
                 topologyItem, idAssignmentItem, pdoMappingItem
             });
@@ -167,6 +176,33 @@ namespace Dorrevia.Toolbox
             RefreshBusState();
         }
 
+        /// <summary>
+        /// The cyclic communication flag of the current fieldbus; false on the others.
+        /// </summary>
+        private bool CyclicCommunication
+        {
+            get
+            {
+                switch (BusManager.Instance.CurrentBusType)
+                {
+                    case enumBusType.EtherCATBus:
+                        return BusManager.Instance.BusConfig.EtherCatConfig.CyclicCommunication;
+                    case enumBusType.EplBus:
+                        return BusManager.Instance.BusConfig.PowerlinkConfig.CyclicCommunication;
+                    default:
+                        return false;
+                }
+            }
+            set
+            {
+                if (BusManager.Instance.CurrentBusType == enumBusType.EtherCATBus)
+                    { BusManager.Instance.BusConfig.EtherCatConfig.CyclicCommunication = value; }
+                else if (BusManager.Instance.CurrentBusType == enumBusType.EplBus)
+                    { BusManager.Instance.BusConfig.PowerlinkConfig.CyclicCommunication = value; }
+                RefreshBusState();
+            }
+        }
+
         private void FillNetworks(ToolStripMenuItem connectMenu)
         {
             connectMenu.DropDownItems.Clear();
@@ -216,8 +252,8 @@ namespace Dorrevia.Toolbox
         private void RefreshBusState()
         {
             lbl_busState.Text = BusManager.Instance.OnlineState == OnlineState.online
-                ? string.Format("{0}: connected to {1}", BusManager.Instance.CurrentBusType, BusManager.Instance.CurrentNetName)
-                : string.Format("{0}: not connected", BusManager.Instance.CurrentBusType);
+                ? string.Format("{0}: connected to {1}{2}", BusManager.Instance.CurrentBusType, BusManager.Instance.CurrentNetName, CyclicCommunication ? " (cyclic)" : "")
+                : string.Format("{0}: not connected{1}", BusManager.Instance.CurrentBusType, CyclicCommunication ? " (cyclic mode)" : "");
         }
 
         #endregion

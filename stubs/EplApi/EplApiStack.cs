@@ -57,8 +57,11 @@ namespace openPOWERLINK_V2
     {
         /// <summary>SDO protocol timed out (CiA 301), reported for nodes that do not answer.</summary>
         private const uint SdoTimeoutAbort = 0x05040000;
-        /// <summary>How long the stand-in waits for a node that does not exist before it reports the timeout.</summary>
-        private const int MissingNodeTimeoutMs = 100;
+        /// <summary>
+        /// The SDO sequence layer timeout: a node that does not exist never answers, so its transfer is reported
+        /// aborted only after this time, as the stack does (a node that answers with an abort is a live device).
+        /// </summary>
+        private const int MissingNodeTimeoutMs = 5000;
 
         private static readonly EplApiStack s_instance = new EplApiStack();
 
@@ -66,7 +69,8 @@ namespace openPOWERLINK_V2
         private readonly Dictionary<uint, byte[]> m_localObjects = new Dictionary<uint, byte[]>();
         private readonly Dictionary<uint, byte[]> m_linkedObjects = new Dictionary<uint, byte[]>();
         private readonly Dictionary<byte, SimNmtState> m_reportedStates = new Dictionary<byte, SimNmtState>();
-        private EplNmtState m_mnState = EplNmtState.kEplNmtGsOff;
+        private readonly List<Timer> m_sdoTimeouts = new List<Timer>();
+        private EplNmtState m_mnState = EplNmtState.NMT_GS_OFF;
         private Timer m_cycleTimer;
         private bool m_initialized;
         private readonly TftpServer m_tftpServer = new TftpServer(() => SimNetwork.ForBus("powerlink"));
@@ -144,7 +148,7 @@ namespace openPOWERLINK_V2
             {
                 node.StateChanged -= Node_StateChanged;
             }
-            SetMnState(EplNmtState.kEplNmtGsOff, EplNmtEvent.kEplNmtEventSwReset);
+            SetMnState(EplNmtState.NMT_GS_OFF, EplNmtEvent.kEplNmtEventSwReset);
         }
 
         /// <summary>
@@ -154,7 +158,7 @@ namespace openPOWERLINK_V2
         private void BootNetwork()
         {
             SetMnState(EplNmtState.kEplNmtGsInitialising, EplNmtEvent.kEplNmtEventSwReset);
-            SetMnState(EplNmtState.kEplNmtGsResetCommunication, EplNmtEvent.kEplNmtEventResetCom);
+            SetMnState(EplNmtState.NMT_GS_RESET_COMMUNICATION, EplNmtEvent.kEplNmtEventResetCom);
             if (!CyclicCommunication)
             {
                 SetMnState(EplNmtState.kEplNmtMsBasicEthernet, EplNmtEvent.kEplNmtEventNoEvent);
@@ -306,14 +310,14 @@ namespace openPOWERLINK_V2
         {
             if (!m_initialized)
             {
-                return EplKernel.kEplGeneralError;
+                return EplKernel.ErrnoResultError;
             }
-            if (nmtEvent == EplNmtEvent.kEplNmtEventEnterPreOperational2)
+            if (nmtEvent == EplNmtEvent.EnterPreOperational2)
             {
                 SimNetwork.ForBus("powerlink").Nmt(0, SimNmtCommand.EnterPreOperational);
                 SetMnState(EplNmtState.kEplNmtMsPreOperational2, nmtEvent);
             }
-            return EplKernel.kEplSuccessful;
+            return EplKernel.Success;
         }
 
         #endregion
@@ -328,10 +332,10 @@ namespace openPOWERLINK_V2
             data = new byte[size];
             if (!m_initialized)
             {
-                return EplKernel.kEplGeneralError;
+                return EplKernel.ErrnoResultError;
             }
             ThreadPool.QueueUserWorkItem(o => Transfer(nodeId, index, subindex, null, size));
-            return EplKernel.kEplApiTaskDeferred;
+            return EplKernel.ErrnoReadWait;
         }
 
         /// <summary>
@@ -341,16 +345,16 @@ namespace openPOWERLINK_V2
         {
             if (!m_initialized)
             {
-                return EplKernel.kEplGeneralError;
+                return EplKernel.ErrnoResultError;
             }
             byte[] copy = (byte[])data.Clone();
             ThreadPool.QueueUserWorkItem(o => Transfer(nodeId, index, subindex, copy, 0));
-            return EplKernel.kEplApiTaskDeferred;
+            return EplKernel.ErrnoReadWait;
         }
 
         public EplKernel FreeSdoChannel(EPL_SdoComConHdl sdoComConHdl)
         {
-            return EplKernel.kEplSuccessful;
+            return EplKernel.Success;
         }
 
         private void Transfer(uint nodeId, uint index, uint subindex, byte[] writeData, uint size)
@@ -365,9 +369,10 @@ namespace openPOWERLINK_V2
             SimNode node = SimNetwork.ForBus("powerlink").GetNode((int)nodeId);
             if (node == null)
             {
-                Thread.Sleep(MissingNodeTimeoutMs);
                 sdo.SdoComConState = EplSdoComConState.kEplSdoComTransferLowerLayerAbort;
                 sdo.AbortCode = SdoTimeoutAbort;
+                ReportLater(sdo);
+                return;
             }
             else
             {
@@ -392,12 +397,35 @@ namespace openPOWERLINK_V2
                     sdo.TransferredByte = abort == 0 ? (uint)writeData.Length : 0;
                 }
                 sdo.AbortCode = abort;
-                sdo.SdoComConState = abort == 0 ? EplSdoComConState.kEplSdoComTransferFinished : EplSdoComConState.kEplSdoComTransferRxAborted;
+                sdo.SdoComConState = abort == 0 ? EplSdoComConState.Finished : EplSdoComConState.kEplSdoComTransferRxAborted;
             }
             Sdo_EventHandler handler = SDO_Finished;
             if (handler != null)
             {
                 handler(sdo);
+            }
+        }
+
+        private void ReportLater(EPL_Sdo sdo)
+        {
+            lock (m_sdoTimeouts)
+            {
+                Timer timer = null;
+                timer = new Timer(o =>
+                {
+                    lock (m_sdoTimeouts)
+                    {
+                        m_sdoTimeouts.Remove(timer);
+                    }
+                    timer.Dispose();
+                    Sdo_EventHandler handler = SDO_Finished;
+                    if (handler != null)
+                    {
+                        handler(sdo);
+                    }
+                }, null, Timeout.Infinite, Timeout.Infinite);
+                m_sdoTimeouts.Add(timer);
+                timer.Change(MissingNodeTimeoutMs, Timeout.Infinite);
             }
         }
 
@@ -416,7 +444,7 @@ namespace openPOWERLINK_V2
             {
                 m_localObjects[Key(index, subindex)] = (byte[])data.Clone();
             }
-            return EplKernel.kEplSuccessful;
+            return EplKernel.Success;
         }
 
         public EplKernel ReadLocalObject(uint index, uint subindex, out byte[] data, uint size)
@@ -435,7 +463,7 @@ namespace openPOWERLINK_V2
                     return EplKernel.kEplObdValueLengthError;
                 }
                 data = (byte[])value.Clone();
-                return EplKernel.kEplSuccessful;
+                return EplKernel.Success;
             }
         }
 
@@ -456,7 +484,7 @@ namespace openPOWERLINK_V2
                     m_linkedObjects[Key(index, subindex + i)] = buffer;
                 }
             }
-            return EplKernel.kEplSuccessful;
+            return EplKernel.Success;
         }
 
         /// <summary>

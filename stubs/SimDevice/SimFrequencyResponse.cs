@@ -32,6 +32,8 @@ namespace Dorrevia.Stubs.Simulation
 
         private readonly SimNode m_node;
         private bool m_startBit;
+        // Bit 12 means other things in other modes: only the bit set here is taken back here.
+        private bool m_acquiring;
 
         public SimFrequencyResponse(SimNode node)
         {
@@ -75,11 +77,13 @@ namespace Dorrevia.Stubs.Simulation
                 {
                     Measure();
                     status |= ACQUIRING_BIT;
+                    m_acquiring = true;
                 }
             }
-            else
+            else if (m_acquiring)
             {
                 status &= unchecked((ushort)~ACQUIRING_BIT);
+                m_acquiring = false;
             }
             m_node.SetValue(0x6041, 0, BitConverter.GetBytes(status));
         }

@@ -5,8 +5,9 @@
 // Setting: the environment variable DORREVIA_SIMNET, or else the first line of the file "SimNetwork.cfg"
 // next to the application (SimDevice.dll), lists the simulated devices as "type:node" pairs separated by
 // commas, e.g. "drive:1,psm:2", for every bus; "ethercat=drive:1;powerlink=drive:1,psm:2;can=drive:3" gives each
-// bus (ethercat, powerlink (also PROFINET), can) its own list. The type is a DeviceType of Config/ProductCodes.dat
-// (the application type of the bus's fieldbus is taken) or a hex application type code such as 0x310; the
+// bus (ethercat, powerlink, profinet (served on the POWERLINK stand-in's wire when no powerlink list is given), can)
+// its own list. The type is a DeviceType of Config/ProductCodes.dat (the application type of the bus's fieldbus,
+// code = bus x 16, is taken; the first one listed when the Config has none for the bus) or a hex application type code such as 0x310; the
 // device's object dictionary is read from Config/firmware_<type>.dat. "none" means no device answers. Without
 // any setting one drive at node 1 is simulated on each bus.
 // DORREVIA_SIMNET_CONFIG may point at another Config folder.
@@ -43,7 +44,15 @@ namespace Dorrevia.Stubs.Simulation
                 SimNetwork network;
                 if (!s_networks.TryGetValue(bus, out network))
                 {
-                    network = new SimNetwork(SettingFor(ReadSetting(), bus), ConfigFolder, FieldbusCode(bus));
+                    string setting = ReadSetting();
+                    string wire = bus;
+                    // The POWERLINK stand-in carries PROFINET too: a "profinet=" list (without a "powerlink=" one)
+                    // puts PROFINET devices on that wire.
+                    if (bus == "powerlink" && !HasPart(setting, "powerlink") && HasPart(setting, "profinet"))
+                    {
+                        wire = "profinet";
+                    }
+                    network = new SimNetwork(SettingFor(setting, wire), ConfigFolder, FieldbusCode(wire));
                     s_networks[bus] = network;
                 }
                 return network;
@@ -67,9 +76,15 @@ namespace Dorrevia.Stubs.Simulation
             {
                 case "powerlink": return 1;
                 case "ethercat": return 2;
+                case "can": return 3;
                 case "profinet": return 4;
                 default: return 0;
             }
+        }
+
+        private static bool HasPart(string setting, string bus)
+        {
+            return setting.Split(';').Any(p => p.IndexOf('=') > 0 && p.Substring(0, p.IndexOf('=')).Trim().Equals(bus, StringComparison.OrdinalIgnoreCase));
         }
 
         /// <summary>

@@ -115,6 +115,7 @@ namespace Dorrevia.Stubs.Simulation
             m_trace = new SimTraceRecorder(this);
             m_frequencyResponse = new SimFrequencyResponse(this);
             m_camSwitch = new SimCamSwitch(this);
+            new SimErrorHistory(this);
         }
 
         private static uint Key(ushort index, byte sub)
@@ -274,6 +275,8 @@ namespace Dorrevia.Stubs.Simulation
             AddIfMissing(0x1017, 0, 0x06, SimAccess.ReadWrite, BitConverter.GetBytes((ushort)0));
             AddIfMissing(0x4000, 0, 0x05, SimAccess.ReadOnly, new byte[] { 5 });
             AddIfMissing(0x4000, 1, 0x06, SimAccess.ReadOnly, BitConverter.GetBytes(ApplicationTypeCode));
+            // The description's default serves every application type it lists: the device reports its own (that of its bus).
+            m_objects[Key(0x4000, 1)].Value = BitConverter.GetBytes(ApplicationTypeCode);
             AddIfMissing(0x4000, 2, 0x06, SimAccess.ReadOnly, BitConverter.GetBytes(VersionMajor));
             AddIfMissing(0x4000, 3, 0x06, SimAccess.ReadOnly, BitConverter.GetBytes(VersionMinor));
             AddIfMissing(0x4000, 4, 0x06, SimAccess.ReadOnly, BitConverter.GetBytes(VersionPatch));
@@ -546,6 +549,7 @@ namespace Dorrevia.Stubs.Simulation
         /// </summary>
         private void FollowCommand(ushort index, byte sub, byte[] data)
         {
+            SimModules.FollowCommand(this, index, sub, data);
             if (index == CsRpdoIndex && sub == CsSlotCount)
             {
                 // The last slot of the context sensitive receive PDO completes it.
@@ -567,6 +571,8 @@ namespace Dorrevia.Stubs.Simulation
             {
                 UpdateModuleStatus(BitConverter.ToUInt16(data, 0));
             }
+            SimMotion.Of(this).OnWritten(index, data);
+            SimCommissioning.Of(this).OnWritten(index);
         }
 
         /// <summary>
@@ -936,6 +942,7 @@ namespace Dorrevia.Stubs.Simulation
             {
                 m_files[FileKey(name)] = (byte[])data.Clone();
             }
+            SimFirmwarePackage.Install(this, FileKey(name), data);
             return true;
         }
 

@@ -391,13 +391,24 @@ namespace nSOEM
             }
         }
 
+        /// <summary>
+        /// The slaves a state request goes to: slave 0 addresses all slaves (as the master's group entry does).
+        /// </summary>
+        private IEnumerable<ushort> Addressed(ushort slave)
+        {
+            return slave == 0 ? Slaves.Select(s => (ushort)s.SlaveIndex) : new ushort[] { slave };
+        }
+
         private void Request(ushort slave, SimNmtCommand command)
         {
-            SimNode node = Reachable(slave);
-            if (node != null)
+            foreach (ushort index in Addressed(slave))
             {
-                node.Nmt(command);
-                GetSlave(slave).RefreshState();
+                SimNode node = Reachable(index);
+                if (node != null)
+                {
+                    node.Nmt(command);
+                    GetSlave(index).RefreshState();
+                }
             }
         }
 
@@ -426,12 +437,15 @@ namespace nSOEM
         /// </summary>
         public void Reset(ushort slave)
         {
-            SimNode node = Reachable(slave);
-            if (node != null)
+            foreach (ushort index in Addressed(slave))
             {
-                node.Nmt(SimNmtCommand.ResetCommunication);
-                node.Nmt(SimNmtCommand.EnterInitialisation);
-                GetSlave(slave).RefreshState();
+                SimNode node = Reachable(index);
+                if (node != null)
+                {
+                    node.Nmt(SimNmtCommand.ResetCommunication);
+                    node.Nmt(SimNmtCommand.EnterInitialisation);
+                    GetSlave(index).RefreshState();
+                }
             }
         }
 

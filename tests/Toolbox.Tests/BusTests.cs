@@ -16,8 +16,8 @@ using Xunit;
 namespace Dorrevia.Toolbox.Tests
 {
     /// <summary>
-    /// The three fieldbuses joined through BusManager and DeviceManager, each on its stand-in
-    /// (nSOEM, the POWERLINK API with its TFTP service, CanApi2/CANopen) in front of the simulated
+    /// The fieldbuses joined through BusManager and DeviceManager, each on its stand-in
+    /// (nSOEM, the POWERLINK API with its TFTP service (also PROFINET), CanApi2/CANopen) in front of the simulated
     /// drive at node 1 and PSM at node 2 (setting DORREVIA_SIMNET).
     /// </summary>
     [Collection("BusManager")]
@@ -132,6 +132,9 @@ namespace Dorrevia.Toolbox.Tests
             BusManager.Instance.StopRemoteNode(1);
             Assert.Equal(SimNmtState.SafeOperational, node.State);
             Assert.Equal(Dorrevia.Toolbox.DDEI.NmtState.SafeOperational, BusManager.Instance.BusConfig.EtherCatConfig.EtherCatInterface.GetNmtState(1));
+            // Node 0 is the NMT broadcast: it addresses every slave.
+            BusManager.Instance.EnterPreOperational(0);
+            Assert.All(SimNetwork.ForBus("ethercat").Nodes, n => Assert.Equal(SimNmtState.PreOperational, n.State));
 
             DeviceManager.Instance.Remove(drive);
             BusManager.Instance.DisconnectFromNet();
@@ -194,6 +197,39 @@ namespace Dorrevia.Toolbox.Tests
 
             DeviceManager.Instance.Remove(drive);
             BusManager.Instance.DisconnectFromNet();
+        }
+
+        /// <summary>
+        /// PROFINET goes through the POWERLINK stack (ProfinetBusManagerWorker, ProfinetBus); the simulated
+        /// devices on that wire are PROFINET devices and the drive reports the PROFINET application type.
+        /// </summary>
+        [Fact]
+        public void ProfinetFindsDevicesTransfersObjectsFilesOverTftpAndNmtStates()
+        {
+            Environment.SetEnvironmentVariable(SimNetwork.SettingName, "profinet=drive:1,psm:2");
+            SimNetwork.Reload();
+            try
+            {
+                Device drive = ConnectSearchAndGoOnline(enumBusType.ProfiNetBus);
+                SimNode node = SimNetwork.ForBus("powerlink").GetNode(1);
+                Assert.Equal(enumBusType.ProfiNetBus, drive.Bus.BusType);
+                Assert.Equal(0x340, drive.FirmwareVersion.ApplicationTypeCode);
+
+                TransfersObjectsAndAborts(drive, node);
+                PutsAndGetsFile(drive, node);
+
+                BusManager.Instance.StopRemoteNode(1);
+                Assert.Equal(SimNmtState.Stopped, node.State);
+                WaitFor(() => drive.NmtState == enumNMTState.Stopped);
+                Assert.Equal(enumNMTState.Stopped, drive.NmtState);
+                DeviceManager.Instance.Remove(drive);
+            }
+            finally
+            {
+                BusManager.Instance.DisconnectFromNet();
+                Environment.SetEnvironmentVariable(SimNetwork.SettingName, "drive:1,psm:2");
+                SimNetwork.Reload();
+            }
         }
 
         /// <summary>

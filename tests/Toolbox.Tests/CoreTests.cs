@@ -49,7 +49,7 @@ namespace Dorrevia.Toolbox.Tests
         [InlineData((ushort)0x310, typeof(DriveDevice), enumDeviceType.Drive)]
         [InlineData((ushort)0x610, typeof(PsmDevice), enumDeviceType.Psm)]
         [InlineData((ushort)0x710, typeof(DamDevice), enumDeviceType.Dam)]
-        [InlineData((ushort)0x410, typeof(SabDevice), enumDeviceType.Sab)]
+        [InlineData((ushort)0x440, typeof(SabDevice), enumDeviceType.Sab)]
         [InlineData((ushort)0x910, typeof(AcmDevice), enumDeviceType.Acm)]
         [InlineData((ushort)0xF10, typeof(GenericDevice), enumDeviceType.Unknown)]
         public void CreatesEachDeviceTypeOfflineFromTheShippedConfig(ushort applicationType, Type deviceClass, enumDeviceType deviceType)

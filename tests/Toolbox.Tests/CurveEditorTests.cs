@@ -71,6 +71,21 @@ namespace Dorrevia.Toolbox.Tests
         }
 
         [Fact]
+        public void OpenedAdvancedProfilePlacesEachNodeWhereItsSegmentEnds()
+        {
+            using (Editor editor = OpenEditor())
+            {
+                // The file holds only master positions: a guide poly of 0.25 rev from node 0 to
+                // node 1, and a return segment back to node 0.
+                Curve curve = editor.ImportCam(DataFile("advanced.cam"));
+
+                Assert.Equal(Isd510CamProfileType.Advanced, curve.ProfileType);
+                Assert.Equal(90.0, curve.GuideNodeValues.Single(n => n.Id == 1).PositionYDeg, 6);
+                Assert.Equal(0.0, curve.GuideNodeValues.Single(n => n.Id == 0).PositionYDeg, 6);
+            }
+        }
+
+        [Fact]
         public void UndoRemovesTheOpenedCurveAndRedoBringsItBack()
         {
             using (Editor editor = OpenEditor())
@@ -99,6 +114,26 @@ namespace Dorrevia.Toolbox.Tests
                 Assert.Equal(4, curve.GuideNodeCount);
                 Assert.Equal(4, curve.GuideSegmentCount);
                 Assert.Equal(45.0, curve.GuideNodeValues.Single(n => n.PositionX == 90.0).PositionYDeg, 6);
+            }
+        }
+
+        [Fact]
+        public void LabelingBlockAddedInItsWindowIsPlacedInDegreesAndUndone()
+        {
+            using (Editor editor = OpenEditor())
+            {
+                Curve curve = editor.ImportCam(DataFile("labeling.cam"));
+                LabelingCurveWindow window = (LabelingCurveWindow)editor.OpenCurveWindow(curve);
+
+                editor.AddLabelingBlock(enumBlockType.ConstantSpeedBlock, new System.Windows.Point(300.0, 0.0));
+                Block added = curve.BlockValues.Single(b => b.StartGuideValue > 250.0);
+                int drawnNodes = window.getCurve().GuideNodeCount;
+                editor.Undo();
+
+                Assert.Equal(300.0, added.StartGuideValue.Value, 6);
+                Assert.Equal(6, drawnNodes);
+                Assert.Equal(2, curve.BlockCount);
+                Assert.Equal(4, window.getCurve().GuideNodeCount);
             }
         }
 

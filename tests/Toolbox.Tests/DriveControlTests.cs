@@ -16,6 +16,8 @@ using Dorrevia.Toolbox.BusinessLogic.DriveControl.SynchronizedMotion;
 using Dorrevia.Toolbox.BusinessLogic.StateMachine;
 using Xunit;
 using SanityChecks = Dorrevia.Toolbox.BusinessLogic.DriveControl.SynchronizedMotion.SanityCheck.SanityCheck;
+using Homing = Dorrevia.Toolbox.BusinessLogic.DriveControl.HomingControl;
+using TouchProbe = Dorrevia.Toolbox.BusinessLogic.DriveControl.TouchProbeControl;
 
 namespace Dorrevia.Toolbox.Tests
 {
@@ -66,6 +68,7 @@ namespace Dorrevia.Toolbox.Tests
             Assert.Equal(2.0, profile.dataPoints[1].Acceleration, 6);
 
             BasicCamProfile reparsed = (BasicCamProfile)AssertRoundTrip(profile);
+            Assert.Equal("basic", reparsed.Name);
             Assert.Equal(profile.dataPoints.Select(p => p.SlavePosRev), reparsed.dataPoints.Select(p => p.SlavePosRev));
             Assert.True(reparsed.DefineMasterScaling);
             Assert.Equal(2, reparsed.MasterScalingDenominator);
@@ -270,6 +273,93 @@ namespace Dorrevia.Toolbox.Tests
             }
             finally
             {
+                DeviceManager.Instance.Remove(drive);
+                BusManager.Instance.DisconnectFromNet();
+            }
+        }
+
+        /// <summary>
+        /// The homing method and its home offset are configured through HomingControl; started in
+        /// homing mode with operation enabled, the drive reports homing attained at the home offset.
+        /// </summary>
+        [Fact]
+        public void HomingConfiguredAndStartedReachesHomingAttained()
+        {
+            BusManager.Instance.BusConfig.EtherCatConfig.CyclicCommunication = true;
+            DriveDevice drive = OnlineDrive();
+            try
+            {
+                DriveControlDs402 control = DriveControlDs402.GetDriveControl(drive);
+                Homing.HomingControl homing = Homing.HomingControl.GetHomingControl(control);
+                Homing.HomingMethod method = homing.AllHomingMethods.Single(m => m.Name == "Homing on current position");
+                Assert.True(method.IsAvailableOnDrive(drive));
+                homing.CurrentHomingMethod = method;
+                Assert.Same(method, homing.CurrentHomingMethod);
+                ((Homing.HomingParameter<int>)method.Parameters.Single(p => p.Name == "Home offset")).Value = 5000;
+
+                WaitFor(() => control.CurrentState == DriveStates.SwitchOnDisabled);
+                foreach (IDeviceState step in new[] { DriveStates.ReadyToSwitchOn, DriveStates.SwitchedOn, DriveStates.OperationEnabled })
+                {
+                    Assert.True(control.TransitionToState(step));
+                    WaitFor(() => control.CurrentState == step);
+                }
+                Assert.True(control.SetModeSync(enumModesOfOperation.hm_mode, 2000));
+                homing.StartOrContinueHoming();
+                WaitFor(() => control.CurrentMode.GetStatusBitValue(12));
+                Assert.True(control.CurrentMode.GetStatusBitValue(12));
+                int position;
+                Assert.Equal(0u, drive.ReadSync(new ODMultiplexer(0x6064), out position));
+                Assert.Equal(5000, position);
+            }
+            finally
+            {
+                DeviceManager.Instance.Remove(drive);
+                BusManager.Instance.DisconnectFromNet();
+                BusManager.Instance.BusConfig.EtherCatConfig.CyclicCommunication = false;
+            }
+        }
+
+        /// <summary>
+        /// Touch probe 1 configured to capture positive edges continuously: the configuration word
+        /// reaches the drive, and the drive's capture comes back as status events.
+        /// </summary>
+        [Fact]
+        public void TouchProbeConfigurationIsTransmittedAndCapturesComeBackAsEvents()
+        {
+            DriveDevice drive = OnlineDrive();
+            SimNode node = SimNetwork.ForBus("ethercat").GetNode(1);
+            TouchProbe.TouchProbeControl probe = DriveControlDs402.GetDriveControl(drive).TouchProbe;
+            try
+            {
+                node.SetValue(0x6064, 0, BitConverter.GetBytes(1234));
+                ManualResetEventSlim captured = new ManualResetEventSlim();
+                ushort counter = 0;
+                probe.TouchProbeStatus.TouchProbe1PositiveEdgeCounterUpdated += (sender, value) => { counter = value; captured.Set(); };
+
+                probe.TouchProbe1Config.TriggerType = TouchProbe.TouchProbeTrigger.Continuous;
+                probe.TouchProbe1Config.SamplingConfigPositive = TouchProbe.TouchProbeSamplingConfig.Enable;
+                probe.TouchProbe1Config.Enable();
+                probe.TransmitConfiguration(1);
+                // Probe 2 is sent with its ignore bit.
+                WaitFor(() => BitConverter.ToUInt16(node.GetObject(0x60B8, 0).Value, 0) == 0x8013);
+                Assert.Equal(0x8013, BitConverter.ToUInt16(node.GetObject(0x60B8, 0).Value, 0));
+
+                probe.TouchProbeStatus.Start();
+                Assert.True(captured.Wait(5000));
+                Assert.True(counter >= 1);
+                int position;
+                Assert.Equal(0u, drive.ReadSync(new ODMultiplexer(0x60BA), out position));
+                Assert.Equal(1234, position);
+                ushort status;
+                Assert.Equal(0u, drive.ReadSync(new ODMultiplexer(0x60B9), out status));
+                Assert.Equal(0x0003, status & 0x0707);
+            }
+            finally
+            {
+                probe.TouchProbeStatus.Stop();
+                probe.TouchProbe1Config.Disable();
+                probe.TransmitConfiguration(1);
+                WaitFor(() => (node.GetObject(0x60B8, 0).Value[0] & 0x01) == 0);
                 DeviceManager.Instance.Remove(drive);
                 BusManager.Instance.DisconnectFromNet();
             }

@@ -157,6 +157,47 @@ namespace Dorrevia.Toolbox.Tests
         }
 
         [Fact]
+        public void ErrorHistorySavesTheRecordsAsALog()
+        {
+            m_Network.GetNode(2).SetValue(0x2017, 0, new byte[] { 0x10, 0x23, 0, 0, 100, 0, 0, 0, 40, 35, 30, 0, 0xFF, 0xFF, 0xFF, 0xFF, 0, 0, 0, 0, 0, 0, 0, 0 });
+            GetErrorHistory tool = Create<GetErrorHistory>(m_Psm);
+            IntPtr handle = tool.Handle;
+            Invoke(tool, "readOutToolStripButton_Click", tool, EventArgs.Empty);
+            Assert.True(WaitFor(() => Field<DataGridView>(tool, "dataGridView1").Rows.Count == 1));
+            string log = Path.Combine(Path.GetTempPath(), "ExtensionSet1ErrorHistory.log");
+            File.Delete(log);
+            // The save dialog gets the file name typed in and is confirmed as soon as it is up.
+            Timer confirm = new Timer { Interval = 200 };
+            confirm.Tick += (s, e) =>
+            {
+                Form dialog = Application.OpenForms.Cast<Form>().FirstOrDefault(f => f.Modal && f.AcceptButton != null);
+                ComboBox name = dialog == null ? null : Descendants(dialog).OfType<ComboBox>().FirstOrDefault(c => c.Text.StartsWith("ErrorHistory_"));
+                if (name != null)
+                {
+                    confirm.Stop();
+                    name.Text = log;
+                    dialog.AcceptButton.PerformClick();
+                }
+            };
+            confirm.Start();
+
+            Invoke(tool, "saveToolStripButton_Click", tool, EventArgs.Empty);
+
+            string[] lines = File.ReadAllLines(log);
+            Assert.StartsWith("Error History Log for PSM with ID 2", lines[0]);
+            Assert.StartsWith("Timestamp;   Error Code;   Error Text;   Temp Power Card [°C];   Temp Control Card [°C];   Temp Rectifier [°C]", lines[2]);
+            Assert.StartsWith("100;   0x2310;   ", lines[3]);
+            Assert.EndsWith(";   40;   35;   30;   ", lines[3]);
+            File.Delete(log);
+            tool.Dispose();
+        }
+
+        private static System.Collections.Generic.IEnumerable<Control> Descendants(Control parent)
+        {
+            return parent.Controls.Cast<Control>().SelectMany(c => new[] { c }.Concat(Descendants(c)));
+        }
+
+        [Fact]
         public void FirmwareDownloadRefusesAnImageOfAnotherDeviceType()
         {
             string zip = Path.Combine(Path.GetTempPath(), "ExtensionSet1PsmFirmware.zip");

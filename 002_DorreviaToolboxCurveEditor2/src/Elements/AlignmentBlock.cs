@@ -1,7 +1,6 @@
 using Dorrevia.Toolbox.BusinessLogic.DriveControl.CAMControl;
 using Dorrevia.Toolbox.BusinessLogic.DriveControl.CAMControl.SpecializedCam;
 using Dorrevia.Toolbox.BusinessLogic.DriveControl.SynchronizedMotion;
-using Dorrevia.Toolbox.CurveEditor2.Extensions;
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;

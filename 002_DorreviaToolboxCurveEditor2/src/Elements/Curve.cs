@@ -270,6 +270,8 @@ namespace Dorrevia.Toolbox.CurveEditor2.Elements
                 {
                     m_curveData = new Isd510AdvancedCamSpecificData(editor, this, curve as AdvancedCamProfile);
                     (m_curveData as Isd510AdvancedCamSpecificData).Initialize();
+                    // Advanced nodes store no slave position: it follows from the segments.
+                    m_curveData.ConnectSucceedingGuideNodes(false);
                     // The curve data must exist before joining the project, because Add reads Name
                     // through IsdCurve, and IsdCurve is null while m_curveData is null.
                     this.Add(StaticManagement.GetManager(editor).project);
@@ -325,6 +327,7 @@ namespace Dorrevia.Toolbox.CurveEditor2.Elements
                 
                         m_curveData = new Isd510AdvancedCamSpecificData(null, this, curve as AdvancedCamProfile);
                         (m_curveData as Isd510AdvancedCamSpecificData).Initialize();
+                        m_curveData.ConnectSucceedingGuideNodes(false);
                         break;
                 
                 

@@ -188,7 +188,6 @@ namespace Dorrevia.Toolbox.CurveEditor2.Elements
         {
             coefficients = Helper.CalcP5Coeffs(new Point(PrecedingNode.PositionX, PrecedingNode.PositionYDeg), StartVelocity, StartAcceleration,
                 new Point(SucceedingNode.PositionX, PrecedingNode.PositionYDeg + DeltaRotorAngleDeg), EndVelocity, EndAcceleration);
-            ToolboxTimePoly.SetCoefficients(coefficients);
         }
 
         public override void GetRotorAngleData(ref DataSeries ds, double xDiff, double encoderSpeed)

@@ -358,6 +358,11 @@ namespace Dorrevia.Toolbox.CurveEditor2.Elements
             Connect();
             RelatedCurve.AddGuideSegment(Name, this);
             dsNeedsUpdate = true;
+            // The succeeding node sits where its (first) preceding segment ends.
+            if (m_succNode != null)
+            {
+                m_succNode.SetPositionYFromSegment(m_succNode.PrecedingSegments[0].EndRotorAngle);
+            }
             if (updateTreeView && Editor != null)
             {
                 StaticManagement.GetManager(Editor).TreeViewNeedsUpdate = true;

@@ -126,8 +126,7 @@ namespace Dorrevia.Toolbox.CurveEditor2.Elements
         {
             foreach (Isd510Block toolboxBlock in CamProfile.BlockList)
             {
-                Block block = new Block(Editor, RelatedCurve, string.Empty, toolboxBlock);
-                block.Id = GetOrCreateBlockId();
+                Block block = new Block(Editor, RelatedCurve, (enumBlockType)toolboxBlock.BlockType, string.Empty, GetOrCreateBlockId(), toolboxBlock);
                 string name = block.Name;
                 int i = 0;
                 while (Blocks.ContainsKey(name))

@@ -1,5 +1,4 @@
 using Dorrevia.Toolbox.BusinessLogic.DriveControl.SynchronizedMotion;
-using Dorrevia.Toolbox.CurveEditor2.Extensions;
 using System;
 using System.ComponentModel;
 using Dorrevia.Toolbox.Util.ComponentModel; //For PropertyOrder

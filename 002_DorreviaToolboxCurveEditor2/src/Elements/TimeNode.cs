@@ -92,6 +92,26 @@ namespace Dorrevia.Toolbox.CurveEditor2.Elements
         }
 
         /// <summary>
+        /// The succeeding event segment whose drive-side segment is marked as default; null when
+        /// none is.
+        /// </summary>
+        [Browsable(false)]
+        public TimeSegment DefaultSegment
+        {
+            get
+            {
+                foreach (TimeSegment segment in m_succeedingSegments)
+                {
+                    if (segment.ToolboxSegment != null && segment.ToolboxSegment.Default)
+                    {
+                        return segment;
+                    }
+                }
+                return null;
+            }
+        }
+
+        /// <summary>
         /// Position on the guide axis; setting it also sets the node's time, counted from the
         /// container's preceding node at the curve's guide value velocity.
         /// </summary>

@@ -24,6 +24,8 @@ namespace Dorrevia.Toolbox.ExtensionSet1.ConfigParamControls
             this.textBox1.TabIndex = 3;
             this.textBox1.Validated += new EventHandler(this.textBox1_Validated);
             this.Controls.Add(this.textBox1);
+            // Added after the base layout: kept above the name label, which may be scaled wider.
+            this.textBox1.BringToFront();
         }
 
         public override bool Concealed

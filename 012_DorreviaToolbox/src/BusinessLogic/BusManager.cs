@@ -2165,15 +2165,15 @@ namespace Dorrevia.Toolbox.BusinessLogic
                 {
                     switch (stateChange.NewNmtState)
                     {
-                        case EplNmtState.NMT_GS_INITIALISATION:
+                        case EplNmtState.kEplNmtGsInitialising:
                         case EplNmtState.NMT_GS_OFF:
-                        case EplNmtState.NMT_CS_NOT_ACTIVE:
+                        case EplNmtState.kEplNmtCsNotActive:
                         case EplNmtState.NMT_CS_EPLMODE:
-                        case EplNmtState.NMT_CS_BASIC_ETHERNET:
-                        case EplNmtState.NMT_MS_NOT_ACTIVE:
-                        case EplNmtState.NMT_MS_PRE_OPERATIONAL_1:
-                        case EplNmtState.NMT_MS_READY_TO_OPERATE:
-                        case EplNmtState.NMT_MS_BASIC_ETHERNET:
+                        case EplNmtState.kEplNmtCsBasicEthernet:
+                        case EplNmtState.kEplNmtMsNotActive:
+                        case EplNmtState.kEplNmtMsPreOperational1:
+                        case EplNmtState.kEplNmtMsReadyToOperate:
+                        case EplNmtState.kEplNmtMsBasicEthernet:
                             break;
                         // On every communication reset, each known device is assigned as an
                         // existing, non-mandatory CN, and the local cycle length and timeouts are
@@ -2253,7 +2253,7 @@ namespace Dorrevia.Toolbox.BusinessLogic
                                     catch { }
                                     break;
 
-                                case EplNmtState.NMT_MS_OPERATIONAL:
+                                case EplNmtState.kEplNmtMsOperational:
                                     resetComplete = true;
                                     break;
                                 default:
@@ -2428,7 +2428,7 @@ namespace Dorrevia.Toolbox.BusinessLogic
                         NMT_StateChange_EventHandler resetHandler = delegate(EPL_NMT_StateChange stateChange)
                         {
                             StandardOutput.WriteLine(LoggingLevel.Verbose, "Toolbox NMT state after reconnecting: {0}", stateChange.NewNmtState.ToString());
-                            if (stateChange.NewNmtState == EplNmtState.NMT_MS_OPERATIONAL)
+                            if (stateChange.NewNmtState == EplNmtState.kEplNmtMsOperational)
                             {
                                 reconnected = true;
                             }

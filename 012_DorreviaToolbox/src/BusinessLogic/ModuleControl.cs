@@ -1,5 +1,6 @@
 using System;
 using System.Collections;
+using System.Collections.Generic;
 using System.Drawing;
 using Dorrevia.Toolbox.BusinessLogic.StateMachine;
 using Dorrevia.Toolbox.OutputWindow;
@@ -157,6 +158,60 @@ namespace Dorrevia.Toolbox.BusinessLogic
         public bool Warning { get { return m_bits[7]; } }
         public bool Fault { get { return m_bits[3]; } }
         public bool OperationEnabled { get { return m_bits[2]; } }
+    }
+
+    /// <summary>
+    /// One module control per device (PSM, DAM, ACM), created on first request and disposed when
+    /// the device is removed.
+    /// </summary>
+    internal sealed class ModuleControlRegistry<TDevice, TControl>
+        where TDevice : Device
+        where TControl : ModuleControl
+    {
+        private readonly object m_syncLock = new object();
+        private readonly Dictionary<TDevice, TControl> m_controls = new Dictionary<TDevice, TControl>();
+        private readonly Func<TDevice, TControl> m_create;
+
+        public ModuleControlRegistry(Func<TDevice, TControl> create)
+        {
+            m_create = create;
+            DeviceManager.Instance.DeviceRemoved += Instance_DeviceRemoved;
+        }
+
+        private void Instance_DeviceRemoved(object sender, DeviceManager.DeviceEventArgs e)
+        {
+            var device = e.device as TDevice;
+            if (device != null)
+            {
+                lock (m_syncLock)
+                {
+                    TControl control;
+                    if (m_controls.TryGetValue(device, out control))
+                    {
+                        control.Dispose();
+                        m_controls.Remove(device);
+                    }
+                }
+            }
+        }
+
+        public TControl Get(TDevice device)
+        {
+            if (device == null)
+            {
+                return null;
+            }
+            lock (m_syncLock)
+            {
+                TControl control;
+                if (!m_controls.TryGetValue(device, out control))
+                {
+                    control = m_create(device);
+                    m_controls.Add(device, control);
+                }
+                return control;
+            }
+        }
     }
 
     /// <summary>

@@ -45,6 +45,16 @@ namespace Dorrevia.Toolbox.BusinessLogic
             return m_index == other.m_index && m_subindex == other.m_subindex;
         }
 
+        public static bool operator ==(ODMultiplexer left, ODMultiplexer right)
+        {
+            return ReferenceEquals(left, null) ? ReferenceEquals(right, null) : left.Equals(right);
+        }
+
+        public static bool operator !=(ODMultiplexer left, ODMultiplexer right)
+        {
+            return !(left == right);
+        }
+
         public override int GetHashCode()
         {
             return (m_index << 8) | m_subindex;

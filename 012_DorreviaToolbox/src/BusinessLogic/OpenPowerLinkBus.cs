@@ -386,7 +386,7 @@ namespace Dorrevia.Toolbox.BusinessLogic
                     // Repeats until the stack defers the request, with no attempt limit. Every
                     // refused attempt frees its channel and waits 30 ms before a new handle is
                     // created.
-                    while (kernelReturn != EplKernel.kEplApiTaskDeferred)
+                    while (kernelReturn != EplKernel.ErrnoReadWait)
                     {
                         try
                         {
@@ -401,7 +401,7 @@ namespace Dorrevia.Toolbox.BusinessLogic
                         }
                         finally
                         {
-                            if (kernelReturn != EplKernel.kEplApiTaskDeferred)
+                            if (kernelReturn != EplKernel.ErrnoReadWait)
                             {
                                 try
                                 {
@@ -427,7 +427,7 @@ namespace Dorrevia.Toolbox.BusinessLogic
                     {
                         return false;
                     }
-                    else if (retSdo.AbortCode != 0 || kernelReturn != EplKernel.kEplApiTaskDeferred)
+                    else if (retSdo.AbortCode != 0 || kernelReturn != EplKernel.ErrnoReadWait)
                     {
                         return false;
                     }
@@ -701,7 +701,7 @@ namespace Dorrevia.Toolbox.BusinessLogic
                     m_powerlinkStack.SDO_Finished += sdq;
                     // Without cyclic communication, SDO always goes over UDP, regardless of the
                     // configured type.
-                    EplSdoType sdoType = BusManager.Instance.BusConfig.PowerlinkConfig.CyclicCommunication ? m_sdoType : EplSdoType.kEplSdoTypeUdp;
+                    EplSdoType sdoType = BusManager.Instance.BusConfig.PowerlinkConfig.CyclicCommunication ? m_sdoType : EplSdoType.Udp;
                     kernelReturn = m_powerlinkStack.WriteObject(ref sdoComConHdl, this.DeviceId, useMux.Index, useMux.Subindex, bytes, sdoType);
                     // A busy stack is retried every 100 ms with no limit, logging a warning each
                     // time.
@@ -876,7 +876,7 @@ namespace Dorrevia.Toolbox.BusinessLogic
                     {
                         StandardOutput.WriteLine(OutputType.Information, LoggingLevel.Verbose, ":: [ID={0}] READ       {1}       <<{2}>>", DeviceId, PnRedirection ? ode.MappedPnMultiplexer.ToString() : ode.Multiplexer.ToString(), ode.Description);
                     }
-                    EplSdoType sdoType = BusManager.Instance.BusConfig.PowerlinkConfig.CyclicCommunication ? m_sdoType : EplSdoType.kEplSdoTypeUdp;
+                    EplSdoType sdoType = BusManager.Instance.BusConfig.PowerlinkConfig.CyclicCommunication ? m_sdoType : EplSdoType.Udp;
                     EplKernel kernelReturn = m_powerlinkStack.ReadObject(ref sdoComConHdl, this.DeviceId, index, subindex, (uint)size, out retData, sdoType);
                     if (StandardOutput.LoggingLevel == LoggingLevel.LowLevel || StandardOutput.LoggingLevel == LoggingLevel.Verbose)
                     {
@@ -915,7 +915,7 @@ namespace Dorrevia.Toolbox.BusinessLogic
                     int myTimeout = timeout == 0 ? 1200 : timeout;
                     int responseTimeout = BusManager.Instance.BusConfig.PowerlinkConfig.CyclicCommunication ? 2000 : myTimeout;
                     int arrayResponseTimeout = BusManager.Instance.BusConfig.PowerlinkConfig.CyclicCommunication ? 120000 : 60000;
-                    if (kernelReturn == EplKernel.kEplApiTaskDeferred)
+                    if (kernelReturn == EplKernel.ErrnoReadWait)
                     {
                         // Transfers over 1024 bytes get the long timeout: 120000 ms with cyclic
                         // communication, 60000 ms otherwise. Because byte[] and string reserve
@@ -959,7 +959,7 @@ namespace Dorrevia.Toolbox.BusinessLogic
                         }
                         // A completion that did not finish the transfer returns 0x8000000, even
                         // with abort code 0.
-                        if (retSdo.SdoComConState != EplSdoComConState.kEplSdoComTransferFinished)
+                        if (retSdo.SdoComConState != EplSdoComConState.Finished)
                         {
                             output = SetDefault(ode);
                             return 0x8000000;
@@ -1116,7 +1116,7 @@ namespace Dorrevia.Toolbox.BusinessLogic
                         bool resetComplete = false;
                         NMT_StateChange_EventHandler tempNsc = new NMT_StateChange_EventHandler(delegate (EPL_NMT_StateChange stateChange)
                         {
-                            if (stateChange.NewNmtState == EplNmtState.kEplNmtGsResetCommunication)
+                            if (stateChange.NewNmtState == EplNmtState.NMT_GS_RESET_COMMUNICATION)
                             {
                                 //Communication reset on the openPOWERLINK host. Reenable PDOs of the device
                                 StandardOutput.WriteLine(LoggingLevel.HighLevel, "EPL Communication reset");

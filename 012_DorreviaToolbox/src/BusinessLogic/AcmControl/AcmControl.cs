@@ -1,4 +1,3 @@
-using System.Collections.Generic;
 using Dorrevia.Toolbox.BusinessLogic.DeviceImplementation;
 using Dorrevia.Toolbox.BusinessLogic.StateMachine;
 
@@ -51,47 +50,16 @@ namespace Dorrevia.Toolbox.BusinessLogic.AcmControl
     /// </summary>
     public class AcmControl : ModuleControl
     {
-        private static readonly object staticSyncLock = new object();
-        private static readonly Dictionary<AcmDevice, AcmControl> currentControls = new Dictionary<AcmDevice, AcmControl>();
+        private static readonly ModuleControlRegistry<AcmDevice, AcmControl> registry;
 
         static AcmControl()
         {
-            DeviceManager.Instance.DeviceRemoved += Instance_DeviceRemoved;
-        }
-
-        private static void Instance_DeviceRemoved(object sender, DeviceManager.DeviceEventArgs e)
-        {
-            var device = e.device as AcmDevice;
-            if (device != null)
-            {
-                lock (staticSyncLock)
-                {
-                    AcmControl control;
-                    if (currentControls.TryGetValue(device, out control))
-                    {
-                        control.Dispose();
-                        currentControls.Remove(device);
-                    }
-                }
-            }
+            registry = new ModuleControlRegistry<AcmDevice, AcmControl>(device => new AcmControl(device));
         }
 
         public static AcmControl GetAcmControl(AcmDevice device)
         {
-            if (device == null)
-            {
-                return null;
-            }
-            lock (staticSyncLock)
-            {
-                AcmControl control;
-                if (!currentControls.TryGetValue(device, out control))
-                {
-                    control = new AcmControl(device);
-                    currentControls.Add(device, control);
-                }
-                return control;
-            }
+            return registry.Get(device);
         }
 
         private AcmControl(AcmDevice device)

@@ -1,4 +1,3 @@
-using System.Collections.Generic;
 using Dorrevia.Toolbox.BusinessLogic.DeviceImplementation;
 using Dorrevia.Toolbox.BusinessLogic.StateMachine;
 
@@ -32,50 +31,19 @@ namespace Dorrevia.Toolbox.BusinessLogic.DamControl
             }
         }
 
-        private static readonly object staticSyncLock = new object();
-        private static readonly Dictionary<DamDevice, DamControl> currentControls = new Dictionary<DamDevice, DamControl>();
+        private static readonly ModuleControlRegistry<DamDevice, DamControl> registry;
 
         private readonly object m_assignmentLock = new object();
         private DamDeviceAssignment m_assignment;
 
         static DamControl()
         {
-            DeviceManager.Instance.DeviceRemoved += Instance_DeviceRemoved;
-        }
-
-        private static void Instance_DeviceRemoved(object sender, DeviceManager.DeviceEventArgs e)
-        {
-            var device = e.device as DamDevice;
-            if (device != null)
-            {
-                lock (staticSyncLock)
-                {
-                    DamControl control;
-                    if (currentControls.TryGetValue(device, out control))
-                    {
-                        control.Dispose();
-                        currentControls.Remove(device);
-                    }
-                }
-            }
+            registry = new ModuleControlRegistry<DamDevice, DamControl>(device => new DamControl(device));
         }
 
         public static DamControl GetDamControl(DamDevice device)
         {
-            if (device == null)
-            {
-                return null;
-            }
-            lock (staticSyncLock)
-            {
-                DamControl control;
-                if (!currentControls.TryGetValue(device, out control))
-                {
-                    control = new DamControl(device);
-                    currentControls.Add(device, control);
-                }
-                return control;
-            }
+            return registry.Get(device);
         }
 
         private DamControl(DamDevice device)

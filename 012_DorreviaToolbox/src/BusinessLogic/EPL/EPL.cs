@@ -161,7 +161,7 @@ namespace Dorrevia.Toolbox.BusinessLogic.EPL
         public byte[] ReadLocalObject(ushort index, byte subindex, int dataLength)
         {
             byte[] data = new byte[dataLength];
-            EplKernel eplKernelResult = EplKernel.Failed;
+            EplKernel eplKernelResult = EplKernel.ErrnoResultError;
 
             try {
                 // dataLength must be non-negative: a negative value throws in the array allocation
@@ -171,7 +171,7 @@ namespace Dorrevia.Toolbox.BusinessLogic.EPL
 
             StandardOutput.WriteLine (LoggingLevel.Verbose, "ReadLocalObject({0}.{1}) returned {2}", index, subindex, eplKernelResult.ToString());
 
-            if (eplKernelResult==EplKernel.Ok)
+            if (eplKernelResult==EplKernel.Success)
                 return data;
             else
                 return null;
@@ -194,7 +194,7 @@ namespace Dorrevia.Toolbox.BusinessLogic.EPL
 
                 EplKernel eplKernelResult = EplApiStack.Instance.WriteLocalObject(index, subindex, data);
 
-                return eplKernelResult == EplKernel.Ok;
+                return eplKernelResult == EplKernel.Success;
             }
             catch {}
 
@@ -356,7 +356,7 @@ namespace Dorrevia.Toolbox.BusinessLogic.EPL
                     // Read on every call because cyclic mode can change between calls.
                     int sdoAsyncTimeout = CyclicCommunication ? 2000 : 300;
 
-                    if (result == EplKernel.ApiTaskDeferred) {
+                    if (result == EplKernel.ErrnoReadWait) {
                         // maxDataSize always equals dataArraySize here, so the 60000 ms wait is
                         // used. sdoAsyncTimeout applies only if the two sizes differ.
                         int timeout = (maxDataSize == dataArraySize) ? 60000 : sdoAsyncTimeout;

@@ -1,4 +1,3 @@
-using System.Collections.Generic;
 using Dorrevia.Toolbox.BusinessLogic.DeviceImplementation;
 using Dorrevia.Toolbox.BusinessLogic.StateMachine;
 
@@ -10,50 +9,19 @@ namespace Dorrevia.Toolbox.BusinessLogic.PsmControl
     /// </summary>
     public class PsmControl : ModuleControl
     {
-        private static readonly object staticSyncLock = new object();
-        private static readonly Dictionary<PsmDevice, PsmControl> currentControls = new Dictionary<PsmDevice, PsmControl>();
+        private static readonly ModuleControlRegistry<PsmDevice, PsmControl> registry;
 
         private readonly object m_assignmentLock = new object();
         private PsmDeviceAssignment m_assignment;
 
         static PsmControl()
         {
-            DeviceManager.Instance.DeviceRemoved += Instance_DeviceRemoved;
-        }
-
-        private static void Instance_DeviceRemoved(object sender, DeviceManager.DeviceEventArgs e)
-        {
-            var device = e.device as PsmDevice;
-            if (device != null)
-            {
-                lock (staticSyncLock)
-                {
-                    PsmControl control;
-                    if (currentControls.TryGetValue(device, out control))
-                    {
-                        control.Dispose();
-                        currentControls.Remove(device);
-                    }
-                }
-            }
+            registry = new ModuleControlRegistry<PsmDevice, PsmControl>(device => new PsmControl(device));
         }
 
         public static PsmControl GetPsmControl(PsmDevice device)
         {
-            if (device == null)
-            {
-                return null;
-            }
-            lock (staticSyncLock)
-            {
-                PsmControl control;
-                if (!currentControls.TryGetValue(device, out control))
-                {
-                    control = new PsmControl(device);
-                    currentControls.Add(device, control);
-                }
-                return control;
-            }
+            return registry.Get(device);
         }
 
         private PsmControl(PsmDevice device)

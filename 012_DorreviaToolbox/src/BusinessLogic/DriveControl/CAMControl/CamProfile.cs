@@ -638,6 +638,11 @@ namespace Dorrevia.Toolbox.BusinessLogic.DriveControl.CAMControl
             attr.Value = ProfileId.ToString();
             profileElement.Attributes.Append(attr);
 
+            if (!string.IsNullOrEmpty(Name))
+            {
+                profileElement.SetAttribute("name", Name);
+            }
+
             if (DefineMasterScaling)
             {
                 XmlElement scalingElement = document.CreateElement("masterScaling");

@@ -14,11 +14,12 @@ namespace Dorrevia.Toolbox.BusinessLogic.DriveControl.HomingControl
         public const ushort ÓDHoming_Speeds = 0x6099;
         public const ushort ÓDHoming_Acceleration = 0x609A;
         /// <summary>
-        /// Function and polarity of the two analog user inputs used as homing switches.
+        /// Function and polarity of the two analog user inputs used as homing switches; the object
+        /// the touch probe control configures as "analog user input config".
         /// </summary>
-        public const ushort ÓDDual_Analog_User_Inputs_Config = 0x3860;
+        public const ushort ÓDDual_Analog_User_Inputs_Config = 0x200F;
         /// <summary>
-        /// Homing on a limit: speed, time, distance, torque and sync function at subindices 1 to 5.
+        /// Homing on a limit: speed, time, distance, deceleration and sync function at subindices 1 to 5.
         /// </summary>
         public const ushort ÓD_Limit_Motor_Setup_request = 0x3861;
     }

@@ -1,0 +1,148 @@
+// Stand-in for a drive firmware's commissioning procedures (modes of operation -4 resolver amplitude
+// calibration, -5 automatic motor adaptation, -6 motor feedback adjustment), written from what the
+// Toolbox's commissioning controls write and read.
+// In one of these modes with operation enabled, a rising edge of control word bit 4 starts the
+// procedure: the status word shows it running (bit 12 for the calibration, bit 13 otherwise) for
+// half a second, then completed (bit 10). The results come from a fixed simulated motor and resolver:
+// the motor adaptation estimates the winding resistance, inductance and pole pairs (0x2132, error code
+// 0x2131 = 0), the calibration writes the gains and offsets that correct the resolver's sine and cosine tracks
+// (0x2161-0x2164, status 0x2150 = 0). A new start or another mode clears the bits; other modes'
+// status bits are left alone.
+using System;
+using System.Runtime.CompilerServices;
+using System.Threading;
+
+namespace Dorrevia.Stubs.Simulation
+{
+    public class SimCommissioning
+    {
+        private const ushort CONTROL_WORD = 0x6040;
+        private const ushort STATUS_WORD = 0x6041;
+        private const ushort MODES_OF_OPERATION = 0x6060;
+        private const ushort MODE_DISPLAY = 0x6061;
+        private const sbyte RESOLVER_CALIBRATION = -4;
+        private const sbyte MOTOR_ADAPTATION = -5;
+        private const sbyte FEEDBACK_ADJUSTMENT = -6;
+        private const ushort COMPLETED = 0x0400;
+        private const ushort BIT_12 = 0x1000;
+        private const ushort BIT_13 = 0x2000;
+        private const int DURATION_MS = 500;
+
+        // The simulated motor: phase resistance in ohm, inductance in mH, pole pairs.
+        private const float MOTOR_RESISTANCE = 2.4f;
+        private const float MOTOR_INDUCTANCE = 6.5f;
+        private const int MOTOR_POLE_PAIRS = 5;
+        // The simulated resolver: amplitude and offset of its sine and cosine tracks.
+        private const float SINE_AMPLITUDE = 1.04f;
+        private const float COSINE_AMPLITUDE = 0.97f;
+        private const float SINE_OFFSET = 0.012f;
+        private const float COSINE_OFFSET = -0.008f;
+
+        private static readonly ConditionalWeakTable<SimNode, SimCommissioning> s_procedures = new ConditionalWeakTable<SimNode, SimCommissioning>();
+
+        private readonly SimNode m_node;
+        private readonly object m_lock = new object();
+        private readonly Timer m_finish;
+        private bool m_startBit;
+        private sbyte m_runningMode;
+
+        private SimCommissioning(SimNode node)
+        {
+            m_node = node;
+            m_finish = new Timer(o => Finish());
+        }
+
+        /// <summary>
+        /// The commissioning procedures of a node.
+        /// </summary>
+        internal static SimCommissioning Of(SimNode node)
+        {
+            return s_procedures.GetValue(node, n => new SimCommissioning(n));
+        }
+
+        /// <summary>
+        /// To be called after every write to a sub-index 0 object of the node, by SDO or PDO.
+        /// </summary>
+        public void OnWritten(ushort index)
+        {
+            if (index != CONTROL_WORD && index != MODES_OF_OPERATION)
+            {
+                return;
+            }
+            lock (m_lock)
+            {
+                sbyte mode = Mode;
+                bool startBit = (Read16(CONTROL_WORD) & 0x0010) != 0;
+                bool startEdge = startBit && !m_startBit;
+                m_startBit = startBit;
+                bool commissioningMode = mode == RESOLVER_CALIBRATION || mode == MOTOR_ADAPTATION || mode == FEEDBACK_ADJUSTMENT;
+
+                if (m_runningMode != 0 && (startEdge || mode != m_runningMode) || commissioningMode && startEdge)
+                {
+                    m_runningMode = 0;
+                    WriteStatusBits(0);
+                }
+                if (commissioningMode && startEdge && (Read16(STATUS_WORD) & 0x006F) == 0x0027)
+                {
+                    m_runningMode = mode;
+                    WriteStatusBits(RunningBit(mode));
+                    m_finish.Change(DURATION_MS, Timeout.Infinite);
+                }
+            }
+        }
+
+        private void Finish()
+        {
+            lock (m_lock)
+            {
+                if (m_runningMode == 0 || Mode != m_runningMode)
+                {
+                    return;
+                }
+                if (m_runningMode == MOTOR_ADAPTATION)
+                {
+                    m_node.SetValue(0x2132, 1, BitConverter.GetBytes(MOTOR_RESISTANCE));
+                    m_node.SetValue(0x2132, 2, BitConverter.GetBytes(MOTOR_INDUCTANCE));
+                    m_node.SetValue(0x2132, 3, BitConverter.GetBytes((float)MOTOR_POLE_PAIRS));
+                    m_node.SetValue(0x2131, 0, BitConverter.GetBytes((ushort)0));
+                }
+                else if (m_runningMode == RESOLVER_CALIBRATION)
+                {
+                    // Gains scale each track to unit amplitude, offsets cancel its zero shift.
+                    m_node.SetValue(0x2161, 0, BitConverter.GetBytes(1f / SINE_AMPLITUDE));
+                    m_node.SetValue(0x2162, 0, BitConverter.GetBytes(1f / COSINE_AMPLITUDE));
+                    m_node.SetValue(0x2163, 0, BitConverter.GetBytes(-SINE_OFFSET));
+                    m_node.SetValue(0x2164, 0, BitConverter.GetBytes(-COSINE_OFFSET));
+                    m_node.SetValue(0x2150, 0, BitConverter.GetBytes((ushort)0));
+                }
+                WriteStatusBits(COMPLETED);
+            }
+        }
+
+        private static ushort RunningBit(sbyte mode)
+        {
+            return mode == RESOLVER_CALIBRATION ? BIT_12 : BIT_13;
+        }
+
+        private void WriteStatusBits(ushort bits)
+        {
+            ushort status = (ushort)((Read16(STATUS_WORD) & ~(COMPLETED | BIT_12 | BIT_13)) | bits);
+            m_node.SetValue(STATUS_WORD, 0, BitConverter.GetBytes(status));
+        }
+
+        private sbyte Mode
+        {
+            get
+            {
+                SimObject modeObject = m_node.GetObject(MODE_DISPLAY, 0);
+                return modeObject == null || modeObject.Value.Length == 0 ? (sbyte)0 : (sbyte)modeObject.Value[0];
+            }
+        }
+
+        private ushort Read16(ushort index)
+        {
+            SimObject obj = m_node.GetObject(index, 0);
+            return obj == null || obj.Value.Length < 2 ? (ushort)0 : BitConverter.ToUInt16(obj.Value, 0);
+        }
+    }
+}

@@ -1,0 +1,298 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Threading;
+using System.Windows.Forms;
+using Dorrevia.Stubs.Simulation;
+using Dorrevia.Toolbox.BusinessLogic;
+using Dorrevia.Toolbox.BusinessLogic.AcmControl;
+using Dorrevia.Toolbox.BusinessLogic.DamControl;
+using Dorrevia.Toolbox.BusinessLogic.DeviceImplementation;
+using Dorrevia.Toolbox.BusinessLogic.EPL;
+using Dorrevia.Toolbox.BusinessLogic.ProfiDriveControl;
+using Dorrevia.Toolbox.BusinessLogic.PsmControl;
+using Dorrevia.Toolbox.BusinessLogic.SabControl;
+using Dorrevia.Toolbox.BusinessLogic.StateMachine;
+using Dorrevia.Toolbox.Dialogs;
+using Dorrevia.Toolbox.ExtensionSet500;
+using Xunit;
+
+namespace Dorrevia.Toolbox.Tests
+{
+    /// <summary>
+    /// The module tools of ExtensionSet500 (state machines of SAB, PSM, DAM, ACM and PROFIdrive,
+    /// SAB ID assignment) created through the plug-in's factory for the simulated device at node 1,
+    /// and the POWERLINK ID dialog on the scanned stand-in network.
+    /// </summary>
+    [Collection("BusManager")]
+    public class ModuleToolTests
+    {
+        private static string s_previousSetting;
+
+        private static void UseNetwork(string setting)
+        {
+            s_previousSetting = Environment.GetEnvironmentVariable(SimNetwork.SettingName);
+            Environment.SetEnvironmentVariable(SimNetwork.SettingName, setting);
+            SimNetwork.Reload();
+        }
+
+        private static void RestoreNetwork()
+        {
+            Environment.SetEnvironmentVariable(SimNetwork.SettingName, s_previousSetting);
+            SimNetwork.Reload();
+        }
+
+        /// <summary>
+        /// Searches node 1 and takes it online; with searchFirst the search runs without cyclic
+        /// communication and the bus is then connected again in cyclic mode, where the managing node
+        /// boots the device found.
+        /// </summary>
+        private static T Online<T>(string setting, enumBusType busType, bool cyclic, bool searchFirst = false) where T : Device
+        {
+            BusManager.Instance.DisconnectFromNet();
+            foreach (Device left in DeviceManager.Instance.Devices.ToList())
+            {
+                DeviceManager.Instance.Remove(left);
+            }
+            UseNetwork(setting);
+            MainForm.LoadApplicationFolder(Path.GetDirectoryName(new Uri(typeof(ModuleToolTests).Assembly.CodeBase).LocalPath));
+            BusManager.Instance.CurrentBusType = busType;
+            BusManager.Instance.BusConfig.PowerlinkConfig.CommunicationOverX20 = !cyclic;
+            try
+            {
+                SetCyclic(cyclic && !searchFirst);
+                Assert.True(BusManager.Instance.ConnectToNet(BusManager.Instance.Networks.Single()));
+                T device = BusManager.Instance.SearchForConnectedDevices(1, 1, false).OfType<T>().Single();
+                DeviceManager.Instance.Add(device);
+                if (searchFirst)
+                {
+                    BusManager.Instance.DisconnectFromNet();
+                    SetCyclic(true);
+                    Assert.True(BusManager.Instance.ConnectToNet(BusManager.Instance.Networks.Single()));
+                }
+                Assert.True(DeviceManager.Instance.TryGoOnline(device, false));
+                return device;
+            }
+            catch
+            {
+                Disconnect();
+                throw;
+            }
+        }
+
+        private static void SetCyclic(bool cyclic)
+        {
+            BusManager.Instance.BusConfig.EtherCatConfig.CyclicCommunication = cyclic;
+            BusManager.Instance.BusConfig.PowerlinkConfig.CyclicCommunication = cyclic;
+        }
+
+        private static void Disconnect()
+        {
+            foreach (Device left in DeviceManager.Instance.Devices.ToList())
+            {
+                DeviceManager.Instance.Remove(left);
+            }
+            BusManager.Instance.DisconnectFromNet();
+            SetCyclic(false);
+            BusManager.Instance.BusConfig.PowerlinkConfig.CommunicationOverX20 = true;
+            RestoreNetwork();
+        }
+
+        private static T CreateTool<T>(Device device) where T : ExtensionForm
+        {
+            FormExtensionType type = ExtensionFactory.Instance.ExtensionTypes.Single(t => t.RuntimeType == typeof(T));
+            T tool = (T)ExtensionFactory.Instance.CreateInstance(type, device);
+            Assert.NotEqual(IntPtr.Zero, tool.Handle);
+            return tool;
+        }
+
+        private static TField Field<TField>(object owner, string name)
+        {
+            return (TField)owner.GetType().GetField(name, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public).GetValue(owner);
+        }
+
+        private static void Click(Control control)
+        {
+            typeof(Control).GetMethod("OnClick", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(control, new object[] { EventArgs.Empty });
+        }
+
+        private static void WaitFor(Func<bool> condition)
+        {
+            for (int i = 0; i < 400 && !condition(); i++)
+            {
+                Application.DoEvents();
+                Thread.Sleep(25);
+            }
+        }
+
+        private static ushort Value16(ushort index)
+        {
+            return BitConverter.ToUInt16(SimNetwork.ForBus(BusManager.Instance.CurrentBusType == enumBusType.EtherCATBus ? "ethercat" : "powerlink").GetNode(1).GetObject(index, 0).Value, 0);
+        }
+
+        /// <summary>
+        /// The module's diagram (in cyclic mode; POWERLINK without X20): from Standby its power-up button starts the module, which ends in
+        /// operation enabled; the tool shows the state the status word gives.
+        /// </summary>
+        private static void PowersUpFromTheDiagram<TTool, TDevice>(string type, enumBusType busType, string diagram, Func<TDevice, ModuleControl> control, IDeviceState operationEnabled)
+            where TTool : ExtensionForm
+            where TDevice : Device
+        {
+            TDevice module = Online<TDevice>(type + ":1", busType, true, busType == enumBusType.EplBus);
+            try
+            {
+                using (TTool tool = CreateTool<TTool>(module))
+                {
+                    Button powerUp = Field<Button>(Field<UserControl>(tool, diagram), "btnPowerUp");
+                    WaitFor(() => powerUp.Enabled);
+                    Assert.True(powerUp.Enabled);
+                    Click(powerUp);
+                    WaitFor(() => control(module).CurrentState == operationEnabled);
+
+                    Assert.Same(operationEnabled, control(module).CurrentState);
+                    Assert.Equal(0x07, Value16(0x4041) & 0x5F);
+                    WaitFor(() => Field<TextBox>(tool, "tbCurrentState").Text == operationEnabled.Name);
+                    Assert.Equal(operationEnabled.Name, Field<TextBox>(tool, "tbCurrentState").Text);
+                }
+            }
+            finally
+            {
+                Disconnect();
+            }
+        }
+
+        [Fact]
+        public void PsmStateMachineToolPowersThePsmUp()
+        {
+            PowersUpFromTheDiagram<PsmStateMachineSubtool, PsmDevice>("psm", enumBusType.EtherCATBus, "psmStateMachineControl", d => PsmControl.GetPsmControl(d), PsmStates.OperationEnabled);
+        }
+
+        [Fact]
+        public void DamStateMachineToolPowersTheDamUp()
+        {
+            PowersUpFromTheDiagram<DamStateMachineSubtool, DamDevice>("dam", enumBusType.EtherCATBus, "damStateMachineControl", d => DamControl.GetDamControl(d), DamStates.OperationEnabled);
+        }
+
+        [Fact]
+        public void AcmStateMachineToolPowersTheAcmUp()
+        {
+            PowersUpFromTheDiagram<AcmStateMachineSubtool, AcmDevice>("acm", enumBusType.EplBus, "acmStateMachineControl", d => AcmControl.GetAcmControl(d), AcmStates.OperationEnabled);
+        }
+
+        [Fact]
+        public void SabStateMachineToolPowersTheSabUp()
+        {
+            SabDevice sab = Online<SabDevice>("sab:1", enumBusType.EtherCATBus, true);
+            try
+            {
+                using (SabStateMachineSubtool tool = CreateTool<SabStateMachineSubtool>(sab))
+                {
+                    SabControl control = SabControl.GetSabControl(sab);
+                    Button powerUp = Field<Button>(Field<UserControl>(tool, "sabStateMachineControl1"), "btnPowerUp");
+                    WaitFor(() => powerUp.Enabled);
+                    Assert.True(powerUp.Enabled);
+                    Click(powerUp);
+                    WaitFor(() => control.CurrentState == SabStates.OperationEnabled);
+
+                    Assert.Same(SabStates.OperationEnabled, control.CurrentState);
+                    Assert.Equal(0x07, Value16(0x4041) & 0x5F);
+                }
+            }
+            finally
+            {
+                Disconnect();
+            }
+        }
+
+        /// <summary>
+        /// On PROFINET the tool switches the drive to a PROFIdrive profile and its transition button
+        /// from S1 sends the OFF command to 967; the drive's status word 968 then reads S2.
+        /// </summary>
+        [Fact]
+        public void ProfiDriveStateMachineToolLeavesSwitchingOnInhibited()
+        {
+            DriveDevice drive = Online<DriveDevice>("profinet=drive:1", enumBusType.ProfiNetBus, false);
+            try
+            {
+                using (ProfiDriveStateMachineSubtool tool = CreateTool<ProfiDriveStateMachineSubtool>(drive))
+                {
+                    ProfiDriveControl control = ProfiDriveControl.GetDriveControl(drive);
+                    WaitFor(() => control.CurrentState == PnStates.SwitchingOnInhibited);
+                    Button toReady = Field<ProfiDriveStateMachineControl>(tool, "profiDriveStateMachineControl").Controls.OfType<Button>()
+                        .Single(b => b.Tag is List<ICommand> && ((List<ICommand>)b.Tag).All(c => c.Transition.InputState == PnStates.SwitchingOnInhibited
+                            && c.Transition.ResultingState == PnStates.ReadyForSwitchingOn));
+                    Click(toReady);
+                    WaitFor(() => control.CurrentState == PnStates.ReadyForSwitchingOn);
+
+                    Assert.Same(PnStates.ReadyForSwitchingOn, control.CurrentState);
+                    Assert.Equal(0x0031, Value16(968) & 0x407F);
+                    // Closing ends the tool's polling of the status word.
+                    tool.Close();
+                }
+            }
+            finally
+            {
+                Disconnect();
+            }
+        }
+
+        /// <summary>
+        /// The SAB numbers the drives of its first line from the start ID; the rescan shows the
+        /// new IDs.
+        /// </summary>
+        [Fact]
+        public void SabIdAssignmentNumbersTheDrivesOfALine()
+        {
+            SabDevice sab = Online<SabDevice>("powerlink=sab:1", enumBusType.EplBus, false);
+            try
+            {
+                using (SabEplIdAssign tool = CreateTool<SabEplIdAssign>(sab))
+                {
+                    Field<NumericUpDown>(tool, "nu_startId").Value = 20;
+                    Click(Field<Button>(tool, "btn_autoAssign"));
+                    Panel devices = Field<Panel>(tool, "pnl_devices");
+                    WaitFor(() => devices.Controls.Count == 2);
+
+                    Assert.Equal(new byte[] { 20, 21 }, devices.Controls.OfType<DriveInstanceVis>().Select(v => v.CurrentId));
+                }
+            }
+            finally
+            {
+                Disconnect();
+            }
+        }
+
+        /// <summary>
+        /// The ID dialog refuses an ID another node of the scanned network holds and takes a free
+        /// one.
+        /// </summary>
+        [Fact]
+        public void EplSetIdDialogRefusesAnIdAnotherNodeHolds()
+        {
+            UseNetwork("powerlink=drive:1,drive:2");
+            BusManager.Instance.DisconnectFromNet();
+            BusManager.Instance.CurrentBusType = enumBusType.EplBus;
+            BusManager.Instance.BusConfig.PowerlinkConfig.CommunicationOverX20 = false;
+            try
+            {
+                Assert.True(BusManager.Instance.ConnectToNet(BusManager.Instance.Networks.Single()));
+                Assert.Equal(EplNetworkTopology.enumErrorCode.NoError, EplNetworkTopology.instance.DetermineNetworkTopology(r => { }));
+                using (EplSetIdDialog dialog = new EplSetIdDialog(EplNetworkTopology.instance, true, "Drive", false, 1))
+                {
+                    Field<NumericUpDown>(dialog, "nu_id").Value = 2;
+                    Assert.Equal("The node ID 2 is already used in the network.", dialog.CheckSelection());
+                    Field<NumericUpDown>(dialog, "nu_id").Value = 3;
+                    Assert.Null(dialog.CheckSelection());
+                }
+            }
+            finally
+            {
+                BusManager.Instance.BusConfig.PowerlinkConfig.CommunicationOverX20 = true;
+                BusManager.Instance.DisconnectFromNet();
+                RestoreNetwork();
+            }
+        }
+    }
+}
