@@ -81,8 +81,13 @@ namespace Dorrevia.Toolbox
             // Cyclic mode (the Toolbox as fieldbus master, process data every cycle) is chosen
             // before connecting: EtherCAT and POWERLINK read the flag when they connect.
             ToolStripMenuItem cyclicItem = new ToolStripMenuItem("C&yclic mode", null, (sender, e) => CyclicCommunication = !CyclicCommunication);
+            // POWERLINK only: reach the devices through the PLC (X20) gateway or directly.
+            ToolStripMenuItem x20Item = new ToolStripMenuItem("Communication over &X20", null, (sender, e) =>
+                BusManager.Instance.BusConfig.PowerlinkConfig.CommunicationOverX20 = !BusManager.Instance.BusConfig.PowerlinkConfig.CommunicationOverX20);
             networkMenu.DropDownOpening += (sender, e) =>
             {
+                x20Item.Checked = BusManager.Instance.BusConfig.PowerlinkConfig.CommunicationOverX20;
+                x20Item.Enabled = BusManager.Instance.OnlineState != OnlineState.online && BusManager.Instance.CurrentBusType == enumBusType.EplBus;
                 cyclicItem.Checked = CyclicCommunication;
                 cyclicItem.Enabled = BusManager.Instance.OnlineState != OnlineState.online
                     && (BusManager.Instance.CurrentBusType == enumBusType.EtherCATBus || BusManager.Instance.CurrentBusType == enumBusType.EplBus);
@@ -96,7 +101,7 @@ namespace Dorrevia.Toolbox
             ToolStripMenuItem pdoMappingItem = new ToolStripMenuItem("EtherCAT &PDO mapping...", null, (sender, e) => new EcPdoMappingMultiForm().Show(this));
             networkMenu.DropDownItems.AddRange(new ToolStripItem[]
             {
-                fieldbusMenu, cyclicItem, connectMenu, disconnectItem, new ToolStripSeparator(),
+                fieldbusMenu, cyclicItem, x20Item, connectMenu, disconnectItem, new ToolStripSeparator(),
                 searchItem, offlineMenu, new ToolStripSeparator(),
                 topologyItem, idAssignmentItem, pdoMappingItem
             });

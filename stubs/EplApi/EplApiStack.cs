@@ -157,6 +157,12 @@ namespace openPOWERLINK_V2
         /// </summary>
         private void BootNetwork()
         {
+            // The managing node starts afresh: every node it boots is reported again, also one whose
+            // state did not change (its reset communication reached pre-operational before this boot).
+            lock (m_lock)
+            {
+                m_reportedStates.Clear();
+            }
             SetMnState(EplNmtState.kEplNmtGsInitialising, EplNmtEvent.kEplNmtEventSwReset);
             SetMnState(EplNmtState.NMT_GS_RESET_COMMUNICATION, EplNmtEvent.kEplNmtEventResetCom);
             if (!CyclicCommunication)

@@ -2,7 +2,7 @@
 // calibration, -5 automatic motor adaptation, -6 motor feedback adjustment), written from what the
 // Toolbox's commissioning controls write and read.
 // In one of these modes with operation enabled, a rising edge of control word bit 4 starts the
-// procedure: the status word shows it running (bit 12 for the calibration, bit 13 otherwise) for
+// procedure: the status word shows it running (bit 13 for the motor adaptation, bit 12 otherwise) for
 // half a second, then completed (bit 10). The results come from a fixed simulated motor and resolver:
 // the motor adaptation estimates the winding resistance, inductance and pole pairs (0x2132, error code
 // 0x2131 = 0), the calibration writes the gains and offsets that correct the resolver's sine and cosine tracks
@@ -121,7 +121,7 @@ namespace Dorrevia.Stubs.Simulation
 
         private static ushort RunningBit(sbyte mode)
         {
-            return mode == RESOLVER_CALIBRATION ? BIT_12 : BIT_13;
+            return mode == MOTOR_ADAPTATION ? BIT_13 : BIT_12;
         }
 
         private void WriteStatusBits(ushort bits)

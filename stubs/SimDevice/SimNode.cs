@@ -273,6 +273,12 @@ namespace Dorrevia.Stubs.Simulation
             AddIfMissing(0x1011, 1, 0x07, SimAccess.ReadWrite, new byte[4]);
             AddIfMissing(0x1011, 2, 0x07, SimAccess.ReadWrite, new byte[4]);
             AddIfMissing(0x1017, 0, 0x06, SimAccess.ReadWrite, BitConverter.GetBytes((ushort)0));
+            // A POWERLINK node's stack holds the cycle length (0x1006) and the loss of SoC threshold (0x1C0B/3).
+            if (((ApplicationTypeCode >> 4) & 0xF) == 1)
+            {
+                AddIfMissing(0x1006, 0, 0x07, SimAccess.ReadWrite, new byte[4]);
+                AddIfMissing(0x1C0B, 3, 0x07, SimAccess.ReadWrite, new byte[4]);
+            }
             AddIfMissing(0x4000, 0, 0x05, SimAccess.ReadOnly, new byte[] { 5 });
             AddIfMissing(0x4000, 1, 0x06, SimAccess.ReadOnly, BitConverter.GetBytes(ApplicationTypeCode));
             // The description's default serves every application type it lists: the device reports its own (that of its bus).

@@ -262,6 +262,34 @@ namespace Dorrevia.Toolbox.Tests
             }
         }
 
+        /// <summary>
+        /// Cyclic POWERLINK without X20 finds a device as the managing node boots it in a reset.
+        /// </summary>
+        [Fact]
+        public void PowerlinkCyclicWithoutX20FindsTheDeviceTheManagingNodeBoots()
+        {
+            BusManager.Instance.DisconnectFromNet();
+            RemoveLeftDevices();
+            BusManager.Instance.CurrentBusType = enumBusType.EplBus;
+            BusManager.Instance.BusConfig.PowerlinkConfig.CommunicationOverX20 = false;
+            BusManager.Instance.BusConfig.PowerlinkConfig.CyclicCommunication = true;
+            try
+            {
+                Assert.True(BusManager.Instance.ConnectToNet(BusManager.Instance.Networks.Single()));
+
+                List<Device> found = BusManager.Instance.SearchForConnectedDevices(2, 2, false);
+
+                Assert.Equal(new[] { "2 Psm" }, found.Select(d => d.ID + " " + d.DeviceType));
+                found.ForEach(d => d.Dispose());
+            }
+            finally
+            {
+                BusManager.Instance.BusConfig.PowerlinkConfig.CyclicCommunication = false;
+                BusManager.Instance.BusConfig.PowerlinkConfig.CommunicationOverX20 = true;
+                BusManager.Instance.DisconnectFromNet();
+            }
+        }
+
         [Fact]
         public void PowerlinkWithoutX20ScansTheTopologyOverTftpAndAssignsIds()
         {

@@ -2,13 +2,19 @@ using System;
 using System.IO;
 using System.Linq;
 using System.Reflection;
+using System.Runtime.CompilerServices;
 using System.Threading;
 using System.Windows.Forms;
+using System.Xml;
 using Dorrevia.Stubs.Simulation;
 using Dorrevia.Toolbox.BusinessLogic;
 using Dorrevia.Toolbox.BusinessLogic.DeviceImplementation;
 using Dorrevia.Toolbox.BusinessLogic.DriveControl;
+using Dorrevia.Toolbox.BusinessLogic.DriveControl.CAMControl;
+using Dorrevia.Toolbox.BusinessLogic.DriveControl.HomingControl;
+using Dorrevia.Toolbox.BusinessLogic.DriveControl.SynchronizedMotion;
 using Dorrevia.Toolbox.ExtensionSet500;
+using Dorrevia.Toolbox.ExtensionSet500.DriveCommissioning;
 using Xunit;
 
 namespace Dorrevia.Toolbox.Tests
@@ -25,6 +31,8 @@ namespace Dorrevia.Toolbox.Tests
             Environment.SetEnvironmentVariable(SimNetwork.SettingName, "drive:1");
             SimNetwork.Reload();
             MainForm.LoadApplicationFolder(Path.GetDirectoryName(new Uri(typeof(ExtensionSet500Tests).Assembly.CodeBase).LocalPath));
+            // A device left by an earlier test would keep the bus it was found on.
+            DeviceManager.Instance.CleanUp();
             BusManager.Instance.DisconnectFromNet();
             BusManager.Instance.CurrentBusType = enumBusType.EtherCATBus;
             BusManager.Instance.BusConfig.EtherCatConfig.CyclicCommunication = cyclic;
@@ -54,6 +62,16 @@ namespace Dorrevia.Toolbox.Tests
         private static TField Field<TField>(object owner, string name)
         {
             return (TField)owner.GetType().GetField(name, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public).GetValue(owner);
+        }
+
+        private static SimNode Node
+        {
+            get { return SimNetwork.ForBus("ethercat").GetNode(1); }
+        }
+
+        private static string DataFile(string name, [CallerFilePath] string sourceFile = "")
+        {
+            return Path.Combine(Path.GetDirectoryName(sourceFile), "Data", "DriveControl", name);
         }
 
         private static void Click(Control control)
@@ -152,6 +170,267 @@ namespace Dorrevia.Toolbox.Tests
                     WaitFor(() => haltOption.Text.Length > 0);
 
                     Assert.Equal("Slow down on quick stop ramp and stay in Operation Enabled", haltOption.Text);
+                }
+            }
+            finally
+            {
+                Disconnect(drive);
+            }
+        }
+
+        [Fact]
+        public void CamProfileManagementReadsBackTheProfileSentToItsSlot()
+        {
+            DriveDevice drive = OnlineDrive();
+            try
+            {
+                using (CamProfileManagement tool = CreateTool<CamProfileManagement>(drive))
+                {
+                    CamProfileControl slot3 = Field<CamProfileControl[]>(tool, "m_profileControls")[2];
+                    XmlDocument doc = new XmlDocument();
+                    doc.Load(DataFile("basic.cam"));
+                    // What the send button transmits once its file dialog has chosen the file.
+                    CamControl cam = CamControl.GetCamControl(DriveControlDs402.GetDriveControl(drive));
+                    Assert.True(cam.TransmitCamProfileFile(CamProfile.Parse(doc, true, out _), 2, percent => true));
+
+                    TextBox info = Field<TextBox>(slot3, "tb_loadedProfileInfo");
+                    string before = info.Text;
+                    Click(Field<Button>(slot3, "btn_refresh"));
+                    WaitFor(() => info.Text != before);
+
+                    Assert.Equal("Basic CAM profile loaded.", info.Text);
+                    Assert.True(Field<Button>(slot3, "btn_downloadToFile").Enabled);
+                }
+            }
+            finally
+            {
+                Disconnect(drive);
+            }
+        }
+
+        [Fact]
+        public void PositioningOptionsWritesTheChosenOptionAndShowsTheCodeReadBack()
+        {
+            DriveDevice drive = OnlineDrive(true);
+            try
+            {
+                Assert.True(DriveControlDs402.GetDriveControl(drive).SetModeSync(enumModesOfOperation.pp_mode, 2000));
+                using (PositioningOptionTool tool = CreateTool<PositioningOptionTool>(drive))
+                {
+                    WaitFor(() => Field<GroupBox>(tool, "gb_rado").Enabled);
+                    Click(Field<RadioButton>(tool, "rb_rado_negative"));
+                    WaitFor(() => BitConverter.ToUInt16(Node.GetObject(0x60F2, 0).Value, 0) != 0);
+
+                    Assert.Equal(0x0040, BitConverter.ToUInt16(Node.GetObject(0x60F2, 0).Value, 0));
+                    Assert.Equal("Resulting positioning option code: 0x0040", Field<Label>(tool, "lbl_result").Text);
+                }
+            }
+            finally
+            {
+                Disconnect(drive);
+            }
+        }
+
+        [Fact]
+        public void EncoderControlShowsTheSimulationSettingsAndStartsTheSimulation()
+        {
+            DriveDevice drive = OnlineDrive();
+            try
+            {
+                Node.SetValue(0x2072, 0, BitConverter.GetBytes(12.5f));
+                using (EncoderControlSubtool tool = CreateTool<EncoderControlSubtool>(drive))
+                {
+                    NumericUpDown velocity = Field<NumericUpDown>(tool, "nuSimVel");
+                    string err = null;
+                    WaitFor(() => Field<bool>(tool, "m_enableUiFeedback"));
+                    WaitFor(() => Field<bool>(tool, "m_enableUiFeedback"));
+                    Assert.Equal(12.5m, velocity.Value);
+
+                    Click(Field<Button>(tool, "btnStart"));
+
+                    Assert.Equal(1, BitConverter.ToUInt16(Node.GetObject(0x2070, 0).Value, 0));
+                    Assert.True(Field<Button>(tool, "btnStop").Enabled);
+                }
+            }
+            finally
+            {
+                Disconnect(drive);
+            }
+        }
+
+        [Fact]
+        public void DriveCommissioningSwitchesToTheAmaTaskAndItWritesItsOptions()
+        {
+            DriveDevice drive = OnlineDrive();
+            try
+            {
+                using (DriveCommissioningSubtool tool = CreateTool<DriveCommissioningSubtool>(drive))
+                {
+                    tool.Show();
+                    var panels = Field<System.Collections.Generic.Dictionary<enumModesOfOperation, Control>>(tool, "m_commissioningControls");
+                    var buttons = Field<System.Collections.Generic.Dictionary<enumModesOfOperation, Button>>(tool, "m_commissioningTaskButtons");
+                    Click(buttons[enumModesOfOperation.Ama]);
+                    WaitFor(() => Field<GroupBox>(tool, "gbCommissioningMode").Controls.Contains(panels[enumModesOfOperation.Ama]));
+
+                    Assert.Equal(-5, (sbyte)Node.GetObject(0x6061, 0).Value[0]);
+                    Assert.Equal(System.Drawing.Color.LightGreen, buttons[enumModesOfOperation.Ama].BackColor);
+
+                    // The option word the AMA run writes before its start edge: parking and wiring check.
+                    AmaControl ama = (AmaControl)panels[enumModesOfOperation.Ama];
+                    Field<CheckBox>(ama, "cb_parking").Checked = true;
+                    Field<CheckBox>(ama, "cb_wiring").Checked = true;
+                    MethodInfo setParameters = typeof(AmaControl).GetMethod("SetCommissioningParameters", BindingFlags.Instance | BindingFlags.NonPublic);
+                    Assert.True((bool)setParameters.Invoke(ama, new object[] { DriveControlDs402.GetDriveControl(drive), false }));
+                    Assert.Equal(3, BitConverter.ToUInt16(Node.GetObject(0x2130, 0).Value, 0));
+                    tool.Close();
+                }
+            }
+            finally
+            {
+                Disconnect(drive);
+            }
+        }
+
+        [Fact]
+        public void TouchProbeEnableWritesTheProbeFunctionAndTheDriveAnswersInItsStatus()
+        {
+            DriveDevice drive = OnlineDrive(true);
+            try
+            {
+                using (TouchProbeSubtool tool = CreateTool<TouchProbeSubtool>(drive))
+                {
+                    TouchProbeConfig probe1 = Field<TouchProbeConfig>(tool, "touchProbeConfig1");
+                    Field<CheckBox>(probe1, "cb_enable").Checked = true;
+                    WaitFor(() => (Node.GetObject(0x60B9, 0).Value[0] & 0x01) != 0);
+
+                    Assert.Equal(0x01, Node.GetObject(0x60B8, 0).Value[0] & 0x01);
+                    Assert.Equal(0x01, Node.GetObject(0x60B9, 0).Value[0] & 0x01);
+                    Assert.Equal("Disable", Field<CheckBox>(probe1, "cb_enable").Text);
+                }
+            }
+            finally
+            {
+                Disconnect(drive);
+            }
+        }
+
+        [Fact]
+        public void HomingTabWritesTheChosenMethodAndStartsHomingMode()
+        {
+            DriveDevice drive = OnlineDrive(true);
+            try
+            {
+                using (DriveControlSubtool tool = CreateTool<DriveControlSubtool>(drive))
+                {
+                    DriveControlDs402 driveControl = DriveControlDs402.GetDriveControl(drive);
+                    Click(Field<Button>(tool, "btn_enable"));
+                    WaitFor(() => driveControl.CurrentState == DriveStates.OperationEnabled, false);
+                    WaitFor(() => Field<GroupBox>(tool, "gb_state").Enabled);
+
+                    HomingModeControl homing = Field<HomingModeControl>(tool, "homingModeControl");
+                    ComboBox methods = Field<ComboBox>(homing, "dd_homingMethod");
+                    Click(methods);
+                    Assert.NotEmpty(methods.Items);
+                    methods.SelectedIndex = 0;
+                    sbyte method = ((HomingMethod)methods.SelectedItem).HomingMethodId;
+                    Click(Field<Button>(homing, "btn_startHoming"));
+                    WaitFor(() => (BitConverter.ToUInt16(Node.GetObject(0x6040, 0).Value, 0) & 0x0010) != 0);
+
+                    Assert.Equal(6, (sbyte)Node.GetObject(0x6061, 0).Value[0]);
+                    Assert.Equal(method, (sbyte)Node.GetObject(0x6098, 0).Value[0]);
+                    // The homing start bit (control word bit 4) reaches the drive.
+                    Assert.Equal(0x0010, BitConverter.ToUInt16(Node.GetObject(0x6040, 0).Value, 0) & 0x0010);
+                }
+            }
+            finally
+            {
+                Disconnect(drive);
+            }
+        }
+
+        [Fact]
+        public void DriveCommissioningShowsTheInertiaPanelOfFirmwareBeforeTheNewProtocol()
+        {
+            DriveDevice drive = OnlineDrive();
+            try
+            {
+                using (DriveCommissioningSubtool tool = CreateTool<DriveCommissioningSubtool>(drive))
+                {
+                    tool.Show();
+                    var panels = Field<System.Collections.Generic.Dictionary<enumModesOfOperation, Control>>(tool, "m_commissioningControls");
+                    var buttons = Field<System.Collections.Generic.Dictionary<enumModesOfOperation, Button>>(tool, "m_commissioningTaskButtons");
+                    Click(buttons[enumModesOfOperation.CommissioningInertiaM380]);
+                    WaitFor(() => Field<GroupBox>(tool, "gbCommissioningMode").Controls.Contains(panels[enumModesOfOperation.CommissioningInertiaM380]));
+
+                    Assert.IsType<InertiaMeasurementControl_380>(Assert.Single(Field<GroupBox>(tool, "gbCommissioningMode").Controls.Cast<Control>()));
+                    Assert.Equal(-13, (sbyte)Node.GetObject(0x6061, 0).Value[0]);
+                    tool.Close();
+                }
+            }
+            finally
+            {
+                Disconnect(drive);
+            }
+        }
+
+        /// <summary>
+        /// A motor feedback adjustment started by the control word's bit 4 edge runs while status bit
+        /// 12 is set and ends with the completed bit; the mode names the status the run ended with.
+        /// </summary>
+        [Fact]
+        public void FeedbackAdjustmentRunEndsWithTheCompletedStatus()
+        {
+            DriveDevice drive = OnlineDrive(true);
+            try
+            {
+                DriveControlDs402 control = DriveControlDs402.GetDriveControl(drive);
+                Assert.True(control.SetModeSync(enumModesOfOperation.FeedbackAdjustment, 2000));
+                Assert.True(drive.DoAutoStartupDS402());
+                control.CurrentControlWord[4] = true;
+                CommissioningUtil.SendControlWord(drive, control, control.CurrentControlWord);
+
+                WaitFor(() => control.CurrentStatusWord[12], false);
+                Assert.Equal("Adjustment running", control.CurrentMode.GetStatusBitDescription(12));
+                WaitFor(() => control.CurrentStatusWord[10], false);
+                Assert.False(control.CurrentStatusWord[12]);
+                Assert.Equal("Adjustment completed", control.CurrentMode.GetStatusBitDescription(10) + control.CurrentMode.GetStatusBitDescription(13));
+                // As the commissioning panel does after a run.
+                control.CurrentControlWord[4] = false;
+                Assert.True(drive.SwitchOff());
+            }
+            finally
+            {
+                Disconnect(drive);
+            }
+        }
+
+        /// <summary>
+        /// The velocity tab sends its set point in drive units (1/1000 degree per second) and reads
+        /// the target velocity and max motor speed back in the user's unit (rpm).
+        /// </summary>
+        [Fact]
+        public void VelocitySetPointGoesToTheDriveAndComesBackInTheUsersUnit()
+        {
+            DriveDevice drive = OnlineDrive(true);
+            try
+            {
+                using (DriveControlSubtool tool = CreateTool<DriveControlSubtool>(drive))
+                {
+                    tool.Show();
+                    NumericUpDown target = Field<NumericUpDown>(tool, "nu_tgtVelocity");
+                    NumericUpDown maxSpeed = Field<NumericUpDown>(tool, "nu_maxVelocitySpeed");
+                    // The tool reads its values on loading, and max motor speed again 700 ms after a transfer.
+                    Action settle = () => { var watch = System.Diagnostics.Stopwatch.StartNew(); WaitFor(() => watch.ElapsedMilliseconds > 1200); };
+                    settle();
+                    target.Value = 500m;
+                    Click(Field<Button>(tool, "btn_velocityModeTransferSetPoint"));
+                    settle();
+
+                    Assert.Equal(3000000, BitConverter.ToInt32(Node.GetObject(0x60FF, 0).Value, 0));
+                    Assert.Equal(18000000u, BitConverter.ToUInt32(Node.GetObject(0x6080, 0).Value, 0));
+                    Assert.Equal(500m, target.Value);
+                    Assert.Equal(3000m, maxSpeed.Value);
+                    tool.Close();
                 }
             }
             finally

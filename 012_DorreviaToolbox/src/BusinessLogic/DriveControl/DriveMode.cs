@@ -118,10 +118,14 @@ namespace Dorrevia.Toolbox.BusinessLogic.DriveControl
             }
         }
 
+        /// <summary>
+        /// The description of a status bit while the last status word read has it set, else empty
+        /// (a commissioning run reports the bits it ended with).
+        /// </summary>
         public string GetStatusBitDescription(int index)
         {
             string description;
-            return m_statusBitDescriptions.TryGetValue(index, out description) ? description : string.Empty;
+            return GetStatusBitValue(index) && m_statusBitDescriptions.TryGetValue(index, out description) ? description : string.Empty;
         }
 
         public string GetControlBitDescription(int index)
@@ -175,13 +179,16 @@ namespace Dorrevia.Toolbox.BusinessLogic.DriveControl
             public static readonly IDriveMode IsdCurveMode = new DriveMode(enumModesOfOperation.CurveModeCSP, "Curve mode", 0x0C, null, null);
 
             public static readonly IDriveMode IsdResolverAmplitudeCalibrationMode = new DriveMode(enumModesOfOperation.AmplitudCalibration, "Resolver amplitude calibration", 0xFF,
-                new Dictionary<int, string> { { 4, "Start calibration" } }, null);
+                new Dictionary<int, string> { { 4, "Start calibration" } },
+                new Dictionary<int, string> { { 10, "Calibration completed" }, { 12, "Calibration running" }, { 13, "Calibration failed" } });
 
             public static readonly IDriveMode AmaMode = new DriveMode(enumModesOfOperation.Ama, "AMA mode", 0xFF,
-                new Dictionary<int, string> { { 4, "Start AMA" } }, null);
+                new Dictionary<int, string> { { 4, "Start AMA" } },
+                new Dictionary<int, string> { { 10, "AMA completed" }, { 12, "AMA failed" }, { 13, "AMA running" } });
 
             public static readonly IDriveMode EncoderOffset = new DriveMode(enumModesOfOperation.FeedbackAdjustment, "Encoder offset adjustment", 0xFF,
-                new Dictionary<int, string> { { 4, "Start adjustment" } }, null);
+                new Dictionary<int, string> { { 4, "Start adjustment" } },
+                new Dictionary<int, string> { { 10, "Adjustment completed" }, { 12, "Adjustment running" } });
 
             public static readonly IDriveMode GearMode = new DriveMode((enumModesOfOperation)GearModeId, "Gear mode", 0xFF,
                 new Dictionary<int, string> { { (int)Cia402ControlBits.SyncModeSelect1, "Sync mode select 1" }, { (int)Cia402ControlBits.SyncModeSelect2, "Sync mode select 2" }, { (int)Cia402ControlBits.LagSyncDirection, "Lag sync direction" } },
@@ -192,12 +199,18 @@ namespace Dorrevia.Toolbox.BusinessLogic.DriveControl
                 new Dictionary<int, string> { { StatusWordModeBits.YBit_12, "Acquiring" } });
 
             public static readonly IDriveMode IsdInertiaMeasurement = new DriveMode(enumModesOfOperation.InertiaMeasurement, "Inertia measurement", 0xFF,
-                new Dictionary<int, string> { { 4, "Start measurement" } }, null);
+                new Dictionary<int, string> { { 4, "Start measurement" } },
+                new Dictionary<int, string> { { 10, "Measurement succeeded" }, { 12, "Measurement done" }, { 13, "Measurement failed" } });
+
+            public static readonly IDriveMode InertiaMeasurementM380 = new DriveMode(enumModesOfOperation.CommissioningInertiaM380, "Inertia measurement", 0xFF,
+                new Dictionary<int, string> { { 4, "Start measurement" } },
+                new Dictionary<int, string> { { 10, "Measurement succeeded" }, { 12, "Measurement done" }, { 13, "Measurement failed" } });
 
             private static readonly IDriveMode[] AllModes =
             {
                 NoMode, ProfilePositionMode, UToFMode, ProfileVelocityMode, TorqueProfileMode, HomingMode, CamMode, IsdCurveMode,
-                IsdResolverAmplitudeCalibrationMode, AmaMode, EncoderOffset, GearMode, FrequencyResponseMode, IsdInertiaMeasurement
+                IsdResolverAmplitudeCalibrationMode, AmaMode, EncoderOffset, GearMode, FrequencyResponseMode, IsdInertiaMeasurement,
+                InertiaMeasurementM380
             };
 
             public static IDriveMode GetMode(enumModesOfOperation modeId)
