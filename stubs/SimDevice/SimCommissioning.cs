@@ -1,12 +1,13 @@
 // Stand-in for a drive firmware's commissioning procedures (modes of operation -4 resolver amplitude
-// calibration, -5 automatic motor adaptation, -6 motor feedback adjustment), written from what the
+// calibration, -5 automatic motor adaptation, -6 motor feedback adjustment, -12/-13 inertia measurement), written from what the
 // Toolbox's commissioning controls write and read.
 // In one of these modes with operation enabled, a rising edge of control word bit 4 starts the
 // procedure: the status word shows it running (bit 13 for the motor adaptation, bit 12 otherwise) for
 // half a second, then completed (bit 10). The results come from a fixed simulated motor and resolver:
 // the motor adaptation estimates the winding resistance, inductance and pole pairs (0x2132, error code
 // 0x2131 = 0), the calibration writes the gains and offsets that correct the resolver's sine and cosine tracks
-// (0x2161-0x2164, status 0x2150 = 0). A new start or another mode clears the bits; other modes'
+// (0x2161-0x2164, status 0x2150 = 0), the inertia measurement reports the simulated motor's inertia (0x2009) with
+// measurement done and succeeded (bits 12 and 10) and shows no bit while it runs. A new start or another mode clears the bits; other modes'
 // status bits are left alone.
 using System;
 using System.Runtime.CompilerServices;
@@ -23,6 +24,8 @@ namespace Dorrevia.Stubs.Simulation
         private const sbyte RESOLVER_CALIBRATION = -4;
         private const sbyte MOTOR_ADAPTATION = -5;
         private const sbyte FEEDBACK_ADJUSTMENT = -6;
+        private const sbyte INERTIA_MEASUREMENT = -12;
+        private const sbyte INERTIA_MEASUREMENT_M380 = -13;
         private const ushort COMPLETED = 0x0400;
         private const ushort BIT_12 = 0x1000;
         private const ushort BIT_13 = 0x2000;
@@ -32,6 +35,8 @@ namespace Dorrevia.Stubs.Simulation
         private const float MOTOR_RESISTANCE = 2.4f;
         private const float MOTOR_INDUCTANCE = 6.5f;
         private const int MOTOR_POLE_PAIRS = 5;
+        // Its rotor inertia in kg m².
+        private const float MOTOR_INERTIA = 0.00042f;
         // The simulated resolver: amplitude and offset of its sine and cosine tracks.
         private const float SINE_AMPLITUDE = 1.04f;
         private const float COSINE_AMPLITUDE = 0.97f;
@@ -75,7 +80,8 @@ namespace Dorrevia.Stubs.Simulation
                 bool startBit = (Read16(CONTROL_WORD) & 0x0010) != 0;
                 bool startEdge = startBit && !m_startBit;
                 m_startBit = startBit;
-                bool commissioningMode = mode == RESOLVER_CALIBRATION || mode == MOTOR_ADAPTATION || mode == FEEDBACK_ADJUSTMENT;
+                bool commissioningMode = mode == RESOLVER_CALIBRATION || mode == MOTOR_ADAPTATION || mode == FEEDBACK_ADJUSTMENT
+                    || mode == INERTIA_MEASUREMENT || mode == INERTIA_MEASUREMENT_M380;
 
                 if (m_runningMode != 0 && (startEdge || mode != m_runningMode) || commissioningMode && startEdge)
                 {
@@ -115,12 +121,22 @@ namespace Dorrevia.Stubs.Simulation
                     m_node.SetValue(0x2164, 0, BitConverter.GetBytes(-COSINE_OFFSET));
                     m_node.SetValue(0x2150, 0, BitConverter.GetBytes((ushort)0));
                 }
+                else if (m_runningMode == INERTIA_MEASUREMENT || m_runningMode == INERTIA_MEASUREMENT_M380)
+                {
+                    m_node.SetValue(0x2009, 0, BitConverter.GetBytes(MOTOR_INERTIA));
+                    WriteStatusBits(COMPLETED | BIT_12);
+                    return;
+                }
                 WriteStatusBits(COMPLETED);
             }
         }
 
         private static ushort RunningBit(sbyte mode)
         {
+            if (mode == INERTIA_MEASUREMENT || mode == INERTIA_MEASUREMENT_M380)
+            {
+                return 0;
+            }
             return mode == MOTOR_ADAPTATION ? BIT_13 : BIT_12;
         }
 
