@@ -51,7 +51,7 @@ namespace Dorrevia.Toolbox.Tests
             BusManager.Instance.BusConfig.EtherCatConfig.CyclicCommunication = false;
         }
 
-        private static T CreateTool<T>(Device device) where T : ExtensionForm
+        internal static T CreateTool<T>(Device device) where T : ExtensionForm
         {
             FormExtensionType type = ExtensionFactory.Instance.ExtensionTypes.Single(t => t.RuntimeType == typeof(T));
             T tool = (T)ExtensionFactory.Instance.CreateInstance(type, device);
@@ -59,7 +59,7 @@ namespace Dorrevia.Toolbox.Tests
             return tool;
         }
 
-        private static TField Field<TField>(object owner, string name)
+        internal static TField Field<TField>(object owner, string name)
         {
             return (TField)owner.GetType().GetField(name, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public).GetValue(owner);
         }
@@ -74,7 +74,7 @@ namespace Dorrevia.Toolbox.Tests
             return Path.Combine(Path.GetDirectoryName(sourceFile), "Data", "DriveControl", name);
         }
 
-        private static void Click(Control control)
+        internal static void Click(Control control)
         {
             typeof(Control).GetMethod("OnClick", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(control, new object[] { EventArgs.Empty });
         }
@@ -83,7 +83,7 @@ namespace Dorrevia.Toolbox.Tests
         /// Waits until the condition holds, pumping the UI messages (the tools marshal their
         /// updates) when asked to.
         /// </summary>
-        private static void WaitFor(Func<bool> condition, bool pump = true)
+        internal static void WaitFor(Func<bool> condition, bool pump = true)
         {
             for (int i = 0; i < 400 && !condition(); i++)
             {

@@ -2,8 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
-using System.Reflection;
-using System.Threading;
 using System.Windows.Forms;
 using Dorrevia.Stubs.Simulation;
 using Dorrevia.Toolbox.BusinessLogic;
@@ -18,6 +16,7 @@ using Dorrevia.Toolbox.BusinessLogic.StateMachine;
 using Dorrevia.Toolbox.Dialogs;
 using Dorrevia.Toolbox.ExtensionSet500;
 using Xunit;
+using static Dorrevia.Toolbox.Tests.ExtensionSet500Tests;
 
 namespace Dorrevia.Toolbox.Tests
 {
@@ -98,33 +97,6 @@ namespace Dorrevia.Toolbox.Tests
             SetCyclic(false);
             BusManager.Instance.BusConfig.PowerlinkConfig.CommunicationOverX20 = true;
             RestoreNetwork();
-        }
-
-        private static T CreateTool<T>(Device device) where T : ExtensionForm
-        {
-            FormExtensionType type = ExtensionFactory.Instance.ExtensionTypes.Single(t => t.RuntimeType == typeof(T));
-            T tool = (T)ExtensionFactory.Instance.CreateInstance(type, device);
-            Assert.NotEqual(IntPtr.Zero, tool.Handle);
-            return tool;
-        }
-
-        private static TField Field<TField>(object owner, string name)
-        {
-            return (TField)owner.GetType().GetField(name, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public).GetValue(owner);
-        }
-
-        private static void Click(Control control)
-        {
-            typeof(Control).GetMethod("OnClick", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(control, new object[] { EventArgs.Empty });
-        }
-
-        private static void WaitFor(Func<bool> condition)
-        {
-            for (int i = 0; i < 400 && !condition(); i++)
-            {
-                Application.DoEvents();
-                Thread.Sleep(25);
-            }
         }
 
         private static ushort Value16(ushort index)
