@@ -217,6 +217,11 @@ namespace openPOWERLINK_V2
         private void Node_StateChanged(SimNode node, SimNmtState oldState, SimNmtState newState)
         {
             ReportNode(node);
+            if (newState == SimNmtState.Initialisation)
+            {
+                // A reset node takes a while to boot: its next state follows after the application took this one.
+                Thread.Sleep(200);
+            }
         }
 
         private static EplNmtState ToEplState(SimNmtState state)

@@ -27,6 +27,8 @@ namespace openPOWERLINK_V2
         private readonly Func<SimNetwork> m_network;
         /// <summary>Node that holds the service mode (the one the broadcast commands address), 0 for none.</summary>
         private byte m_serviceNode;
+        /// <summary>DAMs that left the service mode themselves (CentralOFF): it passes through them to their decentral line.</summary>
+        private readonly HashSet<SimNode> m_centralOff = new HashSet<SimNode>();
 
         public TftpServer(Func<SimNetwork> network)
         {
@@ -271,35 +273,55 @@ namespace openPOWERLINK_V2
         }
 
         /// <summary>
-        /// Service mode: ON passes the mode to the first node of the line (or to the node with the given
-        /// MAC address), OFF passes it on to the next node (or takes it from the node with that MAC).
-        /// Returns false when no node takes part, so nothing answers.
+        /// Service mode: ON passes the mode to the first node of the central line (or to the node with the given
+        /// MAC address, for a DAM in CentralOFF to the first node of its decentral line), OFF passes it on to the
+        /// next node of that line (or takes it from the node with that MAC). Returns false when no node takes
+        /// part, so nothing answers.
         /// </summary>
         private bool ServiceMode(byte last, string name)
         {
             string[] parts = name.Split(' ');
             bool on = parts.Length > 1 && parts[1].EndsWith("ON");
             byte[] mac = parts.Length > 2 ? parts[2].Split(':').Select(b => Convert.ToByte(b, 16)).ToArray() : null;
-            List<SimNode> nodes = m_network().Nodes.ToList();
+            SimNetwork network = m_network();
+            List<SimNode> nodes = network.Wire.ToList();
             if (nodes.Count == 0)
             {
                 return false;
             }
+            SimNode macNode = mac == null ? null : nodes.FirstOrDefault(n => n.MacAddress.SequenceEqual(mac));
             if (parts.Length > 1 && (parts[1].StartsWith("Central") || parts[1].StartsWith("Decentral")))
             {
-                // All simulated nodes sit on the central line; the line switches change nothing here.
+                // The mode never passes from one line to another, so the decentral lines stay out of a central
+                // scan by themselves.
+                lock (m_lock)
+                {
+                    if (macNode != null && parts[1].StartsWith("Central") && !on)
+                    {
+                        m_centralOff.Add(macNode);
+                    }
+                    else if (macNode != null && parts[1].StartsWith("Central"))
+                    {
+                        m_centralOff.Remove(macNode);
+                    }
+                }
                 return true;
             }
             lock (m_lock)
             {
                 if (mac != null)
                 {
-                    SimNode node = nodes.FirstOrDefault(n => n.MacAddress.SequenceEqual(mac));
+                    SimNode node = macNode;
                     if (node == null)
                     {
                         return false;
                     }
-                    if (on)
+                    if (on && m_centralOff.Contains(node))
+                    {
+                        SimNode first = SimIdAssignment.DecentralLine(network, node).FirstOrDefault();
+                        m_serviceNode = first == null ? (byte)0 : first.NodeId;
+                    }
+                    else if (on)
                     {
                         m_serviceNode = node.NodeId;
                     }
@@ -310,11 +332,12 @@ namespace openPOWERLINK_V2
                 }
                 else if (on)
                 {
-                    m_serviceNode = nodes[0].NodeId;
+                    m_serviceNode = SimIdAssignment.CentralLine(network)[0].NodeId;
                 }
                 else
                 {
-                    SimNode next = nodes.FirstOrDefault(n => n.NodeId > m_serviceNode);
+                    SimNode current = network.GetNode(m_serviceNode);
+                    SimNode next = current == null ? null : SimIdAssignment.LineOf(network, current).SkipWhile(n => n != current).Skip(1).FirstOrDefault();
                     m_serviceNode = m_serviceNode == 0 || next == null ? (byte)0 : next.NodeId;
                 }
             }
@@ -334,7 +357,9 @@ namespace openPOWERLINK_V2
             Ascii("1", 32).CopyTo(info, 44);
             Ascii(String.Format("{0}.{1}.{2} 0x{3:X3}", node.VersionMajor, node.VersionMinor, node.VersionPatch, node.ApplicationTypeCode), 32).CopyTo(info, 76);
             BitConverter.GetBytes(0xD5u).CopyTo(info, 108);
-            BitConverter.GetBytes((uint)((node.ApplicationTypeCode >> 8) & 0xF)).CopyTo(info, 112);
+            // Product code: a central DAM 5, SAB 6 (as the Toolbox's scan tells them), else the application type code.
+            uint productCode = node.DeviceType == "Dam" ? 5u : (node.DeviceType == "Sab" ? 6u : node.ApplicationTypeCode);
+            BitConverter.GetBytes(productCode).CopyTo(info, 112);
             BitConverter.GetBytes(1u).CopyTo(info, 116);
             BitConverter.GetBytes(1000u + node.NodeId).CopyTo(info, 120);
             BitConverter.GetBytes((uint)node.NodeId).CopyTo(info, 124);

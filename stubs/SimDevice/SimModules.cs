@@ -50,6 +50,7 @@ namespace Dorrevia.Stubs.Simulation
         /// </summary>
         public static void FollowCommand(SimNode node, ushort index, byte sub, byte[] data)
         {
+            SimIdAssignment.FollowCommand(node, index, sub, data);
             if (index == ProfiDriveControlWord && sub == 0 && data.Length >= 2)
             {
                 FollowProfiDriveControlWord(node, BitConverter.ToUInt16(data, 0));
@@ -171,7 +172,7 @@ namespace Dorrevia.Stubs.Simulation
             return lines;
         }
 
-        private static uint Read32(SimNode node, byte sub)
+        internal static uint Read32(SimNode node, byte sub)
         {
             SimObject obj = node.GetObject(IdAssignment, sub);
             return obj == null || obj.Value.Length < 4 ? 0u : BitConverter.ToUInt32(obj.Value, 0);

@@ -32,6 +32,7 @@ namespace Dorrevia.Stubs.Simulation
         private static readonly Dictionary<string, SimNetwork> s_networks = new Dictionary<string, SimNetwork>();
 
         private readonly Dictionary<byte, SimNode> m_nodes = new Dictionary<byte, SimNode>();
+        private readonly List<SimNode> m_wire = new List<SimNode>();
 
         /// <summary>
         /// The simulated network behind one fieldbus stand-in ("ethercat", "powerlink" (also PROFINET) or "can"),
@@ -156,13 +157,29 @@ namespace Dorrevia.Stubs.Simulation
                     throw new FormatException(String.Format("{0}: '{1}' is not of the form type:node", SettingName, part));
                 }
                 byte node = Convert.ToByte(typeAndNode[1].Trim());
+                m_wire.RemoveAll(n => n.NodeId == node);
                 m_nodes[node] = new SimNode(node, typeAndNode[0].Trim(), configFolder, fieldbusCode);
+                m_wire.Add(m_nodes[node]);
             }
         }
 
         public IEnumerable<SimNode> Nodes
         {
             get { return m_nodes.Values.OrderBy(n => n.NodeId); }
+        }
+
+        /// <summary>
+        /// The nodes in the order the setting lists them: their places on the wire, which an ID assignment keeps.
+        /// </summary>
+        public IEnumerable<SimNode> Wire
+        {
+            get
+            {
+                lock (m_nodes)
+                {
+                    return m_wire.ToList();
+                }
+            }
         }
 
         /// <summary>

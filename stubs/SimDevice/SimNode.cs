@@ -285,6 +285,7 @@ namespace Dorrevia.Stubs.Simulation
             m_objects[Key(0x4000, 1)].Value = BitConverter.GetBytes(ApplicationTypeCode);
             AddIfMissing(0x4000, 2, 0x06, SimAccess.ReadOnly, BitConverter.GetBytes(VersionMajor));
             AddIfMissing(0x4000, 3, 0x06, SimAccess.ReadOnly, BitConverter.GetBytes(VersionMinor));
+            VersionMinor = BitConverter.ToUInt16(m_objects[Key(0x4000, 3)].Value.Concat(new byte[2]).ToArray(), 0);
             AddIfMissing(0x4000, 4, 0x06, SimAccess.ReadOnly, BitConverter.GetBytes(VersionPatch));
             AddIfMissing(0x4000, 5, 0x09, SimAccess.ReadOnly, System.Text.Encoding.UTF8.GetBytes(VersionIdent));
         }

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using System.Windows.Forms;
 using Dorrevia.Stubs.Simulation;
 using Dorrevia.Toolbox.BusinessLogic;
@@ -44,11 +45,11 @@ namespace Dorrevia.Toolbox.Tests
         }
 
         /// <summary>
-        /// Searches node 1 and takes it online; with searchFirst the search runs without cyclic
+        /// Searches the node (1 unless given) and takes it online; with searchFirst the search runs without cyclic
         /// communication and the bus is then connected again in cyclic mode, where the managing node
-        /// boots the device found.
+        /// boots the device found. POWERLINK goes over X20 unless cyclic or overX20 says otherwise.
         /// </summary>
-        private static T Online<T>(string setting, enumBusType busType, bool cyclic, bool searchFirst = false) where T : Device
+        private static T Online<T>(string setting, enumBusType busType, bool cyclic, bool searchFirst = false, byte node = 1, bool? overX20 = null) where T : Device
         {
             BusManager.Instance.DisconnectFromNet();
             foreach (Device left in DeviceManager.Instance.Devices.ToList())
@@ -58,12 +59,12 @@ namespace Dorrevia.Toolbox.Tests
             UseNetwork(setting);
             MainForm.LoadApplicationFolder(Path.GetDirectoryName(new Uri(typeof(ModuleToolTests).Assembly.CodeBase).LocalPath));
             BusManager.Instance.CurrentBusType = busType;
-            BusManager.Instance.BusConfig.PowerlinkConfig.CommunicationOverX20 = !cyclic;
+            BusManager.Instance.BusConfig.PowerlinkConfig.CommunicationOverX20 = overX20 ?? !cyclic;
             try
             {
                 SetCyclic(cyclic && !searchFirst);
                 Assert.True(BusManager.Instance.ConnectToNet(BusManager.Instance.Networks.Single()));
-                T device = BusManager.Instance.SearchForConnectedDevices(1, 1, false).OfType<T>().Single();
+                T device = BusManager.Instance.SearchForConnectedDevices(node, node, false).OfType<T>().Single();
                 DeviceManager.Instance.Add(device);
                 if (searchFirst)
                 {
@@ -234,6 +235,111 @@ namespace Dorrevia.Toolbox.Tests
             {
                 Disconnect();
             }
+        }
+
+        /// <summary>
+        /// Runs the action while the ID dialog it opens is answered with the ID and the message box with the
+        /// result is closed.
+        /// </summary>
+        private static void AnsweringIdDialog(int id, Action action)
+        {
+            Timer answer = new Timer { Interval = 200 };
+            answer.Tick += (s, e) =>
+            {
+                foreach (Form form in Application.OpenForms.Cast<Form>().Where(f => f.Modal).ToList())
+                {
+                    if (form is EplSetIdDialog)
+                    {
+                        Field<NumericUpDown>(form, "nu_id").Value = id;
+                        Click(Field<Button>(form, "btn_ok"));
+                    }
+                    else if (form.GetType().Name == "MessageBoxForm")
+                    {
+                        form.Close();
+                    }
+                }
+            };
+            answer.Start();
+            try
+            {
+                action();
+            }
+            finally
+            {
+                answer.Stop();
+            }
+        }
+
+        /// <summary>
+        /// Puts the tool into a window, as the main window's dock panel does (the ID assignment tools set the
+        /// cursor of their parent form).
+        /// </summary>
+        private static Form Host(ExtensionForm tool)
+        {
+            Form host = new Form();
+            tool.TopLevel = false;
+            host.Controls.Add(tool);
+            Assert.NotEqual(IntPtr.Zero, host.Handle);
+            Assert.NotEqual(IntPtr.Zero, tool.Handle);
+            return host;
+        }
+
+        /// <summary>
+        /// Opens the ID assignment tool of the module at node 2 (POWERLINK without X20), starts the assignment on the
+        /// tool's tree with the ID the dialog is answered with, checks the tool's result and returns the IDs the tree
+        /// shows after a refresh (a new scan of the network).
+        /// </summary>
+        private static string[] IdsAfterAssignment<T>(string setting, int id, Action<T, TreeView> assign, string result) where T : ExtensionForm
+        {
+            Device module = Online<Device>(setting, enumBusType.EplBus, false, node: 2, overX20: false);
+            try
+            {
+                // The NMT tool's node reset: the module boots to pre-operational 2, where the tools assign IDs.
+                BusManager.Instance.ResetRemoteNode(module.ID);
+                WaitFor(() => module.NmtState == enumNMTState.NMT_CS_PRE_OPERATIONAL2);
+                using (T tool = CreateTool<T>(module))
+                using (Host(tool))
+                {
+                    TreeView tree = Field<TreeView>(tool, "treeViewLine2");
+                    AnsweringIdDialog(id, () => assign(tool, tree));
+                    Assert.Equal(result, Field<ToolStripStatusLabel>(tool, "lbl_statusStrip").Text);
+
+                    Field<ToolStripButton>(tool, "btn_refresh").PerformClick();
+                    WaitFor(() => tool.Cursor == Cursors.Default && tree.Nodes.Count > 0);
+                    return tree.Nodes.Cast<TreeNode>().Select(n => n.Text.Substring(n.Text.IndexOf('['))).ToArray();
+                }
+            }
+            finally
+            {
+                Disconnect();
+            }
+        }
+
+        /// <summary>
+        /// The PSM numbers the drives behind its port X2 from the first ID; the refreshed tree shows their new IDs.
+        /// </summary>
+        [Fact]
+        public void PsmIdAssignmentNumbersTheDrivesBehindItsPort()
+        {
+            Assert.Equal(new[] { "[ID=10]", "[ID=11]" }, IdsAfterAssignment<PsmEplIdAssign>("powerlink=psm:2,drive:3,drive:4", 10, (tool, x2) =>
+            {
+                Assert.Equal(2, x2.Nodes.Count);
+                Click(Field<Button>(tool, "btn_autoAssign2"));
+            }, "Automatic ID assignment complete."));
+        }
+
+        /// <summary>
+        /// Change ID on a drive of the DAM's decentral line: the DAM gives the drive at that position the new ID; the
+        /// refreshed tree shows it.
+        /// </summary>
+        [Fact]
+        public void DamIdAssignmentChangesTheIdOfADriveOnItsLine()
+        {
+            Assert.Equal(new[] { "[ID=3]", "[ID=20]" }, IdsAfterAssignment<DamEplIdAssign>("powerlink=dam:2,drive:3,drive:4", 20, (tool, line) =>
+            {
+                line.SelectedNode = line.Nodes[1];
+                typeof(DamEplIdAssign).GetMethod("changeNodeIdMenuEntry_Click", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(tool, new object[] { tool, EventArgs.Empty });
+            }, "Manual ID assignment complete."));
         }
 
         /// <summary>

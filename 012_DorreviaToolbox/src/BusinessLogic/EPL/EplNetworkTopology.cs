@@ -94,12 +94,22 @@ namespace Dorrevia.Toolbox.BusinessLogic.EPL
         }
 
         /// <summary>
+        /// The node of the last scan that is the given node (by its MAC address), which may come from an
+        /// earlier scan; the node itself when the last scan did not find it.
+        /// </summary>
+        private EplNode Current(EplNode node)
+        {
+            return node == null ? null : this.SelectMany(line => line).FirstOrDefault(n => n.devInfo.macAddressString == node.devInfo.macAddressString) ?? node;
+        }
+
+        /// <summary>
         /// The lines that hang behind a node (a DAM).
         /// </summary>
         public List<EplLine> GetSubTopology(EplNode node)
         {
             lock (m_syncLock)
             {
+                node = Current(node);
                 return this.Where(line => line.HeadDam != null && line.HeadDam == node).ToList();
             }
         }
@@ -111,6 +121,7 @@ namespace Dorrevia.Toolbox.BusinessLogic.EPL
         {
             lock (m_syncLock)
             {
+                node = Current(node);
                 return this.FirstOrDefault(line => line.Contains(node));
             }
         }
@@ -122,6 +133,7 @@ namespace Dorrevia.Toolbox.BusinessLogic.EPL
         {
             lock (m_syncLock)
             {
+                node = Current(node);
                 EplLine line = this.FirstOrDefault(l => l.Contains(node));
                 if (line == null)
                 {
@@ -140,6 +152,7 @@ namespace Dorrevia.Toolbox.BusinessLogic.EPL
         {
             lock (m_syncLock)
             {
+                node = Current(node);
                 EplLine line = this.FirstOrDefault(l => l.Contains(node));
                 if (line == null)
                 {
