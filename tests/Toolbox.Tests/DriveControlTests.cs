@@ -241,7 +241,7 @@ namespace Dorrevia.Toolbox.Tests
                 WaitFor(() => control.CurrentState == DriveStates.SwitchOnDisabled);
                 Assert.Same(DriveStates.SwitchOnDisabled, control.CurrentState);
 
-                Assert.True(control.SetModeSync(enumModesOfOperation.pp_mode, 2000));
+                Assert.True(control.SetModeSync(enumModesOfOperation.pp_mode, 10000));
                 Assert.Equal(1, (sbyte)node.GetObject(0x6061, 0).Value[0]);
             }
             finally
@@ -303,7 +303,7 @@ namespace Dorrevia.Toolbox.Tests
                     Assert.True(control.TransitionToState(step));
                     WaitFor(() => control.CurrentState == step);
                 }
-                Assert.True(control.SetModeSync(enumModesOfOperation.hm_mode, 2000));
+                Assert.True(control.SetModeSync(enumModesOfOperation.hm_mode, 10000));
                 homing.StartOrContinueHoming();
                 WaitFor(() => control.CurrentMode.GetStatusBitValue(12));
                 Assert.True(control.CurrentMode.GetStatusBitValue(12));

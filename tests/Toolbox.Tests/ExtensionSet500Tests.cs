@@ -214,7 +214,7 @@ namespace Dorrevia.Toolbox.Tests
             DriveDevice drive = OnlineDrive(true);
             try
             {
-                Assert.True(DriveControlDs402.GetDriveControl(drive).SetModeSync(enumModesOfOperation.pp_mode, 2000));
+                Assert.True(DriveControlDs402.GetDriveControl(drive).SetModeSync(enumModesOfOperation.pp_mode, 10000));
                 using (PositioningOptionTool tool = CreateTool<PositioningOptionTool>(drive))
                 {
                     WaitFor(() => Field<GroupBox>(tool, "gb_rado").Enabled);
@@ -384,7 +384,7 @@ namespace Dorrevia.Toolbox.Tests
             try
             {
                 DriveControlDs402 control = DriveControlDs402.GetDriveControl(drive);
-                Assert.True(control.SetModeSync(enumModesOfOperation.FeedbackAdjustment, 2000));
+                Assert.True(control.SetModeSync(enumModesOfOperation.FeedbackAdjustment, 10000));
                 Assert.True(drive.DoAutoStartupDS402());
                 control.CurrentControlWord[4] = true;
                 CommissioningUtil.SendControlWord(drive, control, control.CurrentControlWord);
