@@ -106,6 +106,14 @@ namespace Dorrevia.Toolbox.Tests
             Assert.Equal(content, File.ReadAllBytes(back));
         }
 
+        private static void StopsTheNode(Device drive, SimNode node)
+        {
+            BusManager.Instance.StopRemoteNode(1);
+            Assert.Equal(SimNmtState.Stopped, node.State);
+            WaitFor(() => drive.NmtState == enumNMTState.Stopped);
+            Assert.Equal(enumNMTState.Stopped, drive.NmtState);
+        }
+
         [Fact]
         public void EtherCatFindsDevicesTransfersObjectsFilesFirmwareAndNmtStates()
         {
@@ -190,10 +198,7 @@ namespace Dorrevia.Toolbox.Tests
             TransfersObjectsAndAborts(drive, node);
             PutsAndGetsFile(drive, node);
 
-            BusManager.Instance.StopRemoteNode(1);
-            Assert.Equal(SimNmtState.Stopped, node.State);
-            WaitFor(() => drive.NmtState == enumNMTState.Stopped);
-            Assert.Equal(enumNMTState.Stopped, drive.NmtState);
+            StopsTheNode(drive, node);
 
             DeviceManager.Instance.Remove(drive);
             BusManager.Instance.DisconnectFromNet();
@@ -218,10 +223,7 @@ namespace Dorrevia.Toolbox.Tests
                 TransfersObjectsAndAborts(drive, node);
                 PutsAndGetsFile(drive, node);
 
-                BusManager.Instance.StopRemoteNode(1);
-                Assert.Equal(SimNmtState.Stopped, node.State);
-                WaitFor(() => drive.NmtState == enumNMTState.Stopped);
-                Assert.Equal(enumNMTState.Stopped, drive.NmtState);
+                StopsTheNode(drive, node);
                 DeviceManager.Instance.Remove(drive);
             }
             finally

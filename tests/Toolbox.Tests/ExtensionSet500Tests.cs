@@ -258,6 +258,18 @@ namespace Dorrevia.Toolbox.Tests
             }
         }
 
+        /// <summary>
+        /// Shows the commissioning tool, clicks the task's button and waits until the task's panel is shown; returns it.
+        /// </summary>
+        private static Control SwitchToTask(DriveCommissioningSubtool tool, enumModesOfOperation task)
+        {
+            tool.Show();
+            Control panel = Field<System.Collections.Generic.Dictionary<enumModesOfOperation, Control>>(tool, "m_commissioningControls")[task];
+            Click(Field<System.Collections.Generic.Dictionary<enumModesOfOperation, Button>>(tool, "m_commissioningTaskButtons")[task]);
+            WaitFor(() => Field<GroupBox>(tool, "gbCommissioningMode").Controls.Contains(panel));
+            return panel;
+        }
+
         [Fact]
         public void DriveCommissioningSwitchesToTheAmaTaskAndItWritesItsOptions()
         {
@@ -266,17 +278,13 @@ namespace Dorrevia.Toolbox.Tests
             {
                 using (DriveCommissioningSubtool tool = CreateTool<DriveCommissioningSubtool>(drive))
                 {
-                    tool.Show();
-                    var panels = Field<System.Collections.Generic.Dictionary<enumModesOfOperation, Control>>(tool, "m_commissioningControls");
-                    var buttons = Field<System.Collections.Generic.Dictionary<enumModesOfOperation, Button>>(tool, "m_commissioningTaskButtons");
-                    Click(buttons[enumModesOfOperation.Ama]);
-                    WaitFor(() => Field<GroupBox>(tool, "gbCommissioningMode").Controls.Contains(panels[enumModesOfOperation.Ama]));
+                    Control panel = SwitchToTask(tool, enumModesOfOperation.Ama);
 
                     Assert.Equal(-5, (sbyte)Node.GetObject(0x6061, 0).Value[0]);
-                    Assert.Equal(System.Drawing.Color.LightGreen, buttons[enumModesOfOperation.Ama].BackColor);
+                    Assert.Equal(System.Drawing.Color.LightGreen, Field<System.Collections.Generic.Dictionary<enumModesOfOperation, Button>>(tool, "m_commissioningTaskButtons")[enumModesOfOperation.Ama].BackColor);
 
                     // The option word the AMA run writes before its start edge: parking and wiring check.
-                    AmaControl ama = (AmaControl)panels[enumModesOfOperation.Ama];
+                    AmaControl ama = (AmaControl)panel;
                     Field<CheckBox>(ama, "cb_parking").Checked = true;
                     Field<CheckBox>(ama, "cb_wiring").Checked = true;
                     MethodInfo setParameters = typeof(AmaControl).GetMethod("SetCommissioningParameters", BindingFlags.Instance | BindingFlags.NonPublic);
@@ -356,11 +364,7 @@ namespace Dorrevia.Toolbox.Tests
             {
                 using (DriveCommissioningSubtool tool = CreateTool<DriveCommissioningSubtool>(drive))
                 {
-                    tool.Show();
-                    var panels = Field<System.Collections.Generic.Dictionary<enumModesOfOperation, Control>>(tool, "m_commissioningControls");
-                    var buttons = Field<System.Collections.Generic.Dictionary<enumModesOfOperation, Button>>(tool, "m_commissioningTaskButtons");
-                    Click(buttons[enumModesOfOperation.CommissioningInertiaM380]);
-                    WaitFor(() => Field<GroupBox>(tool, "gbCommissioningMode").Controls.Contains(panels[enumModesOfOperation.CommissioningInertiaM380]));
+                    SwitchToTask(tool, enumModesOfOperation.CommissioningInertiaM380);
 
                     Assert.IsType<InertiaMeasurementControl_380>(Assert.Single(Field<GroupBox>(tool, "gbCommissioningMode").Controls.Cast<Control>()));
                     Assert.Equal(-13, (sbyte)Node.GetObject(0x6061, 0).Value[0]);
