@@ -95,6 +95,19 @@ namespace Dorrevia.Toolbox.Tests
             }
         }
 
+        /// <summary>
+        /// Clicks Enable once the first status word has shown the drive's state, as a user sees it
+        /// before clicking, and waits until the drive is enabled and the buttons are back.
+        /// </summary>
+        private static void Enable(DriveControlSubtool tool, DriveControlDs402 driveControl)
+        {
+            WaitFor(() => driveControl.CurrentState == DriveStates.SwitchOnDisabled);
+            Click(Field<Button>(tool, "btn_enable"));
+            // Not pumped until the drive is enabled: a failed start-up would show a modal message box.
+            WaitFor(() => driveControl.CurrentState == DriveStates.OperationEnabled, false);
+            WaitFor(() => Field<GroupBox>(tool, "gb_state").Enabled);
+        }
+
         [Fact]
         public void FactoryListsEveryToolItCreatesIncludingTheNmtSubtool()
         {
@@ -138,12 +151,8 @@ namespace Dorrevia.Toolbox.Tests
                 using (DriveControlSubtool tool = CreateTool<DriveControlSubtool>(drive))
                 {
                     DriveControlDs402 driveControl = DriveControlDs402.GetDriveControl(drive);
-                    Click(Field<Button>(tool, "btn_enable"));
-                    // Not pumped until the drive is enabled: a failed start-up would show a modal
-                    // message box.
-                    WaitFor(() => driveControl.CurrentState == DriveStates.OperationEnabled, false);
+                    Enable(tool, driveControl);
                     Assert.Equal(DriveStates.OperationEnabled, driveControl.CurrentState);
-                    WaitFor(() => Field<GroupBox>(tool, "gb_state").Enabled);
 
                     byte[] status = SimNetwork.ForBus("ethercat").GetNode(1).GetObject(0x6041, 0).Value;
                     Assert.Equal(0x27, BitConverter.ToUInt16(status, 0) & 0x6F);
@@ -331,9 +340,7 @@ namespace Dorrevia.Toolbox.Tests
                 using (DriveControlSubtool tool = CreateTool<DriveControlSubtool>(drive))
                 {
                     DriveControlDs402 driveControl = DriveControlDs402.GetDriveControl(drive);
-                    Click(Field<Button>(tool, "btn_enable"));
-                    WaitFor(() => driveControl.CurrentState == DriveStates.OperationEnabled, false);
-                    WaitFor(() => Field<GroupBox>(tool, "gb_state").Enabled);
+                    Enable(tool, driveControl);
 
                     HomingModeControl homing = Field<HomingModeControl>(tool, "homingModeControl");
                     ComboBox methods = Field<ComboBox>(homing, "dd_homingMethod");

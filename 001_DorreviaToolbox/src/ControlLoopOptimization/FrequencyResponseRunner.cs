@@ -206,9 +206,11 @@ namespace Dorrevia.Toolbox.ControlLoopOptimization
 
                 conword[4] = true;
 
+                // Running is set before the rising edge: the drive's acquiring status word may
+                // come back before this thread runs again, and it only counts in Running.
+                Status.Update(FrequencyResponseRunState.Running, true);
                 m_driveControl.UpdateViaPdo(new KeyValuePair<ODMultiplexer, object>(new ODMultiplexer(0x6040), conword.ToODValue()));
 
-                Status.Update(FrequencyResponseRunState.Running, true);
                 return true;
             }
             else
