@@ -307,8 +307,9 @@ namespace Dorrevia.Toolbox.Tests
                 homing.StartOrContinueHoming();
                 WaitFor(() => control.CurrentMode.GetStatusBitValue(12));
                 Assert.True(control.CurrentMode.GetStatusBitValue(12));
-                int position;
-                Assert.Equal(0u, drive.ReadSync(new ODMultiplexer(0x6064), out position));
+                // A process data update queued before the homing may still overwrite the read value.
+                int position = 0;
+                WaitFor(() => drive.ReadSync(new ODMultiplexer(0x6064), out position) == 0 && position == 5000);
                 Assert.Equal(5000, position);
             }
             finally

@@ -227,6 +227,7 @@ namespace Dorrevia.Toolbox.BusinessLogic
         private static readonly ODMultiplexer errorCodeMux = new ODMultiplexer(ErrorCodeIndex);
 
         private readonly Device m_device;
+        private readonly object m_statusLock = new object();
 
         public event StateChangedEventHandler StateChanged;
 
@@ -333,12 +334,17 @@ namespace Dorrevia.Toolbox.BusinessLogic
             switch (e.Multiplexer.Index)
             {
                 case StatusWordIndex:
-                    CurrentStatusWord.ReadODValue(Convert.ToUInt16(e.Value));
-                    StatusWordReceived?.Invoke(this, EventArgs.Empty);
-                    IDeviceState newState = StateFromStatusWord(CurrentStatusWord);
-                    if (newState != CurrentState)
+                    // Value events run on pool threads in any order; one at a time, the last
+                    // StateChanged raised names the state that is kept.
+                    lock (m_statusLock)
                     {
-                        ChangeState(newState);
+                        CurrentStatusWord.ReadODValue(Convert.ToUInt16(e.Value));
+                        StatusWordReceived?.Invoke(this, EventArgs.Empty);
+                        IDeviceState newState = StateFromStatusWord(CurrentStatusWord);
+                        if (newState != CurrentState)
+                        {
+                            ChangeState(newState);
+                        }
                     }
                     break;
                 case ErrorCodeIndex:

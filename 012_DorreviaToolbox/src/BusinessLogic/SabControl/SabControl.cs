@@ -429,6 +429,7 @@ namespace Dorrevia.Toolbox.BusinessLogic.SabControl
         #region IDriveControl Members
 
         private object m_assignmentLock = new object();
+        private readonly object m_statusLock = new object();
         public SabDeviceAssignment IdAssignment
         {
             get
@@ -591,8 +592,13 @@ namespace Dorrevia.Toolbox.BusinessLogic.SabControl
                 case StatusWordIndex:
                     // Status word events are assumed to carry ushort values. Any other T makes the
                     // as-cast yield null and the dereference throws.
-                    CurrentStatusWord.ReadODValue((ushort)((object)e as ODEventArgs<ushort>).Value);
-                    ProcessStatusWord((StatusWord)CurrentStatusWord);
+                    // Value events run on pool threads in any order; one at a time, the last
+                    // StateChanged raised names the state that is kept.
+                    lock (m_statusLock)
+                    {
+                        CurrentStatusWord.ReadODValue((ushort)((object)e as ODEventArgs<ushort>).Value);
+                        ProcessStatusWord((StatusWord)CurrentStatusWord);
+                    }
                     break;
                 case ErrorCodeIndex:
                     if (CurrentState.StateId == SabStates.Error.StateId)
