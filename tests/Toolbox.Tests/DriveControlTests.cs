@@ -310,6 +310,7 @@ namespace Dorrevia.Toolbox.Tests
                 // A process data update queued before the homing may still overwrite the read value.
                 int position = 0;
                 WaitFor(() => drive.ReadSync(new ODMultiplexer(0x6064), out position) == 0 && position == 5000);
+                Assert.Equal(0u, drive.ReadSync(new ODMultiplexer(0x6064), out position));
                 Assert.Equal(5000, position);
             }
             finally
