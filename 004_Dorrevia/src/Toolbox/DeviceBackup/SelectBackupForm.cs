@@ -1,7 +1,6 @@
 using System;
 using System.Collections.ObjectModel;
 using System.Windows.Forms;
-using BackupRestoreServices;
 using Dorrevia.Toolbox.DeviceBackup.Properties;
 using System.Windows.Input;
 
