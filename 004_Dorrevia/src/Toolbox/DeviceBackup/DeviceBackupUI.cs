@@ -228,24 +228,14 @@ namespace Dorrevia.Toolbox.DeviceBackup
 
         private void btn_Browse_Click(object sender, EventArgs e)
         {
-            using (OpenFileDialog dlg = new OpenFileDialog())
+            using (SelectBackupForm dlg = new SelectBackupForm())
             {
-                dlg.Filter = "Backup|*.bck|Configuration Data|*.dat";
-                dlg.FilterIndex = 1;
-                dlg.InitialDirectory = Settings.Default.DefaultBackupFolder;
-
                 if (dlg.ShowDialog() != DialogResult.OK)
                 {
                     return;
                 }
 
-                Backup backup;
-
-                if (!BackupUtil.ReadFromFile(dlg.FileName, out backup, true) || backup.Result == enumBackupResult.Failed)
-                {
-                    MessageBox.Show("Error reading backup file.", "Read backup file", MessageBoxButtons.OK, MessageBoxIcon.Error);
-                    return;
-                }
+                Backup backup = dlg.SelectedBackup;
 
                 m_SelectedBackup = backup;
                 this.tB_BackupFile.Text = backup.Path;
