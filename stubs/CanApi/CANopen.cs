@@ -1,7 +1,7 @@
 // Stand-in for the CANopen stack the Toolbox uses on CAN (CCANBus/CCANopen, the SDO client CSDO, the
 // dispatcher of received frames, SDO abort texts, the curve download broadcast). Only the members the
 // Toolbox calls, written from those callers. Instead of a CAN adapter it runs on the simulated devices of
-// stubs/SimDevice (setting DORREVIA_SIMNET): frames sent are delivered to the simulated nodes (NMT, RPDOs),
+// stubs/SimDevice (setting DORREVIA_SIMNET): frames sent are delivered to the simulated nodes (NMT, RPDOs, ID assignment),
 // and the nodes' heartbeats, TPDOs and emergencies come back as received frames.
 using System;
 using System.Collections.Generic;
@@ -201,8 +201,8 @@ namespace CANopen
         }
 
         /// <summary>
-        /// Sends a frame onto the net: NMT (0x000) to the addressed nodes, RPDOs to the node whose receive PDO
-        /// has that COB-ID. Returns 0 when sent.
+        /// Sends a frame onto the net: NMT (0x000) to the addressed nodes, ID assignment (0x7F2) to the devices,
+        /// RPDOs to the node whose receive PDO has that COB-ID. Returns 0 when sent.
         /// </summary>
         public uint sendMessage(TCANMsg msg)
         {
@@ -227,6 +227,11 @@ namespace CANopen
                 {
                     SimNetwork.ForBus("can").Nmt(payload[1], command.Value);
                 }
+                return CAN_ERR_OK;
+            }
+            if (msg.ID == 0x7F2 && payload.Length >= 5)
+            {
+                SimIdAssignment.AssignCanId(SimNetwork.ForBus("can"), payload[4]);
                 return CAN_ERR_OK;
             }
             foreach (SimNode node in SimNetwork.ForBus("can").Nodes)

@@ -6,8 +6,9 @@
 // with code 0xFFFFFFFF ends the log. The time stamp counts the seconds since the node was powered on;
 // the temperatures are the simulated device's constant ambient ones (it has no thermal model).
 //
-// Setting: the environment variable DORREVIA_SIMNET_ERRORS lists errors raised at power-on as
-// "node:code" pairs separated by commas, e.g. "1:0x2310,2:0x3220" (node 1 raises 0x2310, node 2 0x3220).
+// Setting: the environment variable DORREVIA_SIMNET_ERRORS lists errors the node comes up with as
+// "node:code" pairs separated by commas, e.g. "1:0x2310,2:0x3220" (node 1 raises 0x2310, node 2 0x3220): it raises
+// them at power-on and again each time it comes up on the bus after an NMT reset (boot-up).
 using System;
 using System.Collections.Generic;
 using System.Diagnostics;
@@ -31,10 +32,17 @@ namespace Dorrevia.Stubs.Simulation
         {
             m_node = node;
             m_node.Emergency += OnEmergency;
+        }
+
+        /// <summary>
+        /// Raises the errors the setting gives this node (by its current node ID).
+        /// </summary>
+        public void RaisePowerOnErrors()
+        {
             foreach (string pair in (Environment.GetEnvironmentVariable(ErrorsSettingName) ?? String.Empty).Split(new[] { ',' }, StringSplitOptions.RemoveEmptyEntries))
             {
                 string[] parts = pair.Split(':');
-                if (parts.Length == 2 && parts[0].Trim() == node.NodeId.ToString(CultureInfo.InvariantCulture))
+                if (parts.Length == 2 && parts[0].Trim() == m_node.NodeId.ToString(CultureInfo.InvariantCulture))
                 {
                     string code = parts[1].Trim();
                     m_node.RaiseEmergency(code.StartsWith("0x", StringComparison.OrdinalIgnoreCase)

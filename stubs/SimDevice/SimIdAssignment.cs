@@ -9,6 +9,9 @@
 // (device counter = the devices on it, 1000 when it has no link), number every device of a port (of the DAM's
 // line) from the node ID on, give the device at a position index the node ID, abort. The IDs given are the
 // devices' node IDs on the simulated network.
+// CAN: the ID assignment frame (0x7F2, the new ID in byte 4) is taken by the first device on the wire that has
+// not taken an ID since it came up (the devices answer one after another, in wire order); it takes the ID,
+// its predefined COB-IDs follow it, and it comes up again under it (boot-up on 0x700 + ID).
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -199,6 +202,22 @@ namespace Dorrevia.Stubs.Simulation
         private static bool Assign(SimNetwork network, SimNode device, byte id)
         {
             return device.NodeId == id || network.ChangeNodeId(device.NodeId, id);
+        }
+
+        /// <summary>
+        /// CAN ID assignment: the next device waiting for an ID takes it (1-127) unless another node holds it.
+        /// </summary>
+        public static void AssignCanId(SimNetwork network, byte id)
+        {
+            SimNode device = network.Wire.FirstOrDefault(n => !n.CanIdAssigned);
+            byte oldId = device == null ? (byte)0 : device.NodeId;
+            if (device == null || id < 1 || id > 127 || !Assign(network, device, id))
+            {
+                return;
+            }
+            device.ApplyPredefinedConnectionSet(oldId);
+            device.Nmt(SimNmtCommand.ResetCommunication);
+            device.CanIdAssigned = true;
         }
 
         private static void Set(SimNode node, byte sub, uint value)

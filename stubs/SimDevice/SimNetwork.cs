@@ -165,7 +165,14 @@ namespace Dorrevia.Stubs.Simulation
 
         public IEnumerable<SimNode> Nodes
         {
-            get { return m_nodes.Values.OrderBy(n => n.NodeId); }
+            get
+            {
+                // A copy: an ID assignment may move a node while a bus stand-in walks the nodes.
+                lock (m_nodes)
+                {
+                    return m_nodes.Values.OrderBy(n => n.NodeId).ToList();
+                }
+            }
         }
 
         /// <summary>
@@ -188,9 +195,12 @@ namespace Dorrevia.Stubs.Simulation
         public SimNode GetNode(int nodeId)
         {
             SimNode node;
-            if (nodeId < 0 || nodeId > 255 || !m_nodes.TryGetValue((byte)nodeId, out node))
+            lock (m_nodes)
             {
-                return null;
+                if (nodeId < 0 || nodeId > 255 || !m_nodes.TryGetValue((byte)nodeId, out node))
+                {
+                    return null;
+                }
             }
             return node;
         }

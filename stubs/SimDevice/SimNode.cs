@@ -3,10 +3,12 @@
 // application type codes from Config/ProductCodes.dat). It answers SDO reads and writes with the CiA 301
 // abort codes, keeps NMT states, a heartbeat, PDO mapping (and the context sensitive PDOs of POWERLINK), a
 // file store (DSP/fs/...), a DS402 status word that follows the control word (mode 0x6060 shown in 0x6061),
-// a module status word 0x4041 that follows the module control word 0x4040, and can raise an emergency.
+// a module status word 0x4041 that follows the module control word 0x4040, counts its operating hours while
+// powered (0x2018, from the description's value at power-on), and can raise an emergency.
 // Written from what the bus stand-ins need.
 using System;
 using System.Collections.Generic;
+using System.Diagnostics;
 using System.IO;
 using System.Linq;
 using System.Xml.Linq;
@@ -71,6 +73,10 @@ namespace Dorrevia.Stubs.Simulation
         private readonly SimTraceRecorder m_trace;
         private readonly SimFrequencyResponse m_frequencyResponse;
         private readonly SimCamSwitch m_camSwitch;
+        private readonly SimErrorHistory m_errorHistory;
+        private const ushort OperatingHoursIndex = 0x2018;
+        private readonly Stopwatch m_powered = Stopwatch.StartNew();
+        private float m_operatingHoursAtPowerOn;
 
         public byte NodeId { get; internal set; }
         /// <summary>Device type name as in ProductCodes.dat (e.g. "Drive"), or the setting's text.</summary>
@@ -82,6 +88,8 @@ namespace Dorrevia.Stubs.Simulation
         public string VersionIdent { get; private set; }
         /// <summary>MAC address of the node's Ethernet port (00-1B-..-node).</summary>
         public byte[] MacAddress { get; private set; }
+        /// <summary>CAN: the node took a node ID by ID assignment since it last came up.</summary>
+        public bool CanIdAssigned { get; set; }
 
         /// <summary>Raised after every NMT state change (old state, new state).</summary>
         public event Action<SimNode, SimNmtState, SimNmtState> StateChanged;
@@ -105,7 +113,12 @@ namespace Dorrevia.Stubs.Simulation
             ResolveType(type, configFolder);
             LoadObjectDictionary(configFolder);
             AddIdentityObjects();
-            ApplyPredefinedConnectionSet();
+            ApplyPredefinedConnectionSet(0);
+            SimObject operatingHours = GetObject(OperatingHoursIndex, 0);
+            if (operatingHours != null && operatingHours.DataType == 0x08)
+            {
+                m_operatingHoursAtPowerOn = BitConverter.ToSingle(operatingHours.Value, 0);
+            }
             foreach (KeyValuePair<uint, SimObject> o in m_objects)
             {
                 m_defaults[o.Key] = (byte[])o.Value.Value.Clone();
@@ -115,7 +128,8 @@ namespace Dorrevia.Stubs.Simulation
             m_trace = new SimTraceRecorder(this);
             m_frequencyResponse = new SimFrequencyResponse(this);
             m_camSwitch = new SimCamSwitch(this);
-            new SimErrorHistory(this);
+            m_errorHistory = new SimErrorHistory(this);
+            m_errorHistory.RaisePowerOnErrors();
         }
 
         private static uint Key(ushort index, byte sub)
@@ -292,9 +306,10 @@ namespace Dorrevia.Stubs.Simulation
 
         /// <summary>
         /// The CANopen predefined connection set: COB-IDs of EMCY (0x1014) and of the PDOs (0x1400.., 0x1800..)
-        /// that the description gives without a node ID get the node's ID added, as the device does at boot.
+        /// that the description gives without a node ID (oldId 0), or with the node's former ID, get the node's ID,
+        /// as the device does at boot.
         /// </summary>
-        private void ApplyPredefinedConnectionSet()
+        public void ApplyPredefinedConnectionSet(byte oldId)
         {
             List<SimObject> cobIds = new List<SimObject>();
             cobIds.Add(GetObject(0x1014, 0));
@@ -306,9 +321,9 @@ namespace Dorrevia.Stubs.Simulation
             foreach (SimObject cobId in cobIds.Where(o => o != null && o.Value.Length >= 4))
             {
                 uint value = BitConverter.ToUInt32(cobId.Value, 0);
-                if ((value & 0x7F) == 0 && (value & 0x780) != 0)
+                if ((value & 0x7F) == oldId && (value & 0x780) != 0)
                 {
-                    cobId.Value = BitConverter.GetBytes(value | NodeId);
+                    cobId.Value = BitConverter.GetBytes((value & ~0x7Fu) | NodeId);
                 }
             }
         }
@@ -373,6 +388,10 @@ namespace Dorrevia.Stubs.Simulation
                 if (obj.Access == SimAccess.WriteOnly)
                 {
                     return SimAbortCode.WriteOnly;
+                }
+                if (index == OperatingHoursIndex && obj.DataType == 0x08)
+                {
+                    obj.Value = BitConverter.GetBytes(m_operatingHoursAtPowerOn + (float)m_powered.Elapsed.TotalHours);
                 }
                 data = (byte[])obj.Value.Clone();
                 return SimAbortCode.None;
@@ -737,8 +756,11 @@ namespace Dorrevia.Stubs.Simulation
                         UpdateStatusWord(0);
                         UpdateModuleStatus(0);
                     }
-                    // Boot-up: after initialisation the node is pre-operational by itself.
+                    // Boot-up: after initialisation the node is pre-operational by itself, and reports the
+                    // errors it comes up with.
+                    CanIdAssigned = false;
                     SetState(SimNmtState.PreOperational);
+                    m_errorHistory.RaisePowerOnErrors();
                     break;
             }
         }

@@ -4,6 +4,7 @@
 // cyclic process data (the Sync event) and the slaves' object dictionary lists.
 using System;
 using System.Collections.Generic;
+using System.Diagnostics;
 using System.Linq;
 using System.Net.NetworkInformation;
 using System.Threading;
@@ -141,7 +142,7 @@ namespace nSOEM
         private readonly object m_lock = new object();
         private List<EcSlave> m_slaves = new List<EcSlave>();
         private EtherCatAdapter m_adapter;
-        private Timer m_cycleTimer;
+        private volatile Thread m_cycleThread;
         private bool m_cyclic;
 
         public static nSOEM Instance
@@ -170,7 +171,7 @@ namespace nSOEM
 
         /// <summary>
         /// Opens the adapter and scans the slaves. Returns 1 on success, 0 when the adapter is not one of the
-        /// master's. The cycle (cycleTime in ns, as the DC sync times; at least 10 ms here) raises Sync.
+        /// master's. Each cycle (cycleTime in ns, as the DC sync times) exchanges the process data and raises Sync.
         /// </summary>
         public int Initialize(EtherCatAdapter adapter, uint cycleTime)
         {
@@ -182,9 +183,8 @@ namespace nSOEM
             {
                 m_adapter = adapter;
                 m_slaves = SimNetwork.ForBus("ethercat").Nodes.Select(n => new EcSlave(n)).ToList();
-                int period = Math.Max(10, (int)(cycleTime / 1000000));
-                StopTimer();
-                m_cycleTimer = new Timer(Cycle, null, period, period);
+                m_cycleThread = new Thread(RunCycles) { IsBackground = true, Name = "EtherCAT cycle" };
+                m_cycleThread.Start(TimeSpan.FromTicks(Math.Max(1, cycleTime / 100)));
             }
             return 1;
         }
@@ -201,7 +201,7 @@ namespace nSOEM
         {
             lock (m_lock)
             {
-                StopTimer();
+                m_cycleThread = null;
                 m_cyclic = false;
                 m_adapter = null;
                 m_slaves = new List<EcSlave>();
@@ -209,12 +209,25 @@ namespace nSOEM
             return 0;
         }
 
-        private void StopTimer()
+        /// <summary>
+        /// Runs a cycle at every multiple of the cycle time, until another Initialize or Shutdown; a cycle that
+        /// comes late is not made up.
+        /// </summary>
+        private void RunCycles(object cycleTime)
         {
-            if (m_cycleTimer != null)
+            TimeSpan cycle = (TimeSpan)cycleTime;
+            Stopwatch clock = Stopwatch.StartNew();
+            TimeSpan next = cycle;
+            while (m_cycleThread == Thread.CurrentThread)
             {
-                m_cycleTimer.Dispose();
-                m_cycleTimer = null;
+                TimeSpan wait = next - clock.Elapsed;
+                if (wait > TimeSpan.Zero)
+                {
+                    Thread.Sleep((int)Math.Ceiling(wait.TotalMilliseconds));
+                    continue;
+                }
+                Cycle(null);
+                next = next + cycle > clock.Elapsed ? next + cycle : clock.Elapsed + cycle;
             }
         }
 

@@ -82,14 +82,14 @@ namespace Dorrevia.Toolbox.Tests
         }
 
         /// <summary>
-        /// Closes the first open form of type T once it shows (for dialogs shown modally).
+        /// Closes the first open form of type T (of that type name, when given) once it shows (for dialogs shown modally).
         /// </summary>
-        private static System.Windows.Forms.Timer CloseWhenShown<T>(List<T> seen) where T : Form
+        private static System.Windows.Forms.Timer CloseWhenShown<T>(List<T> seen, string typeName = null) where T : Form
         {
             System.Windows.Forms.Timer timer = new System.Windows.Forms.Timer { Interval = 50 };
             timer.Tick += (sender, e) =>
             {
-                T form = Application.OpenForms.OfType<T>().FirstOrDefault();
+                T form = Application.OpenForms.OfType<T>().FirstOrDefault(f => typeName == null || f.GetType().Name == typeName);
                 if (form != null && form.Visible)
                 {
                     timer.Stop();
@@ -203,6 +203,43 @@ namespace Dorrevia.Toolbox.Tests
         }
 
         [Fact]
+        public void TheOperatingHoursBroadcastListsTheHoursTheDeviceCounts()
+        {
+            OnlineDrive();
+            ExtensionForm broadcast = ExtensionEnvironment.Instance.LoadAndShowExtension(OperatingHoursBroadcastFactory.Instance.OperatingHoursBroadcastExtensionType, null);
+            ListView list = broadcast.Controls.OfType<ListView>().Single();
+
+            Click(broadcast, "btn_read_Click");
+            WaitFor(() => list.Items.Count > 0);
+            string first = list.Items.Cast<ListViewItem>().Single().SubItems[1].Text;
+            Click(broadcast, "btn_read_Click");
+            WaitFor(() => list.Items.Count > 0);
+
+            Assert.EndsWith(" h", first);
+            Assert.NotEqual(first, list.Items.Cast<ListViewItem>().Single().SubItems[1].Text);
+        }
+
+        [Fact]
+        public void CanIdAssignmentGivesADriveTheNewIdThatASearchFinds()
+        {
+            ConnectAndSearch(enumBusType.CanBus);
+            List<Form> answers = new List<Form>();
+            System.Windows.Forms.Timer closer = CloseWhenShown(answers, "MessageBoxForm");
+            using (IdAssignmentForm assignment = new IdAssignmentForm())
+            {
+                assignment.Show(m_form);
+                ((NumericUpDown)typeof(IdAssignmentForm).GetField("nu_newId", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(assignment)).Value = 5;
+                Click(assignment, "btn_startAssignment_Click");
+                WaitFor(() => answers.Count > 0);
+                closer.Stop();
+                assignment.Close();
+            }
+
+            Assert.Single(answers);
+            Assert.Equal(new byte[] { 2, 5 }, m_form.SearchDevices().Select(d => d.ID).OrderBy(id => id));
+        }
+
+        [Fact]
         public void TheCurveDownloadBroadcastSendsATrjCurveToTheOnlineDrives()
         {
             foreach (Device drive in ConnectAndSearch(enumBusType.CanBus))
@@ -280,6 +317,30 @@ namespace Dorrevia.Toolbox.Tests
             Assert.Same(drive, dialog.Device);
             Assert.Equal(0x8611u, dialog.ErrorCode);
             Assert.Contains("0x8611", dialog.Text);
+        }
+
+        [Fact]
+        public void ACanDeviceThatComesUpWithAnErrorOpensTheEmergencyDialog()
+        {
+            Device drive = ConnectAndSearch(enumBusType.CanBus).Single(d => d.ID == 1);
+            Assert.True(m_form.GoOnline(drive));
+            List<EmergencyDialog> shown = new List<EmergencyDialog>();
+            System.Windows.Forms.Timer closer = CloseWhenShown(shown);
+            Environment.SetEnvironmentVariable(SimErrorHistory.ErrorsSettingName, "1:0x2310");
+            try
+            {
+                ExtensionForm broadcast = ExtensionEnvironment.Instance.LoadAndShowExtension(NMTBroadcastFactory.Instance.NMTBroadcastExtensionType, null);
+                Click(broadcast, "btn_resetNode_Click");
+                WaitFor(() => shown.Count > 0);
+            }
+            finally
+            {
+                Environment.SetEnvironmentVariable(SimErrorHistory.ErrorsSettingName, null);
+                closer.Stop();
+            }
+
+            Assert.Same(drive, shown.Single().Device);
+            Assert.Equal(0x2310u, shown.Single().ErrorCode);
         }
 
         [Fact]
