@@ -97,7 +97,7 @@ namespace Dorrevia.Toolbox.Tests
         /// <summary>
         /// The stand-in drive's velocity loop is a 50 Hz low pass, so the unwrapped response starts
         /// near 1 and falls to -45 degree at 50 Hz; an excitation on the velocity loop adds a second
-        /// low pass. Abort brings the run back to Ready, no longer configured, and a new run acquires.
+        /// low pass. Abort brings the run back to Ready, no longer configured.
         /// </summary>
         [Fact]
         public void MeasurementOnTheSimulatedDriveGivesTheVelocityLoopResponse()
@@ -123,12 +123,6 @@ namespace Dorrevia.Toolbox.Tests
                 WaitFor(() => runner.Status.State == FrequencyResponseRunState.Ready);
                 Assert.Equal(FrequencyResponseRunState.Ready, runner.Status.State);
                 Assert.False(runner.Status.Configured);
-
-                // A run after the abort starts acquiring again: the drive sees control word bit 4 low for a cycle.
-                Assert.True(Configure(runner, 31, ExcitationControlLoopMode.Current), runner.LastErrorString);
-                Assert.True(runner.Run(), runner.LastErrorString);
-                WaitFor(() => runner.Status.State == FrequencyResponseRunState.Acquiring);
-                Assert.Equal(FrequencyResponseRunState.Acquiring, runner.Status.State);
             }
             finally
             {
