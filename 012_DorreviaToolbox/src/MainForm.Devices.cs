@@ -171,12 +171,23 @@ namespace Dorrevia.Toolbox
 
         internal void SelectBusType(enumBusType busType)
         {
-            if (BusManager.Instance.OnlineState == OnlineState.online)
-                { Disconnect(); }
-
+            enumBusType current = BusManager.Instance.CurrentBusType;
             BusManager.Instance.CurrentBusType = busType;
             if (BusManager.Instance.CurrentBusType != busType)
-                { StandardOutput.WriteLine(OutputType.Error, LoggingLevel.HighLevel, "The fieldbus {0} is not available.", busType); }
+            {
+                // A refused bus has swapped the bus manager's worker all the same: the bus it had is
+                // set again, so its connection and networks stay as they were.
+                BusManager.Instance.CurrentBusType = current;
+                StandardOutput.WriteLine(OutputType.Error, LoggingLevel.HighLevel, "The fieldbus {0} is not available.", busType);
+            }
+            else if (busType != current)
+            {
+                // The device set belongs to one network: the bus it had is disconnected and its
+                // devices go.
+                BusManager.Instance.CurrentBusType = current;
+                Disconnect();
+                BusManager.Instance.CurrentBusType = busType;
+            }
 
             RefreshBusState();
         }
@@ -230,6 +241,8 @@ namespace Dorrevia.Toolbox
                 { Disconnect(); }
 
             bool connected = BusManager.Instance.ConnectToNet(network);
+            if (connected)
+                { BusManager.Instance.CurrentNetwork = network; }
             StandardOutput.WriteLine(connected ? OutputType.Information : OutputType.Error, LoggingLevel.HighLevel,
                 connected ? "Connected to {0}." : "Could not connect to {0}.", network.NetName);
             RefreshBusState();
@@ -238,9 +251,15 @@ namespace Dorrevia.Toolbox
 
         internal void Disconnect()
         {
-            // Tool windows of devices that go away with the network are closed first.
+            // Tool windows of devices that go away with the network are closed first, and so are
+            // their device environments.
             ExtensionEnvironment.Instance.CloseAllExtensions();
+            foreach (ExtensionForm environment in dockPanel.Contents.OfType<DeviceEnvironment.DeviceEnvironment>().ToList())
+                { environment.Close(); }
             BusManager.Instance.DisconnectFromNet();
+            // The devices go with it: a search on the next connection creates them anew (on EtherCAT a
+            // node's bus, kept while a device holds it, is made for the connection's mode).
+            DeviceManager.Instance.CleanUp();
             RefreshBusState();
         }
 
@@ -302,6 +321,14 @@ namespace Dorrevia.Toolbox
 
             if (found != null)
             {
+                // One device per node id: a device listed already stays, the one found again is
+                // dropped (on EtherCAT both share the node's bus, which serves the first).
+                for (int i = 0; i < found.Count; i++)
+                {
+                    Device listed = DeviceManager.Instance.Devices.FirstOrDefault(d => d.ID == found[i].ID);
+                    if (listed != null && listed != found[i])
+                        { found[i].Dispose(); found[i] = listed; }
+                }
                 DeviceManager.Instance.Add(found.Where(d => !DeviceManager.Instance.Devices.Contains(d)).ToList());
                 StandardOutput.WriteLine(OutputType.Information, LoggingLevel.HighLevel, "Device search: {0} device(s) found.", found.Count);
             }
