@@ -4773,8 +4773,9 @@ namespace Dorrevia.Toolbox.BusinessLogic
 
             public override bool CurrentStateSupportsFirmwareDownload(out string errorMessage)
             {
-                errorMessage = string.Empty;
-                return true;
+                // No file transfer on CAN (FileService.Put has no CAN path).
+                errorMessage = "Firmware update is not available on CAN.";
+                return false;
             }
 
             #endregion //Override functions
