@@ -72,7 +72,12 @@ namespace Dorrevia.Toolbox.BroadcastSubTools
         public GuideValueManagementSubtool()
         {
             this.InitializeComponent();
-            cb_unit.SelectedIndex = 0;
+            // GetEncoderSimulator has no simulator for an acyclic bus (CAN): the guide value
+            // then comes from a device, and the simulation page goes.
+            if (EncoderSim != null)
+                cb_unit.SelectedIndex = 0;
+            else
+                tabControl_src.TabPages.Remove(tp_simulation);
         }
 
 
