@@ -5,6 +5,7 @@ using System.Windows.Forms;
 
 using Dorrevia.Toolbox.BusinessLogic;
 using Dorrevia.Toolbox.ToolboxHelp;
+using Dorrevia.Toolbox.WatchlistWindow;
 
 namespace Dorrevia.Toolbox.ExtensionSet1
 {
@@ -21,6 +22,7 @@ namespace Dorrevia.Toolbox.ExtensionSet1
 
         private ToolStrip toolStrip1;
         private ToolStripButton readToolStripButton;
+        private ToolStripButton watchToolStripButton;
         private DataGridView dataGridView1;
 
         public ParameterList()
@@ -162,6 +164,15 @@ namespace Dorrevia.Toolbox.ExtensionSet1
             Cursor = Cursors.Default;
         }
 
+        /// <summary>
+        /// The parameter of the selected row goes on the main window's watchlist.
+        /// </summary>
+        private void watchToolStripButton_Click(object sender, EventArgs e)
+        {
+            if (dataGridView1.CurrentRow != null && DockPanel != null)
+                DockPanel.FindForm().AddParameterToWatchlist(Device, (ODEBasic)dataGridView1.CurrentRow.Tag, true);
+        }
+
         private void dataGridView1_CellEndEdit(object sender, DataGridViewCellEventArgs e)
         {
             if (e.ColumnIndex != COLUMN_VALUE)
@@ -196,6 +207,7 @@ namespace Dorrevia.Toolbox.ExtensionSet1
         {
             this.toolStrip1 = new System.Windows.Forms.ToolStrip();
             this.readToolStripButton = new System.Windows.Forms.ToolStripButton();
+            this.watchToolStripButton = new System.Windows.Forms.ToolStripButton();
             this.dataGridView1 = new System.Windows.Forms.DataGridView();
             this.toolStrip1.SuspendLayout();
             ((System.ComponentModel.ISupportInitialize)(this.dataGridView1)).BeginInit();
@@ -204,7 +216,8 @@ namespace Dorrevia.Toolbox.ExtensionSet1
             // toolStrip1
             // 
             this.toolStrip1.Items.AddRange(new System.Windows.Forms.ToolStripItem[] {
-            this.readToolStripButton});
+            this.readToolStripButton,
+            this.watchToolStripButton});
             this.toolStrip1.Location = new System.Drawing.Point(0, 0);
             this.toolStrip1.Name = "toolStrip1";
             this.toolStrip1.Size = new System.Drawing.Size(584, 25);
@@ -217,6 +230,10 @@ namespace Dorrevia.Toolbox.ExtensionSet1
             this.readToolStripButton.Size = new System.Drawing.Size(86, 22);
             this.readToolStripButton.Text = "Read from device";
             this.readToolStripButton.Click += new System.EventHandler(this.readToolStripButton_Click);
+            this.watchToolStripButton.DisplayStyle = System.Windows.Forms.ToolStripItemDisplayStyle.Text;
+            this.watchToolStripButton.Name = "watchToolStripButton";
+            this.watchToolStripButton.Text = "Add to watchlist";
+            this.watchToolStripButton.Click += new System.EventHandler(this.watchToolStripButton_Click);
             // 
             // dataGridView1
             // 
