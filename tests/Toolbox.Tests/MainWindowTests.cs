@@ -9,8 +9,11 @@ using System.Windows.Forms;
 using Dorrevia.Stubs.Simulation;
 using Dorrevia.Toolbox.BroadcastSubTools;
 using Dorrevia.Toolbox.BusinessLogic;
+using Dorrevia.Toolbox.BusinessLogic.DeviceImplementation;
+using Dorrevia.Toolbox.BusinessLogic.DriveControl;
 using Dorrevia.Toolbox.BusinessLogic.DriveControl.CurveControl;
 using Dorrevia.Toolbox.Dialogs;
+using Dorrevia.Toolbox.ExtensionSet1;
 using Dorrevia.Toolbox.Properties;
 using Dorrevia.Toolbox.WatchlistWindow;
 using Xunit;
@@ -124,6 +127,86 @@ namespace Dorrevia.Toolbox.Tests
         }
 
         [Fact]
+        public void SwitchingTheFieldbusKeepsOneNetworksDevicesAndDisconnectTakesThemOffline()
+        {
+            Assert.True(m_form.GoOnline(ConnectAndSearch().Single(d => d.ID == 1)));
+            Device canDrive = ConnectAndSearch(enumBusType.CanBus).Single(d => d.ID == 1);
+            Assert.True(m_form.GoOnline(canDrive));
+            Assert.All(DeviceManager.Instance.Devices, d => Assert.Equal(enumBusType.CanBus, d.Bus.BusType));
+
+            m_form.Disconnect();
+            Assert.Empty(DeviceManager.Instance.OnlineDevices);
+            Assert.NotEqual(OnlineState.online, canDrive.State);
+        }
+
+        [Fact]
+        public void ASecondConnectAndSearchListsEachDeviceOnceAndTheDriveFollowsItsControl()
+        {
+            ConnectAndSearch();
+            m_form.Disconnect();
+            BusManager.Instance.BusConfig.EtherCatConfig.CyclicCommunication = true;
+            try
+            {
+                DriveDevice drive = ConnectAndSearch().OfType<DriveDevice>().Single(d => d.ID == 1);
+
+                Assert.Equal(new byte[] { 1, 2 }, DeviceManager.Instance.Devices.Select(d => d.ID).OrderBy(id => id));
+                Assert.Equal(2, DeviceList.Items.Count);
+                Assert.True(m_form.GoOnline(drive));
+                DriveControlDs402 control = DriveControlDs402.GetDriveControl(drive);
+                WaitFor(() => control.CurrentState == DriveStates.SwitchOnDisabled);
+                Assert.True(control.TransitionToState(DriveStates.ReadyToSwitchOn));
+                WaitFor(() => control.CurrentState == DriveStates.ReadyToSwitchOn);
+                Assert.Same(DriveStates.ReadyToSwitchOn, control.CurrentState);
+            }
+            finally
+            {
+                BusManager.Instance.BusConfig.EtherCatConfig.CyclicCommunication = false;
+            }
+        }
+
+        [Fact]
+        public void ARefusedFieldbusLeavesTheConnectionAsItWas()
+        {
+            List<Device> found = ConnectAndSearch();
+            string network = BusManager.Instance.CurrentNetName;
+
+            m_form.SelectBusType(enumBusType.DDComBus);
+
+            Assert.Equal(enumBusType.EtherCATBus, BusManager.Instance.CurrentBusType);
+            Assert.Equal(OnlineState.online, BusManager.Instance.OnlineState);
+            Assert.Equal(network, BusManager.Instance.Networks.Single().NetName);
+            Assert.Equal(found.Count, DeviceList.Items.Count);
+        }
+
+        [Fact]
+        public void ThePdoMappingUpdateReconnectsToTheConnectedNetwork()
+        {
+            Device drive = OnlineDrive();
+
+            BusManager.Instance.BusConfig.EtherCatConfig.UpdatePdoMapping();
+
+            Assert.Equal(OnlineState.online, BusManager.Instance.OnlineState);
+            Assert.Equal(OnlineState.online, DeviceManager.Instance.DeviceOnlineState(drive));
+        }
+
+        [Fact]
+        public void OnCanTheFirmwareUpdateIsUnavailable()
+        {
+            ConnectAndSearch(enumBusType.CanBus);
+
+            string message;
+            Assert.False(BusManager.Instance.StateSupportsFirmwareDownload(out message));
+        }
+
+        [Fact]
+        public void GuideValueManagementOpensOnCan()
+        {
+            ConnectAndSearch(enumBusType.CanBus);
+
+            Assert.NotNull(ExtensionEnvironment.Instance.LoadAndShowExtension(EncoderSimulationFactory.Instance.GuideValueManagementExtensionType, null));
+        }
+
+        [Fact]
         public void AnOfflineDeviceIsCreatedFromItsDescription()
         {
             DeviceManager.Instance.ReadApplicationAndSoftwareTypes();
@@ -163,9 +246,12 @@ namespace Dorrevia.Toolbox.Tests
             Settings.Default.WatchlistInterval = 50;
             try
             {
-                ODEBasic deviceType;
-                Assert.True(drive.TryGetParameter(new ODMultiplexer(0x1000), out deviceType));
-                Assert.True(m_form.AddParameterToWatchlist(drive, deviceType, true));
+                // The parameter is picked in the drive's parameter list, which puts it on the watchlist.
+                ParameterList list = (ParameterList)ExtensionEnvironment.Instance.LoadAndShowExtension(
+                    ExtensionEnvironment.Instance.Extensions.Single(t => t.RuntimeType == typeof(ParameterList)), drive);
+                list.Grid.CurrentCell = list.Grid.Rows.Cast<DataGridViewRow>().Single(r => ((ODEBasic)r.Tag).Multiplexer.Equals(new ODMultiplexer(0x1000))).Cells[0];
+                ODEBasic deviceType = (ODEBasic)list.Grid.CurrentRow.Tag;
+                Click(list, "watchToolStripButton_Click");
 
                 WatchlistLogger logger = m_form.StartLogging(file);
                 Assert.True(logger.IsRunning);
