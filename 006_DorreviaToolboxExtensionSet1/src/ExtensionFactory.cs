@@ -46,7 +46,7 @@ namespace Dorrevia.Toolbox.ExtensionSet1
                     "NMT Tool", "Network management commands for the device", 1, false, true, modules, allApplicationTypes),
                 new FormExtensionType(typeof(SetUnitsSubtool), enumExtensionClass.parametersConfig,
                     "Set Units", "User units, gear ratio and factors of the drive", 1, false, true, drive, allApplicationTypes),
-                new FormExtensionType(typeof(ISDInertiaModeSubtool), enumExtensionClass.test,
+                new FormExtensionType(typeof(ISDInertiaModeSubtool), enumExtensionClass.run,
                     "Inertia Measurement Mode", "Measures the inertia of the load of the drive", 1, false, true, drive, isdApplicationTypes),
                 new FormExtensionType(typeof(GetErrorHistory), enumExtensionClass.log,
                     "Error History", "Error history log of the device", 1, false, true, modules, allApplicationTypes),

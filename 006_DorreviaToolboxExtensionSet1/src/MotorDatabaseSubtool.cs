@@ -124,8 +124,7 @@ namespace Dorrevia.Toolbox.ExtensionSet1
                 else
                 {
                     node.Tag = "entry";
-                    // The parameters travel with the node (also through the clipboard) as
-                    // "name=value" lines.
+                    // The parameters travel with the node as "name=value" lines.
                     node.ToolTipText = string.Join(Environment.NewLine, child.ChildNodes.OfType<XmlElement>()
                         .Where(p => p.Name == "Parameter")
                         .Select(p => p.GetAttribute("Name") + "=" + p.GetAttribute("Value")));
@@ -218,10 +217,17 @@ namespace Dorrevia.Toolbox.ExtensionSet1
             e.Node.Name = e.Node.Parent.FullPath + "/" + e.Label + "/";
         }
 
+        // The motor last copied or cut. Mono's clipboard gives a node back with its text only (no
+        // name, no parameters), so the pasted motor takes its parameters from it and a cut removes it.
+        private TreeNode m_copiedNode;
+
         private void copyToolStripButton_Click(object sender, EventArgs e)
         {
             if (treeView1.SelectedNode != null && (string)treeView1.SelectedNode.Tag == "entry")
-                Clipboard.SetDataObject(treeView1.SelectedNode.Clone());
+            {
+                m_copiedNode = treeView1.SelectedNode;
+                Clipboard.SetData(typeof(TreeNode).FullName, m_copiedNode.Clone());
+            }
             m_cutPending = false;
         }
 
@@ -235,8 +241,16 @@ namespace Dorrevia.Toolbox.ExtensionSet1
 
         private void pasteToolStripButton_Click(object sender, EventArgs e)
         {
-            if (treeView1.PasteMotorType(m_cutPending))
+            if (treeView1.PasteMotorType(false))
+            {
+                if (m_copiedNode != null)
+                {
+                    treeView1.SelectedNode.ToolTipText = m_copiedNode.ToolTipText;
+                    if (m_cutPending)
+                        m_copiedNode.Remove();
+                }
                 m_cutPending = false;
+            }
         }
 
         private void addCategoryToolStripButton_Click(object sender, EventArgs e)

@@ -249,6 +249,47 @@ namespace Dorrevia.Toolbox.Tests
         }
 
         [Fact]
+        public void MotorPastedIntoAUserCategoryIsSavedAndListedAgain()
+        {
+            MotorDatabaseSubtool tool = Create<MotorDatabaseSubtool>(m_Drive);
+            tool.UserDatabasePath = Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".dat");
+            File.WriteAllText(tool.UserDatabasePath, "<MotorDatabase><Category Name=\"Mine\" /></MotorDatabase>");
+            tool.LoadDatabases();
+            TreeNode motor = tool.Tree.Nodes.Find("Predefined motors/Servo motors/Servo 1.5 Nm/", true).Single();
+            tool.Tree.SelectedNode = motor;
+            Invoke(tool, "copyToolStripButton_Click", tool, EventArgs.Empty);
+            tool.Tree.SelectedNode = tool.Tree.Nodes.Find("User defined motors/Mine/", true).Single();
+
+            Invoke(tool, "pasteToolStripButton_Click", tool, EventArgs.Empty);
+            Invoke(tool, "saveToolStripButton_Click", tool, EventArgs.Empty);
+            tool.LoadDatabases();
+
+            Assert.Equal(motor.ToolTipText, tool.Tree.Nodes.Find("User defined motors/Mine/Servo 1.5 Nm/", true).Single().ToolTipText);
+            File.Delete(tool.UserDatabasePath);
+            tool.Dispose();
+        }
+
+        [Fact]
+        public void ErrorHistoryButtonsDrawBlankPlaceholders()
+        {
+            GetErrorHistory tool = Create<GetErrorHistory>(m_Psm);
+
+            foreach (string button in new[] { "readOutToolStripButton", "ClearErrorsToolStripButton", "saveToolStripButton" })
+                Assert.Equal(0, ((System.Drawing.Bitmap)Field<ToolStripButton>(tool, button).Image).GetPixel(8, 8).A);
+            tool.Dispose();
+        }
+
+        [Fact]
+        public void InertiaToolIsOfferedAndOpenedThroughTheExtensionEnvironment()
+        {
+            FormExtensionType type = ExtensionEnvironment.Instance.GetFormExtensionTypes(enumExtensionClass.run)
+                .Single(t => t.RuntimeType == typeof(ISDInertiaModeSubtool));
+
+            Assert.IsType<ISDInertiaModeSubtool>(ExtensionEnvironment.Instance.LoadExtensionForm(type, m_Drive));
+            ExtensionEnvironment.Instance.CloseAllExtensions(m_Drive.ToolboxId);
+        }
+
+        [Fact]
         public async Task ConfigurationEditorReadsChangesAndWritesAParameter()
         {
             string appType = (m_Drive.FirmwareVersion.ApplicationTypeCode & 0xF0F).ToString();
