@@ -432,15 +432,20 @@ namespace Dorrevia.Toolbox.CurveEditor2
         }
 
         /// <summary>
-        /// Shows the points of a grid point file in the active chart window.
+        /// Shows the points of a grid point file in the active chart window; a warning of a
+        /// successful import is written to the output pane.
         /// </summary>
         public bool ImportGridPoints(string fileName, out string errorMessage)
         {
             DataSeries gridPoints = new DataSeries();
-            if (!Import.GridPoints(fileName, ref gridPoints, out errorMessage))
+            bool imported = Import.GridPoints(fileName, ref gridPoints, out errorMessage);
+            if (!string.IsNullOrEmpty(errorMessage))
             {
-                outputWin.OutputText = "ERROR: " + errorMessage + "\n";
+                outputWin.OutputText = (imported ? "WARNING: " : "ERROR: ") + errorMessage + "\n";
                 ShowOutputWindow();
+            }
+            if (!imported)
+            {
                 return false;
             }
             CurveWindow window = ActiveMdiChild as CurveWindow;
@@ -676,9 +681,13 @@ namespace Dorrevia.Toolbox.CurveEditor2
             using (OpenFileDialog dialog = new OpenFileDialog { Filter = "Grid points (*.csv)|*.csv|All files (*.*)|*.*" })
             {
                 string error;
-                if (dialog.ShowDialog(this) == DialogResult.OK && !ImportGridPoints(dialog.FileName, out error))
+                if (dialog.ShowDialog(this) == DialogResult.OK)
                 {
-                    MessageBox.Show(this, error, Text, MessageBoxButtons.OK, MessageBoxIcon.Error);
+                    bool imported = ImportGridPoints(dialog.FileName, out error);
+                    if (!string.IsNullOrEmpty(error))
+                    {
+                        MessageBox.Show(this, error, Text, MessageBoxButtons.OK, imported ? MessageBoxIcon.Warning : MessageBoxIcon.Error);
+                    }
                 }
             }
         }

@@ -138,6 +138,19 @@ namespace Dorrevia.Toolbox.Tests
         }
 
         [Fact]
+        public void GridPointsPast360DegreesImportWithTheWarningShown()
+        {
+            using (Editor editor = OpenEditor())
+            {
+                string error;
+                Assert.True(editor.ImportGridPoints(DataFile("gridpoints.csv"), out error), error);
+
+                Assert.Contains("WARNING: There is at least one value bigger than 360 degrees.",
+                    ExtensionSet500Tests.Field<System.Windows.Forms.Control>(editor, "outputWin").Controls[0].Text);
+            }
+        }
+
+        [Fact]
         public void MalformedNolteFileIsRejectedWithItsLine()
         {
             using (Editor editor = OpenEditor())
