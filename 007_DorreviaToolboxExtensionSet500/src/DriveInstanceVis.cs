@@ -1,9 +1,11 @@
 using System;
 using System.ComponentModel;
 using System.Drawing;
+using System.Linq;
 using System.Windows.Forms;
 using Dorrevia.Toolbox.BusinessLogic.DeviceImplementation;
 using Dorrevia.Toolbox.BusinessLogic.SabControl;
+using Dorrevia.Toolbox.Dialogs;
 using Dorrevia.Toolbox.ExtensionSet500.Properties;
 
 namespace Dorrevia.Toolbox.ExtensionSet500
@@ -138,6 +140,14 @@ namespace Dorrevia.Toolbox.ExtensionSet500
 
 		public void ApplyId()
 		{
+			// An ID another drive of the line shows is refused, as the ID dialog refuses it.
+			string error = EplSetIdDialog.CheckIds(this.CurrentId, 1, 1, this.Parent.Controls.OfType<DriveInstanceVis>()
+				.Where(vis => vis != this).Select(vis => (int)vis.CurrentId).ToList());
+			if (error != null)
+			{
+				MessageBox.Show(this, error, this.ParentForm.Text, MessageBoxButtons.OK, MessageBoxIcon.Warning);
+				return;
+			}
 			// A parent is required here.
 			this.Parent.Cursor = Cursors.WaitCursor;
 			this.SetId((byte)this.nu_id.Value);

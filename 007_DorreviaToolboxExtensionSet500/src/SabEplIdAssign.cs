@@ -4,6 +4,7 @@ using System.Windows.Forms;
 using Dorrevia.Toolbox.BusinessLogic;
 using Dorrevia.Toolbox.BusinessLogic.DeviceImplementation;
 using Dorrevia.Toolbox.BusinessLogic.SabControl;
+using Dorrevia.Toolbox.Dialogs;
 using Dorrevia.Toolbox.ToolboxHelp;
 
 namespace Dorrevia.Toolbox.ExtensionSet500
@@ -149,8 +150,19 @@ namespace Dorrevia.Toolbox.ExtensionSet500
         private void btn_autoAssign_Click(object sender, EventArgs e)
         {
             byte startId = (byte)nu_startId.Value;
-            RunAndRescan("Performing automatic ID assignment.",
-                line => SabControl.GetSabControl(Sab).IdAssignment.AutoAssign(line, startId),
+            RunAndRescan("Performing automatic ID assignment.", line =>
+                {
+                    // The drives the line holds now are numbered; refused as the ID dialog refuses it.
+                    DeviceInfo[] devices;
+                    string error = SabControl.GetSabControl(Sab).IdAssignment.DetermineNetworkTopology(line, out devices)
+                        ? EplSetIdDialog.CheckIds(startId, devices.Length, 1, new int[0]) : null;
+                    if (error != null)
+                    {
+                        BeginInvoke((MethodInvoker)(() => MessageBox.Show(this, error, Text, MessageBoxButtons.OK, MessageBoxIcon.Warning)));
+                        return false;
+                    }
+                    return SabControl.GetSabControl(Sab).IdAssignment.AutoAssign(line, startId);
+                },
                 "Automatic ID assignment not complete.");
         }
 

@@ -238,6 +238,44 @@ namespace Dorrevia.Toolbox.Tests
         }
 
         /// <summary>
+        /// Assign IDs from 239 on the line's two drives, and Apply changes with one ID for both drives, are refused
+        /// with a message: the drives keep their factory ID 239 and the tool stays usable.
+        /// </summary>
+        [Fact]
+        public void SabIdAssignmentRefusesIdsPast239AndOneIdForTwoDrives()
+        {
+            SabDevice sab = Online<SabDevice>("powerlink=sab:1", enumBusType.EplBus, false);
+            try
+            {
+                using (SabEplIdAssign tool = CreateTool<SabEplIdAssign>(sab))
+                {
+                    Panel devices = Field<Panel>(tool, "pnl_devices");
+                    Button scan = Field<Button>(tool, "btn_scan");
+                    Field<NumericUpDown>(tool, "nu_startId").Value = 239;
+                    AnsweringIdDialog(0, () =>
+                    {
+                        Click(Field<Button>(tool, "btn_autoAssign"));
+                        WaitFor(() => devices.Controls.Count == 2 && scan.Enabled);
+                        Assert.Equal("Automatic ID assignment not complete.", Field<Label>(tool, "lbl_status").Text);
+                        foreach (DriveInstanceVis vis in devices.Controls)
+                        {
+                            vis.nu_id.Value = 5;
+                        }
+                        Click(Field<Button>(tool, "btn_applyAll"));
+                    });
+                    Click(scan);
+                    WaitFor(() => scan.Enabled);
+
+                    Assert.Equal(new byte[] { 239, 239 }, devices.Controls.OfType<DriveInstanceVis>().Select(v => v.CurrentId));
+                }
+            }
+            finally
+            {
+                Disconnect();
+            }
+        }
+
+        /// <summary>
         /// Runs the action while the ID dialog it opens is answered with the ID and the message box with the
         /// result is closed.
         /// </summary>

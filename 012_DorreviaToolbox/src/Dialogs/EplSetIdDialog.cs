@@ -68,12 +68,20 @@ namespace Dorrevia.Toolbox.Dialogs
             HashSet<int> usedIds = new HashSet<int>(allNodes.Except(assigned).Select(node => Convert.ToInt32(node.devInfo.nodeId)));
 
             int count = m_singleNode ? 1 : Math.Max(1, assigned.Count);
-            int step = SelectedOrder == enumOrder.ASCENDING ? 1 : -1;
+            return CheckIds(SelectedId, count, SelectedOrder == enumOrder.ASCENDING ? 1 : -1, usedIds);
+        }
+
+        /// <summary>
+        /// Why count nodes cannot be numbered from firstId on in steps of step, or null when they
+        /// can: each ID must lie within 1 to 239 and must not be one of usedIds.
+        /// </summary>
+        public static string CheckIds(int firstId, int count, int step, ICollection<int> usedIds)
+        {
             for (int i = 0; i < count; i++)
             {
-                int id = SelectedId + i * step;
+                int id = firstId + i * step;
                 if (id < MIN_NODE_ID || id > MAX_NODE_ID)
-                    { return string.Format("{0} nodes cannot be numbered from ID {1} within {2} to {3}.", count, SelectedId, MIN_NODE_ID, MAX_NODE_ID); }
+                    { return string.Format("{0} nodes cannot be numbered from ID {1} within {2} to {3}.", count, firstId, MIN_NODE_ID, MAX_NODE_ID); }
                 if (usedIds.Contains(id))
                     { return string.Format("The node ID {0} is already used in the network.", id); }
             }
