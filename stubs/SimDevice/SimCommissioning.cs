@@ -1,6 +1,6 @@
 // Stand-in for a drive firmware's commissioning procedures (modes of operation -4 resolver amplitude
 // calibration, -5 automatic motor adaptation, -6 motor feedback adjustment, -12/-13 inertia measurement), written from what the
-// Toolbox's commissioning controls write and read.
+// Toolbox's commissioning controls and its inertia measurement mode tool write and read.
 // In one of these modes with operation enabled, a rising edge of control word bit 4 starts the
 // procedure: the status word shows it running (bit 13 for the motor adaptation, bit 12 otherwise) for
 // half a second, then completed (bit 10). The results come from a fixed simulated motor and resolver:
@@ -9,6 +9,10 @@
 // (0x2161-0x2164, status 0x2150 = 0), the inertia measurement reports the simulated motor's inertia (0x2009) with
 // measurement done and succeeded (bits 12 and 10) and shows no bit while it runs. A new start or another mode clears the bits; other modes'
 // status bits are left alone.
+// In mode -12 the drive also measures once operation is enabled with bit 4 clear (the inertia measurement
+// mode tool only enables the drive): that measurement takes two seconds, reports the inertia (0x2009) and
+// leaves operation to switch on disabled. A bit 4 edge meanwhile (the commissioning panel raises it soon after
+// enabling) makes it a run of the start bit's protocol above; leaving operation enabled or mode -12 cancels it.
 using System;
 using System.Runtime.CompilerServices;
 using System.Threading;
@@ -30,6 +34,7 @@ namespace Dorrevia.Stubs.Simulation
         private const ushort BIT_12 = 0x1000;
         private const ushort BIT_13 = 0x2000;
         private const int DURATION_MS = 500;
+        private const int MEASUREMENT_MS = 2000;
 
         // The simulated motor: phase resistance in ohm, inductance in mH, pole pairs.
         private const float MOTOR_RESISTANCE = 2.4f;
@@ -50,6 +55,8 @@ namespace Dorrevia.Stubs.Simulation
         private readonly Timer m_finish;
         private bool m_startBit;
         private sbyte m_runningMode;
+        private bool m_inertiaEnabled;
+        private bool m_leaveOperation;
 
         private SimCommissioning(SimNode node)
         {
@@ -82,17 +89,27 @@ namespace Dorrevia.Stubs.Simulation
                 m_startBit = startBit;
                 bool commissioningMode = mode == RESOLVER_CALIBRATION || mode == MOTOR_ADAPTATION || mode == FEEDBACK_ADJUSTMENT
                     || mode == INERTIA_MEASUREMENT || mode == INERTIA_MEASUREMENT_M380;
+                bool inertiaEnabled = mode == INERTIA_MEASUREMENT && OperationEnabled;
+                bool inertiaEnabledEdge = inertiaEnabled && !m_inertiaEnabled;
+                m_inertiaEnabled = inertiaEnabled;
 
-                if (m_runningMode != 0 && (startEdge || mode != m_runningMode) || commissioningMode && startEdge)
+                if (m_runningMode != 0 && (startEdge || mode != m_runningMode || m_leaveOperation && !inertiaEnabled) || commissioningMode && startEdge)
                 {
                     m_runningMode = 0;
+                    m_leaveOperation = false;
                     WriteStatusBits(0);
                 }
-                if (commissioningMode && startEdge && (Read16(STATUS_WORD) & 0x006F) == 0x0027)
+                if (commissioningMode && startEdge && OperationEnabled)
                 {
                     m_runningMode = mode;
                     WriteStatusBits(RunningBit(mode));
                     m_finish.Change(DURATION_MS, Timeout.Infinite);
+                }
+                else if (inertiaEnabledEdge && !startBit)
+                {
+                    m_runningMode = mode;
+                    m_leaveOperation = true;
+                    m_finish.Change(MEASUREMENT_MS, Timeout.Infinite);
                 }
             }
         }
@@ -101,7 +118,7 @@ namespace Dorrevia.Stubs.Simulation
         {
             lock (m_lock)
             {
-                if (m_runningMode == 0 || Mode != m_runningMode)
+                if (m_runningMode == 0 || Mode != m_runningMode || m_leaveOperation && !OperationEnabled)
                 {
                     return;
                 }
@@ -124,6 +141,14 @@ namespace Dorrevia.Stubs.Simulation
                 else if (m_runningMode == INERTIA_MEASUREMENT || m_runningMode == INERTIA_MEASUREMENT_M380)
                 {
                     m_node.SetValue(0x2009, 0, BitConverter.GetBytes(MOTOR_INERTIA));
+                    if (m_leaveOperation)
+                    {
+                        // Switch on disabled, as the drive's state machine shows it (bits 0-6).
+                        m_runningMode = 0;
+                        m_leaveOperation = false;
+                        m_node.SetValue(STATUS_WORD, 0, BitConverter.GetBytes((ushort)((Read16(STATUS_WORD) & ~0x007F) | 0x0040)));
+                        return;
+                    }
                     WriteStatusBits(COMPLETED | BIT_12);
                     return;
                 }
@@ -153,6 +178,11 @@ namespace Dorrevia.Stubs.Simulation
                 SimObject modeObject = m_node.GetObject(MODE_DISPLAY, 0);
                 return modeObject == null || modeObject.Value.Length == 0 ? (sbyte)0 : (sbyte)modeObject.Value[0];
             }
+        }
+
+        private bool OperationEnabled
+        {
+            get { return (Read16(STATUS_WORD) & 0x006F) == 0x0027; }
         }
 
         private ushort Read16(ushort index)

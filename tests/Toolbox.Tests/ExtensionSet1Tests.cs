@@ -280,16 +280,6 @@ namespace Dorrevia.Toolbox.Tests
         }
 
         [Fact]
-        public void InertiaToolIsOfferedAndOpenedThroughTheExtensionEnvironment()
-        {
-            FormExtensionType type = ExtensionEnvironment.Instance.GetFormExtensionTypes(enumExtensionClass.run)
-                .Single(t => t.RuntimeType == typeof(ISDInertiaModeSubtool));
-
-            Assert.IsType<ISDInertiaModeSubtool>(ExtensionEnvironment.Instance.LoadExtensionForm(type, m_Drive));
-            ExtensionEnvironment.Instance.CloseAllExtensions(m_Drive.ToolboxId);
-        }
-
-        [Fact]
         public async Task ConfigurationEditorReadsChangesAndWritesAParameter()
         {
             string appType = (m_Drive.FirmwareVersion.ApplicationTypeCode & 0xF0F).ToString();

@@ -385,6 +385,41 @@ namespace Dorrevia.Toolbox.Tests
         }
 
         /// <summary>
+        /// The inertia measurement mode tool of ExtensionSet1, offered as a run tool: it puts the drive back into
+        /// its mode (-12) when another mode is chosen; Start measurement enables the drive, which measures and
+        /// leaves operation, and the tool shows the inertia read from the drive.
+        /// </summary>
+        [Fact]
+        public void InertiaToolIsOfferedAndShowsTheInertiaTheDriveMeasured()
+        {
+            DriveDevice drive = OnlineDrive(true);
+            try
+            {
+                FormExtensionType type = ExtensionEnvironment.Instance.GetFormExtensionTypes(enumExtensionClass.run)
+                    .Single(t => t.RuntimeType == typeof(Dorrevia.Toolbox.ExtensionSet1.ISDInertiaModeSubtool));
+                using (ExtensionForm tool = ExtensionEnvironment.Instance.LoadExtensionForm(type, drive))
+                {
+                    tool.Show();
+                    DriveControlDs402 control = DriveControlDs402.GetDriveControl(drive);
+                    WaitFor(() => control.CurrentState == DriveStates.SwitchOnDisabled);
+                    Assert.True(control.SetModeSync(enumModesOfOperation.pv_mode, 5000));
+                    WaitFor(() => control.CurrentMode == DriveModes.IsdInertiaMeasurement);
+
+                    Click(Field<Button>(tool, "btn_startMeasurement"));
+                    WaitFor(() => Field<TextBox>(tool, "textBox1").Text != "");
+
+                    Assert.Equal(0.00042f.ToString(), Field<TextBox>(tool, "textBox1").Text);
+                    Assert.Same(DriveStates.SwitchOnDisabled, control.CurrentState);
+                    tool.Close();
+                }
+            }
+            finally
+            {
+                Disconnect(drive);
+            }
+        }
+
+        /// <summary>
         /// A motor feedback adjustment started by the control word's bit 4 edge runs while status bit
         /// 12 is set and ends with the completed bit; the mode names the status the run ended with.
         /// </summary>
