@@ -4,7 +4,8 @@
 // abort codes, keeps NMT states, a heartbeat, PDO mapping (and the context sensitive PDOs of POWERLINK), a
 // file store (DSP/fs/...), a DS402 status word that follows the control word (mode 0x6060 shown in 0x6061),
 // a module status word 0x4041 that follows the module control word 0x4040, counts its operating hours while
-// powered (0x2018, from the description's value at power-on), and can raise an emergency.
+// powered (0x2018, from the description's value at power-on), can raise an emergency, and holds the
+// configuration parameter files of its type (SimConfigParameters).
 // Written from what the bus stand-ins need.
 using System;
 using System.Collections.Generic;
@@ -113,6 +114,7 @@ namespace Dorrevia.Stubs.Simulation
             ResolveType(type, configFolder);
             LoadObjectDictionary(configFolder);
             AddIdentityObjects();
+            SimConfigParameters.Install(this, configFolder);
             ApplyPredefinedConnectionSet(0);
             SimObject operatingHours = GetObject(OperatingHoursIndex, 0);
             if (operatingHours != null && operatingHours.DataType == 0x08)

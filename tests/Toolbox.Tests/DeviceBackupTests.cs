@@ -14,8 +14,8 @@ using Xunit;
 namespace Dorrevia.Toolbox.Tests
 {
     /// <summary>
-    /// The DeviceBackup plug-in on the EtherCAT stand-in with a simulated drive at node 1 and PSM
-    /// at node 2, each holding its configuration parameter files in its DSP/fs file store.
+    /// The DeviceBackup plug-in on the EtherCAT stand-in with a simulated drive at node 1, holding the
+    /// configuration parameter files it starts with, and PSM at node 2, holding this class's files.
     /// </summary>
     [Collection("BusManager")]
     public class DeviceBackupTests : IDisposable
@@ -61,8 +61,6 @@ namespace Dorrevia.Toolbox.Tests
                 Assert.True(DeviceManager.Instance.TryGoOnline(device, false));
             }
 
-            StoreOnDevice(1, "ConfigParamOptions.dat", string.Format(OPTIONS, m_Drive.FirmwareVersion.ApplicationTypeCode & 0xF0F));
-            StoreOnDevice(1, "ConfigParam.dat", string.Format(CONFIG, m_Drive.FirmwareVersion.ApplicationTypeCode & 0xF0F, 42));
             StoreOnDevice(2, "ConfigParamOptions.dat", string.Format(OPTIONS, m_Psm.FirmwareVersion.ApplicationTypeCode & 0xF0F));
             StoreOnDevice(2, "ConfigParam.dat", string.Format(CONFIG, m_Psm.FirmwareVersion.ApplicationTypeCode & 0xF0F, 17));
             Directory.CreateDirectory(m_Folder);
@@ -121,15 +119,15 @@ namespace Dorrevia.Toolbox.Tests
             Assert.Equal(string.Empty, await editor.PullDeviceConfig(ConfigParameter.ImportParamsOptions.All));
             ParamConfigurationProperty property;
             Assert.True(editor.TryGetProperty(PARAMETER, out property));
-            property.Value = "77";
+            property.Value = "15";
             Assert.Equal(string.Empty, await editor.WriteToDevice());
-            Assert.Equal("77", await ReadFromDevice(m_Drive));
+            Assert.Equal("15", await ReadFromDevice(m_Drive));
 
             Backup read;
             Assert.True(BackupUtil.ReadFromFile(backup.Path, out read));
             Assert.Equal("Before change", read.Name);
             Assert.Equal(string.Empty, await DeviceBackupUI.RestoreBackup(read, m_Drive));
-            Assert.Equal("42", await ReadFromDevice(m_Drive));
+            Assert.Equal("10", await ReadFromDevice(m_Drive));
         }
 
         [Fact]
@@ -142,7 +140,7 @@ namespace Dorrevia.Toolbox.Tests
             Assert.True(BackupUtil.ReadFromFile(backup.Path, out read, false));
             MultiDeviceBackup multi = Assert.IsType<MultiDeviceBackup>(read);
             Assert.Equal("Line 1", multi.Name);
-            Assert.Equal(new[] { "1:42", "2:17" },
+            Assert.Equal(new[] { "1:10", "2:17" },
                 multi.Backups.Select(bck => bck.Id + ":" + bck.Editor.ConfigParameter.GetParameterValue(PARAMETER)));
         }
 
@@ -167,12 +165,12 @@ namespace Dorrevia.Toolbox.Tests
         [Fact]
         public async Task FactoryResetWritesTheDefaultValuesToTheDevice()
         {
-            ConfigParamInterface editor = new ConfigParamInterface(m_Drive);
+            ConfigParamInterface editor = new ConfigParamInterface(m_Psm);
 
             Assert.Equal(string.Empty, await editor.FactoryReset());
 
-            Assert.Equal("10", await ReadFromDevice(m_Drive));
-            Assert.Equal("4", await ReadFromDevice(m_Drive, "Motor/Poles"));
+            Assert.Equal("10", await ReadFromDevice(m_Psm));
+            Assert.Equal("4", await ReadFromDevice(m_Psm, "Motor/Poles"));
         }
 
         [Fact]
@@ -183,14 +181,14 @@ namespace Dorrevia.Toolbox.Tests
             Assert.Equal(string.Empty, await editor.PullDeviceConfig(ConfigParameter.ImportParamsOptions.All));
             ParamConfigurationProperty property;
             Assert.True(editor.TryGetProperty(PARAMETER, out property));
-            property.Value = "77";
-            Assert.True(editor.TryGetProperty("Motor/Poles", out property));
+            property.Value = "15";
+            Assert.True(editor.TryGetProperty("Motor/PolePairs", out property));
             property.Value = "8";
 
             Assert.Equal(string.Empty, await editor.WriteGroupToDevice("Limits", false));
 
-            Assert.Equal("77", await ReadFromDevice(m_Drive));
-            Assert.Equal("5", await ReadFromDevice(m_Drive, "Motor/Poles"));
+            Assert.Equal("15", await ReadFromDevice(m_Drive));
+            Assert.Equal("5", await ReadFromDevice(m_Drive, "Motor/PolePairs"));
         }
     }
 }

@@ -10,7 +10,6 @@ using Dorrevia.Common.ConfigurationParameter.ConfigParam;
 using Dorrevia.Stubs.Simulation;
 using Dorrevia.Toolbox.BusinessLogic;
 using Dorrevia.Toolbox.ExtensionSet1;
-using Dorrevia.Toolbox.Util;
 using Ionic.Zip;
 using Xunit;
 
@@ -249,37 +248,21 @@ namespace Dorrevia.Toolbox.Tests
         }
 
         [Fact]
-        public async Task ConfigurationEditorReadsChangesAndWritesAParameter()
+        public async Task ConfigurationEditorReadsChangesAndWritesAParameterOfAFreshDrive()
         {
-            string appType = (m_Drive.FirmwareVersion.ApplicationTypeCode & 0xF0F).ToString();
-            StoreOnDevice("ConfigParamOptions.dat",
-                "<ConfigurationDataOptions><DeviceData><AppType>" + appType + "</AppType><ParameterVersion><Major>1</Major><Minor>0</Minor></ParameterVersion></DeviceData>" +
-                "<Limits><MaxCurrent><ParameterName>Maximum current</ParameterName><MinValue>0</MinValue><MaxValue>100</MaxValue>" +
-                "<DefaultValue>10</DefaultValue><DataType>UINT16</DataType><Attributes>0</Attributes></MaxCurrent></Limits></ConfigurationDataOptions>");
-            StoreOnDevice("ConfigParam.dat",
-                "<ConfigurationData><DeviceData><AppType>" + appType + "</AppType><ParameterVersion><Major>1</Major><Minor>0</Minor></ParameterVersion></DeviceData>" +
-                "<Limits><MaxCurrent>42</MaxCurrent></Limits></ConfigurationData>");
             ConfigParamEditorUI tool = Create<ConfigParamEditorUI>(m_Drive);
 
             Assert.Equal(string.Empty, await tool.ReadFromDevice());
-            Assert.Equal("42", tool.Editor.ConfigParameter.GetParameterValue("Limits/MaxCurrent"));
+            Assert.Equal("10", tool.Editor.ConfigParameter.GetParameterValue("Limits/MaxCurrent"));
             ParamConfigurationProperty property;
             Assert.True(tool.Editor.TryGetProperty("Limits/MaxCurrent", out property));
-            property.Value = "57";
+            property.Value = "12.5";
             property.ValueState = ParamConfigurationValueState.Dirty;
             Assert.Equal(string.Empty, await tool.WriteToDevice());
 
             Assert.Equal(string.Empty, await tool.ReadFromDevice());
-            Assert.Equal("57", tool.Editor.ConfigParameter.GetParameterValue("Limits/MaxCurrent"));
+            Assert.Equal("12.5", tool.Editor.ConfigParameter.GetParameterValue("Limits/MaxCurrent"));
             tool.Dispose();
-        }
-
-        private void StoreOnDevice(string name, string xml)
-        {
-            string file = Path.GetTempFileName() + ".dat";
-            Assert.True(FileHelper.EncryptToFile(xml, file));
-            Assert.True(m_Network.GetNode(1).PutFile("DSP/fs/" + name, File.ReadAllBytes(file)));
-            File.Delete(file);
         }
     }
 }
