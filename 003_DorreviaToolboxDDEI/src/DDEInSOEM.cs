@@ -469,7 +469,7 @@ namespace Dorrevia.Toolbox.DDEI
                         {
                             // Cancel is copied back only when progress changes. A cancel set while
                             // progress is stalled is not seen until the next change.
-                            if(progressValue != m_lastProgress)
+                            if(m_update && progressValue != m_lastProgress)
                             {
                                 m_progress.value = progressValue;
                                 m_lastProgress = progressValue;
