@@ -257,9 +257,16 @@ namespace openPOWERLINK_V2
                     && (newId == node.NodeId || m_network().ChangeNodeId(node.NodeId, newId)))
                 {
                     m_serviceNode = newId;
+                    // The node answers at its new address from now on; the other addresses (the broadcast one the
+                    // assignment goes on at) are served on without a break.
+                    lock (m_lock)
+                    {
+                        if (!m_sockets.Any(s => ((IPEndPoint)s.LocalEndPoint).Address.Equals(IPAddress.Parse(Subnet + newId))))
+                        {
+                            Listen(newId);
+                        }
+                    }
                     SendError(socket, client, 0, "Node ID set");
-                    // The node answers at its new address from now on.
-                    ThreadPool.QueueUserWorkItem(o => Start());
                 }
                 return null;
             }
