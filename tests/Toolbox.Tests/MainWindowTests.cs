@@ -314,7 +314,7 @@ namespace Dorrevia.Toolbox.Tests
             using (IdAssignmentForm assignment = new IdAssignmentForm())
             {
                 assignment.Show(m_form);
-                ((NumericUpDown)typeof(IdAssignmentForm).GetField("nu_newId", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(assignment)).Value = 5;
+                ExtensionSet500Tests.Field<NumericUpDown>(assignment, "nu_newId").Value = 5;
                 Click(assignment, "btn_startAssignment_Click");
                 WaitFor(() => answers.Count > 0);
                 closer.Stop();
