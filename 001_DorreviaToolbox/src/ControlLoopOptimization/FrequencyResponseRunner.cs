@@ -274,6 +274,10 @@ namespace Dorrevia.Toolbox.ControlLoopOptimization
             }
             if (m_driveControl.TransitionToState(state))
             {
+                lock (m_stateCheckLock)
+                {
+                    m_stateCheck = true;
+                }
                 ThreadPool.QueueUserWorkItem((o) =>
                 {
                     lock (m_stateCheckLock)
@@ -299,10 +303,13 @@ namespace Dorrevia.Toolbox.ControlLoopOptimization
                     }
                 });
             }
-            // This write and the pool thread's own write happen in no fixed order.
-            lock (m_stateCheckLock)
+            else
             {
-                m_stateCheck = false;
+                // No transition was started, so no check is in progress.
+                lock (m_stateCheckLock)
+                {
+                    m_stateCheck = false;
+                }
             }
         }
 
