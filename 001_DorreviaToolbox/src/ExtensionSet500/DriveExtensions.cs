@@ -76,7 +76,13 @@ namespace Dorrevia.Toolbox.ExtensionSet500
 
             DriveControlDs402 driveControl = DriveControlDs402.GetDriveControl(device);
             if (driveControl == null)
+            {
+                lock (syncLock)
+                {
+                    autoStartupState.Remove(device);
+                }
                 return false;
+            }
 
             AutoResetEvent eventWaitHandle = new AutoResetEvent(false);
             GotoNextAutoState gotoNextAutoState = delegate()
@@ -160,7 +166,13 @@ namespace Dorrevia.Toolbox.ExtensionSet500
         {
             ProfiDriveControl driveControl = ProfiDriveControl.GetDriveControl(device);
             if (driveControl == null)
+            {
+                lock (syncLock)
+                {
+                    autoStartupState.Remove(device);
+                }
                 return false;
+            }
 
             AutoResetEvent eventWaitHandle = new AutoResetEvent(false);
             StateChangedEventHandler onStateChanged = delegate(object sender, StateChangedEventArgs e)
@@ -204,7 +216,13 @@ namespace Dorrevia.Toolbox.ExtensionSet500
         {
             DriveControlDs402 driveControl = DriveControlDs402.GetDriveControl(device);
             if (driveControl == null)
+            {
+                lock (syncLock)
+                {
+                    autoStartupState.Remove(device);
+                }
                 return false;
+            }
 
             AutoResetEvent eventWaitHandle = new AutoResetEvent(false);
             StateChangedEventHandler onStateChanged = delegate(object sender, StateChangedEventArgs e)
