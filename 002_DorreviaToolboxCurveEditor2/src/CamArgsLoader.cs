@@ -87,9 +87,14 @@ namespace Dorrevia.Toolbox.CurveEditor2
                         // running program's own minor version, and the build is always zero.
                         ushort major = softwareTypes.OrderBy(s => s).Max().Major;
                         ushort minor = (ushort)Assembly.GetEntryAssembly().GetName().Version.Minor;
-                        // The new controller always gets ID 1, even if another device already
-                        // holds it.
-                        Device newDevice = AddDevice(1, new FirmwareVersion(major, minor, 0), appTypeFilter);
+                        // The new controller gets the lowest ID from 1 that no other device
+                        // already holds.
+                        byte newId = 1;
+                        while (DeviceManager.Instance.Devices.Any(d => d.ID == newId))
+                        {
+                            ++newId;
+                        }
+                        Device newDevice = AddDevice(newId, new FirmwareVersion(major, minor, 0), appTypeFilter);
 
                         if (newDevice != null)
                         {
