@@ -150,7 +150,7 @@ namespace Dorrevia.Toolbox.CurveEditor2.Elements
             }
 
             // The last point takes the node speed rather than the polynomial value at sectionDiff.
-            ds.AddPoint(new Point(SucceedingNode.PositionX, SucceedingNode.Speed * encoderSpeedRpm));
+            ds.AddPoint(BuildPoint(SucceedingNode.PositionX, SucceedingNode.Speed * encoderSpeedRpm, this.VelocityUnit));
 
             // The range is made symmetric around zero; for example MinY -3 and MaxY 2 give -3 to
             // 3.
