@@ -494,7 +494,7 @@ namespace Dorrevia.Toolbox.CurveEditor2.Elements
                                 if (m_curveData is Isd510AdvancedCamSpecificData)
                                 {
                                     m_curveData = CamDataConverter.Convert(this.Editor, (m_curveData as Isd510AdvancedCamSpecificData));
-                                    (m_curveData as Isd510AdvancedCamSpecificData).Initialize();
+                                    (m_curveData as Isd510BasicCamSpecificData).Initialize();
                                 }
                                 StaticManagement.GetManager(this.Editor).TreeViewNeedsUpdate = true;
                                 break;
@@ -849,14 +849,13 @@ namespace Dorrevia.Toolbox.CurveEditor2.Elements
 
         private double ClampPosition(double val, double min, double max)
         {
-            // Adding 1 to the span makes the range inclusive of both ends, so for a standard curve
-            // the period is 361 rather than 360. With min 0 and max 360, an input of 361 maps to 0
-            // and an input of -1 maps to 360.
-            double range = max - min + 1;
+            // The period is the span from min to max, so for a standard curve it is 360. With min 0
+            // and max 360, an input of 361 maps to 1 and an input of -1 maps to 359.
+            double range = max - min;
             // The C# % operator keeps the sign of the dividend, so a negative offset yields a
             // negative remainder. The next step shifts it back into range.
             double result = (val - min) % range;
-            // A remainder such as -1 with a range of 361 becomes 360, which keeps the result at or
+            // A remainder such as -1 with a range of 360 becomes 359, which keeps the result at or
             // above min.
             if (result < 0)
                 result += range;
