@@ -153,7 +153,11 @@ namespace Dorrevia.Toolbox.CurveEditor2.Elements
                 // above it, the speed becomes half the maximum minus 0.005, rounded to two places.
                 // For a maximum of 10 that is 4.995, rounded to about 5.
                 if (EncoderSpeedRpm > value)
+                {
                     this.EncoderSpeedRpm = (double)System.Math.Round(maxEncoderSpeedRpm / 2.0 - 0.5 / System.Math.Pow(10.0, 2.0), 2);
+                    if (((IsdCurve)m_CamProfile).CurveSubType == IsdCurveSubType.Udu)
+                        this.m_EncoderSpeedUdu = Helper.ConvertRpmToUdus(this.EncoderSpeedRpm, this.m_CamProfile.UduMasterFactor.GMin, this.m_CamProfile.UduMasterFactor.GMax);
+                }
             }
         }
 
