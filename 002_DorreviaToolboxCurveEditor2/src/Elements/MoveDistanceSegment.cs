@@ -243,7 +243,7 @@ namespace Dorrevia.Toolbox.CurveEditor2.Elements
             }
             // The closing point is placed exactly at the end angle instead of the last sampled
             // value.
-            ds.AddPoint(new Point(this.SucceedingNode.PositionX, this.EndRotorAngleDeg)); 
+            ds.AddPoint(BuildPoint(this.SucceedingNode.PositionX, this.EndRotorAngleDeg, this.PositionUnit));
         }
 
         //----------------------------------------------------------------
