@@ -254,7 +254,7 @@ namespace Dorrevia.Toolbox.CurveEditor2
             // the int is too long -> just use the valid characters of the prefix and put
             // in front an additional character of the postfix. The complete string will be
             // compared to other identifier if they are unique. ("xxxxxxxxxxxxxxx_100" => "xxxxxxxxxxxxxx1_100")
-            strPrefix = name.Substring(0, 15);
+            strPrefix = name.Substring(0, Math.Min(startPosOfLastUnderscore, 15));
             strPostfix = postfix.ToString("d4");
             name = strPrefix + "_" + strPostfix;
             return;
@@ -539,7 +539,7 @@ namespace Dorrevia.Toolbox.CurveEditor2
 
          // Exact point at the new level, so float stepping cannot leave a gap before the second
          // horizontal part.
-         ds.AddPoint(new Point(returnMoveX, startY + endY));
+         ds.AddPoint(new Point(returnMoveX % 360.0, startY + endY));
 
          for (double x = returnMoveX + xDiff; x < realEndX; x += xDiff)
          {
