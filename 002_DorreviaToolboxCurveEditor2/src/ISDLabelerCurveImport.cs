@@ -493,7 +493,8 @@ namespace Dorrevia.Toolbox.CurveEditor2
 
             // A position of 360° is the same point as 0°, so a block ending at a full turn shares
             // the first node.
-            if (posX == 360) posX = 0;
+            bool fullTurn = posX == 360;
+            if (fullTurn) posX = 0;
 
             if (posX < 0)
             {
@@ -502,7 +503,7 @@ namespace Dorrevia.Toolbox.CurveEditor2
             }
             // Blocks must come in ascending table position; a start before the last created node
             // means two blocks overlap.
-            if (lastGuideNode != null && posX < lastGuideNode.PositionX)
+            if (lastGuideNode != null && !fullTurn && posX < lastGuideNode.PositionX)
             {
                 throw new FormatException(string.Format("ERROR: It is not allowed to have overlapping curve blocks (line {0}).{1}",
                     currentLineNumber, Environment.NewLine));
@@ -512,7 +513,7 @@ namespace Dorrevia.Toolbox.CurveEditor2
             // previous one ended joins it without a gap.
             foreach (GuideNode n in curve.GuideNodeValues)
             {
-                if (n.PositionX == posX) return n;
+                if (n.PositionX == posX) return lastGuideNode = n;
             }
 
             GuideNode newNode = new CurveGuideNode(curve.Editor, curve, GetNextNodeId(), new Point(posX, 0), 0);
