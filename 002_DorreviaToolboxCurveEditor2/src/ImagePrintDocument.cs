@@ -34,12 +34,14 @@ namespace Dorrevia.Toolbox.CurveEditor2
             e.Graphics.DrawLine(new Pen(new SolidBrush(Color.Black)), e.MarginBounds.X, topMarginLastH + 5, e.MarginBounds.Width + e.MarginBounds.X, topMarginLastH + 5);
 
             Rectangle renderPosition = new Rectangle(0, 0, 0, 0);
+            int scaledHeight = image.Height;
 
             // If we exceed the page width, we cap it to the width of the page
             if (image.Width >= e.MarginBounds.Width)
             {
                renderPosition.X = e.MarginBounds.X;
                renderPosition.Width = e.MarginBounds.Width;
+               scaledHeight = (int)((long)image.Height * e.MarginBounds.Width / image.Width);
             }
             // Otherwise, we center it in the x axis
             else
@@ -50,15 +52,15 @@ namespace Dorrevia.Toolbox.CurveEditor2
 
             // Tall images are clipped to the height left below the headline. Smaller images are
             // centred using MarginBounds.Height without adding MarginBounds.Y.
-            if (image.Height >= e.MarginBounds.Height - topMarginLastH)
+            if (scaledHeight >= e.MarginBounds.Height - topMarginLastH)
             {
                renderPosition.Y = (int)(e.MarginBounds.Y + sf.Height + 20);
                renderPosition.Height = e.MarginBounds.Height - topMarginLastH;
             }
             else
             {
-               renderPosition.Y = e.MarginBounds.Height / 2 - image.Height / 2;
-               renderPosition.Height = image.Height;
+               renderPosition.Y = e.MarginBounds.Height / 2 - scaledHeight / 2;
+               renderPosition.Height = scaledHeight;
             }
             e.Graphics.DrawImage(image, renderPosition, 0, 0, image.Width, image.Height, GraphicsUnit.Pixel);
 
