@@ -172,6 +172,7 @@ namespace Dorrevia.Toolbox.CurveEditor2
                 CultureInfo cultureInfo = new CultureInfo( "en-US" );
 
                 int iLine = 0;
+                bool separatorFound = false;
 
                 // empty return string
                 errorMessage = "";
@@ -188,15 +189,16 @@ namespace Dorrevia.Toolbox.CurveEditor2
                     iLine++;
 
                     // Comparison of "." and "," to determine the decimal seperator
-                    if( iLine == 1 )
+                    if( !separatorFound && ( line.Contains( "." ) || line.Contains( "," ) ) )
                     {
+                        separatorFound = true;
                         // It is not possible to use a losse comparison with `else if` 
                         // which means we have to check for culture info by first 
                         // checking for the false state of '.' and then for ','
                         if( line.Contains( "." ) == true )
                         {
-                            // A first row with both '.' and ',' is rejected because the separator
-                            // cannot be decided; a row with only '.' keeps en-US.
+                            // A first row with a separator that has both '.' and ',' is rejected
+                            // because the separator cannot be decided; a row with only '.' keeps en-US.
                             if( line.Contains( "," ) == true )
                             {
                                 success = false;
@@ -207,8 +209,8 @@ namespace Dorrevia.Toolbox.CurveEditor2
                         }
                         else if( line.Contains( "," ) == true )
                         {
-                            // Decided once from the first data row and then applied to every later
-                            // row, so a file must use one separator throughout.
+                            // Decided once from the first data row that has a separator and then
+                            // applied to every later row, so a file must use one separator throughout.
                             cultureInfo = new CultureInfo( "de-DE" );
                         }
 
