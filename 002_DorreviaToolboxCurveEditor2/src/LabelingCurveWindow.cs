@@ -265,6 +265,11 @@ namespace Dorrevia.Toolbox.CurveEditor2
                 StaticManagement.GetManager(this.editor).history.Do(new RemoveBlockMemento(this.editor, block.RelatedCurve.Name, block));
             }
             StaticManagement.GetManager(this.editor).history.EndCompoundDo();
+            foreach (Elements.Block block in labelingCurve.BlockValues)
+            {
+                block.PrecedingBlock = GetPrecedingBlock(block);
+                block.SucceedingBlock = GetSucceedingBlock(block);
+            }
             if (StaticManagement.GetManager(this.editor).project.CurveContainer.Count != 0)
             {
                 StaticManagement.GetManager(this.editor).ToBeSelected = StaticManagement.GetManager(this.editor).project.CurveContainer.Values[0];
@@ -1046,8 +1051,11 @@ namespace Dorrevia.Toolbox.CurveEditor2
         protected override void ContextMenuStrip1_MoveNode(object sender, EventArgs e)
         {
             base.ContextMenuStrip1_MoveNode(sender, e);
+            bool updated = TryUpdateBlocks(SelectedBlocks());
+            RestoreSelectedElements();
+            blockSelectedElements.Clear();
             // Undone when any block cannot be updated or any blocks overlap.
-            if (!TryUpdateBlocks(SelectedBlocks()) || !CheckOverlaps(SelectedBlocks()))
+            if (!updated || !CheckOverlaps(SelectedBlocks()))
             {
                 UndoLastBlockAction();
             }
@@ -1064,7 +1072,7 @@ namespace Dorrevia.Toolbox.CurveEditor2
                 // as a mouse drag.
                 StartDragging(new System.Drawing.Point());
                 doDragging = false;
-                RelocateElements(dialog.DeltaX, dialog.DeltaY, new Point());
+                RelocateElements(dialog.DeltaX, dialog.DeltaY, new Point(Math.Min(Math.Max(0.0, chart_RotorAngle.C2XAxis.LowerBound), chart_RotorAngle.C2XAxis.UpperBound), 0.0));
                 UpdateHistory();
                 // The rollback applies only when the relocation itself succeeded. A failed
                 // relocation has already restored each block's data.
