@@ -63,8 +63,9 @@ namespace Dorrevia.Toolbox.CurveEditor2
             }
             set
             {
+                int oldValue = TrackBar.Value;
                 TrackBar.Maximum = (int)(value * 100);
-                if (TrackBar.Value > TrackBar.Maximum)
+                if (oldValue > TrackBar.Maximum)
                 {
                     TrackBar.Value = TrackBar.Maximum;
                     trackBar_ValueChanged(new object(), new EventArgs());
