@@ -147,6 +147,11 @@ namespace Dorrevia.Toolbox.CurveEditor2.Wizards.CamEventNode
         /// <returns>True if everything works</returns>
         private bool ConfigureNode()
         {
+            //Take over the values from the formular
+            m_NewNode.PositionX = (double)nu_PosX.Value;
+            m_NewNode.PositionYDeg = (double)nu_PosY.Value;
+            m_NewNode.Speed = (double)nu_Speed.Value;
+
             //Connect with the container
             m_NewNode.Add((ContainerSegment)m_Curve.GetGuideSegment(this.cB_Container.Text));
 
