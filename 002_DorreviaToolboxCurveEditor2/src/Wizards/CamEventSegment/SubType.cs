@@ -223,6 +223,7 @@ namespace Dorrevia.Toolbox.CurveEditor2.Wizards.CamEventSegment
 
                 //...Second check the selected sub type
                 string newSegmentName = "EventSegment_000";
+                var previousSegment = m_SegmentWrapper.Segment;
                 // Each case keeps the existing instance when its type already matches and
                 // otherwise builds a new one. A new segment always starts with the name
                 // EventSegment_000, and the old instance is dropped from the wrapper.
@@ -298,6 +299,13 @@ namespace Dorrevia.Toolbox.CurveEditor2.Wizards.CamEventSegment
                     // handled above. Any other value leaves the wrapper unchanged.
                     default:
                         break;
+                }
+
+                //A kept segment is linked to the selected nodes again
+                if ((previousSegment != null) && ReferenceEquals(previousSegment, m_SegmentWrapper.Segment))
+                {
+                    previousSegment.PrecedingNode = precNode;
+                    previousSegment.SucceedingNode = succNode;
                 }
             }
 
