@@ -138,7 +138,7 @@ namespace Dorrevia.Toolbox.CurveEditor2.Wizards.CamEventSegment
         {
             float tmp;
             // Requires Segment to be a TimePoly, otherwise s is null and the first assignment
-            // throws. Text, not Value, is read; a field that fails to parse keeps the segment's
+            // throws. Text is checked before Value is read; a field whose text fails to parse keeps the segment's
             // previous value.
             TimePoly s = m_SegmentWrapper.Segment as TimePoly;
 
@@ -149,15 +149,15 @@ namespace Dorrevia.Toolbox.CurveEditor2.Wizards.CamEventSegment
             }
             if (float.TryParse(this.nu_DeltaRotorAngle.Text, out tmp))
             {
-                s.DeltaRotorAngleDeg = tmp;
+                s.DeltaRotorAngleDeg = (float)this.nu_DeltaRotorAngle.Value;
             }
             if (float.TryParse(this.nu_StartAcc.Text, out tmp))
             {
-                s.StartAcceleration = tmp;
+                s.StartAcceleration = (float)this.nu_StartAcc.Value;
             }
             if (float.TryParse(this.nu_EndAcc.Text, out tmp))
             {
-                s.EndAcceleration = tmp;
+                s.EndAcceleration = (float)this.nu_EndAcc.Value;
             }
 
             return true;
