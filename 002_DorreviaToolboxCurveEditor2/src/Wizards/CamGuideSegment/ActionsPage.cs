@@ -216,6 +216,7 @@ namespace Dorrevia.Toolbox.CurveEditor2.Wizards.CamGuideSegment
             }
             
             // all ids are confirmed add them to segment
+            target.Clear();
             target.AddRange(action_ids);
             // Clears the red colour left from an earlier failed attempt.
             sender.BackColor = System.Drawing.Color.White;
