@@ -214,6 +214,7 @@ namespace Dorrevia.Toolbox.CurveEditor2.Wizards.CamGuideSegment
             else
             {
                 this.nu_StartPos.Value = 0;
+                this.cB_StartPos.Checked = guidePoly.Type == PolyType.absolute;
             }
             this.nu_Distance.Value = (decimal)guidePoly.DeltaRotorAngle;
             this.nu_StartVel.Value = (decimal)guidePoly.StartVelocity;
@@ -299,28 +300,28 @@ namespace Dorrevia.Toolbox.CurveEditor2.Wizards.CamGuideSegment
             {
                 if (float.TryParse(this.nu_StartPos.Text, out temp))
                 {
-                    guidePoly.StartPos = temp;
+                    guidePoly.StartPos = (float)this.nu_StartPos.Value;
                 }
             }
             if (float.TryParse(this.nu_Distance.Text, out temp))
             {
-                guidePoly.DeltaRotorAngle = temp;
+                guidePoly.DeltaRotorAngle = (float)this.nu_Distance.Value;
             }
             if (float.TryParse(this.nu_StartVel.Text, out temp))
             {
-                guidePoly.StartVelocity = temp;
+                guidePoly.StartVelocity = (float)this.nu_StartVel.Value;
             }
             if (float.TryParse(this.nu_EndVel.Text, out temp))
             {
-                guidePoly.EndVelocity = temp;
+                guidePoly.EndVelocity = (float)this.nu_EndVel.Value;
             }
             if (float.TryParse(this.nu_StartAcc.Text, out temp))
             {
-                guidePoly.StartAcceleration = temp;
+                guidePoly.StartAcceleration = (float)this.nu_StartAcc.Value;
             }
             if (float.TryParse(this.nu_EndAcc.Text, out temp))
             {
-                guidePoly.EndAcceleration = temp;
+                guidePoly.EndAcceleration = (float)this.nu_EndAcc.Value;
             }
 
             return true;
