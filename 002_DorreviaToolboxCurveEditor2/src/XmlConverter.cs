@@ -286,7 +286,9 @@ namespace Dorrevia.Toolbox.CurveEditor2
 
                 string name = r.GetAttribute("name");
 
-                return new BasicCamDataPointElement(editor, targetCurve, name, point, temp, 0);
+                BasicCamDataPointElement camPoint = new BasicCamDataPointElement(editor, targetCurve, name, point, temp, 0);
+                camPoint.IsSilent = r.GetAttribute("isSilent") == "true";
+                return camPoint;
             }
             else if (r.Name == "timeNode")
             {
