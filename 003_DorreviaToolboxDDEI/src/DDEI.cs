@@ -206,17 +206,22 @@ namespace Dorrevia.Toolbox.DDEI
         /// </summary>
         internal void OnSync()
         {
-            if (Sync != null)
+            DDEISyncEventHandler handlers = Sync;
+            if (handlers != null)
             {
-                try
+                foreach (DDEISyncEventHandler handler in handlers.GetInvocationList())
                 {
-                    // A subscriber whose AppDomain has been unloaded throws here. The exception is
-                    // swallowed so the sync thread keeps running, but handlers after it in the
-                    // invocation list do not run for this cycle.
-                    Sync.Invoke();
-                }
-                catch (AppDomainUnloadedException)
-                {
+                    try
+                    {
+                        // A subscriber whose AppDomain has been unloaded throws here. The exception is
+                        // swallowed so the sync thread keeps running, that handler is unsubscribed,
+                        // and the other handlers in the invocation list still run.
+                        handler.Invoke();
+                    }
+                    catch (AppDomainUnloadedException)
+                    {
+                        Sync -= handler;
+                    }
                 }
             }
         }
