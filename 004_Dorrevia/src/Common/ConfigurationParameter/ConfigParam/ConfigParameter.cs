@@ -644,8 +644,9 @@ namespace Dorrevia.Common.ConfigurationParameter.ConfigParam
         {
             config = new ConfigParameter(this.APP_TYPE);
             // Any parse failure in TryBuildConfig turns into None. Here that None becomes the
-            // "missing or corrupt" message instead of an empty configuration.
-            Option<List<ParamConfigurationComponent>> configurationComponents = maybeXml.MapOptional(xml => TryBuildConfig(xml)).Reduce(new List<ParamConfigurationComponent>());
+            // "missing or corrupt" message instead of an empty configuration; no document at all
+            // gives an empty configuration.
+            Option<List<ParamConfigurationComponent>> configurationComponents = maybeXml.Map(xml => TryBuildConfig(xml)).Reduce(new List<ParamConfigurationComponent>());
             string message = configurationComponents.Map(list => string.Empty).Reduce("Loading of configuration failed, missing or corrupt config data.");
             if (message != string.Empty) return message;
             config.m_ParamConfig = configurationComponents.Map(list => list).Reduce(new List<ParamConfigurationComponent>());
@@ -768,10 +769,12 @@ namespace Dorrevia.Common.ConfigurationParameter.ConfigParam
             List<ParamConfigurationOptionsComponent> oldConfig;               
             List<ParamConfigurationOptionsComponent> newConfig = new List<ParamConfigurationOptionsComponent>();
 
-            foreach (XmlElement curNode in xmlDoc.DocumentElement)
+            foreach (XmlNode curNode in xmlDoc.DocumentElement)
             {
+                if (curNode.NodeType != XmlNodeType.Element)
+                    continue;
                 var newGroup = new ParamConfigurationOptionsGroup();
-                if (newGroup.Parse(curNode))
+                if (newGroup.Parse(curNode as XmlElement))
                 {
                     newConfig.Add(newGroup);
                 }
