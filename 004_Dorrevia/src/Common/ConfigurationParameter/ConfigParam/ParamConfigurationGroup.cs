@@ -175,7 +175,7 @@ namespace Dorrevia.Common.ConfigurationParameter.ConfigParam
                 {
                     if (component.TryRemoveProperty(path))
                     {
-                        ConfigurationComponents.Remove(component);
+                        ConfigurationComponents.RemoveAt(ConfigurationComponents.FindIndex(c => ReferenceEquals(c, component)));
                         // Leaving the loop right after Remove keeps the foreach from continuing
                         // over a list that has just changed.
                         break;
