@@ -126,7 +126,7 @@ namespace Dorrevia.Common.ConfigurationParameter.ConfigParam
                 }
                 else
                 {
-                    foreach (XmlElement node in element.ChildNodes)
+                    foreach (XmlElement node in element.ChildNodes.OfType<XmlElement>())
                     {
                         var option = new ParamConfigurationOptionsProperty();
                         if (option.Parse(node))
