@@ -566,10 +566,16 @@ namespace Dorrevia.Common.ConfigurationParameter
                     result = "Error saving file.";
                 }
                 // The temp copy is deleted whether or not the transfer succeeded; any exception is
-                // swallowed and the current result returned.
+                // reported as a transfer error unless an error is already set.
                 File.Delete(temporaryPath);                
             }
-            catch { }            
+            catch
+            {
+                if (string.IsNullOrEmpty(result))
+                {
+                    result = "Error transferring the configuration parameter data to the device.";
+                }
+            }            
             return Task.FromResult(result);
         }
         
