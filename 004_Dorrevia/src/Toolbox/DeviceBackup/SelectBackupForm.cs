@@ -48,7 +48,7 @@ namespace Dorrevia.Toolbox.DeviceBackup
         {
             OpenFileDialog dlg = new OpenFileDialog();
 
-            dlg.Filter = "Configuration Data|*.dat";
+            dlg.Filter = "Backup Files|*.bck|Configuration Data|*.dat";
             dlg.FilterIndex = 1;
             dlg.RestoreDirectory = true;
 
