@@ -104,11 +104,11 @@ namespace Dorrevia.Toolbox.ExtensionSet1
 
         internal bool Save(string path)
         {
-            // Any path not ending exactly in ".dat" is reported as saved without writing anything;
-            // the comparison is case sensitive, so ".DAT" also skips the write.
-            if (!Path.GetExtension(path).Equals(".dat"))
+            // Any path not ending in ".dat" is not written and is reported as not saved;
+            // the comparison ignores case, so ".DAT" is written as well.
+            if (!Path.GetExtension(path).Equals(".dat", StringComparison.OrdinalIgnoreCase))
             {
-                return true;
+                return false;
             }
 
             return FileHelper.EncryptToFile(configParam.GetConfigParamToString(), path, FileHelper.KeyEnum.MAIN_KEY);
@@ -589,12 +589,24 @@ namespace Dorrevia.Toolbox.ExtensionSet1
                 {
                     error = "Error saving file.";
                 }
-                // Delete runs only when Save and Put do not throw; an exception is swallowed and
-                // leaves error as it was.
+                // Delete runs here when Save and Put do not throw; otherwise the catch reports an
+                // error and removes the temporary file.
                 File.Delete(path);
             }
             catch
             {
+                if (string.IsNullOrEmpty(error))
+                    error = "Error transfering the configuration parameter data to the device.";
+                try
+                {
+                    File.Delete(path);
+                }
+                catch (IOException)
+                {
+                }
+                catch (UnauthorizedAccessException)
+                {
+                }
             }
 
             return Task.FromResult(error);
