@@ -459,9 +459,6 @@ namespace Dorrevia.Toolbox.ExtensionSet1
                     // this is queued, or the loop exits at once.
                     ThreadPool.QueueUserWorkItem(z => UpdateDownloadProc());
                 }
-                Thread.Sleep(2000);
-                if (Device.DeviceType == enumDeviceType.Drive) Device.Read(new ODMultiplexer(0x6041), 0);
-                else Device.Read(new ODMultiplexer(0x4041), 0);
             }
             else
             {
