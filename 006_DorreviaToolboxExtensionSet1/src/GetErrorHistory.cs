@@ -66,6 +66,8 @@ namespace Dorrevia.Toolbox.ExtensionSet1
             this.FormClosed += (sender, e) =>
             {
                 this.Device.RemoveEventListener(new ODMultiplexer(0x2017, 0), this);
+                Device.GoneOnline -= Device_GoneOnline;
+                Device.GoneOffline -= Device_GoneOffline;
             };
         }
 
