@@ -35,6 +35,12 @@ namespace Dorrevia.Toolbox.ExtensionSet1
             Text += string.Format(" - {0}", Device.ToString());
             Device.GoneOnline += Device_GoneOnline;
             Device.GoneOffline += Device_GoneOffline;
+            var device = Device;
+            FormClosed += (s, args) =>
+            {
+                device.GoneOnline -= Device_GoneOnline;
+                device.GoneOffline -= Device_GoneOffline;
+            };
             
             // Events only report changes, so the state at open time is applied here, after
             // subscribing. Any state other than Online greys the buttons.
