@@ -169,11 +169,17 @@ namespace Dorrevia.Toolbox.ExtensionSet1
             this.Device.Write(new ODMultiplexer(0x6091, 0x01), (uint)nu_MotorShaftRev.Value);
             this.Device.Write(new ODMultiplexer(0x6091, 0x02), (uint)nu_DrivingShaftRev.Value);
 
-            this.Device.Write(new ODMultiplexer(0x6096, 0x01), (int)nu_velNum.Value);
-            this.Device.Write(new ODMultiplexer(0x6096, 0x02), (int)nu_velDiv.Value);
+            if (gb_velFactor.Enabled)
+            {
+                this.Device.Write(new ODMultiplexer(0x6096, 0x01), (int)nu_velNum.Value);
+                this.Device.Write(new ODMultiplexer(0x6096, 0x02), (int)nu_velDiv.Value);
+            }
 
-            this.Device.Write(new ODMultiplexer(0x6097, 0x01), (int)nu_accNum.Value);
-            this.Device.Write(new ODMultiplexer(0x6097, 0x02), (int)nu_accDiv.Value);
+            if (gb_accFactor.Enabled)
+            {
+                this.Device.Write(new ODMultiplexer(0x6097, 0x01), (int)nu_accNum.Value);
+                this.Device.Write(new ODMultiplexer(0x6097, 0x02), (int)nu_accDiv.Value);
+            }
 
             this.Close();
         }
