@@ -32,6 +32,9 @@ namespace Dorrevia.Toolbox.Util
                 {
                     foreach (KeyValuePair<string, string> kvp in files)
                     {
+                        ZipArchiveEntry existing = newFile.GetEntry(kvp.Key);
+                        if (existing != null)
+                            existing.Delete();
                         using (StreamWriter sw = new StreamWriter(newFile.CreateEntry(kvp.Key).Open()))
                         {
                             sw.Write(kvp.Value);
@@ -232,9 +235,9 @@ namespace Dorrevia.Toolbox.Util
             string decrypted;
             if (Dorrevia.Toolbox.Util.Encryption.DecryptFile(path, mainKey, mainIV, out decrypted))
             {
-                byte[] arr = Convert.FromBase64String(decrypted);
                 try
                 {
+                    byte[] arr = Convert.FromBase64String(decrypted);
                     using (MemoryStream newFile = new MemoryStream(arr))
                     {
                         using (ZipArchive archive = new ZipArchive(newFile, ZipArchiveMode.Read))
