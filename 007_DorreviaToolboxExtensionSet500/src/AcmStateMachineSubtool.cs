@@ -252,6 +252,10 @@ namespace Dorrevia.Toolbox.ExtensionSet500 {
 		}
 
 		private void Device_GoneOffline(object sender, EventArgs e) {
+			if (this.InvokeRequired) {
+				this.BeginInvoke(new MethodInvoker(() => Device_GoneOffline(sender, e)));
+				return;
+			}
 			// Only direct children of the form are scanned. The indicator LEDs sit there, so they
 			// all turn off.
 			foreach (Control c in Controls) {
