@@ -352,6 +352,12 @@ namespace Dorrevia.Toolbox.ExtensionSet500
 
 		private void Device_GoneOffline(object sender, EventArgs e)
 		{
+			if (InvokeRequired)
+			{
+				BeginInvoke(new MethodInvoker(() => Device_GoneOffline(sender, e)));
+				return;
+			}
+
 			// Only controls placed directly on the form are visited. The five status LEDs are
 			// added there, so all of them switch off.
 			foreach (Control control in this.Controls)
@@ -359,6 +365,9 @@ namespace Dorrevia.Toolbox.ExtensionSet500
 				if (control is ToolboxLed)
 					((ToolboxLed) control).Value = false;
 			}
+
+			// The LEDs now match a status word of 0.
+			this.oldValue = 0;
 		}
 
 		/// <summary>
