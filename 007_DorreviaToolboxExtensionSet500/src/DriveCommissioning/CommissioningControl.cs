@@ -200,6 +200,7 @@ namespace Dorrevia.Toolbox.ExtensionSet500.DriveCommissioning
 			driveControl.StateChanged += DriveControl_StateChanged;
 
 			m_commissioningAborted = false;
+			m_commissioningRunning = false;
 
 			var cyclicMode = CommissioningUtil.CyclicMode(Device);
 			int waitTime = cyclicMode ? CommissioningUtil.WAIT_TIME_CYCLIC : CommissioningUtil.WAIT_TIME_ACYCLIC;
@@ -285,6 +286,14 @@ namespace Dorrevia.Toolbox.ExtensionSet500.DriveCommissioning
 		        driveControl.CurrentControlWord[4] = true;
 		        CommissioningUtil.SendControlWord(Device, driveControl, driveControl.CurrentControlWord);
 		    }
+		    else
+		    {
+		        driveControl.StateChanged -= DriveControl_StateChanged;
+		        ButtonRun.Enabled = true;
+		        ButtonAbort.Enabled = false;
+		        InfoLabel.Text = "Unable to set the commissioning parameters.";
+		        driveControl.Device.SwitchOff();
+		    }
 		}
 
 
@@ -300,8 +309,13 @@ namespace Dorrevia.Toolbox.ExtensionSet500.DriveCommissioning
 
             // The abort flag also ends the run here, so the next status word after an abort
             // completes it even if the procedure bit is still set.
-            if (CommissioningCompleted(driveControl) || m_commissioningAborted)
+            if (CommissioningActive(driveControl))
             {
+                m_commissioningRunning = true;
+            }
+            if ((m_commissioningRunning && CommissioningCompleted(driveControl)) || m_commissioningAborted)
+            {
+                m_commissioningRunning = false;
                 OnMeasurementCompleted(driveControl);
             }
         }
@@ -480,15 +494,14 @@ namespace Dorrevia.Toolbox.ExtensionSet500.DriveCommissioning
 		{
 			m_commissioningRunning = false;
 
-			ButtonRun.Enabled = true;
-			ButtonAbort.Enabled = false;
-
-			// BeginInvoke needs a window handle, so the text is only posted once the handle
+			// BeginInvoke needs a window handle, so the updates are only posted once the handle
 			// exists.
 			if (IsHandleCreated)
 			{
 				BeginInvoke(new MethodInvoker(() =>
 				{
+					ButtonRun.Enabled = true;
+					ButtonAbort.Enabled = false;
 					InfoLabel.Text = "The drive is in a Fault state. Reset the error for restarting commissioning.";
 				}));
 			}
