@@ -284,7 +284,7 @@ namespace Dorrevia.Toolbox.ExtensionSet500.DriveCommissioning
 
                 // The cached entry is used when valid. Otherwise a blocking read is done, and 0
                 // stands for a failed read. Callers test for 0 before dividing by this value.
-                if (odParam.IsValid)
+                if (odParam?.IsValid == true)
                 {
                     return ((uint)odParam.ValueObj);
                 }
@@ -309,7 +309,7 @@ namespace Dorrevia.Toolbox.ExtensionSet500.DriveCommissioning
                 ODEBasic odParam; Device.TryGetParameter(mux, out odParam);
                 // This follows the same pattern as MotorRatedTorque: cached value if valid,
                 // otherwise a synchronous read, with 0 on failure.
-                if (odParam.IsValid)
+                if (odParam?.IsValid == true)
                 {
                     return (ushort)odParam.ValueObj;
                 }
@@ -362,6 +362,12 @@ namespace Dorrevia.Toolbox.ExtensionSet500.DriveCommissioning
             float posMax = (float)nu_PositionLimitMax.Value;
             double torque = (double)nu_AppTorqueLimit.Value;
             OptionWord corndirWord = new OptionWord();
+
+            if (MotorRatedTorque == 0)
+            {
+                MessageBox.Show("The rated motor torque could not be obtained from the drive. The inertia measurement was not started. Please check the output window for more information.", MessageBoxCaption, MessageBoxButtons.OK, MessageBoxIcon.Error);
+                return false;
+            }
 
             // When the torque limit is mapped to a PDO, it is sent through the PDO. A direct SDO
             // write could otherwise be overwritten by the next cyclic PDO transfer.
