@@ -85,6 +85,13 @@ namespace Dorrevia.Toolbox.ExtensionSet500.DriveCommissioning
             float maxInertiaTorque = (float)nu_maxInertiaMeasTorque.Value;
             double appTorqueLimit = (double)nu_AppTorqueLimit.Value;
 
+            // torque values are scaled by the rated motor torque, which must be known
+            if (MotorRatedTorque == 0)
+            {
+                MessageBox.Show("The rated motor torque could not be read from the drive. The inertia measurement was not started. Please check the output window for more information.", MessageBoxCaption, MessageBoxButtons.OK, MessageBoxIcon.Error);
+                return false;
+            }
+
             // transmit app torque limit first
             if (Device.CsPdoIsMapped(appTorqueLimitMux, true) || Device.UserPdoIsMapped(appTorqueLimitMux, true))
             {
