@@ -151,8 +151,7 @@ namespace Dorrevia.Toolbox.ExtensionSet500
 			// A parent is required here.
 			this.Parent.Cursor = Cursors.WaitCursor;
 			this.SetId((byte)this.nu_id.Value);
-			this.btn_apply.Visible = false;
-			this.btn_revert.Visible = false;
+			this.nu_id_ValueChanged(this, EventArgs.Empty);
 			if (this.ValueSet != null)
 			{
 				this.ValueSet(this, new EventArgs());
