@@ -485,13 +485,13 @@ namespace Dorrevia.Toolbox.ExtensionSet500
 		{
 			btn_enableExtEnc.Enabled = enabled;
 
-			nu_singleTurnBits.Enabled = false;
-			nu_multiturnBits.Enabled = false;
-			nu_alignBits.Enabled = false;
-			nu_flagBits.Enabled = false;
-			nu_clockFreq.Enabled = false;
-			nu_crcPoly.Enabled = false;
-			cb_grayEncoding.Enabled = false;
+			nu_singleTurnBits.Enabled = enabled;
+			nu_multiturnBits.Enabled = enabled;
+			nu_alignBits.Enabled = enabled;
+			nu_flagBits.Enabled = enabled;
+			nu_clockFreq.Enabled = enabled;
+			nu_crcPoly.Enabled = enabled;
+			cb_grayEncoding.Enabled = enabled;
 		}
 
 		/// <summary>
