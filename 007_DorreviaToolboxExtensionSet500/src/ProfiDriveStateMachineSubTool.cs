@@ -201,6 +201,8 @@ namespace Dorrevia.Toolbox.ExtensionSet500
                 {
                     // The flag is checked only here, so after closing the loop can run for up to
                     // one more sleep (at most 4 s).
+                    try
+                    {
                     while (m_IsPollingActive)
                     {
                         if (DeviceManager.Instance.DeviceOnlineState(Device) == OnlineState.online)
@@ -227,6 +229,23 @@ namespace Dorrevia.Toolbox.ExtensionSet500
                         {
                             SetProfiDriveControlState(false);
                             Thread.Sleep(4000);
+                        }
+                    }
+                    }
+                    catch (ObjectDisposedException)
+                    {
+                        // The form went away during a pass; polling simply ends.
+                        if (m_IsPollingActive && !IsDisposed)
+                        {
+                            throw;
+                        }
+                    }
+                    catch (InvalidOperationException)
+                    {
+                        // The form's handle is gone after closing; polling simply ends.
+                        if (m_IsPollingActive && !IsDisposed)
+                        {
+                            throw;
                         }
                     }
                 });
