@@ -254,7 +254,7 @@ namespace Dorrevia.Toolbox.ExtensionSet500
                 focusNode = treeView.Nodes[treeView.Nodes.Count - 1];
                 // The PSM's ancestors are nested nearest-first under the last branch. The PC is
                 // then added beside the outermost one.
-                List<EplNode> tmpList = m_eplNode.fullPath;
+                List<EplNode> tmpList = new List<EplNode>(m_eplNode.fullPath);
                 tmpList.Reverse();
 
                 if (treeView == treeViewLine1 && PortEth == 0)
