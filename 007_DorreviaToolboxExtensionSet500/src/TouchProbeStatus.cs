@@ -325,17 +325,19 @@ namespace Dorrevia.Toolbox.ExtensionSet500
         }
 
         /// <summary>
-        /// Event handlers are detached only when disposing and components is not null. base.Dispose
+        /// Event handlers are detached only when disposing and Initialize has run. base.Dispose
         /// always runs.
         /// </summary>
         protected override void Dispose(bool disposing)
         {
-            if (disposing && (components != null))
+            if (disposing)
             {
                 // The shared status object would otherwise keep this control reachable and keep
                 // calling into it after disposal.
-                UnRegisterEventHandlers();
-                components.Dispose();
+                if (m_status != null)
+                    UnRegisterEventHandlers();
+                if (components != null)
+                    components.Dispose();
             }
             base.Dispose(disposing);
         }
