@@ -1051,9 +1051,9 @@ internal partial class Module1
                         }
                         catch (OutOfMemoryException)
                         {
-                            // If the doubling fails, a smaller growth of 8 bytes beyond the
+                            // If the doubling fails, a smaller growth of 16 bytes beyond the
                             // current capacity is tried before giving up.
-                            IntPtr newBlock = Marshal.ReAllocHGlobal(new IntPtr((void*)onexitbegin), new IntPtr((int)(*__pexit_list_size * 4u + 8u)));
+                            IntPtr newBlock = Marshal.ReAllocHGlobal(new IntPtr((void*)onexitbegin), new IntPtr((int)(*__pexit_list_size * 4u + 16u)));
                             onexitend = (delegate*<void>*)((nint)newBlock.ToPointer() - (nint)onexitbegin + (nint)onexitend);
                             onexitbegin = (delegate*<void>*)newBlock.ToPointer();
                             *__pexit_list_size += 4u;
