@@ -171,10 +171,10 @@ namespace Dorrevia.Toolbox.MultiDeviceScope
             int[] horIndent = new int[data.ScaledValues[data.SelectedTrace].Count];
             int[] horRemove = new int[data.ScaledValues[data.SelectedTrace].Count];
 
-            // With time sync on, each trace is shifted so that all traces line up in time.
-            // horIndent[j] pads trace j at the front, and horRemove[j] trims it by the rest of the
+            // With time sync on, each signal is shifted so that all signals line up in time.
+            // horIndent[j] pads signal j at the front, and horRemove[j] trims it by the rest of the
             // largest shift. For example, shifts {0, 3, 5} give indents {0, 3, 5} and removals {5,
-            // 2, 0}, so every trace ends up the same length.
+            // 2, 0}, so every signal ends up the same length.
             if (m_timeSync)
             {
                 int timeBase = TraceControl.GetTraceControl(Device).GetSamplingRateForTaskLevel(TaskLevel);
@@ -193,12 +193,10 @@ namespace Dorrevia.Toolbox.MultiDeviceScope
 
                 if (totalAlignmentLength > 0)
                 {
-                    int j = 0;
-                    foreach (var trace in data.ScaledValues)
+                    for (int j = 0; j < horIndent.Length && j < absAlignedSet.Length; j++)
                     {
                         horIndent[j] = absAlignedSet[j];
                         horRemove[j] = totalAlignmentLength - absAlignedSet[j];
-                        j++;
                     }
                 }
             }
@@ -472,6 +470,7 @@ namespace Dorrevia.Toolbox.MultiDeviceScope
                         // configured after this one run without a trigger.
                         if (MessageBox.Show(message, title, MessageBoxButtons.OKCancel, MessageBoxIcon.Information) == DialogResult.OK)
                         {
+                            traceControl.TraceSettings.TriggeringEnabled = false;
                             this.TriggeringEnabled = false;
                         }
                         else
@@ -741,7 +740,7 @@ namespace Dorrevia.Toolbox.MultiDeviceScope
             // The time spent waiting for the start also counts toward the timeout. The
             // one-millisecond steps make the timeout approximate, since each sleep can last longer
             // than 1 ms.
-            while (!m_initComplete && !m_cancelTrace)
+            while (!m_initComplete && !m_cancelTrace && msElapsed < timeout)
             {
                 msElapsed++;
                 Thread.Sleep(1);
