@@ -326,11 +326,11 @@ namespace Dorrevia.Toolbox.MultiDeviceScope
                 }
                 nu_firstMarker.Tag = 0;
                 nu_secondMarker.Tag = 0;
-                double delta = (double)Math.Abs(nu_secondMarker.Value - nu_firstMarker.Value);
+                double delta = Math.Abs(sI - fI);
                 int samplingRateForTaskLevel = TraceControl.GetTraceControl(this.Device)
                                                            .GetSamplingRateForTaskLevel(TaskLevel);
-                // Example: 100 samples apart, prescaler 2, rate value 500 gives 200 * 0.5 * 2 =
-                // 200ms.
+                // Example: 100 samples apart, prescaler 2, rate value 500 gives 100 * 0.5 * 2 =
+                // 100ms.
                 delta *= samplingRateForTaskLevel / 1000.0;
                 delta *= Prescaler;
                 tb_markerDelta.Text = delta.ToString() + "ms";
@@ -363,8 +363,8 @@ namespace Dorrevia.Toolbox.MultiDeviceScope
 
 
         /// <summary>
-        /// Offsets are indexed by the position among all choosers, counting hidden ones too, and
-        /// must follow the same order.
+        /// Offsets are indexed by the position among the enabled choosers, and must follow the
+        /// same order.
         /// </summary>
         private void UpdateMarkerValues(int firstI, int secondI ,int [] offsets)
         {
@@ -462,7 +462,10 @@ namespace Dorrevia.Toolbox.MultiDeviceScope
                     {
                     }
                 }
-                ++SignalChooserIndex;
+                if (sc.SignalEnabled)
+                {
+                    ++SignalChooserIndex;
+                }
             }
         }
         protected override void sc_YAxisScaleChanged(object sender, double factor)
@@ -690,6 +693,11 @@ namespace Dorrevia.Toolbox.MultiDeviceScope
                         message = "Error writing the trace data to disk.";
                         icon = MessageBoxIcon.Error;
                     }
+                }
+                else
+                {
+                    message = "Error writing the trace data to disk.";
+                    icon = MessageBoxIcon.Error;
                 }
                 MessageBox.Show(this, message, caption, MessageBoxButtons.OK, icon);
             }
