@@ -165,9 +165,9 @@ namespace Dorrevia.Toolbox.MultiDeviceScope
         }
 
         /// <summary>
-        /// The packed channel order from ExtractTraceUiSettings is applied directly to choosers 1
-        /// to 8. A file saved with hidden channels therefore restores the shown channels onto the
-        /// first choosers. Returns false if any assignment throws, and settings assigned before the
+        /// The packed channel order from ExtractTraceUiSettings is mapped back onto the shown
+        /// choosers in chooser order, and hidden choosers keep their current color, scale and
+        /// offset. Returns false if any assignment throws, and settings assigned before the
         /// failure stay applied.
         /// </summary>
         private bool ApplyTraceUiSettings(TraceUiSettings settings)
@@ -175,34 +175,29 @@ namespace Dorrevia.Toolbox.MultiDeviceScope
             bool success = false;
             try
             {
-                // change line color
-                signalChooser1.SignalColor = settings.Channel1_Color;
-                signalChooser2.SignalColor = settings.Channel2_Color;
-                signalChooser3.SignalColor = settings.Channel3_Color;
-                signalChooser4.SignalColor = settings.Channel4_Color;
-                signalChooser5.SignalColor = settings.Channel5_Color;
-                signalChooser6.SignalColor = settings.Channel6_Color;
-                signalChooser7.SignalColor = settings.Channel7_Color;
-                signalChooser8.SignalColor = settings.Channel8_Color;
-
-                // resize units/div
-                signalChooser1.YAxisFactor = settings.Channel1_yPerDiv;
-                signalChooser2.YAxisFactor = settings.Channel2_yPerDiv;
-                signalChooser3.YAxisFactor = settings.Channel3_yPerDiv;
-                signalChooser4.YAxisFactor = settings.Channel4_yPerDiv;
-                signalChooser5.YAxisFactor = settings.Channel5_yPerDiv;
-                signalChooser6.YAxisFactor = settings.Channel6_yPerDiv;
-                signalChooser7.YAxisFactor = settings.Channel7_yPerDiv;
-                signalChooser8.YAxisFactor = settings.Channel8_yPerDiv;
-
-                signalChooser1.YAxisOffset = settings.Channel1_yOffset;
-                signalChooser2.YAxisOffset = settings.Channel2_yOffset;
-                signalChooser3.YAxisOffset = settings.Channel3_yOffset;
-                signalChooser4.YAxisOffset = settings.Channel4_yOffset;
-                signalChooser5.YAxisOffset = settings.Channel5_yOffset;
-                signalChooser6.YAxisOffset = settings.Channel6_yOffset;
-                signalChooser7.YAxisOffset = settings.Channel7_yOffset;
-                signalChooser8.YAxisOffset = settings.Channel8_yOffset;
+                Color[] colors = { settings.Channel1_Color, settings.Channel2_Color, settings.Channel3_Color,
+                    settings.Channel4_Color, settings.Channel5_Color, settings.Channel6_Color,
+                    settings.Channel7_Color, settings.Channel8_Color };
+                double[] factors = { settings.Channel1_yPerDiv, settings.Channel2_yPerDiv, settings.Channel3_yPerDiv,
+                    settings.Channel4_yPerDiv, settings.Channel5_yPerDiv, settings.Channel6_yPerDiv,
+                    settings.Channel7_yPerDiv, settings.Channel8_yPerDiv };
+                double[] offsets = { settings.Channel1_yOffset, settings.Channel2_yOffset, settings.Channel3_yOffset,
+                    settings.Channel4_yOffset, settings.Channel5_yOffset, settings.Channel6_yOffset,
+                    settings.Channel7_yOffset, settings.Channel8_yOffset };
+                int slot = 0;
+                for (int i = 0; i < 8; i++)
+                {
+                    SignalChooser signalChooser = m_signalChoosers[i];
+                    if (!signalChooser.ShowSeries)
+                    {
+                        continue;
+                    }
+                    // change line color, resize units/div and offset
+                    signalChooser.SignalColor = colors[slot];
+                    signalChooser.YAxisFactor = factors[slot];
+                    signalChooser.YAxisOffset = offsets[slot];
+                    slot++;
+                }
 
                 // HorizCursor positions
                 chart1.Annotations[3].Y = settings.HorizontalCursor1;
@@ -429,16 +424,15 @@ namespace Dorrevia.Toolbox.MultiDeviceScope
                     }
                     msScopeSettings.AppendChild(triggerNode);
 
-                    // Only enabled choosers are written, numbered Signal1 onward without gaps. On
-                    // load, SignalN goes to chooser N, so disabled choosers shift later ones
-                    // forward.
+                    // Only enabled choosers are written, chooser N as SignalN. On load, SignalN
+                    // goes to chooser N, and a chooser without an element is disabled.
                     int activeSignals = 1;
                     for (int i = 0; i < 8; i++)
                     {
                         SignalChooser signalChooser = multiDeviceScope.m_signalChoosers[i];
                         if (signalChooser.SignalEnabled)
                         {
-                            XmlElement signalElement = ownerDocument.CreateElement("Signal" + activeSignals);
+                            XmlElement signalElement = ownerDocument.CreateElement("Signal" + (i + 1));
 
                             signalElement.SetAttribute("enabled", signalChooser.SignalEnabled.ToString());
                             signalElement.SetAttribute("show", signalChooser.ShowSeries.ToString());
@@ -611,8 +605,8 @@ namespace Dorrevia.Toolbox.MultiDeviceScope
                 }
 
 
-                // A missing SignalN element throws inside this try, and that chooser is skipped.
-                // Earlier assignments to the same chooser remain applied.
+                // A missing SignalN element disables that chooser. A malformed one throws inside
+                // this try, and earlier assignments to the same chooser remain applied.
                 for (int i = 0; i < 8; i++)
                 {
                     try
@@ -620,6 +614,11 @@ namespace Dorrevia.Toolbox.MultiDeviceScope
                         XmlElement signalElement = rootNode["Signal" + (i + 1)];
 
                         SignalChooser signalChooser = multiDeviceScope.m_signalChoosers[i];
+                        if (signalElement == null)
+                        {
+                            signalChooser.SignalEnabled = false;
+                            continue;
+                        }
                         signalChooser.SignalEnabled = Convert.ToBoolean(signalElement.GetAttribute("enabled"));
                         signalChooser.ShowSeries = Convert.ToBoolean(signalElement.GetAttribute("show"));
                         signalChooser.SelectedSignal =
