@@ -106,13 +106,13 @@ namespace Dorrevia.Toolbox.ScopePrototype {
                 minor = (ushort)Assembly.GetEntryAssembly().GetName().Version.Minor;
                 foreach (FirmwareVersion candidate in knownFirmware) {
                     // Each known firmware whose major version equals the trace's major version
-                    // adds a device, so several matches add several devices and only the last one
-                    // is used.
+                    // is tried in turn until a device is added, so at most one device is added.
                     if (candidate.Equals(new FirmwareVersion(major), true)) {
                         // The ID is increased until it is free, for example 1 becomes 3 if 1 and 2
                         // are taken. Being a byte, it wraps from 255 to 0.
                         while (usedIds.Contains(id)) { id += 1; }
                         device = AddDevice(id, major, minor, applicationList[key]);
+                        if (device != null) { break; }
                     }
                 }
             }
