@@ -1425,6 +1425,7 @@ namespace Dorrevia.Toolbox.ScopePrototype
 
             Device.GoneOffline -= Device_GoneOffline;
             Device.GoneOnline -= Device_GoneOnline;
+            TraceControl.GetTraceControl(Device).SignalDescriptorsLoad -= m_traceControl_SignalDescriptorsLoad;
 
             ConfigureTraceSettings(TraceControl.GetTraceControl(Device));
             DisposeGraph();
@@ -1487,8 +1488,7 @@ namespace Dorrevia.Toolbox.ScopePrototype
 
                 bool triggered = traceControl.TraceSettings.HasTriggered;
                 tb_state.Text = triggered ? TRIGGERED_STRING : WAITING_STRING;
-                // This worker sets tb_state.Text directly from a pool thread. All other UI changes
-                // in this block go through BeginInvoke.
+                // All UI changes made by this worker go through BeginInvoke.
                 ThreadPool.QueueUserWorkItem(o =>
                 {
                     while (traceControl.IsRunning)
@@ -1496,7 +1496,7 @@ namespace Dorrevia.Toolbox.ScopePrototype
                         if (triggered == false && traceControl.TraceSettings.HasTriggered)
                         {
                             triggered = true;
-                            tb_state.Text = TRIGGERED_STRING;
+                            this.BeginInvoke((MethodInvoker)(() => { tb_state.Text = TRIGGERED_STRING; }));
                         }
                         Thread.Sleep(200);
                     }
@@ -2502,9 +2502,9 @@ namespace Dorrevia.Toolbox.ScopePrototype
         }
 
         /// <summary>
-        /// Shows the selected signal's unit and keeps the level within the signal's range. The
-        /// value is clamped before Minimum and Maximum are changed, so the control does not throw
-        /// on a value outside the new bounds.
+        /// Shows the selected signal's unit and keeps the level within the signal's range.
+        /// Minimum and Maximum are changed before the value is clamped, so the control does not
+        /// throw on a value outside the old bounds.
         /// </summary>
         private void cb_triggerSignal_SelectedIndexChanged(object sender, EventArgs e)
         {
@@ -2512,6 +2512,8 @@ namespace Dorrevia.Toolbox.ScopePrototype
             {
                 SignalDescriptor sd = cb_triggerSignal.SelectedItem as SignalDescriptor;
                 lbl_triggerLevelUnit.Text = sd.UnitName;
+                nu_triggerLevel.Minimum = (decimal)sd.MinValue;
+                nu_triggerLevel.Maximum = (decimal)sd.MaxValue;
                 if ((double)nu_triggerLevel.Value < sd.MinValue)
                 {
                     nu_triggerLevel.Value = (decimal)sd.MinValue;
@@ -2520,8 +2522,6 @@ namespace Dorrevia.Toolbox.ScopePrototype
                 {
                     nu_triggerLevel.Value = (decimal)sd.MaxValue;
                 }
-                nu_triggerLevel.Minimum = (decimal)sd.MinValue;
-                nu_triggerLevel.Maximum = (decimal)sd.MaxValue;
             }
             else
             {
@@ -3431,8 +3431,10 @@ namespace Dorrevia.Toolbox.ScopePrototype
             }
             btnEnablePolling.Checked = TraceControl.GetTraceControl(Device).EnablePolling;
 
-            // The value is set before the maximum. If the maximum is below 1000, NumericUpDown
-            // throws.
+            // The maximum is raised to at least 1000 before the value is set, so NumericUpDown
+            // does not throw.
+            if (nu_sampleCount.Maximum < 1000)
+                nu_sampleCount.Maximum = 1000;
             nu_sampleCount.Value = 1000;
             nu_sampleCount.Maximum = TraceControl.GetTraceControl(Device).MaxNumberOfSamples;
             DrawingControl.ResumeDrawing(this);
@@ -3794,7 +3796,7 @@ namespace Dorrevia.Toolbox.ScopePrototype
         private void nu_selectedTrace_ValueChanged(object sender, EventArgs e)
         {
             TraceControl traceControl = TraceControl.GetTraceControl(Device);
-            if (traceControl != null)
+            if (traceControl != null && traceControl.TraceData != null)
             {
                 int selectedTrace = (int)nu_selectedTrace.Value;
                 traceControl.TraceData.SelectedTrace = selectedTrace - 1;
