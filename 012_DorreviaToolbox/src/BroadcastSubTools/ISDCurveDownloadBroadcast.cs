@@ -86,6 +86,8 @@ namespace Dorrevia.Toolbox.BroadcastSubTools
                 // This runs before any device is visited so that a reload the user accepts affects
                 // every drive in this pass.
                 CheckForFileChanges();
+                if (!DataLoaded)
+                    return;
                 
                 // This loop stops at the first device that is not a drive. Drives earlier in the
                 // list have already received the curve by then.
@@ -227,6 +229,8 @@ namespace Dorrevia.Toolbox.BroadcastSubTools
                     // The file check happens after the user confirms, so the bytes broadcast are
                     // taken from whichever curve is loaded once the prompt closes.
                     CheckForFileChanges();
+                    if (!DataLoaded)
+                        return;
 
                     // The selected devices are not used here. The broadcast goes to a bus created
                     // on each click with these fixed arguments.
