@@ -605,7 +605,7 @@ namespace Dorrevia.Toolbox.BusinessLogic
             // the bus. A different target forces a full disconnect first.
             if (OnlineState == OnlineState.online || OnlineState == OnlineState.goingOnline)
             {
-                if (m_currentHardware == netDesc.Hw && m_currentNetName == netDesc.HardWareName)
+                if (m_currentHardware == netDesc.HardWare && m_currentNetName == netDesc.NetName)
                 {
                     returnValue = true;
                     return returnValue;
@@ -4015,7 +4015,7 @@ namespace Dorrevia.Toolbox.BusinessLogic
                 {
                     msg = new Message();
                     EplPdoOutValues pdoValues = new EplPdoOutValues();
-                    pdoValues.SetValue(guideValPos, value);
+                    pdoValues.SetValue(mux, value);
                     msg.data = pdoValues;
 
                     return true;
