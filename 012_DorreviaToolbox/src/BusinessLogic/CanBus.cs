@@ -142,10 +142,14 @@ namespace Dorrevia.Toolbox.BusinessLogic
                 Byte[] asdoData;
                 uint dataSize;
                 result = this.m_SdoClient.Read(out asdoData, out dataSize, ode.Multiplexer.Index, ode.Multiplexer.Subindex);
-                // ToUInt64 needs at least eight bytes from offset 0, so a shorter reply throws
-                // instead of returning an error code.
-                resultValue = BitConverter.ToUInt64(asdoData, 0);
-                resultObj = resultValue;
+                // ToUInt64 needs at least eight bytes from offset 0, so a shorter reply is reported
+                // as an error code instead of being decoded.
+                if (result == CiA301CommunicationErrorCode.Success && (asdoData == null || dataSize < 8 || asdoData.Length < 8)) result = 0x08000000u;
+                if (result == CiA301CommunicationErrorCode.Success)
+                {
+                    resultValue = BitConverter.ToUInt64(asdoData, 0);
+                    resultObj = resultValue;
+                }
             }
             else
             {
