@@ -19,6 +19,7 @@ namespace Dorrevia.Toolbox.BusinessLogic.DamControl
         internal DamDeviceAssignment(DamControl damControl)
         {
             m_device = damControl.Device;
+            RegisterEventHandlers();
         }
 
 
@@ -32,7 +33,7 @@ namespace Dorrevia.Toolbox.BusinessLogic.DamControl
 
         /// <summary>
         /// Reads the assignment state, retrying up to five times when the read fails. If every
-        /// attempt fails, the result is whatever the last read left in the out value, so callers
+        /// attempt fails, the result is Undefined, so callers
         /// treat Undefined as "no answer".
         /// </summary>
         public DamDeviceAssignmentState EplIdAssignmentState
@@ -54,7 +55,7 @@ namespace Dorrevia.Toolbox.BusinessLogic.DamControl
                     readResult = m_device.ReadSync<uint>(EplIdAssignmentStateMux, 60000, out state, 100); //will block until the we are done reading or timeout (60s) reached
                 } while (readResult != (uint)DeviceReadWriteCodes.DeviceReadCodes.NOERROR && ++i < attempts);
 
-                return (DamDeviceAssignmentState)state;
+                return readResult == (uint)DeviceReadWriteCodes.DeviceReadCodes.NOERROR ? (DamDeviceAssignmentState)state : DamDeviceAssignmentState.Undefined;
             }
         }
 
@@ -268,12 +269,12 @@ namespace Dorrevia.Toolbox.BusinessLogic.DamControl
 
         public void RemoveFromDeviceEnvironment(ushort absoluteIndex)
         {
-            // A copy is iterated because Remove changes the list. The cast assumes every device
-            // sits on an OpenPowerLinkBus; any other bus type gives null and a
-            // NullReferenceException.
+            // A copy is iterated because Remove changes the list. Devices that do not sit on an
+            // OpenPowerLinkBus are skipped.
             foreach (var device in new List<Device>(DeviceManager.Instance.Devices))
             {
-                if ((device.Bus as OpenPowerLinkBus).EplAbsoluteIndex == absoluteIndex)
+                var bus = device.Bus as OpenPowerLinkBus;
+                if (bus != null && bus.EplAbsoluteIndex == absoluteIndex)
                 {
                     DeviceManager.Instance.Remove(device);
                 }
