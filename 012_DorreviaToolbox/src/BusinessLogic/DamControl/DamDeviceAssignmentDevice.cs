@@ -36,9 +36,14 @@ namespace Dorrevia.Toolbox.BusinessLogic.DamControl
             };
 
             /// <summary>
-            /// Never initialised, so this stays null, has no bit pattern and no ID mapping.
+            /// Has no bit pattern and no ID mapping.
             /// </summary>
-            public static readonly DamState UAuxDisabled;
+            public static readonly DamState UAuxDisabled = new DamState()
+            {
+                StateId = UAUX_DISABLED_STATE_ID,
+                Name = "UAux Disabled",
+                StateColor = System.Drawing.Color.Orange
+            };
 
             public static readonly DamState Standby = new DamState()
             {
