@@ -158,9 +158,9 @@ namespace Dorrevia.Toolbox.BusinessLogic
         public T ReverseScale<T>(ObjectDictionaryEntry<T> ode, double value)
         {
             double scalingfactor = ScalingFactor;
-            // A factor of 1 returns the current Value, not the value passed in.
+            // A factor of 1 converts the value passed in without scaling.
             if (scalingfactor == 1)
-                return ode.Value;
+                return (T)Convert.ChangeType(value, typeof(T));
             double reverseScalingFactor = 1 / scalingfactor;
             int managedSize = GenericsHelper.GetManagedSize(typeof(T));
             // Using base 2 to disregard higher orders most and least significance.
@@ -196,7 +196,7 @@ namespace Dorrevia.Toolbox.BusinessLogic
             return new DefaultOdeScaler(expression);
         }
 
-        public static readonly Regex odeRegex = new Regex(@"ode_[0-9]{4}.[0-9]{1,2}");
+        public static readonly Regex odeRegex = new Regex(@"ode_[0-9A-Fa-f]{4}.[0-9]{1,2}");
         public void EvaluateEntry(ODEBasic ode, Device device, string expression)
         {
             MatchCollection mc = odeRegex.Matches(expression);
