@@ -493,10 +493,13 @@ namespace Dorrevia.Toolbox.BusinessLogic
             // proceeds even if the device stays connected.
             TryGoOffline(dev);
 
-            // This access to the online set happens outside the lock.
-            if (m_onlineDeviceIds.Contains(dev.ID))
+            // This access to the online set happens under the lock.
+            lock (m_syncLock)
             {
-                m_onlineDeviceIds.Remove(dev.ID);
+                if (m_onlineDeviceIds.Contains(dev.ID))
+                {
+                    m_onlineDeviceIds.Remove(dev.ID);
+                }
             }
 
             lock(m_syncLock)
