@@ -113,7 +113,7 @@ namespace Dorrevia.Toolbox.BusinessLogic
             [Description("[Toolbox: ] Device offline or unreachable")]
             TOOLBOX_DEVICE_UNREACHABLE = 0xF800_0001u,
             [Description("[Toolbox: ] Error initiating transfer")]
-            TOOLBOX_ERROR_INIT_TRANSFER =0x0800_0021u,      // same as above
+            TOOLBOX_ERROR_INIT_TRANSFER =0xF800_0021u,      // Toolbox counterpart of 0x0800_0021
             [Description("[Toolbox: ] No data available")]
             TOOLBOX_NODATAAVAILABLE =    0xF800_0024u,
             [Description("[Toolbox: ] Timeout")]
