@@ -207,7 +207,7 @@ namespace Dorrevia.Toolbox.BusinessLogic.DriveControl.CAMControl {
 		public override void AddExistingNodeId(ushort nodeId) {
 			// Moves the counter past an ID that arrived from outside, so later GetOrCreateNodeId
 			// calls do not return it again. Example: counter 5, nodeId 9 leaves the counter at 10.
-			if(nodeId > m_currentNodeId) {
+			if(nodeId >= m_currentNodeId) {
 				m_currentNodeId = ++nodeId;
 			}
 		}
@@ -408,8 +408,9 @@ namespace Dorrevia.Toolbox.BusinessLogic.DriveControl.CAMControl {
 					node.RemoveAction(action.ActionId);
 				}
 
-				// Start and end action references are removed from top-level segments only.
-				foreach(Isd510Segment segment in m_segmentList) {
+				// Start and end action references are removed from top-level segments and from
+				// event segments inside containers.
+				foreach(Isd510Segment segment in m_segmentList.Concat(GetAllEventSegments().OfType<Isd510Segment>())) {
 					segment.RemoveStartAction(action.ActionId);
 					segment.RemoveEndAction(action.ActionId);
 				}
@@ -443,7 +444,7 @@ namespace Dorrevia.Toolbox.BusinessLogic.DriveControl.CAMControl {
 
 				// Start and end lists are handled separately, because a segment may refer to the
 				// same action at both ends.
-				foreach(Isd510Segment segment in m_segmentList) {
+				foreach(Isd510Segment segment in m_segmentList.Concat(GetAllEventSegments().OfType<Isd510Segment>())) {
 					if(segment.startActionIds.Contains(oldId)) {
 						segment.RemoveStartAction(oldId);
 						segment.AddStartAction(action.ActionId);
@@ -891,9 +892,9 @@ namespace Dorrevia.Toolbox.BusinessLogic.DriveControl.CAMControl {
 				ParseExitConditions(segmentElement, out exitConditions);
 
 				timePoly = new TimePoly(segmentID, succNode, precNode, startActions, endActions);
-				// Enum.Parse without the ignore-case flag needs the text to match an enum name
-				// exactly.
-				timePoly.Type = (PolyType)Enum.Parse(typeof(PolyType), segmentElement.Attributes["type"].Value);
+				// Enum.Parse with the ignore-case flag accepts the lower-case name the serializer
+				// writes.
+				timePoly.Type = (PolyType)Enum.Parse(typeof(PolyType), segmentElement.Attributes["type"].Value, true);
 				timePoly.Default = isDefault;
 				timePoly.Duration = duration;
 				timePoly.exitConditionIds.AddRange(exitConditions);
@@ -1312,8 +1313,8 @@ namespace Dorrevia.Toolbox.BusinessLogic.DriveControl.CAMControl {
 				ParseStartAndEndActions(segmentElement, out startActions, out endActions);
 
 				segment = new GuidePoly(segmentID, succNode, precNode, startActions, endActions);
-				// The type is required and must match an enum name exactly.
-				segment.Type = (PolyType)Enum.Parse(typeof(PolyType), segmentElement.Attributes["type"].Value);
+				// The type is required and must match an enum name, ignoring case.
+				segment.Type = (PolyType)Enum.Parse(typeof(PolyType), segmentElement.Attributes["type"].Value, true);
 				segment.Default = isDefault;
 
 				if(withBoundaryConditions) {
@@ -2866,10 +2867,13 @@ namespace Dorrevia.Toolbox.BusinessLogic.DriveControl.CAMControl {
 					segmentElement.Attributes.Append(xmlDoc.CreateAttribute(END_ACC_STRING));
 					segmentElement.Attributes[END_ACC_STRING].Value = timePoly.EndAcc.ToString(FORMAT_STRING, CultureInfo.InvariantCulture);
 
-					// Exit conditions are written only in the boundary layout path.
+					// Exit conditions are written in both layout paths.
 					return SerializeExitConditions(timePoly, xmlDoc, segmentElement);
 
 				case Isd510Segment.SegmentRepresentation.Coefficient:
+
+					segmentElement.Attributes.Append(xmlDoc.CreateAttribute(DURATION_STRING));
+					segmentElement.Attributes[DURATION_STRING].Value = timePoly.Duration.ToString(CultureInfo.InvariantCulture);
 
 					if((timePoly.Type == PolyType.Quintic) || (timePoly.StartPosSpecified)) {
 						segmentElement.Attributes.Append(xmlDoc.CreateAttribute("a0"));
@@ -2897,7 +2901,7 @@ namespace Dorrevia.Toolbox.BusinessLogic.DriveControl.CAMControl {
 					segmentElement.Attributes.Append(xmlDoc.CreateAttribute("a5"));
 					segmentElement.Attributes["a5"].Value = timePoly.Coefficients[4].ToString(FORMAT_STRING, CultureInfo.InvariantCulture);
 
-					return true;
+					return SerializeExitConditions(timePoly, xmlDoc, segmentElement);
 				default:
 					return false;
 				}
