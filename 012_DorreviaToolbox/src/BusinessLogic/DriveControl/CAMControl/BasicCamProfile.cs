@@ -169,10 +169,10 @@ namespace Dorrevia.Toolbox.BusinessLogic.DriveControl.CAMControl
         protected override bool ParseSpecific(XmlDocument xmlDoc, bool strict = false)
         {
             // The standard element is tried first. The Udu element is used only when it is absent.
-            XmlNode namedNode = xmlDoc[CAM_PROFILE_STRING][BASIC_CAM_STRING];
-
             try
             {
+                XmlNode namedNode = xmlDoc[CAM_PROFILE_STRING][BASIC_CAM_STRING];
+
                 if (namedNode == null)
                 {
                     namedNode = xmlDoc[CAM_PROFILE_STRING][UDU_BASIC_CAM_STRING];
@@ -270,10 +270,10 @@ namespace Dorrevia.Toolbox.BusinessLogic.DriveControl.CAMControl
                 return new List<BasicCamDataPoint>();
             }
 
-            // A FirstNode that is not in the list yields an empty result, so nothing is written.
+            // A FirstNode that is not in the list is dropped, so the lowest master position leads.
             if (FirstNode != null && !m_dataPoints.Contains(FirstNode))
             {
-                return new List<BasicCamDataPoint>();
+                FirstNode = null;
             }
 
             List<BasicCamDataPoint> sortedList = new List<BasicCamDataPoint>(m_dataPoints);
