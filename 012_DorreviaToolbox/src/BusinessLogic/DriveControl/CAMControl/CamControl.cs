@@ -58,6 +58,7 @@ namespace Dorrevia.Toolbox.BusinessLogic.DriveControl.CAMControl
 
         private static void Instance_DeviceRemoved(object sender, DeviceManager.DeviceEventArgs e)
         {
+            lock (staticSyncLock)
             if (e.device is DriveDevice)
             {
                 // Disposed controls are collected first and removed afterwards, because a
