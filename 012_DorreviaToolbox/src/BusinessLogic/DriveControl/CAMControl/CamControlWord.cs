@@ -53,7 +53,7 @@ namespace Dorrevia.Toolbox.BusinessLogic.DriveControl.CAMControl
             }
             set
             {
-                SetValue(ControlCode, value, Parameter2Value, Parameter3Value);
+                SetValue((CamControlWordAction)ControlCodeValue, value, Parameter2Value, Parameter3Value);
             }
         }
 
@@ -65,7 +65,7 @@ namespace Dorrevia.Toolbox.BusinessLogic.DriveControl.CAMControl
             }
             set
             {
-                SetValue(ControlCode, Parameter1Value, value, Parameter3Value);
+                SetValue((CamControlWordAction)ControlCodeValue, Parameter1Value, value, Parameter3Value);
             }
         }
 
@@ -77,7 +77,7 @@ namespace Dorrevia.Toolbox.BusinessLogic.DriveControl.CAMControl
             }
             set
             {
-                SetValue(ControlCode, Parameter1Value, value);
+                SetValue((CamControlWordAction)ControlCodeValue, Parameter1Value, value);
             }
         }
 
@@ -89,7 +89,7 @@ namespace Dorrevia.Toolbox.BusinessLogic.DriveControl.CAMControl
             }
             set
             {
-                SetValue(ControlCode, Parameter1Value, Parameter2Value, value);
+                SetValue((CamControlWordAction)ControlCodeValue, Parameter1Value, Parameter2Value, value);
             }
         }
 
