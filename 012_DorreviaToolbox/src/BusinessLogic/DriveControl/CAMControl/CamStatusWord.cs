@@ -13,14 +13,15 @@ namespace Dorrevia.Toolbox.BusinessLogic.DriveControl.CAMControl
     public class CamStatusWord : IStatusData<CamStatusCode>
     {
         /// <summary>
-        /// Raw word that all the getters decode. It is replaced by the constructor and by Parse,
-        /// and is never changed in place.
+        /// Raw word that all the getters decode. It is replaced by the constructor, by Parse and
+        /// through Value, and is never changed in place.
         /// </summary>
         private ulong m_value;
 
         public ulong Value
         {
-            get; internal set;
+            get { return this.m_value; }
+            internal set { this.m_value = value; }
         }
 
         public CamStatusWord(ulong value)
