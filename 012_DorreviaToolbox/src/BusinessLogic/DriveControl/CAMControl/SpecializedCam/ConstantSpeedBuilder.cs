@@ -83,7 +83,7 @@ namespace Dorrevia.Toolbox.BusinessLogic.DriveControl.CAMControl.SpecializedCam
             tnode = new TimeNode(NodeIds[3], actions) { Signal = false, Time = constBlock.AccTime }; // absolute time
             segContainer.AddTimeNode(tnode);
             // create time poly for constant movement (movement at constant speed)
-            double durationTime = constBlock.ConstPlateAngleRev / constBlock.ConstPlateSpeedRps * 1000;
+            double durationTime = Math.Abs(constBlock.ConstPlateAngleRev / constBlock.ConstPlateSpeedRps) * 1000;
             poly = new TimePoly(SegmentIds[2], NodeIds[4], NodeIds[3], actions, actions)
             {
                Duration = System.Convert.ToInt32(durationTime),
