@@ -100,8 +100,8 @@ namespace Dorrevia.Toolbox.BusinessLogic.DriveControl
         public bool WasAcknowledged(uint msgId)
         {
             // Only the values 0 to 2 ever occur, so once a few sends are buffered, almost any
-            // valid ID will be found. This looks in the sent buffer, not the received one.
-            return TxIds.Contains(msgId);
+            // valid ID will be found. This looks in the received buffer.
+            return RxIds.Contains(msgId);
         }
 
         /// <summary>
@@ -339,6 +339,8 @@ namespace Dorrevia.Toolbox.BusinessLogic.DriveControl
                         return;
                     }
                     blockRecursion = true;
+                    try
+                    {
 
                     byte txId = 0;
 
@@ -378,8 +380,11 @@ namespace Dorrevia.Toolbox.BusinessLogic.DriveControl
 
                         StandardOutput.WriteLine(LoggingLevel.Verbose, "Initiating PDO transaction: Rx=[{0}], Tx=[{1}]", this.RxTransactionId, this.TxTransactionId);
                     });
-
+                    }
+                    finally
+                    {
                     blockRecursion = false;
+                    }
                 }
 
                 public void OnValueUpdated<T>(object sender, ODEventArgs<T> e)
