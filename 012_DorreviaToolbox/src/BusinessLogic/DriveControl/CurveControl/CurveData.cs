@@ -334,9 +334,9 @@ namespace Dorrevia.Toolbox.BusinessLogic.DriveControl.CurveControl
             {
                 return false;
             }
-            // The segment's name and ID are registered in the node map here, not the segment map;
+            // The segment's name and ID are registered in the segment map here;
             // a conflicting ID throws.
-            AddExistingNodeId(segmentName, segment.Id);
+            AddExistingSegmentId(segmentName, segment.Id);
             segmentList.Add(segment as Isd410Segment);
             return true;
         }
