@@ -461,8 +461,8 @@ namespace Dorrevia.Toolbox.BusinessLogic.DriveControl.CurveControl
         public override ushort LengthInWords { get { return (ushort)(m_coefficients.Count*2 + 9); } }
 
         /// <summary>
-        /// The float overload requires six coefficients and the double overload five, so the two
-        /// give different lengths.
+        /// The float overload and the double overload both require six coefficients, so the two
+        /// give the same length.
         /// </summary>
         public void SetCoefficients(params float[] coefficients)
         {
@@ -473,7 +473,7 @@ namespace Dorrevia.Toolbox.BusinessLogic.DriveControl.CurveControl
         }
         public void SetCoefficients(params double[] coefficients)
         {
-            if (coefficients.Length != 5)
+            if (coefficients.Length != 6)
                 throw new System.ArgumentException();
             m_coefficients.Clear();
             m_coefficients.AddRange(coefficients.Select(c => (float)c));
