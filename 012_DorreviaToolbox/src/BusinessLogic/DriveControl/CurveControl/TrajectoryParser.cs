@@ -620,7 +620,7 @@ namespace Dorrevia.Toolbox.BusinessLogic.DriveControl.CurveControl
                 DeltaEpsilonOnExit = threshold / 360.0f,
                 SourceId = (ushort)source
             };
-            var rectangleMarkSegment = new RectangleMarkSegment(alignSegment, name, m_currentData.GetOrCreateSegmentId(name), m_currentData.GetOrCreateNodeId(name))
+            var rectangleMarkSegment = new RectangleMarkSegment(alignSegment, name, m_currentData.GetOrCreateSegmentId(name), m_currentData.GetOrCreateNodeId(successorNode))
             {
                 Threshold = (ushort) thresholdMark, MinimumLength = minimumlength, MaximumLength = maximumlength
             };
@@ -736,9 +736,9 @@ namespace Dorrevia.Toolbox.BusinessLogic.DriveControl.CurveControl
         {
             string[] values = node.Trim().Split(new char[] { ';' }, StringSplitOptions.RemoveEmptyEntries);
             string name = values[1].Trim();
-            // This value is read with the current culture, not the German parse culture used
-            // elsewhere, and fractions are truncated to whole milliseconds.
-            ushort d = (ushort)Convert.ToSingle(values[2]);
+            // This value is read with the German parse culture used elsewhere, and fractions
+            // are truncated to whole milliseconds.
+            ushort d = (ushort)Convert.ToSingle(values[2], parseCulture);
             List<string> segmentsToFollow = new List<string>();
 
             for (int i = 3; i < values.Length; i++)
