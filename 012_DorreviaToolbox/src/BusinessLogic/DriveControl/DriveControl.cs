@@ -98,12 +98,15 @@ namespace Dorrevia.Toolbox.BusinessLogic.DriveControl
 
         private static void Instance_DeviceRemoved(object sender, DeviceManager.DeviceEventArgs e)
         {
-            // The removal handler and Clean work on the dictionary without taking staticSyncLock.
-            if (e.device is DriveDevice && currentControls.ContainsKey(e.device as DriveDevice))
+            // The removal handler and Clean work on the dictionary while holding staticSyncLock.
+            lock (staticSyncLock)
             {
-                DriveControl driveControl = currentControls[e.device as DriveDevice];
-                driveControl.Dispose();
-                currentControls.Remove(e.device as DriveDevice);
+                if (e.device is DriveDevice && currentControls.ContainsKey(e.device as DriveDevice))
+                {
+                    DriveControl driveControl = currentControls[e.device as DriveDevice];
+                    driveControl.Dispose();
+                    currentControls.Remove(e.device as DriveDevice);
+                }
             }
         }
 
@@ -114,17 +117,20 @@ namespace Dorrevia.Toolbox.BusinessLogic.DriveControl
         {
             // The keys are copied first because entries are removed from the dictionary inside the
             // loop.
-            List<DriveDevice> drives = new List<DriveDevice>(currentControls.Keys);
-
-            foreach (DriveDevice d in drives)
+            lock (staticSyncLock)
             {
-                if (d.Disposed)
+                List<DriveDevice> drives = new List<DriveDevice>(currentControls.Keys);
+
+                foreach (DriveDevice d in drives)
                 {
-                    currentControls[d].Dispose();
-                    currentControls.Remove(d);
+                    if (d.Disposed)
+                    {
+                        currentControls[d].Dispose();
+                        currentControls.Remove(d);
+                    }
                 }
+                drives.Clear();
             }
-            drives.Clear();
         }
 
         /// <summary>
@@ -1809,10 +1815,6 @@ namespace Dorrevia.Toolbox.BusinessLogic.DriveControl
                 TouchProbe.Dispose();
                 m_touchProbe = null;
             }
-
-            // This clears the static creation event, dropping every subscriber for all drives, not
-            // only those of this instance.
-            DriveControlCreatedEvent = null;
 
             IsDisposed = true;
         }
