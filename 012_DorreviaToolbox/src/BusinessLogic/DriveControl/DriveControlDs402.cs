@@ -111,10 +111,13 @@ namespace Dorrevia.Toolbox.BusinessLogic.DriveControl
 		{
 			// When a removed device has a control, that control is disposed and then dropped from
 			// the registry, so a later GetDriveControl builds a new one.
-			if (e.device is DriveDevice && currentControls.ContainsKey(e.device as DriveDevice))
+			lock (staticSyncLock)
 			{
-				currentControls[e.device as DriveDevice].Dispose();
-				currentControls.Remove(e.device as DriveDevice);
+				if (e.device is DriveDevice && currentControls.ContainsKey(e.device as DriveDevice))
+				{
+					currentControls[e.device as DriveDevice].Dispose();
+					currentControls.Remove(e.device as DriveDevice);
+				}
 			}
 		}
 
@@ -1422,10 +1425,6 @@ namespace Dorrevia.Toolbox.BusinessLogic.DriveControl
 				TouchProbe.Dispose();
 				m_touchProbe = null;
 			}
-
-			// This clears the static creation event, removing every subscriber for all instances,
-			// not only this one.
-			DriveControlCreated = null;
 
 			IsDisposed = true;
 		}
