@@ -190,11 +190,6 @@ namespace Dorrevia.Toolbox.BusinessLogic.DriveControl
 		{
 			Double factor = ScalingFactor(ode);
 
-			// With an identity factor the typed value is not converted. The stored raw value is
-			// returned and the given value is ignored.
-			if (factor == 1)
-				return ode.Value;
-
 			Double invFactor = 1 / factor;
 
 			try
