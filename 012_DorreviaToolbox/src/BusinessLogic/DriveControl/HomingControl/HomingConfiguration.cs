@@ -98,10 +98,25 @@ namespace Dorrevia.Toolbox.BusinessLogic.DriveControl.HomingControl
                 // they run on the thread pool.
                 System.Threading.ThreadPool.QueueUserWorkItem(o =>
                 {
-                    var dummy3 = HomingLimitSpeed;
-                    var dummy4 = HomingLimitTime;
-                    var dummy5 = HomingLimitDistance;
-                    var dummy6 = HomingDeceleration;
+                    try
+                    {
+                        if (m_driveControl == null)
+                        {
+                            return;
+                        }
+                        var dummy3 = HomingLimitSpeed;
+                        var dummy4 = HomingLimitTime;
+                        var dummy5 = HomingLimitDistance;
+                        var dummy6 = HomingDeceleration;
+                    }
+                    catch (NullReferenceException)
+                    {
+                        // Disposal may clear the drive control while the reads are running.
+                        if (m_driveControl != null)
+                        {
+                            throw;
+                        }
+                    }
                 });
             }
         }
