@@ -38,8 +38,8 @@ namespace Dorrevia.Toolbox.BusinessLogic.DriveControl.HomingControl
             {
                 if (!currentControls.ContainsKey(driveControl))
                 {
-                    // Disposing an instance does not remove it from this registry, so a later call
-                    // for the same control returns the disposed instance.
+                    // Disposing an instance removes it from this registry, so a later call
+                    // for the same control creates a new instance.
                     currentControls.Add(driveControl, new HomingControl(driveControl));
                 }
                 var control = currentControls[driveControl];
@@ -97,6 +97,16 @@ namespace Dorrevia.Toolbox.BusinessLogic.DriveControl.HomingControl
         #region "Disposable"
         public void Dispose()
         {
+            lock (staticSyncLock)
+            {
+                HomingControl registered;
+                if (this.m_driveControl != null
+                    && currentControls.TryGetValue(this.m_driveControl, out registered)
+                    && registered == this)
+                {
+                    currentControls.Remove(this.m_driveControl);
+                }
+            }
             this.HomingConfiguration.Dispose();
             this.HomingConfiguration = null;
             this.m_driveControl = null;
