@@ -125,8 +125,8 @@ namespace Dorrevia.Toolbox.BusinessLogic.DriveControl.TouchProbeControl
         private bool disposed = false;
 
         /// <summary>
-        /// TouchProbeStatus is not disposed here, so its timer and device listeners stay alive
-        /// after this call.
+        /// TouchProbeStatus is disposed here as well, so its timer and device listeners stop
+        /// with this call.
         /// </summary>
         public void Dispose()
         {
@@ -139,6 +139,9 @@ namespace Dorrevia.Toolbox.BusinessLogic.DriveControl.TouchProbeControl
 
                     TouchProbe2Config.Dispose();
                     TouchProbe2Config = null;
+
+                    TouchProbeStatus.Dispose();
+                    TouchProbeStatus = null;
 
                     m_device = null;
                 }
