@@ -127,8 +127,11 @@ namespace Dorrevia.Toolbox.BusinessLogic.DriveControl.TouchProbeControl
         {
             // Reads are skipped while the device is not online, so the status word and the
             // previous input state stay as they were.
-            if (DeviceManager.Instance.DeviceOnlineState(m_device) == OnlineState.online)
-            m_device.Read(inputStatusMux);
+            DriveDevice device = m_device;
+            if (device == null || Pause)
+                return;
+            if (DeviceManager.Instance.DeviceOnlineState(device) == OnlineState.online)
+            device.Read(inputStatusMux);
         }
         #endregion
 
@@ -169,9 +172,8 @@ namespace Dorrevia.Toolbox.BusinessLogic.DriveControl.TouchProbeControl
         }
 
         /// <summary>
-        /// Setting Pause only changes the state; the timer keeps running and polling continues. Any
-        /// assigned value, true or false, pauses a started poller, and nothing here sets the state
-        /// back to started.
+        /// Setting Pause to true pauses a started poller and false resumes a paused one; the timer
+        /// keeps running but status reads are skipped while paused.
         /// </summary>
         public bool Pause
         {
@@ -186,9 +188,13 @@ namespace Dorrevia.Toolbox.BusinessLogic.DriveControl.TouchProbeControl
             {
                 lock (m_stateLock)
                 {
-                    if (m_state == TouchProbeState.started)
+                    if (value && m_state == TouchProbeState.started)
                     {
                         m_state = TouchProbeState.paused;
+                    }
+                    else if (!value && m_state == TouchProbeState.paused)
+                    {
+                        m_state = TouchProbeState.started;
                     }
                 }
             }
@@ -211,8 +217,8 @@ namespace Dorrevia.Toolbox.BusinessLogic.DriveControl.TouchProbeControl
         private bool disposed = false;
 
         /// <summary>
-        /// The timer may still be running a callback when m_device is set to null, so a late poll
-        /// can meet a null device.
+        /// The timer may still be running a callback when m_device is set to null, so late polls
+        /// and status updates check for a null device and do nothing.
         /// </summary>
         public void Dispose()
         {
@@ -222,7 +228,10 @@ namespace Dorrevia.Toolbox.BusinessLogic.DriveControl.TouchProbeControl
                 {
                     UnregisterEventHandlers();
 
-                    m_device = null;
+                    lock (m_InputStatusLock)
+                    {
+                        m_device = null;
+                    }
                     timer.Dispose();
                 }
 
@@ -498,6 +507,8 @@ namespace Dorrevia.Toolbox.BusinessLogic.DriveControl.TouchProbeControl
         {
             lock (m_InputStatusLock)
             {
+                if (m_device == null)
+                    return;
                 bool[] changedState = ConvertToBitArray(status);
                 // If a digital input state changes, read the touch probe positions, timestamps and counters
                 if ((m_status[DIGITAL_INPUT_1_STATE] == false && changedState[DIGITAL_INPUT_1_STATE] == true ||
