@@ -175,8 +175,20 @@ namespace Dorrevia.Toolbox.BusinessLogic.EC
 
 		public bool TryGetValue(ODMultiplexer mux, out byte[] value)
 		{
-			// Reads without taking the lock.
-			return m_values.TryGetValue(mux, out value);
+			// Reads under the lock.
+			bool useSyncLock = false;
+			try
+			{
+				useSyncLock = Lock();
+				return m_values.TryGetValue(mux, out value);
+			}
+			finally
+			{
+				if (useSyncLock)
+				{
+					Unlock();
+				}
+			}
 		}
 
 		internal bool Lock()
