@@ -405,11 +405,13 @@ namespace Dorrevia.Toolbox.BusinessLogic.EPL
             private ProcessDataIn m_processDataIn = new ProcessDataIn();
             private ProcessDataOut m_processDataOut = new ProcessDataOut();
             private ProcessDataOut m_processDataOutTemp = new ProcessDataOut();
+            private readonly Object m_outValueSync = new Object();
 
             #region Overrides
             protected override void HandlePdoIO()
             {
                 // A failing copy is swallowed, and the flag is still released in finally.
+                lock (m_outValueSync)
                 try
                 {
                     m_processDataOutTemp._5050_1.CopyTo(m_processDataOut._5050_1, 0);
@@ -552,17 +554,28 @@ namespace Dorrevia.Toolbox.BusinessLogic.EPL
 
                 while (m_outValueLock);
 
-                // out replaces the temp array with the looked-up value. A missing key leaves a
-                // null that makes HandlePdoIO throw, and then that cycle's outputs are not copied.
+                // A found value replaces the temp array; a missing key keeps the previous array.
                 // Subindex 9 is never written here, so it keeps its default.
-                oPdoOutValues.TryGetValue(_5050_1_od_mux, out this.m_processDataOutTemp._5050_1);
-                oPdoOutValues.TryGetValue(_5050_2_od_mux, out this.m_processDataOutTemp._5050_2);
-                oPdoOutValues.TryGetValue(_5050_3_od_mux, out this.m_processDataOutTemp._5050_3);
-                oPdoOutValues.TryGetValue(_5050_4_od_mux, out this.m_processDataOutTemp._5050_4);
-                oPdoOutValues.TryGetValue(_5050_5_od_mux, out this.m_processDataOutTemp._5050_5);
-                oPdoOutValues.TryGetValue(_5050_6_od_mux, out this.m_processDataOutTemp._5050_6);
-                oPdoOutValues.TryGetValue(_5050_7_od_mux, out this.m_processDataOutTemp._5050_7);
-                oPdoOutValues.TryGetValue(_5050_8_od_mux, out this.m_processDataOutTemp._5050_8);
+                byte[] value;
+                lock (m_outValueSync)
+                {
+                    if (oPdoOutValues.TryGetValue(_5050_1_od_mux, out value))
+                        this.m_processDataOutTemp._5050_1 = value;
+                    if (oPdoOutValues.TryGetValue(_5050_2_od_mux, out value))
+                        this.m_processDataOutTemp._5050_2 = value;
+                    if (oPdoOutValues.TryGetValue(_5050_3_od_mux, out value))
+                        this.m_processDataOutTemp._5050_3 = value;
+                    if (oPdoOutValues.TryGetValue(_5050_4_od_mux, out value))
+                        this.m_processDataOutTemp._5050_4 = value;
+                    if (oPdoOutValues.TryGetValue(_5050_5_od_mux, out value))
+                        this.m_processDataOutTemp._5050_5 = value;
+                    if (oPdoOutValues.TryGetValue(_5050_6_od_mux, out value))
+                        this.m_processDataOutTemp._5050_6 = value;
+                    if (oPdoOutValues.TryGetValue(_5050_7_od_mux, out value))
+                        this.m_processDataOutTemp._5050_7 = value;
+                    if (oPdoOutValues.TryGetValue(_5050_8_od_mux, out value))
+                        this.m_processDataOutTemp._5050_8 = value;
+                }
             }
 
             protected override void OnDeviceGoneOffline() { }
@@ -900,9 +913,11 @@ namespace Dorrevia.Toolbox.BusinessLogic.EPL
             /// temp one may have its arrays swapped by SetPdoValue.
             /// </summary>
             private ProcessDataOut m_processDataOutTemp = new ProcessDataOut();
+            private readonly Object m_outValueSync = new Object();
 
             protected override void HandlePdoIO()
             {
+                lock (m_outValueSync)
                 try
                 {
                     m_processDataOutTemp._5050_1.CopyTo(m_processDataOut._5050_1, 0);
@@ -1046,15 +1061,28 @@ namespace Dorrevia.Toolbox.BusinessLogic.EPL
                 // exchange outputs
                 while (m_outValueLock);
 
-                // copy only first 8 OD entries, last _5050_9 allways set to zero
-                oPdoOutValues.TryGetValue(_5050_1_od_mux, out this.m_processDataOutTemp._5050_1);
-                oPdoOutValues.TryGetValue(_5050_2_od_mux, out this.m_processDataOutTemp._5050_2);
-                oPdoOutValues.TryGetValue(_5050_3_od_mux, out this.m_processDataOutTemp._5050_3);
-                oPdoOutValues.TryGetValue(_5050_4_od_mux, out this.m_processDataOutTemp._5050_4);
-                oPdoOutValues.TryGetValue(_5050_5_od_mux, out this.m_processDataOutTemp._5050_5);
-                oPdoOutValues.TryGetValue(_5050_6_od_mux, out this.m_processDataOutTemp._5050_6);
-                oPdoOutValues.TryGetValue(_5050_7_od_mux, out this.m_processDataOutTemp._5050_7);
-                oPdoOutValues.TryGetValue(_5050_8_od_mux, out this.m_processDataOutTemp._5050_8);
+                // copy only first 8 OD entries, last _5050_9 allways set to zero;
+                // a missing key keeps the previous array
+                byte[] value;
+                lock (m_outValueSync)
+                {
+                    if (oPdoOutValues.TryGetValue(_5050_1_od_mux, out value))
+                        this.m_processDataOutTemp._5050_1 = value;
+                    if (oPdoOutValues.TryGetValue(_5050_2_od_mux, out value))
+                        this.m_processDataOutTemp._5050_2 = value;
+                    if (oPdoOutValues.TryGetValue(_5050_3_od_mux, out value))
+                        this.m_processDataOutTemp._5050_3 = value;
+                    if (oPdoOutValues.TryGetValue(_5050_4_od_mux, out value))
+                        this.m_processDataOutTemp._5050_4 = value;
+                    if (oPdoOutValues.TryGetValue(_5050_5_od_mux, out value))
+                        this.m_processDataOutTemp._5050_5 = value;
+                    if (oPdoOutValues.TryGetValue(_5050_6_od_mux, out value))
+                        this.m_processDataOutTemp._5050_6 = value;
+                    if (oPdoOutValues.TryGetValue(_5050_7_od_mux, out value))
+                        this.m_processDataOutTemp._5050_7 = value;
+                    if (oPdoOutValues.TryGetValue(_5050_8_od_mux, out value))
+                        this.m_processDataOutTemp._5050_8 = value;
+                }
             }
 
             protected override void OnDeviceGoneOffline() { }
@@ -1319,6 +1347,7 @@ namespace Dorrevia.Toolbox.BusinessLogic.EPL
         /// </summary>
         public void Dispose()
         {
+            lock (s_sycLock)
             lock (m_syncLock)
             {
                 if (!IsDisposed)
@@ -1328,7 +1357,7 @@ namespace Dorrevia.Toolbox.BusinessLogic.EPL
                     RemoveHandler(this.Device.ID);
                     this.IsDisposed = true;
                     this.Device = null;
-                    // CleanUp runs while the static lock is free again; the lock is re-entrant if
+                    // CleanUp runs while the static lock is still held; the lock is re-entrant if
                     // Dispose was reached from inside CleanUp.
                     CleanUp();
                 }
