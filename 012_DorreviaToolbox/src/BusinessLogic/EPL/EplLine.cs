@@ -91,8 +91,9 @@ namespace Dorrevia.Toolbox.BusinessLogic.EPL
                     index++;
                     /* Convert UInt32 List in byte array for DeviceInfo copy*/
                     byte[] tmp = new byte[156];
-                    for (int i = 0; i < 156; i++) {
-                        tmp[i] = BitConverter.GetBytes(deviceInfo)[i];
+                    byte[] valueBytes = BitConverter.GetBytes(deviceInfo);
+                    for (int i = 0; i < valueBytes.Length; i++) {
+                        tmp[i] = valueBytes[i];
                     }
                     dev.deviceType = BitConverter.ToUInt32(tmp, 0);
                     dev.manufactDevName = new byte[40];
