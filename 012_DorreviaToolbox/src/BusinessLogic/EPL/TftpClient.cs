@@ -117,6 +117,8 @@ namespace Dorrevia.Toolbox.BusinessLogic.EPL
                     }
                 }
 
+                try
+                {
                 // send the request packet to TFTP server
                 socket.SendTo(packet, packet.Length, SocketFlags.None, endPoint);
 
@@ -143,8 +145,7 @@ namespace Dorrevia.Toolbox.BusinessLogic.EPL
                 // The loop first handles the packet already in buffer and reads the next one at
                 // the bottom. The server port was switched above, so ACKs go to the port the
                 // server answered from.
-                try
-                {                    while (true)
+                    while (true)
                     {
                         // Is the packet an error packet ?
                         if (buffer[1] == (byte)Opcodes.Error)
@@ -179,7 +180,7 @@ namespace Dorrevia.Toolbox.BusinessLogic.EPL
                         if ((((buffer[2] << 8) & 0xFF00) | buffer[3]) == lastBlock)
                         {
                             // Data is written only for the expected block number. A repeated
-                            // earlier block is neither written nor acknowledged again.
+                            // earlier block is not written, but it is acknowledged again.
                             fileStream.Write(buffer, 4, rcv - 4);
 
                             // send acknowledge
@@ -202,6 +203,11 @@ namespace Dorrevia.Toolbox.BusinessLogic.EPL
                                     StandardOutput.WriteLine(OutputType.Error, LoggingLevel.HighLevel, "Inner Exception: {0}", ex.InnerException.Message);
                                 }
                             }
+                        }
+                        else if ((((buffer[2] << 8) & 0xFF00) | buffer[3]) == lastBlock - 1)
+                        {
+                            packet = CreateAckPacket(lastBlock - 1);
+                            socket.SendTo(packet, packet.Length, SocketFlags.None, endPoint);
                         }
 
                         // when the length of the last packet is less than 516 bytes,
