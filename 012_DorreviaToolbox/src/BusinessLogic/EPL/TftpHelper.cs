@@ -596,7 +596,13 @@ namespace Dorrevia.Toolbox.BusinessLogic.EPL
                     // method has already returned.
                     ThreadPool.QueueUserWorkItem((_ =>
                         {
-                            progressFunc(e);
+                            try
+                            {
+                                progressFunc(e);
+                            }
+                            catch
+                            {
+                            }
                         }));
                 };
 
