@@ -205,7 +205,7 @@ namespace Dorrevia.Toolbox.BusinessLogic
 
         public override uint ReadApiCall<T>(ObjectDictionaryEntry<T> ode, out T[] output, int timeout = 0)
         {
-            return ActiveBus.ReadApiCall<T>(ode, out output, 0);
+            return ActiveBus.ReadApiCall<T>(ode, out output, timeout);
         }
         #endregion
         #endregion
