@@ -145,7 +145,7 @@ namespace Dorrevia.Toolbox.BusinessLogic
 
             // This is called on every update, not only on a change. m_device must already be set
             // through EndInitialization.
-            m_device.CheckNmtState(oldNmtState, m_ddeiSlave.NmtError);            
+            m_device.CheckNmtState(oldNmtState, m_ddeiSlave != null && m_ddeiSlave.NmtError);            
         }
 
         /// <summary>
@@ -654,7 +654,7 @@ namespace Dorrevia.Toolbox.BusinessLogic
 
                     // The raw values are passed through the CS map's Translate before being stored
                     // as PDO output values.
-                    EcPdoOutValues translatedValues = (EcPdoOutValues)ContextSensitiveMap.Translate(values);
+                    EcPdoOutValues translatedValues = ContextSensitiveMap != null ? (EcPdoOutValues)ContextSensitiveMap.Translate(values) : values;
 
                     SetPdoValues(translatedValues);
                 }
@@ -671,7 +671,7 @@ namespace Dorrevia.Toolbox.BusinessLogic
                         EcPdoOutValues values = new EcPdoOutValues(false);
                         values.SetValue(ctrlWordMux, controlWord);
 
-                        EcPdoOutValues translatedValues = (EcPdoOutValues)ContextSensitiveMap.Translate(values);
+                        EcPdoOutValues translatedValues = ContextSensitiveMap != null ? (EcPdoOutValues)ContextSensitiveMap.Translate(values) : values;
 
                         SetPdoValues(translatedValues);
                     }
@@ -709,6 +709,7 @@ namespace Dorrevia.Toolbox.BusinessLogic
 
             if(BusManager.Instance.BusConfig.EtherCatConfig.EtherCatInterface.GetSlave((UInt16)device.ID, out m_ddeiSlave) == false)
             {
+                BusManager.Instance.BusConfig.EtherCatConfig.EtherCatInterface.Sync -= new DDEISyncEventHandler(Instance_Sync);
                 m_state = OnlineState.offline;
                 return(false);
             }
@@ -736,6 +737,7 @@ namespace Dorrevia.Toolbox.BusinessLogic
                     sw.Stop();
                     StandardOutput.WriteLine(OutputType.Warning, LoggingLevel.HighLevel, "{0}: error restarting the NMT state machine within {1} ms when going online. ", device.NameString, remainingOnlineTimeout);
                     timer.Dispose();
+                    BusManager.Instance.BusConfig.EtherCatConfig.EtherCatInterface.Sync -= new DDEISyncEventHandler(Instance_Sync);
                     m_state = OnlineState.offline;
                     return(false);
                 }
