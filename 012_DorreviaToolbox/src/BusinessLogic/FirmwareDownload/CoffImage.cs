@@ -139,8 +139,8 @@ namespace Dorrevia.Toolbox.BusinessLogic.FirmwareDownload {
                                       LengthInBytes = (uint)imgData.Length / 2,
                                       CodeLow = memStart,
                                       CodeHigh = memStart + ((uint)imgData.Length / 2),
-                                      VersionLow = version_hi,
-                                      VersionHigh = version_lo,
+                                      VersionLow = version_lo,
+                                      VersionHigh = version_hi,
                                       State = app_state,
                                       SoftwareType = new SoftwareType(app_state == FirmwareState.ciIsIntRamApp ||
                                                                       app_state == FirmwareState.ciIsExtRamApp, basic,
