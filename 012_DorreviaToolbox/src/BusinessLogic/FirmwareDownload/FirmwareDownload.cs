@@ -330,6 +330,8 @@ namespace Dorrevia.Toolbox.BusinessLogic.FirmwareDownload
         private FirmwareDownloadResult DownloadFirmwareProc(ZipImage image, params Device[] devices)
         {
             string configParamGetFileName = "";
+            FirmwareDownloadResult.FirmwareDownloadResultCode? failureCode = null;
+            Device failedDevice = null;
 
             FirmwareDownloadResult result = new FirmwareDownloadResult()
                                                 {
@@ -337,14 +339,18 @@ namespace Dorrevia.Toolbox.BusinessLogic.FirmwareDownload
                                                         FirmwareDownloadResult.FirmwareDownloadResultCode.Success
                                                 };
 
-            // ResultCode is rewritten for every device, so the returned code is the outcome of the
-            // last device in the array; an earlier failure shows only in the log and in
-            // CurrentState.
+            // ResultCode is rewritten for every device; the first failure is kept aside and
+            // returned in place of the last device's outcome once the loop ends.
             foreach (Device device in devices)
             {
                 if (!DeviceManager.Instance.TryEnterFirmwareDownloadState(device))
                 {
                     result.ResultCode = FirmwareDownloadResult.FirmwareDownloadResultCode.DeviceUnreachable;
+                    if (failureCode == null)
+                    {
+                        failureCode = result.ResultCode;
+                        failedDevice = device;
+                    }
                     // Exit is called with false even though the enter failed, matching the failure
                     // path in the finally block below.
                     DeviceManager.Instance.TryExitFirmwareDownloadState(device, false);
@@ -490,6 +496,11 @@ namespace Dorrevia.Toolbox.BusinessLogic.FirmwareDownload
                     }
                     else
                     {
+                        if (failureCode == null)
+                        {
+                            failureCode = result.ResultCode;
+                            failedDevice = device;
+                        }
                         DeviceManager.Instance.TryExitFirmwareDownloadState(device, false);
                         if (device == null)
                         {
@@ -514,6 +525,12 @@ namespace Dorrevia.Toolbox.BusinessLogic.FirmwareDownload
                         }
                     }
                 }
+            }
+
+            if (failureCode != null)
+            {
+                result.ResultCode = failureCode.Value;
+                result.Device = failedDevice;
             }
 
             return result;
