@@ -67,10 +67,10 @@ namespace Dorrevia.Toolbox.BusinessLogic.FirmwareDownload {
                 // The byte address is the word start times 2 plus the bytes written so far. Its
                 // low 16 bits become the record address.
                 memAddr_lo = (ushort)((image.CodeLow * 2 + memAddr_hi) & 0xFFFF);
-                // An extended address record is added only when the low address wraps to 0. Its
-                // upper 16 bits come from the address plus 32.
-                if (memAddr_lo == 0) {
-                    var line = BitConverter.GetBytes(image.CodeLow * 2 + memAddr_hi + 32);
+                // An extended address record is added before the first line and whenever the low
+                // address wraps to 0. Its upper 16 bits come from the address.
+                if (memAddr_lo == 0 || i == 0) {
+                    var line = BitConverter.GetBytes(image.CodeLow * 2 + memAddr_hi);
                     var linehex = new IntelHexLine(0, RecordType.ExtendedLinearAddress, line[2], line[3]);
                     lines.Add(linehex);
                 }
