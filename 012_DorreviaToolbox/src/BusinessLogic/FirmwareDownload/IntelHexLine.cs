@@ -61,10 +61,13 @@ namespace Dorrevia.Toolbox.BusinessLogic.FirmwareDownload {
             get {
                 var bld = new StringBuilder();
                 // The bytes are written swapped in pairs to match the swapped order from Parse. An
-                // odd trailing byte is left out.
+                // odd trailing byte is written last as is.
                 for (var i = 1; i < Data.Length; i += 2) {
                     bld.Append(Data[i].ToString("X2"));
                     bld.Append(Data[i - 1].ToString("X2"));
+                }
+                if (Data.Length % 2 == 1) {
+                    bld.Append(Data[Data.Length - 1].ToString("X2"));
                 }
                 return bld.ToString();
             }
@@ -117,14 +120,20 @@ namespace Dorrevia.Toolbox.BusinessLogic.FirmwareDownload {
             var crcString = line.Substring(8 + (bytes*2), 2);
             var dataBuffer = new byte[bytes];
             // Each pair of bytes is swapped as it is stored, which turns the big-endian words in
-            // the text into little-endian memory order. With an odd count the last byte stays 0.
+            // the text into little-endian memory order. With an odd count the last byte is stored as is.
             for (var i = 1; i < bytes; i += 2) {
                 dataBuffer[i - 1] = Convert.ToByte(dataString.Substring(2*i, 2), 16);
                 dataBuffer[i] = Convert.ToByte(dataString.Substring(2*(i - 1), 2), 16);
             }
-            // The checksum is parsed but never compared against the record.
+            if (bytes % 2 == 1) {
+                dataBuffer[bytes - 1] = Convert.ToByte(dataString.Substring(2*(bytes - 1), 2), 16);
+            }
+            // The checksum is compared against the one computed from the record.
             var checkSum = Convert.ToByte(crcString, 16);
             var hexLine = new IntelHexLine(addr, (RecordType)recType, dataBuffer);
+            if (hexLine.Checksum != checkSum) {
+                throw new FormatException("Checksum mismatch in hex line.");
+            }
             return hexLine;
         }
     }
