@@ -9,7 +9,7 @@ namespace Dorrevia.Toolbox.BusinessLogic
 {
     /// <summary>
     /// Instances are compared by application type and version numbers. CompareTo and the comparison
-    /// operators disagree on whether Patch counts.
+    /// operators both compare Patch.
     /// </summary>
     public class FirmwareVersion : MarshalByRefObject, IComparable
     {
@@ -445,8 +445,13 @@ namespace Dorrevia.Toolbox.BusinessLogic
                         if (Minor < ver.Minor)
                             return -1;
 
-                        // Patch and identifier are ignored here, so 1.2.3 and 1.2.9 compare equal
-                        // while the < and > operators order them.
+                        if (Patch > ver.Patch)
+                            return 1;
+
+                        if (Patch < ver.Patch)
+                            return -1;
+
+                        // The identifier is ignored here, as it is by the < and > operators.
                         return 0;
                     }
                     else
@@ -462,7 +467,7 @@ namespace Dorrevia.Toolbox.BusinessLogic
         }
 
         /// <summary>
-        /// Application type is ignored and neither argument may be null. Unlike CompareTo, Patch is
+        /// Application type is ignored and neither argument may be null. As in CompareTo, Patch is
         /// compared.
         /// </summary>
         public static bool operator <(FirmwareVersion left, FirmwareVersion right)
