@@ -185,6 +185,7 @@ namespace Dorrevia.Toolbox.BusinessLogic.GuideValueProviders
         /// <inheritdoc/>
         public override void Dispose()
         {
+            timer.Dispose();
         }
     }
 }
