@@ -377,15 +377,18 @@ namespace Dorrevia.Toolbox.BusinessLogic.GuideValueProviders
                     return this.m_state == GuideValueProviderState.paused;
                 }
             }
-            // Setting only moves started to paused; any assigned value, including false, pauses,
-            // and nothing here resumes.
+            // Setting true moves started to paused; setting false moves paused back to started.
             set
             {
                 lock (m_stateLock)
                 {
-                    if (this.m_state == GuideValueProviderState.started)
+                    if (value && this.m_state == GuideValueProviderState.started)
                     {
                         this.m_state = GuideValueProviderState.paused;
+                    }
+                    else if (!value && this.m_state == GuideValueProviderState.paused)
+                    {
+                        this.m_state = GuideValueProviderState.started;
                     }
                 }
             }
