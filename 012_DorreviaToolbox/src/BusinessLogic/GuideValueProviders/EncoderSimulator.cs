@@ -236,9 +236,9 @@ namespace Dorrevia.Toolbox.BusinessLogic.GuideValueProviders
             {
                 lock (m_syncLock)
                 {
-                    // The C# remainder keeps the sign, so negative positions stay in the range
-                    // from -360 to 0. For example, 370 becomes 10 and -10 stays -10.
-                    m_currentPosition = value % 360;
+                    // The C# remainder keeps the sign, so negative results are shifted into the
+                    // range from 0 to 360. For example, 370 becomes 10 and -10 becomes 350.
+                    m_currentPosition = ((value % 360) + 360) % 360;
                 }
                 // Raised outside the lock, so handlers can read the position back without a
                 // deadlock.
@@ -305,8 +305,8 @@ namespace Dorrevia.Toolbox.BusinessLogic.GuideValueProviders
             if (this.PositionUpdated != null)
             {
                 // Scales degrees to the full uint range: 90 degrees gives uint.MaxValue / 4 (about
-                // 1073741823). A negative position produces an out-of-range double before the
-                // cast.
+                // 1073741823). The position is kept within 0 to 360, so the double fits before
+                // the cast.
                 PositionRaw = (uint)(m_currentPosition / 360 * uint.MaxValue);
                 this.PositionUpdated(this, m_currentPosition, PositionRaw);
             }
@@ -413,7 +413,15 @@ namespace Dorrevia.Toolbox.BusinessLogic.GuideValueProviders
             }
             // Called outside the lock. m_isStarted is already true, so a loop that checks it keeps
             // running.
-            return StartSpecific();
+            if (!StartSpecific())
+            {
+                lock (m_syncLock)
+                {
+                    m_isStarted = false;
+                }
+                return false;
+            }
+            return true;
         }
 
         /// <summary>
