@@ -437,8 +437,16 @@ namespace Dorrevia.Toolbox.BusinessLogic
                 {
                     ThreadPool.QueueUserWorkItem((o) =>
                     {
-                        // Unlike the read path, exceptions from this handler are not caught.
-                        ValueUpdated(this, new ODEventArgs<T>(Multiplexer, Value, oldValue, ScaledValueObj, false, false));
+                        // As in the read path, exceptions from this handler are swallowed.
+                        var handler = ValueUpdated;
+                        if (handler != null)
+                        {
+                            try
+                            {
+                                handler(this, new ODEventArgs<T>(Multiplexer, Value, oldValue, ScaledValueObj, false, false));
+                            }
+                            catch { }
+                        }
                     });
                 }
             }
