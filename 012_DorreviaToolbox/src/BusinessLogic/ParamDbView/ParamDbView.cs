@@ -310,13 +310,13 @@ namespace Dorrevia.Toolbox.BusinessLogic.ParamDbView
         {
             /// <summary>
             /// Dictionary is the collection's lookup table. It is null until the first item is
-            /// added, so reading these members on an empty view throws.
+            /// added, so these members treat a null table as empty.
             /// </summary>
             internal IEnumerable<ParameterNumber> Keys
             {
                 get
                 {
-                    return Dictionary.Keys;
+                    return Dictionary != null ? Dictionary.Keys : (IEnumerable<ParameterNumber>)new ParameterNumber[0];
                 }
             }
 
@@ -324,7 +324,7 @@ namespace Dorrevia.Toolbox.BusinessLogic.ParamDbView
             {
                 get
                 {
-                    return Dictionary.Values;
+                    return Dictionary != null ? Dictionary.Values : (IEnumerable<ParamDbParameter>)new ParamDbParameter[0];
                 }
             }
 
@@ -335,6 +335,11 @@ namespace Dorrevia.Toolbox.BusinessLogic.ParamDbView
 
             internal bool TryGetEntry(ParameterNumber item, out ParamDbParameter entry)
             {
+                if (Dictionary == null)
+                {
+                    entry = null;
+                    return false;
+                }
                 return Dictionary.TryGetValue(item, out entry);
             }
         }
