@@ -342,7 +342,7 @@ namespace Dorrevia.Toolbox.BusinessLogic.ProfiDriveControl
 			// The fault number and warning code are read only on an edge of the alarm or warning
 			// bit, not on every status word; the flags are updated afterwards so the next word
 			// compares against this one.
-			if (flag2)
+			if (flag2 && m_faultNumberEntry != null)
 			{
 				Device.Read(m_faultNumberEntry.Multiplexer, 0);
 			}
