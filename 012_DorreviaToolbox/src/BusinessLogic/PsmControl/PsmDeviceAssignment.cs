@@ -205,6 +205,7 @@ namespace Dorrevia.Toolbox.BusinessLogic.PsmControl
         internal PsmDeviceAssignment(PsmControl psmControl)
         {
             m_device = psmControl.Device;
+            RegisterEventHandlers();
         }
 
         private void RegisterEventHandlers()
@@ -257,10 +258,18 @@ namespace Dorrevia.Toolbox.BusinessLogic.PsmControl
             int delay = 200;
             EplIdAssignmentLineNum = port;
             System.Threading.Thread.Sleep(delay);
-            SetCommand(EplIdAssignmentCommand.TestPort);
+            if (!SetCommand(EplIdAssignmentCommand.TestPort))
+            {
+                return false;
+            }
             System.Threading.Thread.Sleep(delay);
 
-            if (EplIdAssignmentDevCounter != 1000)
+            uint devCounter;
+            if (m_device.ReadSync<uint>(EplIdAssignmentDevCounterMux, out devCounter) != 0)
+            {
+                return false;
+            }
+            if (devCounter != 1000)
             {
                 return true;
             }
