@@ -840,6 +840,7 @@ namespace Dorrevia.Toolbox.BusinessLogic.SabControl
         internal SabDeviceAssignment(SabControl sabControl)
         {
             m_device = sabControl.Device;
+            RegisterEventHandlers();
         }
 
         private void RegisterEventHandlers()
