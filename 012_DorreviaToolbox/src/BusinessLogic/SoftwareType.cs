@@ -45,9 +45,8 @@ namespace Dorrevia.Toolbox.BusinessLogic
 
         public override int GetHashCode()
         {
-            // The hash is reference-based, so instances that compare equal can hash differently.
-            // This breaks dictionaries and hash sets keyed by SoftwareType.
-            return base.GetHashCode();
+            // The hash is built from TypeCode, Ram and Basic, so instances that compare equal hash alike.
+            return (TypeCode << 2) | (Ram ? 2 : 0) | (Basic ? 1 : 0);
         }
 
     }
