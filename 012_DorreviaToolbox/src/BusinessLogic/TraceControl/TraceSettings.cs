@@ -175,10 +175,20 @@ namespace Dorrevia.Toolbox.BusinessLogic.TraceControl
 
         public TraceSettings Copy()
         {
-            // The shallow clone would share the flags object, so it is replaced with its own copy.
-            // m_signals, Signals and UiSettings stay shared between the original and the clone.
-            var clone = this.MemberwiseClone() as TraceSettings;
+            // The clone gets its own copy of the flags and its own signal list.
+            // UiSettings stays shared between the original and the clone.
+            var clone = new TraceSettings();
             clone.m_flags = this.m_flags.GetCopy();
+            clone.m_signals.AddRange(this.m_signals);
+            clone.PWMSwitchingFrequency = this.PWMSwitchingFrequency;
+            clone.Device = this.Device;
+            clone.SampleCount = this.SampleCount;
+            clone.Prescaler = this.Prescaler;
+            clone.PreTriggerCount = this.PreTriggerCount;
+            clone.TriggerLevel = this.TriggerLevel;
+            clone.MaxTraceLen = this.MaxTraceLen;
+            clone.TriggerVarId = this.TriggerVarId;
+            clone.UiSettings = this.UiSettings;
             return clone;
         }
     }
