@@ -243,7 +243,7 @@ namespace Dorrevia.Toolbox.BusinessLogic
                             else if (dataType == typeof(Int16))
                                 m_device.UpdateValue(parameterId, (Int16)outVal, false, true, true);
                             else if (dataType == typeof(Single))
-                                m_device.UpdateValue(parameterId, (Single)outVal, false, true, true);
+                                m_device.UpdateValue(parameterId, BitConverter.ToSingle(BitConverter.GetBytes((UInt32)outVal), 0), false, true, true);
                             else if (dataType == typeof(UInt64))
                                 m_device.UpdateValue(parameterId, (UInt64)outVal, false, true, true);
                             else if (dataType == typeof(Byte[]))
