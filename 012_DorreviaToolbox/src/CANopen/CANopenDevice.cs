@@ -14,7 +14,7 @@ namespace CANopen
         public const UInt32 STAT_READY_SWITCH_ON            = 0x0021;
         public const UInt32 STAT_SWITCHED_ON                = 0x0023;
         public const UInt32 STAT_OPERATION_ENABLED          = 0x0027;
-        public const UInt32 STAT_FAULT                      = 0x000F;
+        public const UInt32 STAT_FAULT                      = 0x0008;
         public const UInt32 STAT_QUICK_STOP_ACTIVE          = 0x0007;
         /// <summary>
         /// Covers bits 0-3, 5 and 6 only, so warning, remote and target-reached bits never change
