@@ -153,6 +153,7 @@ namespace Dorrevia.Toolbox.Dialogs {
                 this.m_canceledTransfers.Clear();
                 this.m_configStarted = true;
                 this.m_configCompleted = false;
+                this.m_pdoWorkaround = false;
                 FirmwareVersion version = new FirmwareVersion(3, 4, 0);
                 foreach (Device current in from i in this.lb_devices.Items.Cast<object>() select i as Device) {
                     this.m_pendingTransfers.Add(current);
@@ -188,7 +189,10 @@ namespace Dorrevia.Toolbox.Dialogs {
                         ThreadPool.QueueUserWorkItem(o => this.Config(o as Device), device);
                     }
                     // Repaint through BeginInvoke, because this runs off the UI thread.
-                    this.BeginInvoke(new MethodInvoker(() => this.lb_devices.Invalidate()));
+                    try {
+                        this.BeginInvoke(new MethodInvoker(() => this.lb_devices.Invalidate()));
+                    } catch {
+                    }
                 }
                 Thread.Sleep(500);
             }
@@ -246,10 +250,13 @@ namespace Dorrevia.Toolbox.Dialogs {
                     this.m_failedTransfers.Add(dev);
                 }
             }
-            this.BeginInvoke(new MethodInvoker(delegate {
-                this.lb_devices.Invalidate();
-                this.btn_excludeSucceeded.Enabled = true;
-            }));
+            try {
+                this.BeginInvoke(new MethodInvoker(delegate {
+                    this.lb_devices.Invalidate();
+                    this.btn_excludeSucceeded.Enabled = true;
+                }));
+            } catch {
+            }
         }
 
         private void btn_excludeSucceeded_Click(object sender, EventArgs e) {
