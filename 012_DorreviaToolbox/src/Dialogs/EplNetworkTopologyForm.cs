@@ -33,8 +33,15 @@ namespace Dorrevia.Toolbox.Dialogs
 
         private void Instance_Connected(object sender, BusEventArgs e)
         {
-            btn_scan.Enabled = true;
-            btn_autoAssign.Enabled = true;
+            if (InvokeRequired)
+            {
+                BeginInvoke(new MethodInvoker(() => Instance_Connected(sender, e)));
+            }
+            else
+            {
+                btn_scan.Enabled = true;
+                btn_autoAssign.Enabled = true;
+            }
         }
 
         private void Instance_Disconnected(object sender, EventArgs e)
