@@ -135,7 +135,7 @@ namespace Dorrevia.Common.ConfigurationParameter.ConfigParam
                 }
                 else
                 {
-                    foreach (System.Xml.XmlElement item in element.ChildNodes)
+                    foreach (System.Xml.XmlElement item in element.ChildNodes.OfType<System.Xml.XmlElement>())
                     {
                         ParamConfigurationOptionsProperty property = new ParamConfigurationOptionsProperty();
                         // A leaf is recognised by its DefaultValue child, not by its text content.
