@@ -51,7 +51,14 @@ namespace Dorrevia.Common.ConfigurationParameter.ConfigParam
 
             set
             {
-                this.Attributes |= enumConfigOptionsAttributesParam.Concealed;
+                if (value)
+                {
+                    this.Attributes |= enumConfigOptionsAttributesParam.Concealed;
+                }
+                else
+                {
+                    this.Attributes &= ~enumConfigOptionsAttributesParam.Concealed;
+                }
             }
         }
 
