@@ -489,12 +489,17 @@ namespace Dorrevia.Toolbox
 
                 try
                 {
-                    // Keeps only the full type name before the first comma, dropping the assembly
-                    // part, so Type.GetType finds the type only in the calling assembly or
+                    // Resolves the assembly-qualified name first, also across assembly versions.
+                    // Otherwise keeps only the full type name before the first comma, dropping the
+                    // assembly part, so Type.GetType finds the type only in the calling assembly or
                     // mscorlib. A name without a comma makes Substring throw, which is logged and
                     // rethrown.
-                    internalStateTypeString = internalStateTypeString.Substring(0, internalStateTypeString.IndexOf(','));
-                    internalStateType = Type.GetType(internalStateTypeString, true);
+                    internalStateType = Type.GetType(internalStateTypeString, false) ?? GetTypeFromAnyAssemblyVersion(internalStateTypeString);
+                    if (internalStateType == null)
+                    {
+                        internalStateTypeString = internalStateTypeString.Substring(0, internalStateTypeString.IndexOf(','));
+                        internalStateType = Type.GetType(internalStateTypeString, true);
+                    }
                 }
                 catch (System.IO.FileLoadException)
                 {
