@@ -285,9 +285,8 @@ namespace Dorrevia.Toolbox.OutputWindow
                 {
                     if (row.Visible)
                     {
-                        // No separator is added between rows, so all the visible rows run together
-                        // into one string.
-                        result += row.Cells[1].Value.ToString() + "\t" + row.Cells[2].Value.ToString() + "\t" + row.Cells[3].Value.ToString();
+                        // Each visible row is ended with a line break.
+                        result += row.Cells[1].Value.ToString() + "\t" + row.Cells[2].Value.ToString() + "\t" + row.Cells[3].Value.ToString() + Environment.NewLine;
                     }
                 }
 
@@ -356,8 +355,8 @@ namespace Dorrevia.Toolbox.OutputWindow
                 // Reset output index 
                 m_currentOutputIndex = 0;
             }            
-            // This timestamp uses a 12-hour clock with no AM/PM marker.
-            table.Rows.Add(new object[] { icon, ++m_currentOutputIndex, text, DateTime.Now.ToString(@"dd.MM.yyyy   hh:mm:ss.fff"), (int)outputType });
+            // This timestamp uses a 24-hour clock.
+            table.Rows.Add(new object[] { icon, ++m_currentOutputIndex, text, DateTime.Now.ToString(@"dd.MM.yyyy   HH:mm:ss.fff"), (int)outputType });
 
             // We need to flush the older outputs, otherwise we end up with an excessive amount
             // of logged warnings, which will slow down the application over time.
