@@ -143,9 +143,9 @@ namespace Dorrevia.Toolbox.Util
                         break;
                     case "constGear":
                         da = float.Parse(ele.Attributes["AccGuideAngle"].Value, System.Globalization.CultureInfo.InvariantCulture);
-                        // The acceleration guide angle is divided by 360 here while
-                        // ConstGuideAngle below is used unscaled, so the two are added to the
-                        // guide position in different units.
+                        // The acceleration guide angle is divided by 360 here, and
+                        // ConstGuideAngle stays in degrees for the gear ratio but is divided by
+                        // 360 wherever it is added to the guide position.
                         hgv = da / 360.0f;
                         cga = float.Parse(ele.Attributes["ConstGuideAngle"].Value, System.Globalization.CultureInfo.InvariantCulture);
                         cpa = float.Parse(ele.Attributes["ConstPlateAngle"].Value, System.Globalization.CultureInfo.InvariantCulture) / 360.0f;
@@ -166,7 +166,7 @@ namespace Dorrevia.Toolbox.Util
                         esNodeID++;
 
                         // INTERMEDIATE NODE
-                        mpNext = gvi + hgv + cga; // end of constant speed profile
+                        mpNext = gvi + hgv + cga / 360.0f; // end of constant speed profile
                         guideNode = buildGuideNode(labelDoc, nodeID, mpNext, signal: "FALSE");
                         advNodes.AppendChild(guideNode);
 
@@ -179,7 +179,7 @@ namespace Dorrevia.Toolbox.Util
                         esNodeID++;
 
                         // last segment
-                        temp = (dga - hgv - cga) * 360.0f;
+                        temp = (dga - hgv - cga / 360.0f) * 360.0f;
                         a0 = cpa / cga;
                         // Chosen so the slope a0 + 2*a1*x reaches zero at x equal to temp, e.g. a0
                         // 0.25 and temp 50 give a1 -0.0025.
@@ -255,7 +255,7 @@ namespace Dorrevia.Toolbox.Util
 
                         ms1Seg["EventSegments"].AppendChild(buildTimePoly(labelDoc, ++esNodeID,
                             nodeID, ++nodeID,
-                            duration: System.Convert.ToString(System.Convert.ToInt32(dt / (cv * 1000f)), System.Globalization.CultureInfo.InvariantCulture),
+                            duration: System.Convert.ToString(System.Convert.ToInt32(dt / cv * 1000f), System.Globalization.CultureInfo.InvariantCulture),
                             type: "relative", def: "TRUE", distance: dt.ToString(System.Globalization.CultureInfo.InvariantCulture), startPos: "",
                             startVel: Math.Abs(cv).ToString(System.Globalization.CultureInfo.InvariantCulture), endVel: Math.Abs(cv).ToString(System.Globalization.CultureInfo.InvariantCulture)));
                         ms1Seg["EventNodes"].AppendChild(buildEventNode(labelDoc, nodeID, "FALSE"));
