@@ -311,6 +311,7 @@ namespace Dorrevia.Toolbox.WatchlistWindow
                         return;
                     }
 
+                    m_stopPending = false;
                     m_loggingStarted = true;
                     m_writer.WriteLine(ObjectHeader);
                     m_writer.WriteLine();
