@@ -134,16 +134,19 @@ namespace Dorrevia.Toolbox.BusinessLogic.DriveControl
 		{
 			// The keys are copied first because entries are removed while iterating, which would
 			// invalidate an enumerator over the dictionary itself.
-			var instanceKeys = new List<DriveDevice>(currentControls.Keys);
-			foreach (var instance in instanceKeys)
+			lock (staticSyncLock)
 			{
-				if (instance.Disposed)
+				var instanceKeys = new List<DriveDevice>(currentControls.Keys);
+				foreach (var instance in instanceKeys)
 				{
-					currentControls[instance].Dispose();
-					currentControls.Remove(instance);
+					if (instance.Disposed)
+					{
+						currentControls[instance].Dispose();
+						currentControls.Remove(instance);
+					}
 				}
+				instanceKeys.Clear();
 			}
-			instanceKeys.Clear();
 		}
 
         /// <summary>
