@@ -80,6 +80,18 @@ namespace Dorrevia.Toolbox.Tests
         }
 
         [Fact]
+        public void BasicProfileWithItsFirstPointRemovedSavesTheOtherPoints()
+        {
+            ReadOnlyCollection<string> messages;
+            BasicCamProfile profile = ParseFile("basic.cam", true, out messages) as BasicCamProfile;
+            Assert.True(profile.RemoveNode(profile.FirstNode, null));
+
+            BasicCamProfile reparsed = (BasicCamProfile)AssertRoundTrip(profile);
+            Assert.Equal(2, reparsed.dataPoints.Count);
+            Assert.Equal(profile.dataPoints.Select(p => p.MasterPosDeg), reparsed.dataPoints.Select(p => p.MasterPosDeg));
+        }
+
+        [Fact]
         public void LabelingProfileParsesSerializesToTheSameProfileAndConvertsToAdvancedCam()
         {
             ReadOnlyCollection<string> messages;
@@ -111,6 +123,24 @@ namespace Dorrevia.Toolbox.Tests
             AdvancedCamProfile reparsedAdvanced = (AdvancedCamProfile)AssertRoundTrip(CamProfile.Parse(advancedDoc, true, out advancedMessages));
             Assert.Equal(new ushort[] { 10, 11 }, reparsedAdvanced.nodeList.Select(n => n.Id).ToArray());
             Assert.True(SanityChecks.PerformSanityCheck(reparsedAdvanced, false).IsSuccessful);
+        }
+
+        [Fact]
+        public void AdvancedProfileWithAQuinticGuidePolyReloadsAfterSaving()
+        {
+            ReadOnlyCollection<string> messages;
+            LabelingCamProfile labeling = (LabelingCamProfile)ParseFile("labeling.cam", true, out messages);
+            BlockBuilder builder = BlockBuilder.getInstance(labeling.BlockList[1].BlockType);
+            builder.setParameters(new ushort[] { 10, 11 }, new ushort[] { 20 }, 0);
+            AdvancedCamProfile advanced = builder.Convert(labeling.BlockList[1], enumBlockMovementType.Relative);
+            var poly = (Dorrevia.Toolbox.BusinessLogic.DriveControl.CAMControl.Segments.GuidePoly)advanced.segmentList.Single();
+            poly.Type = Dorrevia.Toolbox.BusinessLogic.DriveControl.CAMControl.Segments.PolyType.Quintic;
+
+            CamProfile saved = CamProfile.Parse(advanced.Serialize(), true, out messages);
+            Assert.NotNull(saved);
+            AdvancedCamProfile reparsed = (AdvancedCamProfile)AssertRoundTrip(saved);
+            Assert.Equal(Dorrevia.Toolbox.BusinessLogic.DriveControl.CAMControl.Segments.PolyType.Quintic,
+                         ((Dorrevia.Toolbox.BusinessLogic.DriveControl.CAMControl.Segments.GuidePoly)reparsed.segmentList.Single()).Type);
         }
 
         [Fact]
