@@ -178,12 +178,10 @@ namespace Dorrevia.Toolbox.DeviceBackup
 
             if (FileHelper.DecryptFile(path, out decryptedContent))
             {
-                // Bad Base64 throws here, before the try block, so it propagates to the caller
-                // instead of returning false.
-                byte[] archiveBinary = Convert.FromBase64String(decryptedContent);
-
                 try
                 {
+                    byte[] archiveBinary = Convert.FromBase64String(decryptedContent);
+
                     using (MemoryStream archiveMemStream = new MemoryStream(archiveBinary))
                     using (ZipArchive archive = new ZipArchive(archiveMemStream, ZipArchiveMode.Read))
                     {
