@@ -175,7 +175,7 @@ namespace Dorrevia.Common.ConfigurationParameter.ConfigParam
                         {
                             // The loop must break right after Remove, because continuing to
                             // enumerate a modified List throws InvalidOperationException.
-                            this.ConfigurationComponents.Remove(component);
+                            this.ConfigurationComponents.RemoveAt(this.ConfigurationComponents.FindIndex(c => ReferenceEquals(c, component)));
                             break;
                         }
                     }
