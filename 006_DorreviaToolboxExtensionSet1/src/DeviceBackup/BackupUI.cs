@@ -176,6 +176,10 @@ namespace Dorrevia.Toolbox.ExtensionSet1.DeviceBackup
 
         protected override void Dispose(bool disposing)
         {
+            if (disposing)
+            {
+                DeviceManager.Instance.DeviceOnlineStateChanged -= Device_OnlineStateChanged;
+            }
             if (disposing && (components != null))
             {
                 components.Dispose();
