@@ -62,6 +62,18 @@ namespace Dorrevia.Toolbox.Tests
         }
 
         [Fact]
+        public void FileWithAnEmptyValueIsRefusedAndLeavesValuesUnchanged()
+        {
+            ConfigParameter config = DefaultConfiguration();
+            Assert.Equal(string.Empty, config.TryLoadParams(ConfigFile(2, "50"), ConfigParameter.ImportParamsOptions.All, ParamConfigurationValueState.Consistent));
+
+            string message = config.TryLoadParams(ConfigFile(2, ""), ConfigParameter.ImportParamsOptions.All, ParamConfigurationValueState.Dirty);
+
+            Assert.StartsWith("Loading of configuration failed", message);
+            Assert.Equal("50", config.GetParameterValue("Motor/Speed"));
+        }
+
+        [Fact]
         public void TraceSignalScalingExpressionIsEvaluatedWithTheDriveScalingInfo()
         {
             SignalDescriptor signal = new SignalDescriptor("Current", "A", 1) { ScalingExpressionString = "scalingInfo_02 / 32768" };
