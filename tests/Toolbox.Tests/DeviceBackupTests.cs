@@ -131,6 +131,16 @@ namespace Dorrevia.Toolbox.Tests
         }
 
         [Fact]
+        public void DamagedBackupFileIsNotRead()
+        {
+            string path = Path.Combine(m_Folder, "Damaged.bck");
+            Assert.True(FileHelper.EncryptToFile("damaged backup", path, FileHelper.KeyEnum.MAIN_KEY));
+
+            Backup read;
+            Assert.False(BackupUtil.ReadFromFile(path, out read));
+        }
+
+        [Fact]
         public async Task MultiDeviceBackupOfTwoDevicesIsSavedAndReadBack()
         {
             Backup backup = DeviceBackupUI.CreateBackup(new List<Device> { m_Drive, m_Psm }, m_Folder, "Line 1", "Both");
