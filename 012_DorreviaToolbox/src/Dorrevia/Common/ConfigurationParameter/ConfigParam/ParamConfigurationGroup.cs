@@ -192,8 +192,7 @@ namespace Dorrevia.Common.ConfigurationParameter.ConfigParam
         /// <summary>
         /// A "DeviceData" element becomes a single version entry. Otherwise each child element with
         /// exactly one text node becomes a property, and any other child with content becomes a
-        /// group. Every child node must be an element, because a comment or text node fails the
-        /// cast, which makes the parse return false.
+        /// group. Child nodes that are not elements, such as comments, are skipped.
         /// </summary>
         public override bool Parse(System.Xml.XmlElement element)
         {
@@ -210,7 +209,7 @@ namespace Dorrevia.Common.ConfigurationParameter.ConfigParam
                 }
                 else
                 {
-                    foreach (System.Xml.XmlElement item in element.ChildNodes)
+                    foreach (System.Xml.XmlElement item in System.Linq.Enumerable.OfType<System.Xml.XmlElement>(element.ChildNodes))
                     {
                         ParamConfigurationProperty property = new ParamConfigurationProperty();
                         // For an element, property.Parse always succeeds, so IsProperty is what
