@@ -235,5 +235,56 @@ namespace Dorrevia.Toolbox.Tests
                 }
             }
         }
+
+        [Fact]
+        public void MultiDeviceScopeSettingsInATraceFileComeBackOnTheirChoosers()
+        {
+            MainForm.LoadApplicationFolder(Path.GetDirectoryName(new Uri(typeof(ScopeTests).Assembly.CodeBase).LocalPath));
+            FirmwareVersion firmware = new FirmwareVersion(1, 0, 0) { ApplicationTypeCode = 0x310 };
+            Device device = Device.CreateDevice(enumBaudrate.NONE, firmware, 10, "firmware_drive",
+                Path.Combine(MainForm.ApplicationFolder, "Config"), false);
+            TraceControl traceControl = TraceControl.GetTraceControl(device);
+            traceControl.LoadSignalDescriptors();
+            TraceSettings settings = new TraceSettings { SampleCount = 2, Prescaler = 1, TaskLevel = TaskLevel.Fast, Device = device };
+            settings.AddSignalDescriptor(traceControl.GetDescriptor(0x606400));
+            TraceData data = new TraceData();
+            data.AddTrace(settings, new List<double[]> { new[] { 1.0, 2.0 } }, 0);
+            string file = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName() + ".isdtrc");
+            Assert.True(TraceIO.WriteXmlFile(file, settings, data));
+
+            DeviceManager.Instance.Add(device);
+            using (MainForm form = new MainForm())
+            {
+                form.Show();
+                try
+                {
+                    MultiDeviceScope.MultiDeviceScope scope = (MultiDeviceScope.MultiDeviceScope)ExtensionEnvironment.Instance.LoadAndShowExtension(
+                        ExtensionEnvironment.Instance.Extensions.Single(t => t.RuntimeType == typeof(MultiDeviceScope.MultiDeviceScope)), device);
+                    Application.DoEvents();
+                    List<ScopePrototype.SignalChooser> choosers = (List<ScopePrototype.SignalChooser>)typeof(ScopePrototype.ScopeSubtoolBase)
+                        .GetField("m_signalChoosers", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(scope);
+                    // Chooser 1 off, chooser 2 on with the velocity.
+                    choosers[0].SignalEnabled = false;
+                    choosers[1].SelectedSignal = traceControl.GetDescriptor(0x606C00u);
+                    choosers[1].SignalEnabled = true;
+                    Assert.True(MultiDeviceScope.MultiDeviceScope.MultiDeviceScopeSettings.AppendSettings(scope, new TraceUiSettings(), file));
+
+                    System.Xml.XmlDocument saved = new System.Xml.XmlDocument();
+                    saved.Load(file);
+                    MultiDeviceScope.MultiDeviceScope.MultiDeviceScopeSettings.LoadSettings(scope, saved["ISD_Toolbox_Trace"]["MultiScopeSettings"]);
+
+                    Assert.False(choosers[0].SignalEnabled);
+                    Assert.True(choosers[1].SignalEnabled);
+                    Assert.Equal(0x606C00u, choosers[1].SelectedSignal.SignalId);
+                    scope.Close();
+                }
+                finally
+                {
+                    form.Close();
+                    DeviceManager.Instance.Remove(device);
+                    File.Delete(file);
+                }
+            }
+        }
     }
 }
