@@ -119,7 +119,7 @@ namespace Dorrevia.Toolbox.CurveEditor2.Elements
 
             // The closing point keeps the preceding angle, not the succeeding node's angle, so the
             // line stays flat up to the end.
-            ds.AddPoint(new Point(SucceedingNode.PositionX,  PrecedingNode.PositionYDeg)); 
+            ds.AddPoint(BuildPoint(SucceedingNode.PositionX, PrecedingNode.PositionYDeg, this.PositionUnit)); 
         }  
         //----------------------------------------------------------------
         public override void GetSpeedData(ref DataSeries ds, double xDiff, double encoderSpeedRpm)
