@@ -273,7 +273,7 @@ namespace Dorrevia.Toolbox.CurveEditor2.Elements
             }
 
             // The last speed point uses the succeeding node's speed, not the polynomial value.
-            ds.AddPoint(new Point(this.SucceedingNode.PositionX, this.SucceedingNode.Speed * encoderSpeedRpm));
+            ds.AddPoint(BuildPoint(this.SucceedingNode.PositionX, this.SucceedingNode.Speed * encoderSpeedRpm, this.VelocityUnit));
 
             double max = Math.Abs(Math.Max(Math.Abs((double)ds.MinY), Math.Abs((double)ds.MaxY)));
             this.minSpeed = -max;
