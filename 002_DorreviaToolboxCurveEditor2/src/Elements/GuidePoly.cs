@@ -656,7 +656,7 @@ namespace Dorrevia.Toolbox.CurveEditor2.Elements
             }
             // When the segment has zero length, no end point is appended.
             if (len > 0.0)
-                ds.AddPoint(new Point(SucceedingNode.PositionX, EndVelocity * encoderSpeed));
+                ds.AddPoint(BuildPoint(SucceedingNode.PositionX, EndVelocity * encoderSpeed, VelocityUnit));
 
             // These bounds come from the finished series, so they include the appended end point.
             minSpeed = ds.MinY;
