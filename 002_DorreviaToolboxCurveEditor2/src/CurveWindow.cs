@@ -594,7 +594,7 @@ namespace Dorrevia.Toolbox.CurveEditor2
                 {
                     StartDragging(new System.Drawing.Point());
                     doDragging = false;
-                    RelocateElements(dialog.DeltaX, dialog.DeltaY, new Point());
+                    RelocateElements(dialog.DeltaX, dialog.DeltaY, new Point(Math.Min(Math.Max(0.0, chart_RotorAngle.C2XAxis.LowerBound), chart_RotorAngle.C2XAxis.UpperBound), 0.0));
                     UpdateCurve();
                 }
             }
