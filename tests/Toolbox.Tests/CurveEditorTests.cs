@@ -151,6 +151,34 @@ namespace Dorrevia.Toolbox.Tests
         }
 
         [Fact]
+        public void GridPointsWithCommaDecimalsAfterAnIntegerRowImportAsFractions()
+        {
+            using (Editor editor = OpenEditor())
+            {
+                string error;
+                Assert.True(editor.ImportGridPoints(DataFile("gridpoints_comma.csv"), out error), error);
+
+                // Read as 25 and 5 in en-US, the second row would be left out with the warning.
+                Assert.Equal(string.Empty, error);
+            }
+        }
+
+        [Fact]
+        public void CurveRenamedToATakenNameEndingIn999GetsTheNextNumber()
+        {
+            using (Editor editor = OpenEditor())
+            {
+                Curve first = editor.ImportCam(DataFile("basic.cam"));
+                Curve second = editor.ImportCam(DataFile("basic.cam"));
+                first.Name = "cam_999";
+
+                second.Name = "cam_999";
+
+                Assert.Equal("cam_1000", second.Name);
+            }
+        }
+
+        [Fact]
         public void MalformedNolteFileIsRejectedWithItsLine()
         {
             using (Editor editor = OpenEditor())
