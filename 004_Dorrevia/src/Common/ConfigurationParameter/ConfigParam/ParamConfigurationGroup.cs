@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using System.Xml;
 
 namespace Dorrevia.Common.ConfigurationParameter.ConfigParam
@@ -212,9 +213,8 @@ namespace Dorrevia.Common.ConfigurationParameter.ConfigParam
                 }
                 else
                 {
-                    // A non-element child such as a comment makes the typed foreach cast throw,
-                    // which ends in false.
-                    foreach (XmlElement node in element.ChildNodes)
+                    // Non-element children such as comments are skipped.
+                    foreach (XmlElement node in element.ChildNodes.OfType<XmlElement>())
                     {
                         var property = new ParamConfigurationProperty();
                         // Parse succeeds for any element, so IsProperty makes the decision here.
