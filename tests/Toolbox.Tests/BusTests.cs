@@ -205,6 +205,26 @@ namespace Dorrevia.Toolbox.Tests
         }
 
         /// <summary>
+        /// Connecting again to the network the bus is online on keeps the connection and its
+        /// online devices.
+        /// </summary>
+        [Fact]
+        public void ConnectingAgainToTheSameNetworkKeepsTheDevicesOnline()
+        {
+            Device drive = ConnectSearchAndGoOnline(enumBusType.EplBus);
+            try
+            {
+                Assert.True(BusManager.Instance.ConnectToNet(BusManager.Instance.Networks.Single()));
+                Assert.Equal(OnlineState.online, drive.State);
+                DeviceManager.Instance.Remove(drive);
+            }
+            finally
+            {
+                BusManager.Instance.DisconnectFromNet();
+            }
+        }
+
+        /// <summary>
         /// PROFINET goes through the POWERLINK stack (ProfinetBusManagerWorker, ProfinetBus); the simulated
         /// devices on that wire are PROFINET devices and the drive reports the PROFINET application type.
         /// </summary>
