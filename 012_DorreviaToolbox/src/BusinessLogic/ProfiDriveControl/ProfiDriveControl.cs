@@ -149,29 +149,35 @@ namespace Dorrevia.Toolbox.BusinessLogic.ProfiDriveControl
 		}
 
 		/// <summary>
-		/// Removal from the registry happens without staticSyncLock, unlike GetDriveControl.
+		/// Removal from the registry happens under staticSyncLock, as in GetDriveControl.
 		/// </summary>
 		private static void Instance_DeviceRemoved(object sender, DeviceManager.DeviceEventArgs e)
 		{
-			if (e.device is DriveDevice && currentControls.ContainsKey(e.device as DriveDevice))
+			lock (staticSyncLock)
 			{
-				currentControls[e.device as DriveDevice].Dispose();
-				currentControls.Remove(e.device as DriveDevice);
+				if (e.device is DriveDevice && currentControls.ContainsKey(e.device as DriveDevice))
+				{
+					currentControls[e.device as DriveDevice].Dispose();
+					currentControls.Remove(e.device as DriveDevice);
+				}
 			}
 		}
 
 		internal static void Clean()
 		{
-			List<DriveDevice> list = new List<DriveDevice>(currentControls.Keys);
-			foreach (DriveDevice item in list)
+			lock (staticSyncLock)
 			{
-				if (item.Disposed)
+				List<DriveDevice> list = new List<DriveDevice>(currentControls.Keys);
+				foreach (DriveDevice item in list)
 				{
-					currentControls[item].Dispose();
-					currentControls.Remove(item);
+					if (item.Disposed)
+					{
+						currentControls[item].Dispose();
+						currentControls.Remove(item);
+					}
 				}
+				list.Clear();
 			}
-			list.Clear();
 		}
 
 		public static bool IsDriveControlInitialized(DriveDevice device)
@@ -601,9 +607,7 @@ namespace Dorrevia.Toolbox.BusinessLogic.ProfiDriveControl
 		}
 
 		/// <summary>
-		/// Listeners are removed only while the device is still alive; the static
-		/// DriveControlCreated event is cleared as well, which drops handlers registered for every
-		/// instance.
+		/// Listeners are removed only while the device is still alive.
 		/// </summary>
 		public override void Dispose()
 		{
@@ -616,7 +620,6 @@ namespace Dorrevia.Toolbox.BusinessLogic.ProfiDriveControl
 				DeviceManager.Instance.DeviceOnlineStateChanged -= Instance_DeviceOnlineStateChanged;
 				Device.NmtStateChangedSync -= device_NmtStateChanged;
 				BusManager.Instance.Connected -= Instance_Connected;
-				DriveControlCreated = null;
 				base.IsDisposed = true;
 			}
 		}
