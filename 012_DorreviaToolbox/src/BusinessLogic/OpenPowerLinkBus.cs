@@ -887,7 +887,7 @@ namespace Dorrevia.Toolbox.BusinessLogic
                     int errorCount = 0;
                     // Busy and no-free-handle results free the channel and retry after 50 ms. The
                     // loop breaks on its 12th pass, so at most 11 retries follow the first call.
-                    // If the stack still refuses, the non-deferred branch returns 0x08000021.
+                    // If the stack still refuses, the non-deferred branch returns 0xF8000021.
                     while (kernelReturn == EplKernel.kEplApiSdoBusyIntern || kernelReturn == EplKernel.kEplSdoComHandleBusy
                         || kernelReturn == EplKernel.kEplSdoUdpNoFreeHandle || kernelReturn == EplKernel.kEplSdoAsndNoFreeHandle
                         || kernelReturn == EplKernel.kEplSdoComNoFreeHandle)
@@ -1056,7 +1056,7 @@ namespace Dorrevia.Toolbox.BusinessLogic
                     else
                     {
                         output = SetDefault(ode);
-                        return (uint)0x08000021;
+                        return (uint)0xF8000021;
                     }
                 }
                 catch
