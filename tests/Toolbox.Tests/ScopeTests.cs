@@ -140,6 +140,22 @@ namespace Dorrevia.Toolbox.Tests
         }
 
         [Fact]
+        public void ChangingTheSignalsOfACopyLeavesTheDevicesTraceSettings()
+        {
+            Device device = CreateOfflineDrive(8);
+            TraceControl traceControl = TraceControl.GetTraceControl(device);
+            traceControl.TraceSettings.AddSignalDescriptor(traceControl.GetDescriptor(PositionActual));
+            traceControl.TraceSettings.AddSignalDescriptor(traceControl.GetDescriptor(VelocityActual));
+
+            // As the multi-device scope does when it builds its trace from the device's settings.
+            TraceSettings copy = traceControl.TraceSettings.Copy();
+            copy.RemoveAllSignalDescriptors();
+
+            Assert.Equal(2, traceControl.TraceSettings.Signals.Count);
+            Assert.Equal(2, traceControl.TraceSettings.ChannelCount);
+        }
+
+        [Fact]
         public void MultiDeviceTraceFileGivesEachSignalItsDevice()
         {
             Device first = CreateOfflineDrive(4);
