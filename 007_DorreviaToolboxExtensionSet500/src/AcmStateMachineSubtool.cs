@@ -262,6 +262,9 @@ namespace Dorrevia.Toolbox.ExtensionSet500 {
 				if (c is ToolboxLed)
 					((ToolboxLed)c).Value = false;
 			}
+
+			// The LEDs now match a status word of 0.
+			oldValue = 0;
 		}
 
 		private void SetAcmControlState(bool enabled) {
