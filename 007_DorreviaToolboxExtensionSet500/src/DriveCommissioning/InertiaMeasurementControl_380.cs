@@ -200,7 +200,7 @@ namespace Dorrevia.Toolbox.ExtensionSet500.DriveCommissioning
                 ODMultiplexer mux = new ODMultiplexer(0x6076);
                 ODEBasic val;
                 Device.TryGetParameter(mux, out val);
-                if (val.IsValid)
+                if (val?.IsValid == true)
                 {
                     // The cached value is used when valid. Otherwise a synchronous read is made,
                     // with 0 on failure, and InitInertiaMeasurementParams treats 0 as unknown.
@@ -228,7 +228,7 @@ namespace Dorrevia.Toolbox.ExtensionSet500.DriveCommissioning
                 ODMultiplexer mux = new ODMultiplexer(0x6072);
                 ODEBasic val;
                 Device.TryGetParameter(mux, out val);
-                if (val.IsValid)
+                if (val?.IsValid == true)
                 {
                     return (ushort)val.ValueObj;
                 }
