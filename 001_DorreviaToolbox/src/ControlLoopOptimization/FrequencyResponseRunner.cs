@@ -323,7 +323,7 @@ namespace Dorrevia.Toolbox.ControlLoopOptimization
             {
                 ODEBasic motorRatedTorqueODE;
                 Device.TryGetParameter(motorRatedTorqueMux, out motorRatedTorqueODE);
-                if (motorRatedTorqueODE.IsValid)
+                if (motorRatedTorqueODE?.IsValid == true)
                 {
                     return (uint)motorRatedTorqueODE.ValueObj;
                 }
