@@ -305,7 +305,7 @@ namespace Dorrevia.Toolbox.ExtensionSet500
 			
 			// A valid cached entry is used. Otherwise the value is read synchronously, and a read
 			// error is returned before m_maxTorque changes.
-			if (maxTorqueP.IsValid)
+			if (maxTorqueP?.IsValid == true)
 			{
 				maxTorque = (maxTorqueP as ObjectDictionaryEntry<ushort>).Value;
 			}
