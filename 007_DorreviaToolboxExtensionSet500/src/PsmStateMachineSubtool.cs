@@ -356,6 +356,12 @@ namespace Dorrevia.Toolbox.ExtensionSet500
 
         private void Device_GoneOffline( object sender, EventArgs e )
         {
+            if( InvokeRequired )
+            {
+                this.BeginInvoke( (MethodInvoker)( () => this.Device_GoneOffline( sender, e ) ) );
+                return;
+            }
+
             // Walks only the form's direct children, which is where the status lights sit.
             foreach( var control in this.Controls )
             {
@@ -364,6 +370,9 @@ namespace Dorrevia.Toolbox.ExtensionSet500
                     ( control as ToolboxLed ).Value = false;
                 }
             }
+
+            // The LEDs now match a status word of 0.
+            this.oldValue = 0;
         }
 
         private void SetPsmControlState( bool enabled )
