@@ -268,6 +268,30 @@ namespace Dorrevia.Toolbox.Tests
         }
 
         /// <summary>
+        /// Choosing a BiSS encoder lets the user edit its settings (bits, clock, CRC, gray coding).
+        /// </summary>
+        [Fact]
+        public void EncoderControlLetsTheUserSetUpTheBissEncoderChosen()
+        {
+            DriveDevice drive = OnlineDrive();
+            try
+            {
+                using (EncoderControlSubtool tool = CreateTool<EncoderControlSubtool>(drive))
+                {
+                    WaitFor(() => Field<bool>(tool, "m_enableUiFeedback"));
+                    Field<ComboBox>(tool, "cb_encoderType").SelectedIndex = 1;
+
+                    Assert.True(Field<NumericUpDown>(tool, "nu_singleTurnBits").Enabled);
+                    Assert.True(Field<CheckBox>(tool, "cb_grayEncoding").Enabled);
+                }
+            }
+            finally
+            {
+                Disconnect(drive);
+            }
+        }
+
+        /// <summary>
         /// Shows the commissioning tool, clicks the task's button and waits until the task's panel is shown; returns it.
         /// </summary>
         private static Control SwitchToTask(DriveCommissioningSubtool tool, enumModesOfOperation task)
