@@ -148,6 +148,41 @@ namespace Dorrevia.Toolbox.Tests
             PowersUpFromTheDiagram<DamStateMachineSubtool, DamDevice>("dam", enumBusType.EtherCATBus, "damStateMachineControl", d => DamControl.GetDamControl(d), DamStates.OperationEnabled);
         }
 
+        /// <summary>
+        /// The DAM tool's LEDs go off while the DAM is offline; back online they show its status
+        /// word again, here with bit 12 (crp) still set and the control mode changed meanwhile.
+        /// </summary>
+        [Fact]
+        public void DamStateMachineToolShowsTheStatusLedsAgainAfterGoingOnlineAgain()
+        {
+            DamDevice dam = Online<DamDevice>("dam:1", enumBusType.EtherCATBus, false);
+            try
+            {
+                SimNode node = SimNetwork.ForBus("ethercat").GetNode(1);
+                node.SetValue(0x4041, 0, BitConverter.GetBytes((ushort)(Value16(0x4041) | 0x1000)));
+                using (DamStateMachineSubtool tool = CreateTool<DamStateMachineSubtool>(dam))
+                {
+                    ToolboxLed crp = Field<ToolboxLed>(tool, "crpIndicator");
+                    dam.Read(new ODMultiplexer(0x4041));
+                    WaitFor(() => crp.Value);
+                    Assert.True(crp.Value);
+
+                    DeviceManager.Instance.TryGoOffline(dam);
+                    WaitFor(() => !crp.Value);
+                    Assert.False(crp.Value);
+                    node.SetValue(0x4041, 0, BitConverter.GetBytes((ushort)(Value16(0x4041) | 0x0100)));
+                    Assert.True(DeviceManager.Instance.TryGoOnline(dam, false));
+                    WaitFor(() => Field<TextBox>(tool, "tbControlMode").Text == "Digital input mode");
+
+                    Assert.True(crp.Value);
+                }
+            }
+            finally
+            {
+                Disconnect();
+            }
+        }
+
         [Fact]
         public void AcmStateMachineToolPowersTheAcmUp()
         {
