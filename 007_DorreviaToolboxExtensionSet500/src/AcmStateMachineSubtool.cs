@@ -252,12 +252,19 @@ namespace Dorrevia.Toolbox.ExtensionSet500 {
 		}
 
 		private void Device_GoneOffline(object sender, EventArgs e) {
+			if (this.InvokeRequired) {
+				this.BeginInvoke(new MethodInvoker(() => Device_GoneOffline(sender, e)));
+				return;
+			}
 			// Only direct children of the form are scanned. The indicator LEDs sit there, so they
 			// all turn off.
 			foreach (Control c in Controls) {
 				if (c is ToolboxLed)
 					((ToolboxLed)c).Value = false;
 			}
+
+			// The LEDs now match a status word of 0.
+			oldValue = 0;
 		}
 
 		private void SetAcmControlState(bool enabled) {

@@ -119,7 +119,7 @@ namespace Dorrevia.Toolbox.CurveEditor2.Elements
 
             // The closing point keeps the preceding angle, not the succeeding node's angle, so the
             // line stays flat up to the end.
-            ds.AddPoint(new Point(SucceedingNode.PositionX,  PrecedingNode.PositionYDeg)); 
+            ds.AddPoint(BuildPoint(SucceedingNode.PositionX, PrecedingNode.PositionYDeg, this.PositionUnit)); 
         }  
         //----------------------------------------------------------------
         public override void GetSpeedData(ref DataSeries ds, double xDiff, double encoderSpeedRpm)
@@ -150,7 +150,7 @@ namespace Dorrevia.Toolbox.CurveEditor2.Elements
             }
 
             // The last point takes the node speed rather than the polynomial value at sectionDiff.
-            ds.AddPoint(new Point(SucceedingNode.PositionX, SucceedingNode.Speed * encoderSpeedRpm));
+            ds.AddPoint(BuildPoint(SucceedingNode.PositionX, SucceedingNode.Speed * encoderSpeedRpm, this.VelocityUnit));
 
             // The range is made symmetric around zero; for example MinY -3 and MaxY 2 give -3 to
             // 3.

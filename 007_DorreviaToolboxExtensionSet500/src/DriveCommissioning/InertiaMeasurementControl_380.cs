@@ -85,6 +85,13 @@ namespace Dorrevia.Toolbox.ExtensionSet500.DriveCommissioning
             float maxInertiaTorque = (float)nu_maxInertiaMeasTorque.Value;
             double appTorqueLimit = (double)nu_AppTorqueLimit.Value;
 
+            // torque values are scaled by the rated motor torque, which must be known
+            if (MotorRatedTorque == 0)
+            {
+                MessageBox.Show("The rated motor torque could not be read from the drive. The inertia measurement was not started. Please check the output window for more information.", MessageBoxCaption, MessageBoxButtons.OK, MessageBoxIcon.Error);
+                return false;
+            }
+
             // transmit app torque limit first
             if (Device.CsPdoIsMapped(appTorqueLimitMux, true) || Device.UserPdoIsMapped(appTorqueLimitMux, true))
             {
@@ -193,7 +200,7 @@ namespace Dorrevia.Toolbox.ExtensionSet500.DriveCommissioning
                 ODMultiplexer mux = new ODMultiplexer(0x6076);
                 ODEBasic val;
                 Device.TryGetParameter(mux, out val);
-                if (val.IsValid)
+                if (val?.IsValid == true)
                 {
                     // The cached value is used when valid. Otherwise a synchronous read is made,
                     // with 0 on failure, and InitInertiaMeasurementParams treats 0 as unknown.
@@ -221,7 +228,7 @@ namespace Dorrevia.Toolbox.ExtensionSet500.DriveCommissioning
                 ODMultiplexer mux = new ODMultiplexer(0x6072);
                 ODEBasic val;
                 Device.TryGetParameter(mux, out val);
-                if (val.IsValid)
+                if (val?.IsValid == true)
                 {
                     return (ushort)val.ValueObj;
                 }

@@ -111,10 +111,13 @@ namespace Dorrevia.Toolbox.BusinessLogic.DriveControl
 		{
 			// When a removed device has a control, that control is disposed and then dropped from
 			// the registry, so a later GetDriveControl builds a new one.
-			if (e.device is DriveDevice && currentControls.ContainsKey(e.device as DriveDevice))
+			lock (staticSyncLock)
 			{
-				currentControls[e.device as DriveDevice].Dispose();
-				currentControls.Remove(e.device as DriveDevice);
+				if (e.device is DriveDevice && currentControls.ContainsKey(e.device as DriveDevice))
+				{
+					currentControls[e.device as DriveDevice].Dispose();
+					currentControls.Remove(e.device as DriveDevice);
+				}
 			}
 		}
 
@@ -131,16 +134,19 @@ namespace Dorrevia.Toolbox.BusinessLogic.DriveControl
 		{
 			// The keys are copied first because entries are removed while iterating, which would
 			// invalidate an enumerator over the dictionary itself.
-			var instanceKeys = new List<DriveDevice>(currentControls.Keys);
-			foreach (var instance in instanceKeys)
+			lock (staticSyncLock)
 			{
-				if (instance.Disposed)
+				var instanceKeys = new List<DriveDevice>(currentControls.Keys);
+				foreach (var instance in instanceKeys)
 				{
-					currentControls[instance].Dispose();
-					currentControls.Remove(instance);
+					if (instance.Disposed)
+					{
+						currentControls[instance].Dispose();
+						currentControls.Remove(instance);
+					}
 				}
+				instanceKeys.Clear();
 			}
-			instanceKeys.Clear();
 		}
 
         /// <summary>
@@ -1422,10 +1428,6 @@ namespace Dorrevia.Toolbox.BusinessLogic.DriveControl
 				TouchProbe.Dispose();
 				m_touchProbe = null;
 			}
-
-			// This clears the static creation event, removing every subscriber for all instances,
-			// not only this one.
-			DriveControlCreated = null;
 
 			IsDisposed = true;
 		}
