@@ -1,10 +1,10 @@
 // Stand-in for the chart control of System.Windows.Forms.DataVisualization (namespace
 // System.Windows.Forms.DataVisualization.Charting). Mono ships that assembly only as an unfinished
 // shell: adding a chart area or a data point throws NotImplementedException, so no chart can be
-// built with it. This stand-in holds the members the Scope (011) uses, with plain rendering of chart
+// built with it. This stand-in holds the members the Scope (ScopePrototype) uses, with plain rendering of chart
 // areas, grids, fast-line and step-line series and line annotations, axis zoom, marker dragging and
-// range selection. Written from the Scope's calls; the Digital CAM Switch (005) and the frequency
-// response tool (001) add AxisX2, LabelStyle.Format, DataPoint.Tag and Series.BorderWidth (line width).
+// range selection. Written from the Scope's calls; the Digital CAM Switch (DigitalCamSwitch) and the frequency
+// response tool (ControlLoopOptimization) add AxisX2, LabelStyle.Format, DataPoint.Tag and Series.BorderWidth (line width).
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;

@@ -1,6 +1,6 @@
 // Stand-in for the managed openPOWERLINK API (EplApiStack, its events and NetworkInterface), which the
 // Toolbox runs as POWERLINK managing node and for PROFINET. Only the members the Toolbox calls, written from
-// those callers, on the types of 010_openPOWERLINKV2. Instead of a network adapter and the pcap driver it
+// those callers, on the types of openPOWERLINK_V2. Instead of a network adapter and the pcap driver it
 // talks to the simulated devices of stubs/SimDevice (setting DORREVIA_SIMNET): SDO transfers over the
 // simulated devices' dictionaries, NMT commands and the state events they cause, the local object
 // dictionary of the managing node, linked process data exchanged on each cycle (the Sync event).

@@ -1,5 +1,5 @@
 // Stand-in for ObjectListView (namespace BrightIdeasSoftware), the list/tree view library the backup
-// page Home (006_DorreviaToolboxExtensionSet1/src/DeviceBackup/Home.cs) uses; the library is not served
+// page Home (ExtensionSet1/src/DeviceBackup/Home.cs) uses; the library is not served
 // here. Only the members Home calls, written from that caller: a ListView that shows model objects
 // through per-column aspect getters, as a tree (roots, expandable children), sorted, and filtered by
 // text. Drawing is left to the plain ListView.

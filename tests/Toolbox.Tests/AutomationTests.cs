@@ -9,7 +9,7 @@ using Xunit;
 namespace Dorrevia.Toolbox.Tests
 {
     /// <summary>
-    /// The automation class (013) as a script uses it, against the simulated drive at node 1.
+    /// The automation class (ToolboxComAutomation) as a script uses it, against the simulated drive at node 1.
     /// </summary>
     [Collection("BusManager")]
     public class AutomationTests

@@ -13,7 +13,7 @@ using Editor = Dorrevia.Toolbox.CurveEditor2.CurveEditor2;
 namespace Dorrevia.Toolbox.Tests
 {
     /// <summary>
-    /// CAM editor plug-in (002): its factory as the Toolbox loads it, and the editor's own
+    /// CAM editor plug-in (CurveEditor2): its factory as the Toolbox loads it, and the editor's own
     /// commands on an offline drive: open and save a profile, undo and redo, the Nolte import and
     /// its error path.
     /// </summary>

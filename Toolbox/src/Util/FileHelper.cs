@@ -6,7 +6,7 @@ namespace Dorrevia.Toolbox.Util
 {
     /// <summary>
     /// File helpers for backups and configuration files. The key material and the other members
-    /// are in 006_DorreviaToolboxExtensionSet1/src/Util/FileHelper.cs, built into the Toolbox with
+    /// are in ExtensionSet1/src/Util/FileHelper.cs, built into the Toolbox with
     /// this file.
     /// </summary>
     public static partial class FileHelper
