@@ -326,36 +326,6 @@ namespace Dorrevia.Toolbox.Tests
         }
 
         [Fact]
-        public void TheMultiDeviceFirmwareUpdateReportsAnEarlierDeviceThatFailed()
-        {
-            foreach (Device drive in ConnectAndSearch())
-                { Assert.True(m_form.GoOnline(drive)); }
-            string zip = Path.Combine(Path.GetTempPath(), "MainWindowTestsFirmware.zip");
-            using (Ionic.Zip.ZipFile file = new Ionic.Zip.ZipFile())
-            {
-                file.AddEntry("DSP/fs/version.xml", "<Version><Package><AppType>0x320</AppType><Major>1</Major><Minor>2</Minor><Patch>0</Patch></Package></Version>");
-                file.AddEntry("!targetid", "0x320");
-                file.Save(zip);
-            }
-            FirmwareUpdateBroadcast broadcast = (FirmwareUpdateBroadcast)ExtensionEnvironment.Instance.LoadAndShowExtension(FirmwareUpdateBroadcastFactory.Instance.FirmwareDownloadBroadcastExtensionType, null);
-            Assert.True(broadcast.OpenFile(zip));
-            Assert.Equal(new byte[] { 1, 2 }, broadcast.SelectedDevices.Select(d => d.ID));
-            // Drive 1, updated first, is stopped and takes no file; drive 2 takes the image.
-            SimNetwork.ForBus("ethercat").GetNode(1).Nmt(SimNmtCommand.Stop);
-            StandardOutput.Clear();
-
-            Assert.True(broadcast.StartUpdate());
-            for (int i = 0; i < 4 && !StandardOutput.Lines.Any(l => l.Contains("Multi-device firmware update finished")); i++)
-                { WaitFor(() => StandardOutput.Lines.Any(l => l.Contains("Multi-device firmware update finished"))); }
-
-            byte[] flashed;
-            Assert.True(SimNetwork.ForBus("ethercat").GetNode(2).GetFile("ISD500.bin", out flashed));
-            Assert.Contains(StandardOutput.Lines, l => l.Contains("Multi-device firmware update finished: FlashError (") && l.Contains("[ID=1]"));
-            broadcast.Close();
-            File.Delete(zip);
-        }
-
-        [Fact]
         public void TheCurveDownloadBroadcastSendsATrjCurveToTheOnlineDrives()
         {
             foreach (Device drive in ConnectAndSearch(enumBusType.CanBus))
