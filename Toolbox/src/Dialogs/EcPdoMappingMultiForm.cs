@@ -50,38 +50,38 @@ namespace Dorrevia.Toolbox.Dialogs {
                     brush2 = Brushes.White;
                 } else {
                     Device item = this.lb_devices.Items[e.Index] as Device;
-                    bool flag;
-                    bool flag2;
-                    bool flag3;
-                    bool flag4;
-                    bool flag5;
+                    bool isCurrent;
+                    bool isSucceeded;
+                    bool isFailed;
+                    bool isPending;
+                    bool isCanceled;
                     // The sets are changed on pool threads, so they are read under the lock.
                     lock (this.m_syncLock) {
-                        flag = this.m_currentTransfers.Contains(item);
-                        flag2 = this.m_succeededTransfers.Contains(item);
-                        flag3 = this.m_failedTransfers.Contains(item);
-                        flag4 = this.m_pendingTransfers.Contains(item);
-                        flag5 = this.m_canceledTransfers.Contains(item);
+                        isCurrent = this.m_currentTransfers.Contains(item);
+                        isSucceeded = this.m_succeededTransfers.Contains(item);
+                        isFailed = this.m_failedTransfers.Contains(item);
+                        isPending = this.m_pendingTransfers.Contains(item);
+                        isCanceled = this.m_canceledTransfers.Contains(item);
                     }
                     // Precedence when a device is in more than one set: succeeded, then running,
                     // then failed, then pending, then cancelled.
-                    if (flag2) {
+                    if (isSucceeded) {
                         font = new Font("Arial", 8.25f, FontStyle.Regular);
                         brush = Brushes.DarkGreen;
                         brush2 = Brushes.White;
-                    } else if (flag) {
+                    } else if (isCurrent) {
                         font = new Font("Arial", 8.25f, FontStyle.Bold);
                         brush = Brushes.Black;
                         brush2 = Brushes.Gold;
-                    } else if (flag3) {
+                    } else if (isFailed) {
                         font = new Font("Arial", 8.25f, FontStyle.Regular);
                         brush = Brushes.Red;
                         brush2 = Brushes.White;
-                    } else if (flag4) {
+                    } else if (isPending) {
                         font = new Font("Arial", 8.25f, FontStyle.Bold);
                         brush = Brushes.Black;
                         brush2 = Brushes.DarkGray;
-                    } else if (flag5) {
+                    } else if (isCanceled) {
                         font = new Font("Arial", 8.25f, FontStyle.Regular);
                         brush = Brushes.Gray;
                         brush2 = Brushes.White;
@@ -220,10 +220,10 @@ namespace Dorrevia.Toolbox.Dialogs {
         }
 
         private void Config(Device dev) {
-            bool flag = true;
+            bool success = true;
             // A device for which no mapping can be created counts as failed.
             if (!EcPdoMapping.CreateForDevice(dev, out EcPdoMapping mapping)) {
-                flag = false;
+                success = false;
             } else {
                 // Uses the first Rx and first Tx sync manager. Any exception, including an empty
                 // index list, counts as failure.
@@ -232,19 +232,19 @@ namespace Dorrevia.Toolbox.Dialogs {
                     byte index = mapping.RxPdoSyncManagerIndexes[0];
                     Dictionary<ushort, List<ODMultiplexer>> txCsMappings = DefaultPdoMapping.GetTxCsMappings(dev.FirmwareVersion.ApplicationTypeCode);
                     byte key = mapping.TxPdoSyncManagerIndexes[0];
-                    flag = EcPdoMappingProcedure.SetMappings(dev, mapping, this.m_pdoWorkaround, new KeyValuePair<byte, Dictionary<ushort, List<ODMultiplexer>>>[] {
+                    success = EcPdoMappingProcedure.SetMappings(dev, mapping, this.m_pdoWorkaround, new KeyValuePair<byte, Dictionary<ushort, List<ODMultiplexer>>>[] {
                         new KeyValuePair<byte, Dictionary<ushort, List<ODMultiplexer>>>(index, rxCsMappings),
                         new KeyValuePair<byte, Dictionary<ushort, List<ODMultiplexer>>>(key, txCsMappings)
                     });
                 } catch {
-                    flag = false;
+                    success = false;
                 }
             }
             // The move out of the running set and into a result set happens under one lock, so
             // Finished never sees the device in between.
             lock (this.m_syncLock) {
                 this.m_currentTransfers.Remove(dev);
-                if (flag) {
+                if (success) {
                     this.m_succeededTransfers.Add(dev);
                 } else {
                     this.m_failedTransfers.Add(dev);
