@@ -339,21 +339,21 @@ namespace Dorrevia.Toolbox.BusinessLogic.ProfiDriveControl
 		private void ProcessStatusWord(StatusWord word)
 		{
 			IDeviceState driveStateFromStatusWord = ProfiDriveState.PnStatesInternal.GetDriveStateFromStatusWord(word);
-			bool flag = word.StatusWarning != CurrentWarningState;
-			bool flag2 = HasAlarm != HasAlarmActive;
-			if (driveStateFromStatusWord != CurrentState || flag2 || flag)
+			bool warningChanged = word.StatusWarning != CurrentWarningState;
+			bool alarmChanged = HasAlarm != HasAlarmActive;
+			if (driveStateFromStatusWord != CurrentState || alarmChanged || warningChanged)
 			{
 				ChangeState(driveStateFromStatusWord);
 			}
 			// The fault number and warning code are read only on an edge of the alarm or warning
 			// bit, not on every status word; the flags are updated afterwards so the next word
 			// compares against this one.
-			if (flag2 && m_faultNumberEntry != null)
+			if (alarmChanged && m_faultNumberEntry != null)
 			{
 				Device.Read(m_faultNumberEntry.Multiplexer, 0);
 			}
 			HasAlarmActive = HasAlarm;
-			if (flag)
+			if (warningChanged)
 			{
 				Device.Read(m_warningCodeEntry.Multiplexer, 0);
 			}
