@@ -217,7 +217,7 @@ namespace Dorrevia.Toolbox.BusinessLogic.EPL
         /// here. Nodes get global index LastIndex, taken before the increment, and local indices
         /// from 1.
         /// </summary>
-        public EplNetworkTopology.enumErrorCode DentralLineScan(AsyncCallback statusUpdate, DeviceConnectionState state, ref float progress) {
+        public EplNetworkTopology.enumErrorCode DecentralLineScan(AsyncCallback statusUpdate, DeviceConnectionState state, ref float progress) {
             state.Progress = (int)progress;
             state.Operation = enumDeviceIdOperation.DecentralScanning;
             InvokeUpdate(statusUpdate, state);

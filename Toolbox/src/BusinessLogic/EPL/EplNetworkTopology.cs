@@ -61,7 +61,7 @@ namespace Dorrevia.Toolbox.BusinessLogic.EPL
                     foreach (EplNode dam in centralLine.DamWithValidFwVerList)
                     {
                         EplLine line = new EplLine(dam, (UInt16)(this.Sum(l => l.Count) + 1));
-                        result = line.DentralLineScan(statusUpdate, state, ref progress);
+                        result = line.DecentralLineScan(statusUpdate, state, ref progress);
                         this.Add(line);
                         if (result != enumErrorCode.NoError || state.Cancel)
                         {
