@@ -150,7 +150,7 @@ namespace Dorrevia.Toolbox.BusinessLogic.EPL
                 InvokeUpdate(statusUpdate, state);
             }
             bool success = false;
-            UInt16 central_doer_index = 1;
+            UInt16 absoluteIndex = 1;
             string currentMacAddress = null;
 
             do {
@@ -177,10 +177,10 @@ namespace Dorrevia.Toolbox.BusinessLogic.EPL
                         return EplNetworkTopology.enumErrorCode.SameMacAddressError;
                     }
                     currentMacAddress = devInfo.macAddressString;
-                    this.Add(new EplNode(devInfo, central_doer_index));
+                    this.Add(new EplNode(devInfo, absoluteIndex));
                     this.FirstIndex = 1;
                     this.LastIndex = (UInt16)(this.LastIndex + 1);
-                    central_doer_index = (UInt16)(central_doer_index + 1);
+                    absoluteIndex = (UInt16)(absoluteIndex + 1);
                     // The found device leaves service mode, presumably so the next poll reaches a
                     // different device.
                     if (tftpHelper.SetServiceMode(false)) {
@@ -235,7 +235,7 @@ namespace Dorrevia.Toolbox.BusinessLogic.EPL
                 InvokeUpdate(statusUpdate, state);
             }
             bool success = false;
-            UInt16 decentral_doer_index = 1;
+            UInt16 lineRelativeIndex = 1;
             string currentMacAddress = null;
             do {
                 Thread.Sleep(waitingTime);
@@ -257,9 +257,9 @@ namespace Dorrevia.Toolbox.BusinessLogic.EPL
                         return EplNetworkTopology.enumErrorCode.SameMacAddressError;
                     }
                     currentMacAddress = devInfo.macAddressString;
-                    this.Add(new EplNode(this.HeadDam, devInfo, this.LastIndex, decentral_doer_index));
+                    this.Add(new EplNode(this.HeadDam, devInfo, this.LastIndex, lineRelativeIndex));
                     this.LastIndex = (UInt16)(this.LastIndex + 1);
-                    decentral_doer_index = (UInt16)(decentral_doer_index + 1);
+                    lineRelativeIndex = (UInt16)(lineRelativeIndex + 1);
                     if (tftpHelper.SetServiceMode(false)) {
                         progress += 1.5f;
                         state.Progress = (int)progress;
