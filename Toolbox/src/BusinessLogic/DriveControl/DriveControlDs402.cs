@@ -243,11 +243,11 @@ namespace Dorrevia.Toolbox.BusinessLogic.DriveControl
 
 			// Get Controlword and Statusword entries
 			ODMultiplexer statusWordMux = new ODMultiplexer(0x6041);
-			ODMultiplexer cotnrolWordMux = new ODMultiplexer(0x6040);
+			ODMultiplexer controlWordMux = new ODMultiplexer(0x6040);
 			// The entries stay null if the objects are absent. SupportsDrive guarantees both exist
 			// when created through GetDriveControl.
 			device.TryGetParameter(statusWordMux, out m_statusWordEntry);
-			device.TryGetParameter(cotnrolWordMux, out m_controlWordEntry);
+			device.TryGetParameter(controlWordMux, out m_controlWordEntry);
 
 			AddEventListeners();
 
