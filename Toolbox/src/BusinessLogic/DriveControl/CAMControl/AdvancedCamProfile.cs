@@ -288,16 +288,16 @@ namespace Dorrevia.Toolbox.BusinessLogic.DriveControl.CAMControl {
 		public ushort[] GetFreeSegmentIds(ushort num, ushort startValue) {
 			// Same scheme as GetFreeNodeIds, except that the search starts at startValue. Example:
 			// segments 5 and 6, startValue 5, num 2 give 7 and 8.
-			var freeNodes = new ushort[num];
+			var freeSegmentIds = new ushort[num];
 			ushort tempId = startValue;
 			for(int i = 0; i < num; i++) {
 				while(ContainsSegmentId(tempId)) {
 					tempId++;
 				}
 
-				freeNodes[i] = tempId++;
+				freeSegmentIds[i] = tempId++;
 			}
-			return freeNodes;
+			return freeSegmentIds;
 		}
 
 		/// <summary>
