@@ -596,11 +596,11 @@ namespace Dorrevia.Toolbox.BusinessLogic.DriveControl.CurveControl
             BytesMinimumLength.CopyTo(RetVal, 6);
             BytesMaximumLength.CopyTo(RetVal, 8);
             var bytesAlignSegment = AlignSegment.GetBytes();
-            byte[] RetValAmmended = new byte[RetVal.Length + bytesAlignSegment.Length];
+            byte[] RetValWithAlignSegment = new byte[RetVal.Length + bytesAlignSegment.Length];
             // The align segment's bytes come first and the mark's own 10 bytes follow.
-            bytesAlignSegment.CopyTo(RetValAmmended, 0);
-            RetVal.CopyTo(RetValAmmended, bytesAlignSegment.Length);
-            return RetValAmmended;
+            bytesAlignSegment.CopyTo(RetValWithAlignSegment, 0);
+            RetVal.CopyTo(RetValWithAlignSegment, bytesAlignSegment.Length);
+            return RetValWithAlignSegment;
         }
 
 
