@@ -367,7 +367,7 @@ namespace Dorrevia.Toolbox.BusinessLogic.EPL
                 }
 
                 byte[] data = null;
-                bool oopsPacket = false;
+                bool receiveFailed = false;
 
                 try
                 {
@@ -452,7 +452,7 @@ namespace Dorrevia.Toolbox.BusinessLogic.EPL
                     // drops to 4 and ++block resends 5 from the unchanged data.
                     while (true)
                     {
-                        if ((buffer[1] == (byte)Opcodes.Error) || (oopsPacket == true))
+                        if ((buffer[1] == (byte)Opcodes.Error) || (receiveFailed == true))
                         {
                             if (retransmissions >= maxRetransmissions)
                             {
@@ -483,7 +483,7 @@ namespace Dorrevia.Toolbox.BusinessLogic.EPL
                                 if ((packet.Length < 516) && (data != null))
                                 {
                                     #region Transfer completed successfully
-                                    fileTransferFailed = oopsPacket;
+                                    fileTransferFailed = receiveFailed;
                                     break;
                                     #endregion
                                 }
@@ -526,11 +526,11 @@ namespace Dorrevia.Toolbox.BusinessLogic.EPL
                         {
                             // receive the response : either ACK or ERROR
                             rcv = socket.ReceiveFrom(buffer, ref ep);
-                            oopsPacket = false;
+                            receiveFailed = false;
                         }
                         catch (SocketException)
                         {
-                            oopsPacket = true;
+                            receiveFailed = true;
                         }
 
                     }
