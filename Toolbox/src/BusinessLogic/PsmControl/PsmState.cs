@@ -114,9 +114,7 @@ namespace Dorrevia.Toolbox.BusinessLogic.PsmControl
             #region Error State constants (new interface 28-11-2019)
 
             /// <summary>
-            /// These constants are used only by GetStateIdFromStatusWord and some initializers;
-            /// GetState and other initializers use literal numbers, so a change has to be made in
-            /// both places.
+            /// The state ids, used by the state objects below, GetState and GetStateIdFromStatusWord.
             /// </summary>
             private const uint UNDEFINED_STATE_ID = 0xFFFFFFFF;
 
@@ -143,7 +141,7 @@ namespace Dorrevia.Toolbox.BusinessLogic.PsmControl
             /// </remarks>
             public static readonly PsmState Undefined = new PsmState()
             {
-                StateId = 0xFFFFFFFF,
+                StateId = UNDEFINED_STATE_ID,
                 Name = "Unknown",
                 StateColor = Color.Transparent
             };
@@ -152,7 +150,7 @@ namespace Dorrevia.Toolbox.BusinessLogic.PsmControl
             /// </remarks>
             public static readonly PsmState Init = new PsmState()
             {
-                StateId = 0x00000000,
+                StateId = INIT_STATE_ID,
                 Name = "Init",
                 StateColor = Color.Gray
             };
@@ -167,7 +165,7 @@ namespace Dorrevia.Toolbox.BusinessLogic.PsmControl
             /// </remarks>
             public readonly static PsmState Standby = new PsmState()
             {
-                StateId = 0x00000001,
+                StateId = STANDBY_STATE_ID,
                 Name = "Standby",
                 StateColor = Color.LightGreen
             };
@@ -186,7 +184,7 @@ namespace Dorrevia.Toolbox.BusinessLogic.PsmControl
             /// </remarks>
             public readonly static PsmState OperationEnabled = new PsmState()
             {
-                StateId = 7,
+                StateId = OPERATION_ENABLED_STATE_ID,
                 Name = "Operation enabled",
                 StateColor = Color.Green
             };
@@ -195,7 +193,7 @@ namespace Dorrevia.Toolbox.BusinessLogic.PsmControl
             /// </remarks>
             public readonly static PsmState Error = new PsmState()
             {
-                StateId = 8,
+                StateId = FAULT_STATE_ID,
                 Name = "Fault",
                 StateColor = Color.Red
             };
@@ -356,19 +354,19 @@ namespace Dorrevia.Toolbox.BusinessLogic.PsmControl
                 // UAuxDisabled (32768) has no case here and maps to Undefined.
                 switch (stateId)
                 {
-                    case 0:
+                    case INIT_STATE_ID:
                         return Init;
-                    case 32:
+                    case DEVICE_NOT_READY_STATE_ID:
                         return DeviceNotReady;
-                    case 1:
+                    case STANDBY_STATE_ID:
                         return Standby;
-                    case 19:
+                    case INITIALIZING_STATE_ID:
                         return Initializing;
-                    case 7:
+                    case OPERATION_ENABLED_STATE_ID:
                         return OperationEnabled;
-                    case 8:
+                    case FAULT_STATE_ID:
                         return Error;
-                    case 15:
+                    case FAULT_REACTION_ACTIVE_STATE_ID:
                         return FaultReactionActive;
                     default:
                         return Undefined;
