@@ -4,7 +4,7 @@
 // (0x3102) spectra are then computed from the configuration in 0x3100 (frequencies, mode,
 // amplitude, amplitude mode, excitation bias) and a fixed plant model, and status word bit 12
 // (acquiring) is set until bit 4 drops or the drive leaves Operation Enabled. Written from what the
-// Toolbox's FrequencyResponseRunner and FrequencyResponseUnwapper read and write.
+// Toolbox's FrequencyResponseRunner and FrequencyResponseUnwrapper read and write.
 using System;
 using System.Collections.Generic;
 using System.Numerics;

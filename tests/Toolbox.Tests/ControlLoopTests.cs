@@ -111,7 +111,7 @@ namespace Dorrevia.Toolbox.Tests
                 WaitFor(() => runner.Status.State == FrequencyResponseRunState.Acquiring);
                 Assert.Equal(FrequencyResponseRunState.Acquiring, runner.Status.State);
 
-                FreqResponsePoint[] points = new FrequencyResponseUnwapper(drive).GetUnwrappedData();
+                FreqResponsePoint[] points = new FrequencyResponseUnwrapper(drive).GetUnwrappedData();
                 Assert.Equal(31, points.Length);
                 Assert.Equal(1.0, points[0].magnitude, 2);
                 // Point 13 of 1..1000 Hz in 31 log steps is 10^(39/30) = 19.95 Hz.

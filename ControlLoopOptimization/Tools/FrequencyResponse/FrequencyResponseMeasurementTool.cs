@@ -166,7 +166,7 @@ namespace Dorrevia.Toolbox.ControlLoopOptimization.Tools.FrequencyResponse
 
         private void btn_result_Click(object sender, EventArgs e)
         {
-            FreqResponsePoint[] points = new FrequencyResponseUnwapper(Device as DriveDevice).GetUnwrappedData();
+            FreqResponsePoint[] points = new FrequencyResponseUnwrapper(Device as DriveDevice).GetUnwrappedData();
             ShowResult(points);
         }
 

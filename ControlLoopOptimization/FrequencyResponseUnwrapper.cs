@@ -9,7 +9,7 @@ namespace Dorrevia.Toolbox.ControlLoopOptimization
     /// <summary>
     /// Reads the measured input (U) and output (Y) spectra and computes G = Y/U for each point.
     /// </summary>
-    class FrequencyResponseUnwapper
+    class FrequencyResponseUnwrapper
     {
         private static readonly ODMultiplexer inputSignalsMux = new ODMultiplexer(INPUT_SIGNALS_INDEX);
         private static readonly ODMultiplexer outputSignalsMux = new ODMultiplexer(OUTPUT_SIGNALS_INDEX);
@@ -19,7 +19,7 @@ namespace Dorrevia.Toolbox.ControlLoopOptimization
 
         public DriveDevice Device { get; private set; }
 
-        public FrequencyResponseUnwapper(DriveDevice device)
+        public FrequencyResponseUnwrapper(DriveDevice device)
         {
             Device = device;
         }
