@@ -189,27 +189,27 @@ namespace Dorrevia.Toolbox.ControlLoopOptimization
 
                 // The current control word is copied so that bit 4 can be toggled without losing
                 // the other bits.
-                var conword = m_driveControl.CurrentControlWord;
+                var controlWord = m_driveControl.CurrentControlWord;
 
                 // Bit 4 is lowered, written, then raised about 2 ms later. The edge from low to
                 // high is what starts the run, so both writes are needed, in this order.
                 m_driveControl.CurrentMode.SetControlBitValue(ControlWordModeBits.XBit_4, true);
-                m_driveControl.CurrentMode.ConfigureControlWord(conword);
+                m_driveControl.CurrentMode.ConfigureControlWord(controlWord);
                 //Start runnning
 
-                conword[4] = false;
+                controlWord[4] = false;
 
                 // The control word is written through the PDO instead of a synchronous write.
-                m_driveControl.UpdateViaPdo(new KeyValuePair<ODMultiplexer, object>(new ODMultiplexer(0x6040), conword.ToODValue()));
+                m_driveControl.UpdateViaPdo(new KeyValuePair<ODMultiplexer, object>(new ODMultiplexer(0x6040), controlWord.ToODValue()));
 
                 Thread.Sleep(2);
 
-                conword[4] = true;
+                controlWord[4] = true;
 
                 // Running is set before the rising edge: the drive's acquiring status word may
                 // come back before this thread runs again, and it only counts in Running.
                 Status.Update(FrequencyResponseRunState.Running, true);
-                m_driveControl.UpdateViaPdo(new KeyValuePair<ODMultiplexer, object>(new ODMultiplexer(0x6040), conword.ToODValue()));
+                m_driveControl.UpdateViaPdo(new KeyValuePair<ODMultiplexer, object>(new ODMultiplexer(0x6040), controlWord.ToODValue()));
 
                 return true;
             }
