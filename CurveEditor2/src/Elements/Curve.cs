@@ -901,17 +901,17 @@ namespace Dorrevia.Toolbox.CurveEditor2.Elements
             // removed here.
             if (GuideNodes.ContainsKey(nodeName))
             {
-                GuideNode gnod = this.GetGuideNode(nodeName);
+                GuideNode guideNode = this.GetGuideNode(nodeName);
 
                 // Without retainSegments, only the first preceding and the first succeeding
                 // segment are removed before the node goes.
                 if (!retainSegments)
                 {
-                    if (gnod.PrecedingSegments.Count > 0)
-                        this.RemoveGuideSegment(gnod.PrecedingSegments[0].Name);
+                    if (guideNode.PrecedingSegments.Count > 0)
+                        this.RemoveGuideSegment(guideNode.PrecedingSegments[0].Name);
 
-                    if (gnod.SucceedingSegments.Count > 0)
-                        this.RemoveGuideSegment(gnod.SucceedingSegments[0].Name);
+                    if (guideNode.SucceedingSegments.Count > 0)
+                        this.RemoveGuideSegment(guideNode.SucceedingSegments[0].Name);
                 }
 
                 //  Remove the GuideNode
