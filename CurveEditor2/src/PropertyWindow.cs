@@ -288,11 +288,11 @@ namespace Dorrevia.Toolbox.CurveEditor2
                 if (pG_PropWin.SelectedGridItem.PropertyDescriptor.PropertyType.BaseType == typeof(Node))
                 {
                     // find curve
-                    foreach (TreeNode ncurve in tV_PropWin.Nodes)
-                        if (ncurve.Text == ((Node)(pG_PropWin.SelectedGridItem.Value)).RelatedCurve.Name)
+                    foreach (TreeNode curveTreeNode in tV_PropWin.Nodes)
+                        if (curveTreeNode.Text == ((Node)(pG_PropWin.SelectedGridItem.Value)).RelatedCurve.Name)
                         {
                             // find guide node
-                            foreach (TreeNode nc in ncurve.Nodes[0].Nodes)
+                            foreach (TreeNode nc in curveTreeNode.Nodes[0].Nodes)
                                 if (nc.Text == ((Node)(pG_PropWin.SelectedGridItem.Value)).Name)
                                 {
                                     tV_PropWin.SelectedNode = nc;
@@ -306,11 +306,11 @@ namespace Dorrevia.Toolbox.CurveEditor2
                         pG_PropWin.SelectedGridItem.PropertyDescriptor.PropertyType.BaseType == typeof(Segment))
                 {
                     // find curve
-                    foreach (TreeNode ncurve in tV_PropWin.Nodes)
-                        if (ncurve.Text == ((Segment)(pG_PropWin.SelectedGridItem.Value)).RelatedCurve.Name)
+                    foreach (TreeNode curveTreeNode in tV_PropWin.Nodes)
+                        if (curveTreeNode.Text == ((Segment)(pG_PropWin.SelectedGridItem.Value)).RelatedCurve.Name)
                         {
                             // find segment
-                            foreach (TreeNode nc in ncurve.Nodes[1].Nodes)
+                            foreach (TreeNode nc in curveTreeNode.Nodes[1].Nodes)
                                 if (nc.Text == ((Segment)(pG_PropWin.SelectedGridItem.Value)).Name)
                                 {
                                     tV_PropWin.SelectedNode = nc;
