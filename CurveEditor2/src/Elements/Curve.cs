@@ -146,13 +146,12 @@ namespace Dorrevia.Toolbox.CurveEditor2.Elements
             {
                 // Setting default value.
                 double divisor = 360; // a degree value -> for CamProfile and its subtypes (rotating sys.)
-                double resolution = 1000;
 
                 // to be very precise for UDU profiles.
                 if (this.ProfileSubType == Isd510CamProfileSubType.Udu)
                     divisor = ((double)this.UduMasterFactor.GMax - (double)this.UduMasterFactor.GMin);
                 
-                double dataValueDiff = divisor / resolution;
+                double dataValueDiff = divisor / RESOLUTION;
                 return dataValueDiff;
             }
         }
