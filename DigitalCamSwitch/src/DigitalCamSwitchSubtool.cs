@@ -677,12 +677,12 @@ namespace Dorrevia.Toolbox.DigitalCamSwitch
                     {
                         ushort statusCode;
                         // A zero return means the read succeeded.
-                        var result8 = Device.ReadSync(new ODMultiplexer(0x3843, 2), out statusCode);
-                        if (result8 == 0)
+                        var statusCodeResult = Device.ReadSync(new ODMultiplexer(0x3843, 2), out statusCode);
+                        if (statusCodeResult == 0)
                         {
                             uint statusInfo;
-                            var result9 = Device.ReadSync(new ODMultiplexer(0x3843, 3), out statusInfo);
-                            if (result9 == 0)
+                            var statusInfoResult = Device.ReadSync(new ODMultiplexer(0x3843, 3), out statusInfo);
+                            if (statusInfoResult == 0)
                             {
                                 string errorString = String.Empty;
                                 string infoString = String.Empty;
@@ -746,8 +746,8 @@ namespace Dorrevia.Toolbox.DigitalCamSwitch
                     // With the file in place, 0x8000 is written to 0x3843 subindex 1, which the
                     // error message below calls the PARSE command. Its outcome is only seen by
                     // updating the status.
-                    var result2 = Device.WriteSync(new ODMultiplexer(0x3843, 1), (ushort) 0x8000);
-                    if (result2 == 0)
+                    var parseResult = Device.WriteSync(new ODMultiplexer(0x3843, 1), (ushort) 0x8000);
+                    if (parseResult == 0)
                     {
                         MessageBox.Show(
                             "The Digital CAM switch was sent successfully. Please update the status information for details",
