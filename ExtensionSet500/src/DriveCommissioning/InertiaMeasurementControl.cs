@@ -361,7 +361,7 @@ namespace Dorrevia.Toolbox.ExtensionSet500.DriveCommissioning
             float posMin = (float)nu_PositionLimitMin.Value;
             float posMax = (float)nu_PositionLimitMax.Value;
             double torque = (double)nu_AppTorqueLimit.Value;
-            OptionWord corndirWord = new OptionWord();
+            OptionWord optionWord = new OptionWord();
 
             if (MotorRatedTorque == 0)
             {
@@ -404,12 +404,12 @@ namespace Dorrevia.Toolbox.ExtensionSet500.DriveCommissioning
                 return false;
             }
 
-            corndirWord[0] = !rb_Positive.Checked;
-            corndirWord[1] = rb_ReturnYe.Checked;
+            optionWord[0] = !rb_Positive.Checked;
+            optionWord[1] = rb_ReturnYe.Checked;
             // Bit 2 is the store request used by btn_Save_Click. It is cleared here so that
             // starting a run does not also store results.
-            corndirWord[2] = false;
-            if (Device.WriteSync(optionWordMux, corndirWord.ToODValue()) != 0)
+            optionWord[2] = false;
+            if (Device.WriteSync(optionWordMux, optionWord.ToODValue()) != 0)
             {
                 MessageBox.Show("Options could not be transmitted to the drive. The inertia measurement was not started. Please check the output window for more information.", MessageBoxCaption, MessageBoxButtons.OK, MessageBoxIcon.Error);
                 return false;
