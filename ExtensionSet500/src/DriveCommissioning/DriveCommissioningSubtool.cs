@@ -184,7 +184,7 @@ namespace Dorrevia.Toolbox.ExtensionSet500.DriveCommissioning
             task.Click += (sender, e) => RequestDriveMode(mode);
             m_commissioningTaskButtons.Add(mode, task);
 
-            Label tobd = new Label()
+            Label descriptionLabel = new Label()
             {
                 Name = "lbl" + name.Replace(" ", "_"),
                 Size = new Size(200, 60),
@@ -197,7 +197,7 @@ namespace Dorrevia.Toolbox.ExtensionSet500.DriveCommissioning
             int row = tlpCommissioningTasks.RowCount == 1 ? 0 : tlpCommissioningTasks.RowCount;
 
             tlpCommissioningTasks.Controls.Add(task, 0, row);
-            tlpCommissioningTasks.Controls.Add(tobd, 1, row);
+            tlpCommissioningTasks.Controls.Add(descriptionLabel, 1, row);
 
             // Copies the size type and height of the last row style so that each new row matches
             // the existing rows. The designer adds exactly one RowStyle, so index RowCount - 1
