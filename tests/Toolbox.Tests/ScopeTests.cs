@@ -12,8 +12,8 @@ namespace Dorrevia.Toolbox.Tests
     [Collection("BusManager")]
     public class ScopeTests
     {
-        private const uint PositionActual = 0x606400;
-        private const uint VelocityActual = 0x606C00;
+        internal const uint PositionActual = 0x606400;
+        internal const uint VelocityActual = 0x606C00;
 
         private static Device CreateOfflineDrive(byte id)
         {
@@ -222,7 +222,7 @@ namespace Dorrevia.Toolbox.Tests
             TraceControl traceControl = TraceControl.GetTraceControl(device);
             traceControl.LoadSignalDescriptors();
             TraceSettings settings = new TraceSettings { SampleCount = 3, Prescaler = 1, TaskLevel = TaskLevel.Fast, Device = device };
-            settings.AddSignalDescriptor(traceControl.GetDescriptor(0x606400));
+            settings.AddSignalDescriptor(traceControl.GetDescriptor(ScopeTests.PositionActual));
             TraceData data = new TraceData();
             data.AddTrace(settings, new List<double[]> { new[] { 5.0, 6.0, 8.0 } }, 0);
             string file = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName() + ".isdtrc");
@@ -241,7 +241,7 @@ namespace Dorrevia.Toolbox.Tests
                     ExtensionForm scope = ExtensionEnvironment.Instance.GetOpenExtensions(device.ToolboxId)
                         .Single(f => f is ScopePrototype.ScopePrototypeSubtool);
                     Assert.EndsWith("<" + Path.GetFileName(file) + ">", scope.Text);
-                    Assert.Equal(new[] { 5.0, 6.0, 8.0 }, traceControl.TraceData.ScaledValues[0][traceControl.GetDescriptor(0x606400)]);
+                    Assert.Equal(new[] { 5.0, 6.0, 8.0 }, traceControl.TraceData.ScaledValues[0][traceControl.GetDescriptor(ScopeTests.PositionActual)]);
                     scope.Close();
                 }
                 finally
@@ -262,7 +262,7 @@ namespace Dorrevia.Toolbox.Tests
             TraceControl traceControl = TraceControl.GetTraceControl(device);
             traceControl.LoadSignalDescriptors();
             TraceSettings settings = new TraceSettings { SampleCount = 2, Prescaler = 1, TaskLevel = TaskLevel.Fast, Device = device };
-            settings.AddSignalDescriptor(traceControl.GetDescriptor(0x606400));
+            settings.AddSignalDescriptor(traceControl.GetDescriptor(ScopeTests.PositionActual));
             TraceData data = new TraceData();
             data.AddTrace(settings, new List<double[]> { new[] { 1.0, 2.0 } }, 0);
             string file = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName() + ".isdtrc");
@@ -281,7 +281,7 @@ namespace Dorrevia.Toolbox.Tests
                         .GetField("m_signalChoosers", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(scope);
                     // Chooser 1 off, chooser 2 on with the velocity.
                     choosers[0].SignalEnabled = false;
-                    choosers[1].SelectedSignal = traceControl.GetDescriptor(0x606C00u);
+                    choosers[1].SelectedSignal = traceControl.GetDescriptor(ScopeTests.VelocityActual);
                     choosers[1].SignalEnabled = true;
                     Assert.True(MultiDeviceScope.MultiDeviceScope.MultiDeviceScopeSettings.AppendSettings(scope, new TraceUiSettings(), file));
 
@@ -291,7 +291,7 @@ namespace Dorrevia.Toolbox.Tests
 
                     Assert.False(choosers[0].SignalEnabled);
                     Assert.True(choosers[1].SignalEnabled);
-                    Assert.Equal(0x606C00u, choosers[1].SelectedSignal.SignalId);
+                    Assert.Equal(ScopeTests.VelocityActual, choosers[1].SelectedSignal.SignalId);
                     scope.Close();
                 }
                 finally
