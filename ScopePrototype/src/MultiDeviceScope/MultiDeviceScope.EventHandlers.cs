@@ -51,14 +51,14 @@ namespace Dorrevia.Toolbox.MultiDeviceScope
                 // being iterated.
                 var currentSigDescriptors = new List<SignalDescriptor>(traceSettings.Signals);
                 traceController.TraceSettings.RemoveAllSignalDescriptors();
-                foreach (SignalDescriptor sigDesk in currentSigDescriptors)
+                foreach (SignalDescriptor signalDescriptor in currentSigDescriptors)
                 {
                     // Only descriptors tagged with this device are added. The first one that fails
                     // to add aborts the whole load. Devices not yet handled keep their old
                     // settings, and the UI is not refreshed.
-                    if (sigDesk.Tag == device && !traceController.TraceSettings.AddSignalDescriptor(sigDesk))
+                    if (signalDescriptor.Tag == device && !traceController.TraceSettings.AddSignalDescriptor(signalDescriptor))
                     {
-                        ShowErrorForTraceFile(string.Format("The signal descriptor for {0} could not be loaded.", sigDesk.VisibleShortName));
+                        ShowErrorForTraceFile(string.Format("The signal descriptor for {0} could not be loaded.", signalDescriptor.VisibleShortName));
                         return;
                     }
                 }
