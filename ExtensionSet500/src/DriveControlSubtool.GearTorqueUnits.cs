@@ -19,16 +19,16 @@ namespace Dorrevia.Toolbox.ExtensionSet500
         /// <summary>
         /// These are static, so every instance of the subtool shares them.
         /// </summary>
-        private static ODMultiplexer gearRatioNumMux = new ODMultiplexer(0x3900, (byte)0x1);
-        private static ODMultiplexer gearRatioDenMux = new ODMultiplexer(0x3900, (byte)0x2);
-        private static ODMultiplexer masterStartDistMux = new ODMultiplexer(0x3902, (byte)0x00);
-        private static ODMultiplexer masterSyncPosMux = new ODMultiplexer(0x3903, (byte)0x00);
-        private static ODMultiplexer slaveSyncPosMux = new ODMultiplexer(0x3904, (byte)0x00);
+        private static ODMultiplexer gearRatioNumMux = new ODMultiplexer(0x3900, 0x1);
+        private static ODMultiplexer gearRatioDenMux = new ODMultiplexer(0x3900, 0x2);
+        private static ODMultiplexer masterStartDistMux = new ODMultiplexer(0x3902, 0x00);
+        private static ODMultiplexer masterSyncPosMux = new ODMultiplexer(0x3903, 0x00);
+        private static ODMultiplexer slaveSyncPosMux = new ODMultiplexer(0x3904, 0x00);
         private static ODMultiplexer profVelMux = new ODMultiplexer(0x6081);
         private static ODMultiplexer profAccMux = new ODMultiplexer(0x6083);
         private static ODMultiplexer profDecMux = new ODMultiplexer(0x6084);
         private static ODMultiplexer qsDecMux = new ODMultiplexer(0x6085);
-        private static ODMultiplexer maxInertiaVelocityMux = new ODMultiplexer(0x200A, (byte)0x01);
+        private static ODMultiplexer maxInertiaVelocityMux = new ODMultiplexer(0x200A, 0x01);
         private static ODMultiplexer maxTorqueSpeedMux = new ODMultiplexer(0x6080);
 
         #endregion //PDO Multiplexer

@@ -162,7 +162,7 @@ namespace Dorrevia.Toolbox.ExtensionSet500
                 {
                     // The listener is registered before polling starts, so the first read result
                     // already reaches OnValueUpdated.
-                    Device.AddEventListener(new ODMultiplexer((ushort)0x1F8C), this);
+                    Device.AddEventListener(new ODMultiplexer(0x1F8C), this);
                     ThreadPool.QueueUserWorkItem(delegate
                     {
                         // Polling stops once cyclic communication is switched on or the form is
@@ -170,11 +170,11 @@ namespace Dorrevia.Toolbox.ExtensionSet500
                         while (!BusManager.Instance.BusConfig.PowerlinkConfig.CyclicCommunication &&
                             !IsDisposed)
                         {
-                            Device.Read(new ODMultiplexer((ushort)0x1F8C), 0);
+                            Device.Read(new ODMultiplexer(0x1F8C), 0);
                             Thread.Sleep(1000);
                         }
 
-                        Device.RemoveEventListener(new ODMultiplexer((ushort)0x1F8C), this);
+                        Device.RemoveEventListener(new ODMultiplexer(0x1F8C), this);
                     });
                 }
             }

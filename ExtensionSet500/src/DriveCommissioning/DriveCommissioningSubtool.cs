@@ -465,10 +465,10 @@ namespace Dorrevia.Toolbox.ExtensionSet500.DriveCommissioning
         /// <summary>
         /// Drive communication ODs.
         /// </summary>
-        static ODMultiplexer statusWordMux = new ODMultiplexer((ushort)0x6041);
-        static ODMultiplexer controlWordMux = new ODMultiplexer((ushort)0x6040);
-        static ODMultiplexer modesMux = new ODMultiplexer((ushort)0x6060);
-        static ODMultiplexer modesDisplayMux = new ODMultiplexer((ushort)0x6061);
+        static ODMultiplexer statusWordMux = new ODMultiplexer(0x6041);
+        static ODMultiplexer controlWordMux = new ODMultiplexer(0x6040);
+        static ODMultiplexer modesMux = new ODMultiplexer(0x6060);
+        static ODMultiplexer modesDisplayMux = new ODMultiplexer(0x6061);
 
         /// <summary>
         /// Reads the OD values for profile velocity, acceleration and deceleration.

@@ -123,8 +123,8 @@ namespace Dorrevia.Toolbox.BusinessLogic.CBoxControl
             CurrentControlWord = new CBoxControl.ControlWord(0);
             CurrentStatusWord = new CBoxControl.StatusWord(0);
 
-            ODMultiplexer statusWordParameter = new ODMultiplexer((ushort)0x6041);
-            ODMultiplexer controlWordParameter = new ODMultiplexer((ushort)0x6040);
+            ODMultiplexer statusWordParameter = new ODMultiplexer(0x6041);
+            ODMultiplexer controlWordParameter = new ODMultiplexer(0x6040);
 
             // The TryGetParameter results are not checked. The entries are dereferenced
             // unconditionally afterwards.
@@ -167,7 +167,7 @@ namespace Dorrevia.Toolbox.BusinessLogic.CBoxControl
 
             //Read the control word from the device
             ODEBasic ode;
-            ODMultiplexer controlWordParameter = new ODMultiplexer((ushort)0x6040);
+            ODMultiplexer controlWordParameter = new ODMultiplexer(0x6040);
             Device.TryGetParameter(controlWordParameter, out ode);
 
             // The control word is only read from the device when no valid cached value exists,

@@ -16,7 +16,7 @@ namespace Dorrevia.Toolbox.BusinessLogic.DeviceImplementation
             {
                 return new ODMultiplexer
                 (
-                    (ushort)0x1014,
+                    0x1014,
                     0x00
                 );
             }
@@ -66,7 +66,7 @@ namespace Dorrevia.Toolbox.BusinessLogic.DeviceImplementation
             // cached yet.
             return TryGetCurrentValue(
                 new ODMultiplexer(
-                        (ushort)0x1400,
+                        0x1400,
                         0x01
                         ),
                 out cobId);
@@ -77,7 +77,7 @@ namespace Dorrevia.Toolbox.BusinessLogic.DeviceImplementation
         {
             return TryGetCurrentValue(
                 new ODMultiplexer(
-                        (ushort)0x1800,
+                        0x1800,
                         0x01
                         ),
                 out cobId);

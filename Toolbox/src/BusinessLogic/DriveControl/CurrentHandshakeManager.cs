@@ -362,7 +362,7 @@ namespace Dorrevia.Toolbox.BusinessLogic.DriveControl
                     // The new ID is written to the device before it goes into the buffer. Until
                     // Put runs, TxTransactionId still reports the previous ID.
                     this.DriveControl.UpdateViaPdo(new KeyValuePair<ODMultiplexer, object>(
-                        new ODMultiplexer((ushort)0x5040),
+                        new ODMultiplexer(0x5040),
                         txId
                     ));
                     this.m_txTransactionBuffer.Put(txId);

@@ -169,9 +169,9 @@ namespace Dorrevia.Toolbox.BusinessLogic.DriveControl
 		{
 			ODEBasic entry;
 			// Drive support requires both controlword 0x6040 and statusword 0x6041 to be present.
-			if (device.TryGetParameter(new ODMultiplexer((ushort)0x6040), out entry))
+			if (device.TryGetParameter(new ODMultiplexer(0x6040), out entry))
 			{
-				if (device.TryGetParameter(new ODMultiplexer((ushort)0x6041), out entry))
+				if (device.TryGetParameter(new ODMultiplexer(0x6041), out entry))
 				{
 					return true;
 				}

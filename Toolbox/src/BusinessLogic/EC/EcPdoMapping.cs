@@ -192,7 +192,7 @@ namespace Dorrevia.Toolbox.BusinessLogic.EC
 			{
 				ret.Add(mapIndex, new List<PdoEntry>());
 				// get number of mapped indexes
-				var nrOfIndexesMux = new ODMultiplexer(mapIndex, (byte)0);
+				var nrOfIndexesMux = new ODMultiplexer(mapIndex, 0);
 
 				byte numberOfMappedIndexes;
 				Device.ReadSync(nrOfIndexesMux, out numberOfMappedIndexes);

@@ -66,21 +66,21 @@ namespace Dorrevia.Toolbox.BusinessLogic.EPL
                 public byte[] pdoRxId = new byte[1];
             }
 
-            private static readonly ODMultiplexer controlWordMux = new ODMultiplexer((ushort)0x6040);
-            private static readonly ODMultiplexer positionOptionCodeMux = new ODMultiplexer((ushort)0x60F2);
-            private static readonly ODMultiplexer modeOfOperationMux = new ODMultiplexer((ushort)0x6060);
-            private static readonly ODMultiplexer targetPositionMux = new ODMultiplexer((ushort)0x607A);
-            private static readonly ODMultiplexer targetVelocityMux = new ODMultiplexer((ushort)0x60FF);
-            private static readonly ODMultiplexer profileVelocityMux = new ODMultiplexer((ushort)0x6081);
-            private static readonly ODMultiplexer profileAccelerationMux = new ODMultiplexer((ushort)0x6083);
-            private static readonly ODMultiplexer profileDecelerationMux = new ODMultiplexer((ushort)0x6084);
-            private static readonly ODMultiplexer maxTorqueMux = new ODMultiplexer((ushort)0x2053);
-            private static readonly ODMultiplexer pdoRxIdMux = new ODMultiplexer((ushort)0x5040);
-            private static readonly ODMultiplexer statusWordMux = new ODMultiplexer((ushort)0x6041);
-            private static readonly ODMultiplexer modeOfOperationDisplayMux = new ODMultiplexer((ushort)0x6061, (byte)0x00);
-            private static readonly ODMultiplexer positionActualValueMux = new ODMultiplexer((ushort)0x6064, (byte)0x00);
-            private static readonly ODMultiplexer velocityActualValueMux = new ODMultiplexer((ushort)0x606C, (byte)0x00);
-            private static readonly ODMultiplexer pdoTxIdMux = new ODMultiplexer((ushort)0x5041, (byte)0x00);
+            private static readonly ODMultiplexer controlWordMux = new ODMultiplexer(0x6040);
+            private static readonly ODMultiplexer positionOptionCodeMux = new ODMultiplexer(0x60F2);
+            private static readonly ODMultiplexer modeOfOperationMux = new ODMultiplexer(0x6060);
+            private static readonly ODMultiplexer targetPositionMux = new ODMultiplexer(0x607A);
+            private static readonly ODMultiplexer targetVelocityMux = new ODMultiplexer(0x60FF);
+            private static readonly ODMultiplexer profileVelocityMux = new ODMultiplexer(0x6081);
+            private static readonly ODMultiplexer profileAccelerationMux = new ODMultiplexer(0x6083);
+            private static readonly ODMultiplexer profileDecelerationMux = new ODMultiplexer(0x6084);
+            private static readonly ODMultiplexer maxTorqueMux = new ODMultiplexer(0x2053);
+            private static readonly ODMultiplexer pdoRxIdMux = new ODMultiplexer(0x5040);
+            private static readonly ODMultiplexer statusWordMux = new ODMultiplexer(0x6041);
+            private static readonly ODMultiplexer modeOfOperationDisplayMux = new ODMultiplexer(0x6061, 0x00);
+            private static readonly ODMultiplexer positionActualValueMux = new ODMultiplexer(0x6064, 0x00);
+            private static readonly ODMultiplexer velocityActualValueMux = new ODMultiplexer(0x606C, 0x00);
+            private static readonly ODMultiplexer pdoTxIdMux = new ODMultiplexer(0x5041, 0x00);
             
             private ProcessDataIn m_processDataIn = new ProcessDataIn();
             private ProcessDataOut m_processDataOut = new ProcessDataOut();
@@ -382,15 +382,15 @@ namespace Dorrevia.Toolbox.BusinessLogic.EPL
                 public byte[] _5050_9 = new byte[sizeof(uint)];
             }
 
-            protected static ODMultiplexer _5050_1_od_mux = new ODMultiplexer((ushort)0x5050, (byte)1);
-            protected static ODMultiplexer _5050_2_od_mux = new ODMultiplexer((ushort)0x5050, (byte)2);
-            protected static ODMultiplexer _5050_3_od_mux = new ODMultiplexer((ushort)0x5050, (byte)3);
-            protected static ODMultiplexer _5050_4_od_mux = new ODMultiplexer((ushort)0x5050, (byte)4);
-            protected static ODMultiplexer _5050_5_od_mux = new ODMultiplexer((ushort)0x5050, (byte)5);
-            protected static ODMultiplexer _5050_6_od_mux = new ODMultiplexer((ushort)0x5050, (byte)6);
-            protected static ODMultiplexer _5050_7_od_mux = new ODMultiplexer((ushort)0x5050, (byte)7);
-            protected static ODMultiplexer _5050_8_od_mux = new ODMultiplexer((ushort)0x5050, (byte)8);
-            protected static ODMultiplexer _5050_9_od_mux = new ODMultiplexer((ushort)0x5050, (byte)9);
+            protected static ODMultiplexer _5050_1_od_mux = new ODMultiplexer(0x5050, 1);
+            protected static ODMultiplexer _5050_2_od_mux = new ODMultiplexer(0x5050, 2);
+            protected static ODMultiplexer _5050_3_od_mux = new ODMultiplexer(0x5050, 3);
+            protected static ODMultiplexer _5050_4_od_mux = new ODMultiplexer(0x5050, 4);
+            protected static ODMultiplexer _5050_5_od_mux = new ODMultiplexer(0x5050, 5);
+            protected static ODMultiplexer _5050_6_od_mux = new ODMultiplexer(0x5050, 6);
+            protected static ODMultiplexer _5050_7_od_mux = new ODMultiplexer(0x5050, 7);
+            protected static ODMultiplexer _5050_8_od_mux = new ODMultiplexer(0x5050, 8);
+            protected static ODMultiplexer _5050_9_od_mux = new ODMultiplexer(0x5050, 9);
 
             public ISD500DriveHandlerCsPdoMapping(Device device)
                 : base(device) 
@@ -650,8 +650,8 @@ namespace Dorrevia.Toolbox.BusinessLogic.EPL
                 public ushort ControlWord { get { return BitConverter.ToUInt16(this.controlWord, 0); } }
             }
 
-            private static readonly ODMultiplexer controlWordMux = new ODMultiplexer((ushort)0x4040);
-            private static readonly ODMultiplexer statusWordMux = new ODMultiplexer((ushort)0x4041);
+            private static readonly ODMultiplexer controlWordMux = new ODMultiplexer(0x4040);
+            private static readonly ODMultiplexer statusWordMux = new ODMultiplexer(0x4041);
 
             private ProcessDataIn m_processDataIn = new ProcessDataIn();
             private ProcessDataOut m_processDataOut = new ProcessDataOut();
@@ -896,15 +896,15 @@ namespace Dorrevia.Toolbox.BusinessLogic.EPL
                 }
             }
 
-            protected static ODMultiplexer _5050_1_od_mux = new ODMultiplexer((ushort)0x5050, (byte)1);
-            protected static ODMultiplexer _5050_2_od_mux = new ODMultiplexer((ushort)0x5050, (byte)2);
-            protected static ODMultiplexer _5050_3_od_mux = new ODMultiplexer((ushort)0x5050, (byte)3);
-            protected static ODMultiplexer _5050_4_od_mux = new ODMultiplexer((ushort)0x5050, (byte)4);
-            protected static ODMultiplexer _5050_5_od_mux = new ODMultiplexer((ushort)0x5050, (byte)5);
-            protected static ODMultiplexer _5050_6_od_mux = new ODMultiplexer((ushort)0x5050, (byte)6);
-            protected static ODMultiplexer _5050_7_od_mux = new ODMultiplexer((ushort)0x5050, (byte)7);
-            protected static ODMultiplexer _5050_8_od_mux = new ODMultiplexer((ushort)0x5050, (byte)8);
-            protected static ODMultiplexer _5050_9_od_mux = new ODMultiplexer((ushort)0x5050, (byte)9);
+            protected static ODMultiplexer _5050_1_od_mux = new ODMultiplexer(0x5050, 1);
+            protected static ODMultiplexer _5050_2_od_mux = new ODMultiplexer(0x5050, 2);
+            protected static ODMultiplexer _5050_3_od_mux = new ODMultiplexer(0x5050, 3);
+            protected static ODMultiplexer _5050_4_od_mux = new ODMultiplexer(0x5050, 4);
+            protected static ODMultiplexer _5050_5_od_mux = new ODMultiplexer(0x5050, 5);
+            protected static ODMultiplexer _5050_6_od_mux = new ODMultiplexer(0x5050, 6);
+            protected static ODMultiplexer _5050_7_od_mux = new ODMultiplexer(0x5050, 7);
+            protected static ODMultiplexer _5050_8_od_mux = new ODMultiplexer(0x5050, 8);
+            protected static ODMultiplexer _5050_9_od_mux = new ODMultiplexer(0x5050, 9);
 
             private ProcessDataIn m_processDataIn = new ProcessDataIn();
             private ProcessDataOut m_processDataOut = new ProcessDataOut();

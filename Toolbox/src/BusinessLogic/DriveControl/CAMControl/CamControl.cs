@@ -38,10 +38,10 @@ namespace Dorrevia.Toolbox.BusinessLogic.DriveControl.CAMControl
         /// The four command words share one object, at subindexes 1 to 4 (control code, then
         /// parameters 1 to 3).
         /// </summary>
-        private static ODMultiplexer camCmdCtrlCodeMux = new ODMultiplexer((ushort)StandardObjects.ModuleSwitchAction, (byte)0x01);
-        private static ODMultiplexer camCmdParam1Mux = new ODMultiplexer((ushort)StandardObjects.ModuleSwitchAction, (byte)0x02);
-        private static ODMultiplexer camCmdParam2Mux = new ODMultiplexer((ushort)StandardObjects.ModuleSwitchAction, (byte)0x03);
-        private static ODMultiplexer camCmdParam3Mux = new ODMultiplexer((ushort)StandardObjects.ModuleSwitchAction, (byte)0x04);
+        private static ODMultiplexer camCmdCtrlCodeMux = new ODMultiplexer((ushort)StandardObjects.ModuleSwitchAction, 0x01);
+        private static ODMultiplexer camCmdParam1Mux = new ODMultiplexer((ushort)StandardObjects.ModuleSwitchAction, 0x02);
+        private static ODMultiplexer camCmdParam2Mux = new ODMultiplexer((ushort)StandardObjects.ModuleSwitchAction, 0x03);
+        private static ODMultiplexer camCmdParam3Mux = new ODMultiplexer((ushort)StandardObjects.ModuleSwitchAction, 0x04);
         private static ODMultiplexer guideValPosMux = new ODMultiplexer((ushort)StandardObjects.ModuleGuidanceValue);
         private static ODMultiplexer guideValVelMux = new ODMultiplexer((ushort)StandardObjects.ModuleVelGuidanceValue);
 
@@ -749,7 +749,7 @@ namespace Dorrevia.Toolbox.BusinessLogic.DriveControl.CAMControl
             {
                 // Unregisters only while the device is alive, because a disposed device no longer
                 // has listeners to remove.
-                Device.RemoveEventListener(new ODMultiplexer(CAM_STATUS_OD_INDEX, (byte)0), this);
+                Device.RemoveEventListener(new ODMultiplexer(CAM_STATUS_OD_INDEX, 0), this);
             }
         }
         #endregion Support functions
