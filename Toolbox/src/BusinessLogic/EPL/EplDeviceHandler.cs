@@ -556,25 +556,16 @@ namespace Dorrevia.Toolbox.BusinessLogic.EPL
 
                 // A found value replaces the temp array; a missing key keeps the previous array.
                 // Subindex 9 is never written here, so it keeps its default.
-                byte[] value;
                 lock (m_outValueSync)
                 {
-                    if (oPdoOutValues.TryGetValue(_5050_1_od_mux, out value))
-                        this.m_processDataOutTemp._5050_1 = value;
-                    if (oPdoOutValues.TryGetValue(_5050_2_od_mux, out value))
-                        this.m_processDataOutTemp._5050_2 = value;
-                    if (oPdoOutValues.TryGetValue(_5050_3_od_mux, out value))
-                        this.m_processDataOutTemp._5050_3 = value;
-                    if (oPdoOutValues.TryGetValue(_5050_4_od_mux, out value))
-                        this.m_processDataOutTemp._5050_4 = value;
-                    if (oPdoOutValues.TryGetValue(_5050_5_od_mux, out value))
-                        this.m_processDataOutTemp._5050_5 = value;
-                    if (oPdoOutValues.TryGetValue(_5050_6_od_mux, out value))
-                        this.m_processDataOutTemp._5050_6 = value;
-                    if (oPdoOutValues.TryGetValue(_5050_7_od_mux, out value))
-                        this.m_processDataOutTemp._5050_7 = value;
-                    if (oPdoOutValues.TryGetValue(_5050_8_od_mux, out value))
-                        this.m_processDataOutTemp._5050_8 = value;
+                    TakeValue(oPdoOutValues, _5050_1_od_mux, ref this.m_processDataOutTemp._5050_1);
+                    TakeValue(oPdoOutValues, _5050_2_od_mux, ref this.m_processDataOutTemp._5050_2);
+                    TakeValue(oPdoOutValues, _5050_3_od_mux, ref this.m_processDataOutTemp._5050_3);
+                    TakeValue(oPdoOutValues, _5050_4_od_mux, ref this.m_processDataOutTemp._5050_4);
+                    TakeValue(oPdoOutValues, _5050_5_od_mux, ref this.m_processDataOutTemp._5050_5);
+                    TakeValue(oPdoOutValues, _5050_6_od_mux, ref this.m_processDataOutTemp._5050_6);
+                    TakeValue(oPdoOutValues, _5050_7_od_mux, ref this.m_processDataOutTemp._5050_7);
+                    TakeValue(oPdoOutValues, _5050_8_od_mux, ref this.m_processDataOutTemp._5050_8);
                 }
             }
 
@@ -1063,25 +1054,16 @@ namespace Dorrevia.Toolbox.BusinessLogic.EPL
 
                 // copy only first 8 OD entries, last _5050_9 allways set to zero;
                 // a missing key keeps the previous array
-                byte[] value;
                 lock (m_outValueSync)
                 {
-                    if (oPdoOutValues.TryGetValue(_5050_1_od_mux, out value))
-                        this.m_processDataOutTemp._5050_1 = value;
-                    if (oPdoOutValues.TryGetValue(_5050_2_od_mux, out value))
-                        this.m_processDataOutTemp._5050_2 = value;
-                    if (oPdoOutValues.TryGetValue(_5050_3_od_mux, out value))
-                        this.m_processDataOutTemp._5050_3 = value;
-                    if (oPdoOutValues.TryGetValue(_5050_4_od_mux, out value))
-                        this.m_processDataOutTemp._5050_4 = value;
-                    if (oPdoOutValues.TryGetValue(_5050_5_od_mux, out value))
-                        this.m_processDataOutTemp._5050_5 = value;
-                    if (oPdoOutValues.TryGetValue(_5050_6_od_mux, out value))
-                        this.m_processDataOutTemp._5050_6 = value;
-                    if (oPdoOutValues.TryGetValue(_5050_7_od_mux, out value))
-                        this.m_processDataOutTemp._5050_7 = value;
-                    if (oPdoOutValues.TryGetValue(_5050_8_od_mux, out value))
-                        this.m_processDataOutTemp._5050_8 = value;
+                    TakeValue(oPdoOutValues, _5050_1_od_mux, ref this.m_processDataOutTemp._5050_1);
+                    TakeValue(oPdoOutValues, _5050_2_od_mux, ref this.m_processDataOutTemp._5050_2);
+                    TakeValue(oPdoOutValues, _5050_3_od_mux, ref this.m_processDataOutTemp._5050_3);
+                    TakeValue(oPdoOutValues, _5050_4_od_mux, ref this.m_processDataOutTemp._5050_4);
+                    TakeValue(oPdoOutValues, _5050_5_od_mux, ref this.m_processDataOutTemp._5050_5);
+                    TakeValue(oPdoOutValues, _5050_6_od_mux, ref this.m_processDataOutTemp._5050_6);
+                    TakeValue(oPdoOutValues, _5050_7_od_mux, ref this.m_processDataOutTemp._5050_7);
+                    TakeValue(oPdoOutValues, _5050_8_od_mux, ref this.m_processDataOutTemp._5050_8);
                 }
             }
 
@@ -1372,6 +1354,16 @@ namespace Dorrevia.Toolbox.BusinessLogic.EPL
         internal abstract void EnablePdosMn();
         internal abstract void EnablePdosCn();
         internal abstract void SetPdoValue(Message msg);
+
+        /// <summary>
+        /// A value the message holds replaces the staged slot; a missing key keeps the slot's previous array.
+        /// </summary>
+        protected static void TakeValue(EplPdoOutValues values, ODMultiplexer mux, ref byte[] slot)
+        {
+            byte[] value;
+            if (values.TryGetValue(mux, out value))
+                slot = value;
+        }
         protected abstract void DisposeSpecific();
         protected abstract void OnDeviceGoneOffline();
 
