@@ -212,21 +212,33 @@ namespace Dorrevia.Toolbox.Tests
     [Collection("MainForm")]
     public class ScopeCommandLineTests
     {
-        [Fact]
-        public void SavedTraceReopensInTheScopeFromTheCommandLine()
+        /// <summary>
+        /// A drive of the given id, described by the program's Config, and a trace file of its
+        /// actual position with the given samples.
+        /// </summary>
+        private static string WriteTraceFile(byte id, double[] positions, out Device device, out TraceControl traceControl)
         {
             MainForm.LoadApplicationFolder(Path.GetDirectoryName(new Uri(typeof(ScopeTests).Assembly.CodeBase).LocalPath));
             FirmwareVersion firmware = new FirmwareVersion(1, 0, 0) { ApplicationTypeCode = 0x310 };
-            Device device = Device.CreateDevice(enumBaudrate.NONE, firmware, 9, "firmware_drive",
+            device = Device.CreateDevice(enumBaudrate.NONE, firmware, id, "firmware_drive",
                 Path.Combine(MainForm.ApplicationFolder, "Config"), false);
-            TraceControl traceControl = TraceControl.GetTraceControl(device);
+            traceControl = TraceControl.GetTraceControl(device);
             traceControl.LoadSignalDescriptors();
-            TraceSettings settings = new TraceSettings { SampleCount = 3, Prescaler = 1, TaskLevel = TaskLevel.Fast, Device = device };
+            TraceSettings settings = new TraceSettings { SampleCount = (ushort)positions.Length, Prescaler = 1, TaskLevel = TaskLevel.Fast, Device = device };
             settings.AddSignalDescriptor(traceControl.GetDescriptor(ScopeTests.PositionActual));
             TraceData data = new TraceData();
-            data.AddTrace(settings, new List<double[]> { new[] { 5.0, 6.0, 8.0 } }, 0);
+            data.AddTrace(settings, new List<double[]> { positions }, 0);
             string file = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName() + ".isdtrc");
             Assert.True(TraceIO.WriteXmlFile(file, settings, data));
+            return file;
+        }
+
+        [Fact]
+        public void SavedTraceReopensInTheScopeFromTheCommandLine()
+        {
+            Device device;
+            TraceControl traceControl;
+            string file = WriteTraceFile(9, new[] { 5.0, 6.0, 8.0 }, out device, out traceControl);
 
             DeviceManager.Instance.Add(device);
             using (MainForm form = new MainForm())
@@ -255,18 +267,9 @@ namespace Dorrevia.Toolbox.Tests
         [Fact]
         public void MultiDeviceScopeSettingsInATraceFileComeBackOnTheirChoosers()
         {
-            MainForm.LoadApplicationFolder(Path.GetDirectoryName(new Uri(typeof(ScopeTests).Assembly.CodeBase).LocalPath));
-            FirmwareVersion firmware = new FirmwareVersion(1, 0, 0) { ApplicationTypeCode = 0x310 };
-            Device device = Device.CreateDevice(enumBaudrate.NONE, firmware, 10, "firmware_drive",
-                Path.Combine(MainForm.ApplicationFolder, "Config"), false);
-            TraceControl traceControl = TraceControl.GetTraceControl(device);
-            traceControl.LoadSignalDescriptors();
-            TraceSettings settings = new TraceSettings { SampleCount = 2, Prescaler = 1, TaskLevel = TaskLevel.Fast, Device = device };
-            settings.AddSignalDescriptor(traceControl.GetDescriptor(ScopeTests.PositionActual));
-            TraceData data = new TraceData();
-            data.AddTrace(settings, new List<double[]> { new[] { 1.0, 2.0 } }, 0);
-            string file = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName() + ".isdtrc");
-            Assert.True(TraceIO.WriteXmlFile(file, settings, data));
+            Device device;
+            TraceControl traceControl;
+            string file = WriteTraceFile(10, new[] { 1.0, 2.0 }, out device, out traceControl);
 
             DeviceManager.Instance.Add(device);
             using (MainForm form = new MainForm())
