@@ -70,8 +70,17 @@ namespace Dorrevia.Toolbox.Tests
             configuration.AmplitudeMode = FrequencyResponseAmplitudeMode.Constant;
             configuration.Amplitude = 5;
             configuration.Frequencies = new ReadOnlyCollection<double>(LogSampling.LogPoints(10, 1, 1000, count).ToList());
-            runner.Configure(configuration);
-            WaitFor(() => runner.Status.State != FrequencyResponseRunState.Configuring);
+            // As the tool does, the result is read when StateChanged reports it: Update stores the state
+            // before Configured, so polling the state could read Configured too early.
+            using (ManualResetEvent done = new ManualResetEvent(false))
+            {
+                FrequencyResponseRunner.FrequencyResponseRunStatus.FrequencyResponseRunStateEventHandler handler =
+                    (sender, state) => { if (state != FrequencyResponseRunState.Configuring) done.Set(); };
+                runner.Status.StateChanged += handler;
+                runner.Configure(configuration);
+                done.WaitOne(10000);
+                runner.Status.StateChanged -= handler;
+            }
             return runner.Status.Configured;
         }
 
@@ -120,7 +129,7 @@ namespace Dorrevia.Toolbox.Tests
                 Assert.Equal(-Math.Atan(f / 50), points[13].phase, 3);
 
                 runner.Abort();
-                WaitFor(() => runner.Status.State == FrequencyResponseRunState.Ready);
+                WaitFor(() => runner.Status.State == FrequencyResponseRunState.Ready && !runner.Status.Configured);
                 Assert.Equal(FrequencyResponseRunState.Ready, runner.Status.State);
                 Assert.False(runner.Status.Configured);
             }
