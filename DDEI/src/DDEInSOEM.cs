@@ -183,8 +183,8 @@ namespace Dorrevia.Toolbox.DDEI
                     // null, so every Initialized check stays false.
                     if (output <= 0)
                         return;
-                    // Subscribes on each successful Initialize. Shutdown does not unsubscribe, so
-                    // repeated Initialize calls add repeated handlers.
+                    // One handler, however often Initialize succeeds.
+                    nSOEM.nSOEM.Instance.Sync -= Instance_Sync;
                     nSOEM.nSOEM.Instance.Sync += Instance_Sync;
 
                     //wait a moment
