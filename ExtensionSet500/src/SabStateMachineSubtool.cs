@@ -208,6 +208,10 @@ namespace Dorrevia.Toolbox.ExtensionSet500
             // m_sabControl must be assigned before RegisterEvents and the initial refresh, because
             // both use it.
             m_sabControl = SabControl.GetSabControl(Device as SabDevice);
+            // OnSetDevice runs before the form has a handle, and without one InvokeRequired is
+            // false: a StateChanged on a pool thread would set the buttons at the same time as the
+            // replay below. With the handle the events are posted to the UI thread after it.
+            CreateHandle();
             RegisterEvents();
             // Unsubscribing on close stops the device and SAB control from calling back into a
             // closed form.
