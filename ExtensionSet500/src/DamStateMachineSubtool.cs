@@ -168,12 +168,20 @@ namespace Dorrevia.Toolbox.ExtensionSet500
 
 			this.m_damControl = DamControl.GetDamControl(Device as DamDevice);
 
+			// OnSetDevice runs before the form has a handle, and without one InvokeRequired is
+			// false: an event on a pool thread would set the buttons and LEDs at the same time as
+			// the replays below. With the handle the events are posted to the UI thread after them.
+			this.CreateHandle();
 			this.RegisterEvents();
 			// Unhooking on close stops DamControl and the device from calling into a closed form.
 			this.FormClosed += (o, e) => this.UnregisterEvents();
 
-			// Shows the current state at once, before any StateChanged event arrives.
+			// Shows the current state at once, before any StateChanged event arrives. The status
+			// word read when the control was created may have come before the handlers were
+			// registered, so an online device's word is shown at once as well.
 			this.m_damControl_StateChanged(null, new StateChangedEventArgs(Device, this.m_damControl.CurrentState, this.m_damControl.CurrentState));
+			if (DeviceManager.Instance.DeviceOnlineState(Device) == OnlineState.online)
+				this.m_damControl_StatusWordReceived(null, EventArgs.Empty);
 
 			// Control starts enabled only when the device is online and in NMT Operational.
 			if (DeviceManager.Instance.DeviceOnlineState(Device) == OnlineState.online && Device.NmtState == enumNMTState.Operational)
