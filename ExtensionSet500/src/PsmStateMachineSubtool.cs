@@ -166,6 +166,9 @@ namespace Dorrevia.Toolbox.ExtensionSet500
         {
             this.Text = string.Format( "PSM Control - {0}", this.Device.ToString() );
             m_psmControl = PsmControl.GetPsmControl( this.Device as PsmDevice );
+            // With the handle, events on pool threads are posted to the UI thread after the replay
+            // below instead of setting the buttons beside it.
+            this.CreateHandle();
             this.RegisterEvents();
             // Detaches from the PSM control and device events when the window closes, so they no
             // longer reach a closed form.
