@@ -159,9 +159,15 @@ namespace openPOWERLINK_V2
         {
             // The managing node starts afresh: every node it boots is reported again, also one whose
             // state did not change (its reset communication reached pre-operational before this boot).
+            // Reset communication loads the communication part of the local dictionary (0x1000-0x1FFF)
+            // afresh: the PDO mappings of earlier handlers are gone, the application writes its own again.
             lock (m_lock)
             {
                 m_reportedStates.Clear();
+                foreach (uint key in m_localObjects.Keys.Where(k => (k >> 8) >= 0x1000 && (k >> 8) < 0x2000).ToList())
+                {
+                    m_localObjects.Remove(key);
+                }
             }
             SetMnState(EplNmtState.kEplNmtGsInitialising, EplNmtEvent.kEplNmtEventSwReset);
             SetMnState(EplNmtState.NMT_GS_RESET_COMMUNICATION, EplNmtEvent.kEplNmtEventResetCom);
