@@ -201,7 +201,8 @@ namespace Dorrevia.Toolbox.DigitalCamSwitch
                 SwitchInstance s = new SwitchInstance();
                 // Mode and direction are matched case-insensitively, so files written with other
                 // casing still load. A null cell, unknown text or unparsable number throws. The
-                // row is then silently left out of the result but stays in the grid.
+                // row is then left out of the result but stays in the grid; Save refuses such a
+                // table.
                 try
                 {
                     // Backcompatility with older version of file using case sensible strings
@@ -462,6 +463,14 @@ namespace Dorrevia.Toolbox.DigitalCamSwitch
             dcs.OffCompensation = (int) nu_offCompensation.Value;
             dcs.Hysteresis = (float) nuHysteresis.Value;
             dcs.Switches.AddRange(GetSwitches());
+            // A row GetSwitches could not read would otherwise be missing from the file.
+            if (dcs.Switches.Count < dataGridView1.Rows.Cast<DataGridViewRow>().Count(r => !r.IsNewRow))
+            {
+                MessageBox.Show("A row of the table is incomplete or holds an invalid value.", "Save",
+                    MessageBoxButtons.OK, MessageBoxIcon.Error);
+                savedFile = String.Empty;
+                return false;
+            }
 
 
             SaveFileDialog save = new SaveFileDialog();

@@ -1,5 +1,10 @@
+using System;
 using System.IO;
+using System.Linq;
+using System.Reflection;
 using System.Runtime.CompilerServices;
+using System.Windows.Forms;
+using Dorrevia.Toolbox.BusinessLogic;
 using Dorrevia.Toolbox.DigitalCamSwitch;
 using Xunit;
 
@@ -63,6 +68,53 @@ namespace Dorrevia.Toolbox.Tests
 
             SwitchInstance[] switches;
             Assert.Equal(expected, test.BinarySearch(direction, from, to, 0, 0, 0, 55, 0, 4, out switches));
+        }
+
+        /// <summary>
+        /// The tool on an offline DDS drive, made by the plug-in's factory: a row left without its
+        /// last on position keeps the table from being saved, instead of being left out of the file.
+        /// </summary>
+        [Fact]
+        public void SaveRefusesATableWithAnUnreadableRow()
+        {
+            MainForm.LoadApplicationFolder(Path.GetDirectoryName(new Uri(typeof(DigitalCamSwitchTests).Assembly.CodeBase).LocalPath));
+            FirmwareVersion firmware = new FirmwareVersion(1, 0, 0) { ApplicationTypeCode = 0x310 };
+            Device drive = Device.CreateDevice(enumBaudrate.NONE, firmware, 7, "firmware_drive",
+                Path.Combine(MainForm.ApplicationFolder, "Config"), false);
+            IExtensionFactory factory = Dorrevia.Toolbox.DigitalCamSwitch.ExtensionFactory.Instance;
+            using (ExtensionForm tool = factory.CreateInstance(factory.ExtensionTypes.Single(), drive))
+            {
+                DataGridView grid = (DataGridView)tool.GetType().GetField("dataGridView1", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(tool);
+                grid.Rows.Add("position", "10", "20", null, "both");
+                grid.Rows.Add("position", "40", null, null, "both");
+                string file = Path.Combine(Path.GetTempPath(), "dcs_unreadable_row.dcs");
+                File.Delete(file);
+                // The save dialog gets the file name and is confirmed; message boxes are closed.
+                Timer answer = new Timer { Interval = 100 };
+                answer.Tick += (s, e) =>
+                {
+                    Form dialog = Application.OpenForms.Cast<Form>().FirstOrDefault(f => f.Modal);
+                    ComboBox name = dialog == null ? null : Descendants(dialog).OfType<ComboBox>().FirstOrDefault(c => c.DropDownStyle == ComboBoxStyle.DropDown);
+                    if (dialog != null && dialog.GetType().Name == "MessageBoxForm")
+                        dialog.Close();
+                    else if (name != null)
+                    {
+                        name.Text = file;
+                        dialog.AcceptButton.PerformClick();
+                    }
+                };
+                answer.Start();
+
+                tool.GetType().GetMethod("saveToolStripButton_Click", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(tool, new object[] { tool, EventArgs.Empty });
+
+                answer.Stop();
+                Assert.False(File.Exists(file));
+            }
+        }
+
+        private static System.Collections.Generic.IEnumerable<Control> Descendants(Control parent)
+        {
+            return parent.Controls.Cast<Control>().SelectMany(c => new[] { c }.Concat(Descendants(c)));
         }
     }
 }
