@@ -295,5 +295,27 @@ namespace Dorrevia.Toolbox.Tests
             Assert.Equal("12.5", tool.Editor.ConfigParameter.GetParameterValue("Limits/MaxCurrent"));
             tool.Dispose();
         }
+
+        [Fact]
+        public async Task ConfigurationEditorShowsAnOnParameterReadFromTheDriveAsUnchanged()
+        {
+            ConfigParamEditorUI tool = Create<ConfigParamEditorUI>(m_Drive);
+            Assert.Equal(string.Empty, await tool.ReadFromDevice());
+            ParamConfigurationProperty brake;
+            Assert.True(tool.Editor.TryGetProperty("Motor/Brake", out brake));
+            brake.Value = "1";
+            brake.ValueState = ParamConfigurationValueState.Dirty;
+            Assert.Equal(string.Empty, await tool.WriteToDevice());
+            Assert.Equal(string.Empty, await tool.ReadFromDevice());
+
+            tool.Show();
+            TabControl tabs = Field<TabControl>(tool, "tabControl1");
+            tabs.SelectedTab = tabs.TabPages.Cast<TabPage>().Single(page => page.Text == "Motor");
+
+            Assert.True(WaitFor(() => ((Dorrevia.Toolbox.ExtensionSet1.ConfigParamControls.ConfigParamPropertyControl)tabs.Controls.Find("Motor/Brake", true).Single()).ParameterValue == "1"));
+            Assert.True(tool.Editor.TryGetProperty("Motor/Brake", out brake));
+            Assert.NotEqual(ParamConfigurationValueState.Dirty, brake.ValueState);
+            tool.Dispose();
+        }
     }
 }

@@ -54,8 +54,8 @@ namespace Dorrevia.Toolbox.ExtensionSet1.ConfigParamControls
         // Skips an unchanged value so no CheckedChanged fires.
         if (this.checkBox1.Checked == flag)
           return;
-        // Fires checkBox1_CheckedChanged, so even a value pushed from the parameter is written
-        // back and marked Dirty.
+        // Fires checkBox1_CheckedChanged, which leaves a value pushed from the parameter alone,
+        // as the parameter already holds it.
         this.checkBox1.Checked = flag;
       }
     }
@@ -109,6 +109,8 @@ namespace Dorrevia.Toolbox.ExtensionSet1.ConfigParamControls
     private void checkBox1_CheckedChanged(object sender, EventArgs e)
     {
       // Needs a non-null parameter.
+      if (this.m_parameter.Value == this.ParameterValue)
+        return;
       this.m_parameter.Value = this.ParameterValue;
       this.m_parameter.ValueState = ParamConfigurationValueState.Dirty;
       this.OnValueChanged(new EventArgs());
