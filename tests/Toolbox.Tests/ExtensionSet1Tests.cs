@@ -226,6 +226,36 @@ namespace Dorrevia.Toolbox.Tests
         }
 
         [Fact]
+        public void BackupPageReportsABackupFolderItCannotCreateAndGivesTheCursorBack()
+        {
+            // A file where the backup folder should be: the page's folder cannot be created under it.
+            string file = Path.GetTempFileName();
+            string folder = Dorrevia.Toolbox.DeviceBackup.Settings.Default.DefaultBackupFolder;
+            Dorrevia.Toolbox.DeviceBackup.Settings.Default.DefaultBackupFolder = file;
+            var page = new Dorrevia.Toolbox.ExtensionSet1.DeviceBackup.BackupUI(m_Drive);
+            Timer closer = new Timer { Interval = 200 };
+            closer.Tick += (s, e) =>
+            {
+                foreach (Form form in Application.OpenForms.Cast<Form>().Where(f => f.Modal).ToList())
+                    form.Close();
+            };
+            closer.Start();
+            try
+            {
+                Invoke(page, "btn_Backup_Click", page, EventArgs.Empty);
+
+                Assert.True(WaitFor(() => page.Cursor == Cursors.Default));
+            }
+            finally
+            {
+                closer.Stop();
+                Dorrevia.Toolbox.DeviceBackup.Settings.Default.DefaultBackupFolder = folder;
+                File.Delete(file);
+                page.Dispose();
+            }
+        }
+
+        [Fact]
         public void ParameterListWritesAValue()
         {
             ParameterList tool = Create<ParameterList>(m_Drive);

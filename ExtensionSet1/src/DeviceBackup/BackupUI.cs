@@ -73,15 +73,25 @@ namespace Dorrevia.Toolbox.ExtensionSet1.DeviceBackup
             Cursor = Cursors.WaitCursor;
 
             SuspendLayout();
-            var deviceBackup = new DeviceBackup(m_Device)
+            DeviceBackup deviceBackup = null;
+            string result;
+            try
             {
-                Name = tB_BackupName.Text,
-                Description = tB_Description.Text,
-                Path = SetPath(),
-                Timestamp = DateTime.Now.ToString(),
-            };
+                deviceBackup = new DeviceBackup(m_Device)
+                {
+                    Name = tB_BackupName.Text,
+                    Description = tB_Description.Text,
+                    Path = SetPath(),
+                    Timestamp = DateTime.Now.ToString(),
+                };
 
-            string result = await deviceBackup.TakeDeviceBackup();
+                result = await deviceBackup.TakeDeviceBackup();
+            }
+            catch (Exception ex)
+            {
+                // A folder that cannot be created or a failed read is reported as a failed backup.
+                result = ex.Message;
+            }
             ResumeLayout();
 
             Cursor = Cursors.Default;
