@@ -86,6 +86,19 @@ namespace Dorrevia.Toolbox.Tests
         }
 
         [Fact]
+        public void OpenedProfilePlacesTheNodeAfterAMoveDistanceSegmentWhereTheSegmentEnds()
+        {
+            using (Editor editor = OpenEditor())
+            {
+                // The move distance segment starts at 0.5 rev and simulates no distance, so it ends
+                // at 180 deg, away from node 0.
+                Curve curve = editor.ImportCam(DataFile("movedistance.cam"));
+
+                Assert.Equal(180.0, curve.GuideNodeValues.Single(n => n.Id == 1).PositionYDeg, 6);
+            }
+        }
+
+        [Fact]
         public void UndoRemovesTheOpenedCurveAndRedoBringsItBack()
         {
             using (Editor editor = OpenEditor())

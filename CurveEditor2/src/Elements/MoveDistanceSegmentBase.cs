@@ -43,8 +43,8 @@ namespace Dorrevia.Toolbox.CurveEditor2.Elements
         [Browsable(false)]
         public override double EndRotorAngle
         {
-            // The end angle reported is the preceding node's Y value.
-            get { return this.PrecedingNode.PositionY; }
+            // The end angle reported is where the segment ends (EndRotorAngleRev), in the curve's unit.
+            get { return base.EndRotorAngle; }
         }
 
         /// <summary>
