@@ -41,8 +41,8 @@ namespace Dorrevia.Toolbox.CurveEditor2.Wizards
             {
                 case IsdCurveType.CURVE_TYPE_TIME_BASED:
 
-                    // The node starts with a placeholder name at the origin; the ID is taken from
-                    // nu_id only when validity is checked.
+                    // The node starts with a placeholder name at the origin; the ID chosen in nu_id
+                    // is assigned on Finish.
                     newNode = new TimeNode(editor, targetCurve, "NODE_000", new PointF(0, 0), 0);
                     break;
 
@@ -81,6 +81,7 @@ namespace Dorrevia.Toolbox.CurveEditor2.Wizards
         {
             // The combo is a DropDownList filled only with container names, so this lookup by name
             // yields a container segment.
+            newNode.Id = (ushort)nu_id.Value;
             newNode.Add((ContainerSegment)targetCurve.GetGuideSegment(cB_Container.Text));
 
             // add memento
