@@ -1,12 +1,15 @@
 using System;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using System.Runtime.CompilerServices;
+using System.Windows.Forms;
 using System.Xml;
 using Dorrevia.Toolbox.BusinessLogic;
 using Dorrevia.Toolbox.BusinessLogic.DriveControl.CAMControl;
 using Dorrevia.Toolbox.CurveEditor2;
 using Dorrevia.Toolbox.CurveEditor2.Elements;
+using Dorrevia.Toolbox.CurveEditor2.Wizards;
 using Xunit;
 using Editor = Dorrevia.Toolbox.CurveEditor2.CurveEditor2;
 
@@ -39,6 +42,31 @@ namespace Dorrevia.Toolbox.Tests
                 Path.Combine(MainForm.ApplicationFolder, "Config"), false);
             IExtensionFactory factory = ExtensionFactory.Instance;
             return (Editor)factory.CreateInstance(factory.ExtensionTypes.ElementAt(1), drive);
+        }
+
+        /// <summary>
+        /// An event segment page of the plug-in, built as its wizard builds pages: on a wrapper
+        /// that holds the segment.
+        /// </summary>
+        private static UserControl SegmentPage(string page, TimeSegment segment)
+        {
+            const string wizards = "Dorrevia.Toolbox.CurveEditor2.Wizards.CamEventSegment.";
+            Assembly plugin = typeof(Editor).Assembly;
+            object wrapper = Activator.CreateInstance(plugin.GetType(wizards + "AddCamEventSegmentWiz+SegmentWrapper"), true);
+            wrapper.GetType().GetProperty("Segment", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(wrapper, segment);
+            UserControl control = (UserControl)Activator.CreateInstance(plugin.GetType(wizards + page), wrapper);
+            control.BindingContext = new BindingContext();
+            return control;
+        }
+
+        /// <summary>
+        /// Types the text into the page's box and leaves the box.
+        /// </summary>
+        private static void Enter(Control page, string box, string text)
+        {
+            TextBox textBox = ExtensionSet500Tests.Field<TextBox>(page, box);
+            textBox.Text = text;
+            typeof(Control).GetMethod("OnValidated", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(textBox, new object[] { EventArgs.Empty });
         }
 
         [Fact]
@@ -202,6 +230,36 @@ namespace Dorrevia.Toolbox.Tests
                 Assert.False(imported);
                 Assert.Equal("There is an error when trying to parse abc in line 2", error);
                 Assert.Null(editor.CurrentCurve);
+            }
+        }
+
+        [Fact]
+        public void DetectionSegmentPagesWriteTheValuesEnteredToTheirSegments()
+        {
+            using (Editor editor = OpenEditor())
+            {
+                Curve curve = editor.ImportCam(DataFile("advanced.cam"));
+                var start = new CurveEditor2.Elements.TimeNode(editor, curve, "A", new System.Windows.Point(0, 0), 0);
+                var end = new CurveEditor2.Elements.TimeNode(editor, curve, "B", new System.Windows.Point(10, 0), 0);
+                RectangleMarkSegment mark = new RectangleMarkSegment(editor, curve, "MARK", start, end);
+                PatternSearchSegment pattern = new PatternSearchSegment(editor, curve, "PATTERN", start, end);
+                using (UserControl markPage = SegmentPage("RectangleMarkSegmentPage", mark))
+                using (UserControl patternPage = SegmentPage("PatternSearchSegmentPage", pattern))
+                {
+                    ((IWizardPage)markPage).Load();
+                    Enter(markPage, "tB_Threshold", "3");
+                    Enter(markPage, "tB_MinLength", "4");
+                    Enter(markPage, "tB_MaxLength", "5");
+                    ExtensionSet500Tests.Field<ComboBox>(markPage, "cB_SourceID").SelectedItem = enumSourceType.digitalInput;
+                    Enter(patternPage, "tB_SubSample", "6");
+                    Enter(patternPage, "tB_Threshold", "7");
+                    Enter(patternPage, "tB_CheckLength", "8");
+                }
+
+                Assert.Equal(new object[] { 3f, (ushort)4, (ushort)5, enumSourceType.digitalInput },
+                    new object[] { mark.Threshold, mark.MinLength, mark.MaxLength, mark.SourceID });
+                Assert.Equal(new object[] { (ushort)6, 7f, (ushort)8 },
+                    new object[] { pattern.SubSample, pattern.Threshold, pattern.CheckLength });
             }
         }
     }

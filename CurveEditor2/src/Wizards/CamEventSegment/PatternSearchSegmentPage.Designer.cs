@@ -125,6 +125,7 @@ namespace Dorrevia.Toolbox.CurveEditor2.Wizards.CamEventSegment
             this.btn_FilterFile.TabIndex = 18;
             this.btn_FilterFile.Text = "Browse...";
             this.btn_FilterFile.UseVisualStyleBackColor = true;
+            this.btn_FilterFile.Click += new System.EventHandler(this.btn_FilterFile_Click);
             // 
             // tB_Threshold
             // 
@@ -132,6 +133,7 @@ namespace Dorrevia.Toolbox.CurveEditor2.Wizards.CamEventSegment
             this.tB_Threshold.Name = "tB_Threshold";
             this.tB_Threshold.Size = new System.Drawing.Size(121, 20);
             this.tB_Threshold.TabIndex = 20;
+            this.tB_Threshold.Validated += new System.EventHandler(this.tB_Threshold_Pat_Validated);
             // 
             // tB_CheckLength
             // 
@@ -139,6 +141,7 @@ namespace Dorrevia.Toolbox.CurveEditor2.Wizards.CamEventSegment
             this.tB_CheckLength.Name = "tB_CheckLength";
             this.tB_CheckLength.Size = new System.Drawing.Size(121, 20);
             this.tB_CheckLength.TabIndex = 21;
+            this.tB_CheckLength.Validated += new System.EventHandler(this.tB_CheckLength_Validated);
             // 
             // tB_SubSample
             // 
@@ -146,6 +149,7 @@ namespace Dorrevia.Toolbox.CurveEditor2.Wizards.CamEventSegment
             this.tB_SubSample.Name = "tB_SubSample";
             this.tB_SubSample.Size = new System.Drawing.Size(121, 20);
             this.tB_SubSample.TabIndex = 17;
+            this.tB_SubSample.Validated += new System.EventHandler(this.tB_SubSample_Validated);
             // 
             // cB_SourceID
             // 

@@ -99,6 +99,7 @@ namespace Dorrevia.Toolbox.CurveEditor2.Wizards.CamEventSegment
             this.tB_MaxLength.Name = "tB_MaxLength";
             this.tB_MaxLength.Size = new System.Drawing.Size(121, 20);
             this.tB_MaxLength.TabIndex = 15;
+            this.tB_MaxLength.Validated += new System.EventHandler(this.tB_MaxLength_Validated);
             // 
             // tB_MinLength
             // 
@@ -106,6 +107,7 @@ namespace Dorrevia.Toolbox.CurveEditor2.Wizards.CamEventSegment
             this.tB_MinLength.Name = "tB_MinLength";
             this.tB_MinLength.Size = new System.Drawing.Size(121, 20);
             this.tB_MinLength.TabIndex = 14;
+            this.tB_MinLength.Validated += new System.EventHandler(this.tB_MinLength_Validated);
             // 
             // cB_SourceID
             // 
@@ -114,6 +116,7 @@ namespace Dorrevia.Toolbox.CurveEditor2.Wizards.CamEventSegment
             this.cB_SourceID.Name = "cB_SourceID";
             this.cB_SourceID.Size = new System.Drawing.Size(121, 21);
             this.cB_SourceID.TabIndex = 12;
+            this.cB_SourceID.SelectedIndexChanged += new System.EventHandler(this.cB_SourceID_Rec_SelectedIndexChanged);
             // 
             // tB_Threshold
             // 
@@ -121,6 +124,7 @@ namespace Dorrevia.Toolbox.CurveEditor2.Wizards.CamEventSegment
             this.tB_Threshold.Name = "tB_Threshold";
             this.tB_Threshold.Size = new System.Drawing.Size(121, 20);
             this.tB_Threshold.TabIndex = 13;
+            this.tB_Threshold.Validated += new System.EventHandler(this.tB_Threshold_Rec_Validated);
             // 
             // RectangleMarkSegmentPage
             // 
