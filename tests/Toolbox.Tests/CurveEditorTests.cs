@@ -262,5 +262,28 @@ namespace Dorrevia.Toolbox.Tests
                     new object[] { pattern.SubSample, pattern.Threshold, pattern.CheckLength });
             }
         }
+
+        [Fact]
+        public void TimePolyPageTakesADurationOfTenThousandMillisecondsAndMore()
+        {
+            using (Editor editor = OpenEditor())
+            {
+                Curve curve = editor.ImportCam(DataFile("advanced.cam"));
+                var start = new CurveEditor2.Elements.TimeNode(editor, curve, "A", new System.Windows.Point(0, 0), 0);
+                var end = new CurveEditor2.Elements.TimeNode(editor, curve, "B", new System.Windows.Point(10, 0), 0);
+                TimePoly poly = new TimePoly(editor, curve, "POLY", start, end, 0f, 0f) { Duration = 100 };
+                using (UserControl page = SegmentPage("TimePolyParamsPage", poly))
+                {
+                    ((IWizardPage)page).Load();
+                    // Shown with four significant digits, as "1.235E+04".
+                    ExtensionSet500Tests.Field<NumericUpDown>(page, "nu_Duration").Value = 12345;
+
+                    Assert.True(((IWizardPage)page).PageValid, ((IWizardPage)page).ValidationMessage);
+                    Assert.True(((IWizardPage)page).Run());
+                }
+
+                Assert.Equal(12345, poly.Duration);
+            }
+        }
     }
 }

@@ -54,7 +54,8 @@ namespace Dorrevia.Toolbox.CurveEditor2.Wizards.CamEventSegment
             get 
             {
                 int tmp;
-                bool durationValid = int.TryParse(nu_Duration.Text, out tmp);
+                // The box shows four significant digits, so 10000 ms and more read as "1E+04".
+                bool durationValid = int.TryParse(nu_Duration.Text, System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.CurrentCulture, out tmp);
                 if (!durationValid || tmp <= 0)
                 {
                     nu_Duration.BackColor = COLOR_RED;
@@ -143,9 +144,9 @@ namespace Dorrevia.Toolbox.CurveEditor2.Wizards.CamEventSegment
             TimePoly s = m_SegmentWrapper.Segment as TimePoly;
 
             int int_tmp;
-            if (int.TryParse(this.nu_Duration.Text, out int_tmp))
+            if (int.TryParse(this.nu_Duration.Text, System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.CurrentCulture, out int_tmp))
             {
-                s.Duration = int_tmp;
+                s.Duration = (int)this.nu_Duration.Value;
             }
             if (float.TryParse(this.nu_DeltaRotorAngle.Text, out tmp))
             {
