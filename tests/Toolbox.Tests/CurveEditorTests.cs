@@ -127,6 +127,18 @@ namespace Dorrevia.Toolbox.Tests
         }
 
         [Fact]
+        public void OpenedProfileKeepsTheEventNodesOfItsContainer()
+        {
+            using (Editor editor = OpenEditor())
+            {
+                Curve curve = editor.ImportCam(DataFile("container.cam"));
+
+                Assert.Equal(new[] { "[3]: Event node", "[4]: Event node" }, curve.TimeNodeValues.Select(n => n.Name));
+                Assert.Equal(1, curve.TimeSegmentCount);
+            }
+        }
+
+        [Fact]
         public void UndoRemovesTheOpenedCurveAndRedoBringsItBack()
         {
             using (Editor editor = OpenEditor())

@@ -189,9 +189,13 @@ namespace Dorrevia.Toolbox.CurveEditor2.Elements
         {
             m_relatedContainer = container;
             RelatedCurve = container.RelatedCurve;
-            Name = RelatedCurve.GetFreeNodeName(Name);
-            UpdateTime();
-            RelatedCurve.AddTimeNode(Name, this);
+            // A node the curve holds already (read with its profile) keeps its name, time and entry.
+            if (RelatedCurve.GetTimeNode(m_toolboxTimeNode) != this)
+            {
+                Name = RelatedCurve.GetFreeNodeName(Name);
+                UpdateTime();
+                RelatedCurve.AddTimeNode(Name, this);
+            }
             if (!container.ContainsTimeNode(this))
             {
                 container.AddTimeNode(this);
