@@ -228,7 +228,7 @@ namespace Dorrevia.Toolbox.ExtensionSet500 {
 				// colour is used instead.
 				m_buttonMap[state].BackColor = state.StateColor == Color.Transparent ? SystemColors.Control : state.StateColor;
 				//x20 + ethernet has another http-subtool for controlling the device state
-				if (((BusManager.Instance.CurrentBusType == enumBusType.EplBus) && BusManager.Instance.BusConfig.PowerlinkConfig.CommunicationOverX20 == true) || (BusManager.Instance.CurrentBusType == enumBusType.EtherCATBus)) {
+				if (((BusManager.Instance.CurrentBusType == enumBusType.EplBus) && BusManager.Instance.BusConfig.PowerlinkConfig.CommunicationOverX20 == true) || (BusManager.Instance.CurrentBusType == enumBusType.CanBus)) {
 					SetAcmControlState(false);
 				} else
 					foreach (IDeviceState s in state.AdjacentStates)
@@ -297,7 +297,7 @@ namespace Dorrevia.Toolbox.ExtensionSet500 {
 					warning = "The VLT Servo Toolbox is currently not operating as a fieldbus master. The ACM Control functionalities will be unavailable until you connect in cyclic mode.";
 					ready = false;
 				}
-			} else if (BusManager.Instance.CurrentBusType == enumBusType.CanBus) {
+			} else if (BusManager.Instance.CurrentBusType == enumBusType.EtherCATBus) {
 				if (!BusManager.Instance.BusConfig.EtherCatConfig.CyclicCommunication) {
 					warning = "The VLT Servo Toolbox is currently not operating as a fieldbus master. The ACM Control functionalities will be unavailable until you connect in cyclic mode.";
 					ready = false;

@@ -190,6 +190,12 @@ namespace Dorrevia.Toolbox.Tests
         }
 
         [Fact]
+        public void AcmStateMachineToolPowersTheAcmUpOnEtherCat()
+        {
+            PowersUpFromTheDiagram<AcmStateMachineSubtool, AcmDevice>("acm", enumBusType.EtherCATBus, "acmStateMachineControl", d => AcmControl.GetAcmControl(d), AcmStates.OperationEnabled);
+        }
+
+        [Fact]
         public void SabStateMachineToolPowersTheSabUp()
         {
             SabDevice sab = Online<SabDevice>("sab:1", enumBusType.EtherCATBus, true);
