@@ -228,7 +228,7 @@ namespace Dorrevia.Toolbox.ExtensionSet500
             }
             else
             {
-                m_config.Source = TouchProbeSource.ZeroImpulse; // Manual setting
+                m_config.Source = TouchProbeSource.Custom; // Manual setting
             }
 
             // Window

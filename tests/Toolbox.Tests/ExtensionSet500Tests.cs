@@ -355,6 +355,32 @@ namespace Dorrevia.Toolbox.Tests
             }
         }
 
+        /// <summary>
+        /// The custom source (60D0h) chosen for probe 1 reaches the drive as the probe function's
+        /// source bits 2-3 = 10.
+        /// </summary>
+        [Fact]
+        public void TouchProbeEnableWritesTheCustomSourceChosen()
+        {
+            DriveDevice drive = OnlineDrive(true);
+            try
+            {
+                using (TouchProbeSubtool tool = CreateTool<TouchProbeSubtool>(drive))
+                {
+                    TouchProbeConfig probe1 = Field<TouchProbeConfig>(tool, "touchProbeConfig1");
+                    Field<RadioButton>(probe1, "rb_source60D0").Checked = true;
+                    Field<CheckBox>(probe1, "cb_enable").Checked = true;
+                    WaitFor(() => (Node.GetObject(0x60B8, 0).Value[0] & 0x01) != 0);
+
+                    Assert.Equal(0x08, Node.GetObject(0x60B8, 0).Value[0] & 0x0C);
+                }
+            }
+            finally
+            {
+                Disconnect(drive);
+            }
+        }
+
         [Fact]
         public void HomingTabWritesTheChosenMethodAndStartsHomingMode()
         {
