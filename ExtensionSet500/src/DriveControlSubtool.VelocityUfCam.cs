@@ -238,9 +238,9 @@ namespace Dorrevia.Toolbox.ExtensionSet500
         }
         private void tb_tgtVelocity_ValueChanged(object sender, EventArgs e)
         {
-            // Slider ValueChanged only refreshes the slider. Values are sent to the drive only on
-            // mouse-up.
-            UpdateVelocityUI();
+            // Slider ValueChanged only carries the slider position into the target velocity field,
+            // as mouse-up does. Values are sent to the drive only on mouse-up.
+            NuTgtVelocityValue = (decimal)((double)TbTgtVelocityValue / TbMaxProfileVelocity * (double)NuMaxProfileVelocity);
         }
         #region UfTorqueControl
         private decimal NuZeroPointVoltage

@@ -534,5 +534,36 @@ namespace Dorrevia.Toolbox.Tests
                 Disconnect(drive);
             }
         }
+
+        /// <summary>
+        /// Dragging the velocity slider (its value changes while the mouse moves) to three quarters
+        /// sets the target velocity to half the max motor speed, which mouse-up sends to the drive.
+        /// </summary>
+        [Fact]
+        public void VelocitySliderSetsTheTargetVelocityItIsDraggedTo()
+        {
+            DriveDevice drive = OnlineDrive(true);
+            try
+            {
+                using (DriveControlSubtool tool = CreateTool<DriveControlSubtool>(drive))
+                {
+                    tool.Show();
+                    TrackBar slider = Field<TrackBar>(tool, "tb_tgtVelocity");
+                    Action settle = () => { var watch = System.Diagnostics.Stopwatch.StartNew(); WaitFor(() => watch.ElapsedMilliseconds > 1200); };
+                    settle();
+                    slider.Value = 750;
+                    typeof(Control).GetMethod("OnMouseUp", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(slider, new object[] { new MouseEventArgs(MouseButtons.Left, 1, 0, 0, 0) });
+                    settle();
+
+                    Assert.Equal(1500m, Field<NumericUpDown>(tool, "nu_tgtVelocity").Value);
+                    Assert.Equal(9000000, BitConverter.ToInt32(Node.GetObject(0x60FF, 0).Value, 0));
+                    tool.Close();
+                }
+            }
+            finally
+            {
+                Disconnect(drive);
+            }
+        }
     }
 }
