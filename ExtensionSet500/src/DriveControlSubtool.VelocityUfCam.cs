@@ -118,7 +118,7 @@ namespace Dorrevia.Toolbox.ExtensionSet500
             var maxMotorSpeedObjMultiplexer = new ODMultiplexer(0x6080);
             ODEBasic maxMotorSpeedObj;
             Device.TryGetParameter(maxMotorSpeedObjMultiplexer, out maxMotorSpeedObj);
-            if (maxMotorSpeedObj.IsValid)
+            if (maxMotorSpeedObj?.IsValid == true)
             {
                 m_maxMotorSpeed = (maxMotorSpeedObj as ObjectDictionaryEntry<uint>).Value;
             }
