@@ -131,6 +131,12 @@ namespace Dorrevia.Toolbox.ExtensionSet500
                         );
                     }
                 }
+                catch
+                {
+                    // On this pool thread an escaping exception would end the application; a
+                    // failed update fails the mode change instead.
+                    success = false;
+                }
                 finally
                 {
                     // This is set in finally so the waiting loop on the calling thread ends even
