@@ -117,10 +117,16 @@ namespace Dorrevia.Toolbox.ExtensionSet500 {
 			this.Text = string.Format("ACM Control - {0}", Device.ToString());
 			m_acmControl = AcmControl.GetAcmControl(Device as AcmDevice);
 			// Handlers are attached before the first refresh so a change during setup is not
-			// missed. They are removed on close so device events stop reaching a closed form. The
-			// handle comes first, so that events on pool threads are posted to the UI thread after
-			// the refresh below instead of running beside it.
-			CreateHandle();
+			// missed. They are removed on close so device events stop reaching a closed form. They
+			// are attached when the host creates the handle to show the form, so that events on pool
+			// threads are posted to the UI thread after the refresh below instead of running beside
+			// it. A handle created here was destroyed when the dock panel took the form in, and an
+			// event posted then ended the application.
+			HandleCreated += OnFirstHandleCreated;
+		}
+
+		private void OnFirstHandleCreated(object sender, EventArgs args) {
+			HandleCreated -= OnFirstHandleCreated;
 			RegisterEvents();
 			this.FormClosed += (o, e) => UnregisterEvents();
 			// Passing the current state as both old and new gives the same refresh as a real

@@ -170,8 +170,16 @@ namespace Dorrevia.Toolbox.ExtensionSet500
 
 			// OnSetDevice runs before the form has a handle, and without one InvokeRequired is
 			// false: an event on a pool thread would set the buttons and LEDs at the same time as
-			// the replays below. With the handle the events are posted to the UI thread after them.
-			this.CreateHandle();
+			// the replays below. So the events are registered when the host creates the handle to
+			// show the form, and are posted to the UI thread after the replays. A handle created
+			// here was destroyed when the dock panel took the form in, and an event posted then
+			// ended the application.
+			this.HandleCreated += this.OnFirstHandleCreated;
+		}
+
+		private void OnFirstHandleCreated(object sender, EventArgs args)
+		{
+			this.HandleCreated -= this.OnFirstHandleCreated;
 			this.RegisterEvents();
 			// Unhooking on close stops DamControl and the device from calling into a closed form.
 			this.FormClosed += (o, e) => this.UnregisterEvents();

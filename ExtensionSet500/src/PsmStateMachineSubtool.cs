@@ -167,8 +167,15 @@ namespace Dorrevia.Toolbox.ExtensionSet500
             this.Text = string.Format( "PSM Control - {0}", this.Device.ToString() );
             m_psmControl = PsmControl.GetPsmControl( this.Device as PsmDevice );
             // With the handle, events on pool threads are posted to the UI thread after the replay
-            // below instead of setting the buttons beside it.
-            this.CreateHandle();
+            // below instead of setting the buttons beside it. So the events are registered when the
+            // host creates the handle to show the form; a handle created here was destroyed when the
+            // dock panel took the form in, and an event posted then ended the application.
+            this.HandleCreated += this.OnFirstHandleCreated;
+        }
+
+        private void OnFirstHandleCreated( object sender, EventArgs args )
+        {
+            this.HandleCreated -= this.OnFirstHandleCreated;
             this.RegisterEvents();
             // Detaches from the PSM control and device events when the window closes, so they no
             // longer reach a closed form.

@@ -210,8 +210,16 @@ namespace Dorrevia.Toolbox.ExtensionSet500
             m_sabControl = SabControl.GetSabControl(Device as SabDevice);
             // OnSetDevice runs before the form has a handle, and without one InvokeRequired is
             // false: a StateChanged on a pool thread would set the buttons at the same time as the
-            // replay below. With the handle the events are posted to the UI thread after it.
-            CreateHandle();
+            // replay below. So the events are registered when the host creates the handle to show
+            // the form, and are posted to the UI thread after the replay. A handle created here was
+            // destroyed when the dock panel took the form in, and an event posted then ended the
+            // application.
+            HandleCreated += OnFirstHandleCreated;
+        }
+
+        private void OnFirstHandleCreated(object sender, EventArgs args)
+        {
+            HandleCreated -= OnFirstHandleCreated;
             RegisterEvents();
             // Unsubscribing on close stops the device and SAB control from calling back into a
             // closed form.

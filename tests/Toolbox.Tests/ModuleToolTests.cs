@@ -195,6 +195,38 @@ namespace Dorrevia.Toolbox.Tests
             PowersUpFromTheDiagram<AcmStateMachineSubtool, AcmDevice>("acm", enumBusType.EtherCATBus, "acmStateMachineControl", d => AcmControl.GetAcmControl(d), AcmStates.OperationEnabled);
         }
 
+        /// <summary>
+        /// Shown floating in the main window's dock panel, as the main window shows a tool, the ACM tool keeps the
+        /// window handle it gets there and shows the online ACM's state. The dock panel destroyed a handle made
+        /// before, and a status word on a pool thread then found no window to be posted to and ended the application.
+        /// </summary>
+        [Fact]
+        public void AcmStateMachineToolKeepsItsHandleWhenTheMainWindowShowsIt()
+        {
+            AcmDevice acm = Online<AcmDevice>("acm:1", enumBusType.EtherCATBus, true);
+            try
+            {
+                using (MainForm main = new MainForm())
+                {
+                    main.Show();
+                    ExtensionForm tool = ExtensionFactory.Instance.CreateInstance(ExtensionFactory.Instance.ExtensionTypes.Single(t => t.RuntimeType == typeof(AcmStateMachineSubtool)), acm);
+                    int destroyed = 0;
+                    tool.HandleDestroyed += (o, e) => destroyed++;
+                    WeifenLuo.WinFormsUI.Docking.DockPanel dockPanel = Field<WeifenLuo.WinFormsUI.Docking.DockPanel>(main, "dockPanel");
+                    tool.Show(dockPanel, new System.Drawing.Rectangle(dockPanel.PointToScreen(new System.Drawing.Point(40, 40)), tool.Size));
+                    WaitFor(() => Field<TextBox>(tool, "tbCurrentState").Text == AcmStates.Standby.Name);
+
+                    Assert.Equal(0, destroyed);
+                    Assert.Equal(AcmStates.Standby.Name, Field<TextBox>(tool, "tbCurrentState").Text);
+                    main.Close();
+                }
+            }
+            finally
+            {
+                Disconnect();
+            }
+        }
+
         [Fact]
         public void SabStateMachineToolPowersTheSabUp()
         {
