@@ -143,6 +143,27 @@ namespace Dorrevia.Toolbox.Tests
                          ((Dorrevia.Toolbox.BusinessLogic.DriveControl.CAMControl.Segments.GuidePoly)reparsed.segmentList.Single()).Type);
         }
 
+        /// <summary>
+        /// A guide poly read by its coefficients (a0-a5) is saved by them again, not as start and
+        /// end points that it never had.
+        /// </summary>
+        [Fact]
+        public void GuidePolyReadByItsCoefficientsIsSavedByThem()
+        {
+            XmlDocument doc = new XmlDocument();
+            doc.LoadXml("<CamProfile version=\"1.0\" id=\"0\"><advancedCam><nodes>" +
+                        "<guideNode nodeID=\"0\" masterPos=\"0\" signal=\"FALSE\" /><guideNode nodeID=\"1\" masterPos=\"0.5\" signal=\"FALSE\" /></nodes><segments>" +
+                        "<guidePoly segID=\"0\" precNode=\"0\" succNode=\"1\" default=\"TRUE\" type=\"absolute\" a0=\"0\" a1=\"0.5\" a2=\"0.25\" a3=\"0\" a4=\"0\" a5=\"0\" />" +
+                        "<returnSeg segID=\"1\" precNode=\"1\" succNode=\"0\" default=\"TRUE\" partition=\"0\" revolutions=\"1\" offsetRev=\"0\" />" +
+                        "</segments><actions /><exits /></advancedCam></CamProfile>");
+            ReadOnlyCollection<string> messages;
+            CamProfile profile = CamProfile.Parse(doc, true, out messages);
+
+            XmlElement saved = (XmlElement)AssertRoundTrip(profile).Serialize().SelectSingleNode("//guidePoly");
+            Assert.Equal(new[] { "0.5", "0.25" }, new[] { saved.GetAttribute("a1"), saved.GetAttribute("a2") });
+            Assert.False(saved.HasAttribute("distance"));
+        }
+
         [Fact]
         public void BlockBeyondOneGuideRevolutionIsRemovedWithAWarningOrFailsStrictCheck()
         {

@@ -1366,6 +1366,7 @@ namespace Dorrevia.Toolbox.BusinessLogic.DriveControl.CAMControl {
 
 					segment.StartPositionRev = startPos;
 					segment.SetCoefficients(a1, a2, a3, a4, a5);
+					segment.Representation = Isd510Segment.SegmentRepresentation.Coefficient;
 					return true;
 				}
 			} catch {

@@ -65,7 +65,7 @@ namespace Dorrevia.Toolbox.BusinessLogic.DriveControl.CAMControl.Segments
         /// <summary>
         /// The representation of the segment. 
         /// </summary>
-        public SegmentRepresentation Representation { get; private set; }
+        public SegmentRepresentation Representation { get; internal set; }
             
 		/// <summary>Gets/sets the delta angle in rotor revolutions.</summary>
 		/// <value>The delta angle in rotor revolutions.</value>
@@ -133,7 +133,9 @@ namespace Dorrevia.Toolbox.BusinessLogic.DriveControl.CAMControl.Segments
 			IEnumerable<ushort> startActionIds, IEnumerable<ushort> endActionIds)
 			: base(segmentId, succeedingNodeId, precedingNodeId, startActionIds, endActionIds)
 		{
-            // Setting coefficients does not change Representation, so it stays StartEndPoint.
+            // SetCoefficients does not change Representation: the curve editor hands its computed
+            // coefficients to every segment through it. The parser marks a segment read from its
+            // coefficients as Coefficient.
             Representation = SegmentRepresentation.StartEndPoint;
 		}
 
