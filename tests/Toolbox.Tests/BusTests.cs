@@ -205,6 +205,31 @@ namespace Dorrevia.Toolbox.Tests
         }
 
         /// <summary>
+        /// A string with characters beyond ASCII goes over POWERLINK as its UTF-8 bytes, which are
+        /// more than its characters.
+        /// </summary>
+        [Fact]
+        public void PowerlinkCarriesANonAsciiStringAsItsUtf8Bytes()
+        {
+            Device drive = ConnectSearchAndGoOnline(enumBusType.EplBus);
+            try
+            {
+                WaitFor(() => drive.NmtState == enumNMTState.Operational);
+                // The simulated drive's description gives its name as const: here it takes a new one.
+                SimObject name = SimNetwork.ForBus("powerlink").GetNode(1).GetObject(0x1008, 0);
+                name.Access = SimAccess.ReadWrite;
+
+                Assert.Equal(0u, drive.WriteSync(new ODMultiplexer(0x1008), "Gr\u00f6\u00dfe 2"));
+                Assert.Equal(System.Text.Encoding.UTF8.GetBytes("Gr\u00f6\u00dfe 2"), name.Value);
+                DeviceManager.Instance.Remove(drive);
+            }
+            finally
+            {
+                BusManager.Instance.DisconnectFromNet();
+            }
+        }
+
+        /// <summary>
         /// Connecting again to the network the bus is online on keeps the connection and its
         /// online devices.
         /// </summary>

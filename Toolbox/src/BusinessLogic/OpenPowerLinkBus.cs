@@ -677,7 +677,7 @@ namespace Dorrevia.Toolbox.BusinessLogic
                     else
                     {
                         Encoding enc = Encoding.UTF8;
-                        bytes = new byte[(value as string).Length];
+                        bytes = new byte[enc.GetByteCount(value.ToString())];
                         enc.GetBytes(value.ToString(), 0, value.ToString().Length, bytes, 0);
                     }
                 }
