@@ -74,6 +74,17 @@ namespace Dorrevia.Toolbox.Tests
         }
 
         [Fact]
+        public void NestedOptionsGroupTakesItsParentsPathBeforeItsName()
+        {
+            XmlDocument options = new XmlDocument();
+            options.LoadXml("<Motor><Limits><Max><DefaultValue>1</DefaultValue></Max></Limits></Motor>");
+            ParamConfigurationOptionsGroup motor = new ParamConfigurationOptionsGroup();
+
+            Assert.True(motor.Parse(options.DocumentElement));
+            Assert.Equal("/Motor/Limits", ((ParamConfigurationOptionsGroup)Assert.Single(motor.ConfigurationOptionsComponents)).Path);
+        }
+
+        [Fact]
         public void TraceSignalScalingExpressionIsEvaluatedWithTheDriveScalingInfo()
         {
             SignalDescriptor signal = new SignalDescriptor("Current", "A", 1) { ScalingExpressionString = "scalingInfo_02 / 32768" };

@@ -19,15 +19,15 @@ namespace Dorrevia.Common.ConfigurationParameter.ConfigParam
             ConfigurationOptionsComponents = new List<ParamConfigurationOptionsComponent>();
 
             m_Path = new StringBuilder();
-            // Path always starts with "/", then the parent path passed in and this element's name
-            // are appended.
+            // Path always starts with "/": the parent path passed in goes before it and this
+            // element's name is appended, so a nested group reads "/Parent/Name".
             m_Path.Append('/');
         }
 
         public ParamConfigurationOptionsGroup(string nodePath)
             : this()
         {
-            m_Path.Append(nodePath);
+            m_Path.Insert(0, nodePath);
         }
 
         public List<ParamConfigurationOptionsComponent> ConfigurationOptionsComponents { get; private set; }

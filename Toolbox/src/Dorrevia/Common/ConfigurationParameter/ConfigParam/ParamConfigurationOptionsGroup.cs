@@ -12,8 +12,9 @@ namespace Dorrevia.Common.ConfigurationParameter.ConfigParam
     public class ParamConfigurationOptionsGroup : ParamConfigurationOptionsComponent
     {
         /// <summary>
-        /// Always starts with "/". The constructor and Parse append to it, and reading Path returns
-        /// the current text.
+        /// Always starts with "/". The constructor puts the parent's path before it and Parse
+        /// appends the name, so a nested group reads "/Parent/Name"; reading Path returns the
+        /// current text.
         /// </summary>
         private StringBuilder m_Path = null;
 
@@ -26,7 +27,7 @@ namespace Dorrevia.Common.ConfigurationParameter.ConfigParam
 
         public ParamConfigurationOptionsGroup(string nodePath) : this()
         {
-            this.m_Path.Append(nodePath);
+            this.m_Path.Insert(0, nodePath);
         }
 
         public List<ParamConfigurationOptionsComponent> ConfigurationOptionsComponents { get; private set; }
