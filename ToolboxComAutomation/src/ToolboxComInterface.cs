@@ -1886,7 +1886,7 @@ namespace Dorrevia.Toolbox.ComAutomation {
                     // 3. A start value of 2 expects 0.
                     UInt32 expectedTxTransactionId = (res.txTransactionId + 1) % 3;
                     UInt32 expectedRxTransactionId = expectedTxTransactionId; // We receive as much as they send.
-                    if (handler.TxTransactionId == expectedTxTransactionId && handler.RxTransactionId == handler.RxTransactionId) {
+                    if (handler.TxTransactionId == expectedTxTransactionId && handler.RxTransactionId == expectedRxTransactionId) {
                         res.acknowledged = true;
                     } else {
                         StandardOutput.WriteLine(OutputType.Warning, LoggingLevel.HighLevel, "Not expected PDO rx and tx IDs. Omitting handling this event. (Expected: Rx[{0}] - Tx[{1}]), (Actual Rx[{2}] - Tx[{3}])", expectedRxTransactionId, expectedTxTransactionId, e.RxTransactionId, e.TxTransactionId);

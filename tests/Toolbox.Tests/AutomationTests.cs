@@ -1,7 +1,9 @@
 using System;
 using System.IO;
+using System.Linq;
 using System.Threading;
 using Dorrevia.Stubs.Simulation;
+using Dorrevia.Toolbox.BusinessLogic;
 using Dorrevia.Toolbox.ComAutomation;
 using Ionic.Zip;
 using Xunit;
@@ -123,6 +125,40 @@ namespace Dorrevia.Toolbox.Tests
                 Assert.True(toolbox.Drive_SwitchOnDisabled(Drive));
                 WaitFor(() => (Convert.ToUInt16(toolbox.ReadValue(Drive, 0x6041, 0)) & 0x4F) == 0x40);
                 Assert.Equal(0x40, Convert.ToUInt16(toolbox.ReadValue(Drive, 0x6041, 0)) & 0x4F);
+            }
+            finally
+            {
+                Disconnect(toolbox);
+            }
+        }
+
+        /// <summary>
+        /// A PDO sent with waitForAck is acknowledged when the drive's transmit PDO id (0x5041, bits
+        /// 7-6) names the id the Toolbox sent with it (0x5040), not at a change naming another id.
+        /// </summary>
+        [Fact]
+        public void PdoSentWithWaitForAckWaitsForTheAcknowledgeOfItsOwnId()
+        {
+            ToolboxComInterface toolbox = ConnectAndAddDrive(2);
+            try
+            {
+                Device device = DeviceManager.Instance.Devices.Single(d => d.ID == Drive);
+                bool acknowledged = false;
+                Thread drive = new Thread(() =>
+                {
+                    // The drive's transmit PDO as the bus hands it to the device.
+                    byte sent = 0;
+                    WaitFor(() => device.TryGetCurrentValue(new ODMultiplexer(0x5040), out sent) && sent != 0);
+                    device.UpdateValue(new ODMultiplexer(0x5041), (byte)((sent + 1) % 3 << 6 | 1), false, true, true);
+                    Thread.Sleep(500);
+                    acknowledged = true;
+                    device.UpdateValue(new ODMultiplexer(0x5041), (byte)(sent << 6), false, true, true);
+                });
+                drive.Start();
+
+                Assert.True(toolbox.SetPdoValue(Drive, 0x60FF, 0, 0, true));
+                Assert.True(acknowledged);
+                drive.Join();
             }
             finally
             {
