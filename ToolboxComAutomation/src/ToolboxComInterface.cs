@@ -3944,7 +3944,7 @@ namespace Dorrevia.Toolbox.ComAutomation {
 			{
 				tempParam.IsValid = false;
 			}
-			return traceWrapper.traceControl.TraceAsync((dev, res, data) => true) == TraceResult.Success;
+			return traceWrapper.traceControl.TraceAsync(OnTraceUpdate) == TraceResult.Success;
         }
 
         public bool Trace_CancelRunningTrace(byte deviceId) {

@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using System.Linq;
+using System.Runtime.InteropServices;
 using System.Threading;
 using Dorrevia.Stubs.Simulation;
 using Dorrevia.Toolbox.BusinessLogic;
@@ -159,6 +160,35 @@ namespace Dorrevia.Toolbox.Tests
                 Assert.True(toolbox.SetPdoValue(Drive, 0x60FF, 0, 0, true));
                 Assert.True(acknowledged);
                 drive.Join();
+            }
+            finally
+            {
+                Disconnect(toolbox);
+            }
+        }
+
+        /// <summary>
+        /// The callback trace tells the trace callback a client registered (as a function pointer)
+        /// that it has ended.
+        /// </summary>
+        [Fact]
+        public void CallbackTraceTellsTheRegisteredCallbackItsEnd()
+        {
+            ToolboxComInterface toolbox = ConnectAndAddDrive(2);
+            try
+            {
+                ManualResetEvent ended = new ManualResetEvent(false);
+                ushort state = 0;
+                ToolboxComInterface.OnTraceStatusChangedDel callback = handle => { state = handle.State; ended.Set(); };
+                typeof(ToolboxComInterface).GetMethod("RegisterTraceCallback").Invoke(toolbox, new object[] { Marshal.GetFunctionPointerForDelegate(callback) });
+                uint[] signals = toolbox.Trace_GetAvailableSignals(Drive);
+                Assert.True(toolbox.Trace_SetTraceSettings(Drive, (byte)1, (ushort)16, (byte)1, (ushort)1, false, 0u, true, (ushort)0, 0f));
+                Assert.True(toolbox.Trace_AddTraceSignal(Drive, signals[0]));
+
+                Assert.True(toolbox.Trace_RunConfiguredTrace_Callback(Drive));
+                Assert.True(ended.WaitOne(10000));
+                Assert.Equal(3, state);
+                GC.KeepAlive(callback);
             }
             finally
             {
