@@ -143,6 +143,12 @@ namespace openPOWERLINK_V2
                 }
                 m_initialized = false;
             }
+            // A stopped stack reports no more transfers: a missing node's pending timeout is dropped.
+            lock (m_sdoTimeouts)
+            {
+                m_sdoTimeouts.ForEach(t => t.Dispose());
+                m_sdoTimeouts.Clear();
+            }
             m_tftpServer.Stop();
             foreach (SimNode node in SimNetwork.ForBus("powerlink").Nodes)
             {
