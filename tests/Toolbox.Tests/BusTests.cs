@@ -262,6 +262,7 @@ namespace Dorrevia.Toolbox.Tests
             {
                 Device drive = ConnectSearchAndGoOnline(enumBusType.ProfiNetBus);
                 SimNode node = SimNetwork.ForBus("powerlink").GetNode(1);
+                WaitFor(() => drive.NmtState == enumNMTState.Operational);
                 Assert.Equal(enumBusType.ProfiNetBus, drive.Bus.BusType);
                 Assert.Equal(0x340, drive.FirmwareVersion.ApplicationTypeCode);
 
