@@ -196,6 +196,27 @@ namespace Dorrevia.Toolbox.Tests
             }
         }
 
+        /// <summary>
+        /// On EtherCAT the drive gets its default PDOs assigned (0x1601/0x1A01) through a reconnect of the
+        /// bus, and is online again afterwards.
+        /// </summary>
+        [Fact]
+        public void EnablePdosAssignsTheDefaultPdosAndLeavesTheDriveOnline()
+        {
+            ToolboxComInterface toolbox = ConnectAndAddDrive(2);
+            try
+            {
+                Assert.True(toolbox.Drive_EnablePdos(Drive));
+                Assert.Equal(0x1601, BitConverter.ToUInt16(SimNetwork.ForBus("ethercat").GetNode(Drive).GetObject(0x1C12, 1).Value, 0));
+                Assert.True(toolbox.IsConnected());
+                Assert.NotNull(toolbox.ReadValue(Drive, 0x6041, 0));
+            }
+            finally
+            {
+                Disconnect(toolbox);
+            }
+        }
+
         [Fact]
         public void FirmwareUpdateFlashesTheImageOnlyFromABinFile()
         {

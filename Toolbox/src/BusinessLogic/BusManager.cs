@@ -625,6 +625,7 @@ namespace Dorrevia.Toolbox.BusinessLogic
 
                 if (returnValue)
                 {
+                    m_currentNetwork = netDesc;
                     m_currentNetName = netDesc.NetName;
                     m_currentHardware = netDesc.HardWare;
                     m_currentHardwareName = netDesc.HardWareName;
