@@ -96,7 +96,8 @@ namespace Dorrevia.Toolbox.Tests
             try
             {
                 toolbox.NmtStop(Drive);
-                WaitFor(() => SimNetwork.ForBus("powerlink").GetNode(Drive).State == SimNmtState.Stopped);
+                // The toolbox learns the new state from the stack on a pool thread, after the node has stopped.
+                WaitFor(() => toolbox.GetNmtState(Drive) == (int)enumNMTState.Stopped);
 
                 Assert.Null(toolbox.ReadValue(Drive, 0x6065, 0));
                 Assert.Equal(0x08000022u, toolbox.GetLastReadAbortCode(Drive, 0x6065, 0));
