@@ -50,9 +50,18 @@ namespace Dorrevia.Toolbox.DDEI
         {
             m_slave = slave;
             this.ObjectDictionaryList = new ObjectDictionaryList();
-            // Reads slave.ObjectDictionary with no guard. If that getter throws, constructing the
-            // wrapper fails, whereas ReadObjectDictionaryList catches the same failure.
-            foreach(nSOEM.ObjectDictionaryEntry entry in slave.ObjectDictionary.Entries)
+            // Reads slave.ObjectDictionary as ReadObjectDictionaryList does: a getter that throws or
+            // returns null leaves the wrapper with an empty dictionary.
+            nSOEM.ObjectDictionaryList dictionary = null;
+            try
+            {
+                dictionary = slave.ObjectDictionary;
+            }
+            catch
+            {
+                dictionary = null;
+            }
+            foreach(nSOEM.ObjectDictionaryEntry entry in dictionary == null ? Enumerable.Empty<nSOEM.ObjectDictionaryEntry>() : dictionary.Entries)
             {
                 this.ObjectDictionaryList.AddEntry(
                     new ObjectDictionaryEntry()
