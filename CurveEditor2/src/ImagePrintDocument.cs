@@ -51,7 +51,7 @@ namespace Dorrevia.Toolbox.CurveEditor2
             }
 
             // Tall images are clipped to the height left below the headline. Smaller images are
-            // centred using MarginBounds.Height without adding MarginBounds.Y.
+            // centred in the space between the headline and the bottom margin.
             if (scaledHeight >= e.MarginBounds.Height - topMarginLastH)
             {
                renderPosition.Y = (int)(e.MarginBounds.Y + sf.Height + 20);
@@ -59,7 +59,7 @@ namespace Dorrevia.Toolbox.CurveEditor2
             }
             else
             {
-               renderPosition.Y = e.MarginBounds.Height / 2 - scaledHeight / 2;
+               renderPosition.Y = (topMarginLastH + 20 + e.MarginBounds.Bottom) / 2 - scaledHeight / 2;
                renderPosition.Height = scaledHeight;
             }
             e.Graphics.DrawImage(image, renderPosition, 0, 0, image.Width, image.Height, GraphicsUnit.Pixel);

@@ -1,4 +1,7 @@
 using System;
+using System.Collections.Generic;
+using System.Drawing;
+using System.Drawing.Printing;
 using System.IO;
 using System.Linq;
 using System.Reflection;
@@ -67,6 +70,21 @@ namespace Dorrevia.Toolbox.Tests
             TextBox textBox = ExtensionSet500Tests.Field<TextBox>(page, box);
             textBox.Text = text;
             typeof(Control).GetMethod("OnValidated", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(textBox, new object[] { EventArgs.Empty });
+        }
+
+        /// <summary>
+        /// The plug-in's print document, with its page printing open to a test.
+        /// </summary>
+        private class PagePrinter : ImagePrintDocument
+        {
+            public PagePrinter(Image image) : base(new List<Image> { image })
+            {
+            }
+
+            public void PrintPage(PrintPageEventArgs e)
+            {
+                OnPrintPage(e);
+            }
         }
 
         [Fact]
@@ -295,6 +313,33 @@ namespace Dorrevia.Toolbox.Tests
                 }
 
                 Assert.Equal(12345, poly.Duration);
+            }
+        }
+
+        [Fact]
+        public void PrintedImageLowerThanThePageLiesBelowTheHeadlineInsideTheMargins()
+        {
+            Rectangle margins = new Rectangle(40, 40, 320, 420);
+            using (Bitmap image = new Bitmap(100, 340))
+            using (Bitmap page = new Bitmap(400, 500))
+            using (PagePrinter document = new PagePrinter(image))
+            {
+                using (Graphics graphics = Graphics.FromImage(image))
+                {
+                    graphics.Clear(Color.Red);
+                }
+                using (Graphics graphics = Graphics.FromImage(page))
+                {
+                    graphics.Clear(Color.White);
+                    document.PrintPage(new PrintPageEventArgs(graphics, margins, new Rectangle(0, 0, 400, 500), new PageSettings()));
+                }
+
+                // The headline's rule is the only mark at the right margin.
+                int rule = Enumerable.Range(0, page.Height).Last(y => page.GetPixel(margins.Right - 1, y).ToArgb() != Color.White.ToArgb());
+                int[] rows = Enumerable.Range(0, page.Height)
+                    .Where(y => Enumerable.Range(0, page.Width).Any(x => page.GetPixel(x, y).ToArgb() == Color.Red.ToArgb())).ToArray();
+                Assert.InRange(rows.First(), rule + 1, margins.Bottom - 1);
+                Assert.InRange(rows.Last(), rule + 1, margins.Bottom - 1);
             }
         }
     }
