@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Threading;
+using System.Threading.Tasks;
 using Dorrevia.Stubs.Simulation;
 using Dorrevia.Toolbox.BusinessLogic;
 using Dorrevia.Toolbox.BusinessLogic.DeviceImplementation;
@@ -222,6 +223,29 @@ namespace Dorrevia.Toolbox.Tests
                 Assert.Equal(0u, drive.WriteSync(new ODMultiplexer(0x1008), "Gr\u00f6\u00dfe 2"));
                 Assert.Equal(System.Text.Encoding.UTF8.GetBytes("Gr\u00f6\u00dfe 2"), name.Value);
                 DeviceManager.Instance.Remove(drive);
+            }
+            finally
+            {
+                BusManager.Instance.DisconnectFromNet();
+            }
+        }
+
+        /// <summary>
+        /// A shut-down stack refuses every write: the POWERLINK thresholds fail and return instead
+        /// of retrying the refused write for ever.
+        /// </summary>
+        [Fact]
+        public void PowerlinkThresholdsFailWhenTheStackRefusesTheWrite()
+        {
+            Device drive = ConnectSearchAndGoOnline(enumBusType.EplBus);
+            try
+            {
+                DeviceManager.Instance.Remove(drive);
+                BusManager.Instance.DisconnectFromNet();
+                Task<bool> thresholds = Task.Run(() => ((OpenPowerLinkBus)drive.Bus).SetThresholds(1));
+
+                Assert.True(thresholds.Wait(TimeSpan.FromSeconds(15)));
+                Assert.False(thresholds.Result);
             }
             finally
             {

@@ -383,10 +383,9 @@ namespace Dorrevia.Toolbox.BusinessLogic
                     EplKernel kernelReturn = EplKernel.kEplSdoComHandleBusy;
                     m_powerlinkStack.SDO_Finished += sdq;
                     kernelReturn = EplKernel.kEplSdoComHandleBusy;
-                    // Repeats until the stack defers the request, with no attempt limit. Every
-                    // refused attempt frees its channel and waits 30 ms before a new handle is
-                    // created.
-                    while (kernelReturn != EplKernel.ErrnoReadWait)
+                    // Repeats while the stack is busy, with no attempt limit; any other refusal
+                    // ends the loop. Every refused attempt frees its channel and waits 30 ms.
+                    while (kernelReturn == EplKernel.kEplApiSdoBusyIntern || kernelReturn == EplKernel.kEplSdoComHandleBusy)
                     {
                         try
                         {
