@@ -481,6 +481,7 @@ namespace Dorrevia.Toolbox.ExtensionSet500
                     lbl_camCmdParam1.Text = "Direction option: ";
                     nu_camCmdParam2.DecimalPlaces = 0;
                     nu_camCmdParam2.Minimum = 0;
+                    nu_camCmdParam2.Maximum = UInt16.MaxValue;
                     nu_camCmdParam2.Visible = true;
                     lbl_camCmdParam2.Text = "Time (ms):";
                     // Send stays disabled until a direction option is chosen (see
@@ -537,6 +538,7 @@ namespace Dorrevia.Toolbox.ExtensionSet500
                     lbl_camCmdParam2.Text = "Segment ID:";
                     nu_camCmdParam2.DecimalPlaces = 0;
                     nu_camCmdParam2.Minimum = 1;
+                    nu_camCmdParam2.Maximum = UInt16.MaxValue;
                     nu_camCmdParam2.Value = 1;
                     nu_camCmdParam2.Visible = true;
                     btn_camSendCmd.Enabled = true;

@@ -565,5 +565,50 @@ namespace Dorrevia.Toolbox.Tests
                 Disconnect(drive);
             }
         }
+
+        /// <summary>
+        /// The CAM command's segment ID and time take any 16-bit value whichever command was chosen
+        /// before: segment 5 after node signalling (its field takes 0/1), and a time typed above
+        /// 65535 after rotation stop (its field takes up to 99999) is held at 65535. Over cyclic
+        /// POWERLINK, whose context sensitive PDO carries the command (0x3840) to the drive.
+        /// </summary>
+        [Fact]
+        public void CamCommandSendsTheSegmentAndTimeTypedAfterAnotherCommand()
+        {
+            DriveDevice drive = ModuleToolTests.Online<DriveDevice>("drive:1", enumBusType.EplBus, true, searchFirst: true);
+            try
+            {
+                SimNode node = SimNetwork.ForBus("powerlink").GetNode(1);
+                using (DriveControlSubtool tool = CreateTool<DriveControlSubtool>(drive))
+                {
+                    tool.Show();
+                    ComboBox command = Field<ComboBox>(tool, "cb_camCmd");
+                    NumericUpDown param2 = Field<NumericUpDown>(tool, "nu_camCmdParam2");
+                    Click(Field<Button>(tool, "btn_camEnterMode"));
+                    WaitFor(() => command.Enabled);
+
+                    command.SelectedIndex = (int)CamControlWordAction.NodeSignalingStatus - 1;
+                    command.SelectedIndex = (int)CamControlWordAction.SetFollowSegment - 1;
+                    param2.Text = "5";
+                    Click(Field<Button>(tool, "btn_camSendCmd"));
+                    // The control code with its toggle bit, which the next command clears.
+                    WaitFor(() => BitConverter.ToUInt16(node.GetObject(0x3840, 1).Value, 0) == 0x8003);
+                    Assert.Equal(5, BitConverter.ToUInt16(node.GetObject(0x3840, 3).Value, 0));
+
+                    command.SelectedIndex = (int)CamControlWordAction.RotationStop - 1;
+                    command.SelectedIndex = (int)CamControlWordAction.GoToSetPoint - 1;
+                    Field<ComboBox>(tool, "cb_camCmdParam1").SelectedIndex = 0;
+                    param2.Text = "70000";
+                    Click(Field<Button>(tool, "btn_camSendCmd"));
+                    WaitFor(() => BitConverter.ToUInt16(node.GetObject(0x3840, 1).Value, 0) == 0x0005);
+                    Assert.Equal(65535, BitConverter.ToUInt16(node.GetObject(0x3840, 3).Value, 0));
+                    tool.Close();
+                }
+            }
+            finally
+            {
+                ModuleToolTests.Disconnect();
+            }
+        }
     }
 }

@@ -49,7 +49,7 @@ namespace Dorrevia.Toolbox.Tests
         /// communication and the bus is then connected again in cyclic mode, where the managing node
         /// boots the device found. POWERLINK goes over X20 unless cyclic or overX20 says otherwise.
         /// </summary>
-        private static T Online<T>(string setting, enumBusType busType, bool cyclic, bool searchFirst = false, byte node = 1, bool? overX20 = null) where T : Device
+        internal static T Online<T>(string setting, enumBusType busType, bool cyclic, bool searchFirst = false, byte node = 1, bool? overX20 = null) where T : Device
         {
             BusManager.Instance.DisconnectFromNet();
             foreach (Device left in DeviceManager.Instance.Devices.ToList())
@@ -88,7 +88,7 @@ namespace Dorrevia.Toolbox.Tests
             BusManager.Instance.BusConfig.PowerlinkConfig.CyclicCommunication = cyclic;
         }
 
-        private static void Disconnect()
+        internal static void Disconnect()
         {
             foreach (Device left in DeviceManager.Instance.Devices.ToList())
             {
