@@ -579,6 +579,7 @@ namespace Dorrevia.Toolbox.Tests
             try
             {
                 SimNode node = SimNetwork.ForBus("powerlink").GetNode(1);
+                Func<byte, ushort> command0x3840 = sub => BitConverter.ToUInt16(node.GetObject(0x3840, sub).Value, 0);
                 using (DriveControlSubtool tool = CreateTool<DriveControlSubtool>(drive))
                 {
                     tool.Show();
@@ -591,17 +592,18 @@ namespace Dorrevia.Toolbox.Tests
                     command.SelectedIndex = (int)CamControlWordAction.SetFollowSegment - 1;
                     param2.Text = "5";
                     Click(Field<Button>(tool, "btn_camSendCmd"));
-                    // The control code with its toggle bit, which the next command clears.
-                    WaitFor(() => BitConverter.ToUInt16(node.GetObject(0x3840, 1).Value, 0) == 0x8003);
-                    Assert.Equal(5, BitConverter.ToUInt16(node.GetObject(0x3840, 3).Value, 0));
+                    // The control code with its toggle bit, which the next command clears; the drive takes
+                    // the command's words one by one, so the wait is for both.
+                    WaitFor(() => command0x3840(1) == 0x8003 && command0x3840(3) == 5);
+                    Assert.Equal(5, command0x3840(3));
 
                     command.SelectedIndex = (int)CamControlWordAction.RotationStop - 1;
                     command.SelectedIndex = (int)CamControlWordAction.GoToSetPoint - 1;
                     Field<ComboBox>(tool, "cb_camCmdParam1").SelectedIndex = 0;
                     param2.Text = "70000";
                     Click(Field<Button>(tool, "btn_camSendCmd"));
-                    WaitFor(() => BitConverter.ToUInt16(node.GetObject(0x3840, 1).Value, 0) == 0x0005);
-                    Assert.Equal(65535, BitConverter.ToUInt16(node.GetObject(0x3840, 3).Value, 0));
+                    WaitFor(() => command0x3840(1) == 0x0005 && command0x3840(3) == 65535);
+                    Assert.Equal(65535, command0x3840(3));
                     tool.Close();
                 }
             }
